@@ -1,0 +1,34 @@
+using EldaLix.SVG.Interface.Paths;
+
+namespace EldaLix.SVG.Paths
+{
+    public class SVGPathSegArcRel : SVGPathSegArc, ISVGPathSegArcRel
+    {
+
+        public SVGPathSegArcRel(float x, float y, float r1, float r2, float angle, bool largeArcFlag, bool sweepFlag)
+            : base(x, y, r1, r2, angle, largeArcFlag, sweepFlag)
+        {
+            // Lowercase letter marks relative coordinates; Relative is set after the base
+            // constructor so it overrides any default there.
+            this.pathLetter = "a";
+            this.parameterCount = 11;
+            this.Relative = true;
+        }
+
+        public override string PathString
+        {
+            get
+            {
+
+
+                // Flags are written as 1 or 0 because path text takes numeric flags, not true or
+                // false.
+                return "a" + this.R1.ToString() + " " + this.R2.ToString() + " " + this.Angle + " " +
+                    (this.LargeArcFlag ? "1" : "0") + " " + (this.SweepFlag ? "1" : "0") + " " + this.X.ToString() + " " + this.Y.ToString();
+
+
+            }
+        }
+
+    }
+}

@@ -1,0 +1,47 @@
+using System.Text.RegularExpressions;
+
+namespace Headers.Attributes {
+    /// <summary>
+    /// Holds the attribute list that follows a matched header prefix; it contributes no text of its
+    /// own.
+    /// </summary>
+    class ParsedHeader : Templating.TemplateBase, CgnBFIyYVnWwXXODP9R.IHeaderToken, QnwGbYyPZ4FdgVs7HgS.CollectionItem {
+        static Regex headerPattern;
+        Headers.Parsing.ValueCollection values;
+
+        internal ParsedHeader(fOlaYXIN115JKhbaVGA.ParseContext context) : base(context) 
+        {
+        }
+
+        public pFY5npd1yaXynkFrPeV.IValueCollection Values() {
+            return this.values;
+        }
+
+        public override string Text() {
+            return string.Empty;
+        }
+
+
+
+        /// <summary>
+        /// Returns null and leaves text unchanged when the prefix does not match or matches empty;
+        /// otherwise text is advanced past both the prefix and the attribute list.
+        /// </summary>
+        internal static ParsedHeader Parse(ref string text, fOlaYXIN115JKhbaVGA.ParseContext context) {
+            ParsedHeader header;
+            header = null;
+            Match match;
+            match = headerPattern.Match(text);
+            if (match.Success && match.Length > 0) {
+                text = text.Substring(match.Length);
+                header = new ParsedHeader(context);
+                header.values = Headers.Parsing.ValueCollection.Parse(ref text);
+            }
+            return header;
+        }
+
+        static ParsedHeader() {
+            headerPattern = new Regex(Resources2.StringTable.GetLiteral(12252));
+        }
+    }
+}

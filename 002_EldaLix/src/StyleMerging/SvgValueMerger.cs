@@ -1,0 +1,115 @@
+using EldaLix.SVG.DataType;
+using EldaLix.SVG.Interface.DataType;
+using EldaLix.SVG.Paint;
+
+namespace StyleMerging {
+    /// <summary>
+    /// Each merge prefers the own value when it is set and otherwise falls back to the inherited
+    /// one. The inner else branches are reached only when own is not empty, so their empty checks
+    /// never succeed.
+    /// </summary>
+    class SvgValueMerger {
+        public static SVGNumber MergeNumber(SVGNumber inherited, SVGNumber own) {
+            // When both are empty the inherited instance itself is returned, not a copy; every
+            // other path builds a new instance so the result does not share the source object.
+            if (own.IsEmpty) {
+                if ((inherited.IsEmpty)) {
+                    return inherited;
+                }
+                return new SVGNumber(inherited.Value);
+            }
+            else {
+                if ((own.IsEmpty == false)) {
+                    return new SVGNumber(own.Value);
+                }
+                else {
+                    if (own.IsEmpty) {
+                        if ((inherited.IsEmpty)) {
+                            return inherited;
+                        }
+                        return new SVGNumber(inherited.Value);
+                    }
+                    return new SVGNumber(own.Value);
+                }
+            }
+        }
+
+        public static SVGLength MergeLength(SVGLength inherited, SVGLength own) {
+            if (own.IsEmpty) {
+                if ((inherited.IsEmpty)) {
+                    return inherited;
+                }
+                // Copies the value together with its two additional length fields so the unit
+                // information is kept.
+                return new SVGLength(inherited.Value, inherited.IkaCwVRDb7, inherited.ImWCmbIelW);
+            }
+            else {
+            	ISVGLength length;
+                if ((own.IsEmpty == false)) {
+                    length = own;
+                    return new SVGLength(length.Value, ((SVGLength)(length)).IkaCwVRDb7, ((SVGLength)(length)).ImWCmbIelW);
+                }
+                else {
+                    if (own.IsEmpty) {
+                        if ((inherited.IsEmpty)) {
+                            return inherited;
+                        }
+                        return new SVGLength(inherited.Value, inherited.IkaCwVRDb7, inherited.ImWCmbIelW);
+                    }
+                    ISVGLength ownLength;
+                    ownLength = own;
+                    return new SVGLength(ownLength.Value, ((SVGLength)(ownLength)).IkaCwVRDb7, ((SVGLength)(ownLength)).ImWCmbIelW);
+                }
+            }
+        }
+
+        public static SVGPaint MergePaint(SVGPaint inherited, SVGPaint own) {
+            if (own.IsEmpty) {
+                if ((inherited.IsEmpty)) {
+                    return inherited;
+                }
+                // A fresh paint is built from the three parts read from the inherited value.
+                return new SVGPaint(inherited.cdcSlupuLQ(), inherited.Ny1ehrPpx2, inherited.DefaultValue);
+            }
+            else {
+                if ((own.IsEmpty == false)) {
+                    SVGPaint paint;
+                    paint = own;
+                    return new SVGPaint(paint.cdcSlupuLQ(), paint.Ny1ehrPpx2, paint.DefaultValue);
+                }
+                else {
+                    if (own.IsEmpty) {
+                        if ((inherited.IsEmpty)) {
+                            return inherited;
+                        }
+                        return new SVGPaint(inherited.cdcSlupuLQ(), inherited.Ny1ehrPpx2, inherited.DefaultValue);
+                    }
+                    return new SVGPaint(own.cdcSlupuLQ(), own.Ny1ehrPpx2, own.DefaultValue);
+                }
+            }
+        }
+
+        public static SVGString MergeString(SVGString inherited, SVGString own) {
+            if (own.IsEmpty) {
+                if ((inherited.IsEmpty)) {
+                    return inherited;
+                }
+                return new SVGString(inherited.Value);
+            }
+            else {
+                if ((own.IsEmpty == false)) {
+                    return new SVGString(own.Value);
+                }
+                else {
+                    if (own.IsEmpty) {
+                        if ((inherited.IsEmpty)) {
+                            return inherited;
+                        }
+                        return new SVGString(inherited.Value);
+                    }
+                    return new SVGString(own.Value);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,1135 @@
+using System.Drawing.Drawing2D;
+using EldaLix.SVG.Interface.DataType;
+using EldaLix.SVG.DataType;
+using System.Drawing;
+using EldaLix.SVG.GradientsAndPatterns;
+using EldaLix;
+using System;
+using EldaLix.SVG.Text;
+using System.Text.RegularExpressions;
+using EldaLix.SVG.Paint;
+using System.Runtime.CompilerServices;
+using Abstractions;
+using Diagnostics2;
+using Drawing;
+using Elements;
+using Messages;
+using Rendering;
+using Resources2;
+using StyleModel;
+
+namespace SvgRendering
+{
+	
+	/// <summary>
+	/// Renders an element that supplies a GraphicsPath. It fills, strokes, shadows, draws markers
+	/// and text blocks, and registers connection points. The pens and brushes it builds are kept on
+	/// Style() so that RenderWithoutFill can redraw from them without rebuilding.
+	/// </summary>
+	internal class SvgPathRenderer : TextLayout, IRenderNode
+	{
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public SvgPathRenderer(EldaLix.SVG.SVGTransformableElement element) : base(element)
+		{
+			Bootstrap.EnsureLoaded();
+		}
+
+		private static Regex DashSeparatorRegex;
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		static SvgPathRenderer()
+		{
+			Bootstrap.EnsureLoaded();
+			DashSeparatorRegex = new Regex(StringTable.GetLiteral(54));
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public override void Render(Graphics graphics, RenderContext context)
+		{
+			// Nothing is drawn while the document suspends rendering or when the element supplies
+			// no path.
+			bool flag = this.OwnerDocument().IsRenderingSuspended() || !(this.Element() is IPathProvider);
+			if (flag)
+			{
+				return;
+			}
+			IPathProvider pathProvider = this.Element() as IPathProvider;
+			GraphicsPath path = pathProvider.GPath;
+			bool flag2 = !this.TryRenderElement(graphics, context);
+			if (flag2)
+			{
+				this.RenderTextBlocks(graphics, context, this.Element());
+			}
+			else
+			{
+				// When the document holds a cached style for this element, drawing reuses the pens
+				// and brushes that an earlier full pass stored on Style().
+				bool flag3 = this.OwnerDocument().HasCachedStyle(this.Element());
+				if (flag3)
+				{
+					this.RenderWithoutFill(graphics, context);
+				}
+				else
+				{
+					context.PushElement(this.Element());
+					SmoothingMode smoothingMode = graphics.SmoothingMode;
+					System.Drawing.Text.TextRenderingHint textRenderingHint = graphics.TextRenderingHint;
+					InterpolationMode interpolationMode = graphics.InterpolationMode;
+					// The quality settings are read before BeginContainer and set again inside it,
+					// so the shape draws with the caller's settings. EndContainer later undoes the
+					// clip and transform changes made by ApplyClipPath and TransformPath.
+					GraphicsContainer container = graphics.BeginContainer();
+					graphics.SmoothingMode = smoothingMode;
+					graphics.TextRenderingHint = textRenderingHint;
+					graphics.InterpolationMode = interpolationMode;
+					try
+					{
+						bool flag4 = context.CanRender();
+						if (flag4)
+						{
+							bool flag5 = this.StyleSheet().GetVisibilityProperties().Display.Value != StringTable.GetLiteral(7396) && this.StyleSheet().GetVisibilityProperties().Visibility.Value != StringTable.GetLiteral(2788);
+							if (flag5)
+							{
+								// The path is transformed on a copy, so the element's own GPath
+								// keeps its untransformed coordinates. The copy is disposed in the
+								// finally block.
+								GraphicsPath transformedPath = path.Clone() as GraphicsPath;
+								try
+								{
+									string fillRule = context.GetStyleProperties().GetFamily().Value;
+									bool flag6 = fillRule == StringTable.GetLiteral(5542);
+									if (flag6)
+									{
+										transformedPath.FillMode = FillMode.Alternate;
+									}
+									else
+									{
+										transformedPath.FillMode = FillMode.Winding;
+									}
+									this.Element().ApplyClipPath(graphics, context);
+									this.Element().TransformPath(graphics, transformedPath, context);
+									bool flag7 = !context.IsOutlineMode();
+									if (flag7)
+									{
+										this.DrawShadow(context, graphics, transformedPath);
+										SVGPaint fill = context.GetStyleProperties().GetFill();
+										// Only a path with more than two points is filled. A line
+										// or a single point gets a stroke only.
+										bool flag8 = !fill.IsEmpty && transformedPath.PointCount > 2;
+										if (flag8)
+										{
+											this.FillWithPaint(graphics, fill, transformedPath, this.Element(), context);
+										}
+										SVGPaint stroke = context.GetStrokeProperties().Stroke;
+										bool flag9 = !stroke.IsEmpty;
+										if (flag9)
+										{
+											this.StrokeWithPaint(graphics, stroke, transformedPath, this.Element(), context);
+										}
+									}
+									else
+									{
+										graphics.DrawPath(context.OutlinePen, transformedPath);
+									}
+									bool flag10 = this.Element().MarkerStart != null;
+									if (flag10)
+									{
+										this.Element().MarkerStart.DrawStartMarker(graphics, transformedPath, context);
+									}
+									bool flag11 = this.Element().MarkerEnd != null;
+									if (flag11)
+									{
+										this.Element().MarkerEnd.DrawEndMarker(graphics, transformedPath, context);
+									}
+									this.ApplyClipImage(transformedPath, graphics);
+									this.Draw(graphics, context);
+									this.RenderTextBlocks(graphics, context, this.Element());
+									this.DrawConnectors(graphics, context);
+								}
+								finally
+								{
+									IDisposable disposable = transformedPath;
+									transformedPath = null;
+									if (disposable != null)
+									{
+										disposable.Dispose();
+									}
+								}
+							}
+						}
+					}
+					catch (Exception ex)
+					{
+						// Any failure while drawing becomes a warning on the document. The finally
+						// block still pops the element and closes the container.
+						this.OwnerDocument().ReportError(new ObjectsEventArgs(new object[]
+						{
+							ex.Message
+						}, ErrorSeverity.Warning));
+					}
+					finally
+					{
+						// This step runs on every exit, so the element stack in the context stays
+						// balanced even after an error.
+						context.PopElement(this.Element());
+						this.TrackRenderedElement(context);
+						this.Element().SetUpdateState(this.OwnerDocument().GetUpdateState());
+						graphics.EndContainer(container);
+					}
+				}
+			}
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal virtual void TrackRenderedElement(RenderContext context)
+		{
+			// An element is recorded only once, and only while the context is collecting.
+			bool flag = context.CollectRenderedElements && context.RenderedElements != null && !context.RenderedElements.Contains(this.Element());
+			if (flag)
+			{
+				context.RenderedElements.Add(this.Element());
+			}
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal virtual void DrawShadow(RenderContext context, Graphics graphics, GraphicsPath path)
+		{
+			bool flag = context.ShadowsEnabled() && context.GetShadow().Enabled && path != null;
+			if (flag)
+			{
+				// Shadow opacity is clamped to 0..1 before it becomes alpha. For example, 0.5
+				// gives 127 and 1.7 gives 255.
+				float opacity = (float)Math.Max(0.0, Math.Min((double)context.GetShadow().Opacity, 1.0));
+				using (Brush brush = new SolidBrush(Color.FromArgb((int)(255f * opacity), context.GetShadow().Color)))
+				{
+					using (Pen pen = new Pen(brush))
+					{
+						this.ApplyStrokeStyle(context, pen);
+						SmoothingMode smoothingMode = graphics.SmoothingMode;
+						GraphicsContainer container = graphics.BeginContainer();
+						graphics.SmoothingMode = smoothingMode;
+						// Clipping out the shape itself keeps the offset shadow visible only where
+						// the shape does not cover it.
+						graphics.SetClip(path, CombineMode.Exclude);
+						graphics.TranslateTransform((float)context.GetShadow().OffsetX, (float)context.GetShadow().OffsetY);
+						bool fillShadow = this.Element().FillShadow;
+						if (fillShadow)
+						{
+							graphics.FillPath(brush, path);
+						}
+						graphics.DrawPath(pen, path);
+						graphics.EndContainer(container);
+						// Copies are stored because the originals are disposed by the using
+						// blocks. DrawShadowLayer draws from these copies.
+						this.Style().ShadowPen = (pen.Clone() as Pen);
+						this.Style().ShadowBrush = (brush.Clone() as Brush);
+					}
+				}
+			}
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void FillWithPaint(Graphics graphics, ISVGColor paint, GraphicsPath path, EldaLix.SVG.SVGStyleable element, RenderContext context)
+		{
+			float num = 1f;
+			StyleProperties styleProperties = context.GetStyleProperties();
+			num = styleProperties.GetOpacity().Value;
+			SVGNumber groupOpacity = context.GetGroupProperties().Opacity;
+			float value = groupOpacity.Value;
+			// A group opacity other than 1 replaces the element opacity rather than multiplying
+			// it. With element 0.5 and group 0.8, 0.8 is used.
+			bool flag = value != 1f;
+			if (flag)
+			{
+				num = value;
+			}
+			IPathProvider pathProvider = element as IPathProvider;
+			bool flag2 = pathProvider == null;
+			if (flag2)
+			{
+				return;
+			}
+			// A paint that is not an SVGPaint is treated as type 1, the plain colour path.
+			ulong paintType = 1uL;
+			bool flag3 = paint is SVGPaint;
+			if (flag3)
+			{
+				SVGPaint svgPaint = (SVGPaint)paint;
+				paintType = svgPaint.PaintType;
+			}
+			ulong num3 = paintType;
+			if (num3 != 1UL)
+			{
+				// Type 101 clears the cached fill brush and draws no fill. Any type other than 1,
+				// 101 or 107 returns and leaves the cached brush as it was.
+				if (num3 != 101UL)
+				{
+					if (num3 != 107UL)
+					{
+						return;
+					}
+				}
+				else
+				{
+					this.Style().FillBrush = null;
+					return;
+				}
+				SVGPaint uriPaint = (SVGPaint)paint;
+				string uri = uriPaint.Uri;
+				SVGPaintTransformElement svgPaintTransformElement = element.OwnerDocument.GetReferencedElement(uri, new string[]
+				{
+					StringTable.GetLiteral(7474),
+					StringTable.GetLiteral(7506),
+					StringTable.GetLiteral(7538)
+				}) as SVGPaintTransformElement;
+				bool flag4 = svgPaintTransformElement != null;
+				if (flag4)
+				{
+					RectangleF rectangleF = RectangleF.Empty;
+					GraphicsPath boundsPath = path.Clone() as GraphicsPath;
+					try
+					{
+						rectangleF = boundsPath.GetBounds();
+						// The bounds grow by 1 on each side before they are truncated to whole
+						// pixels, so truncation cannot cut off the edge. For example, X 10.6 with
+						// width 5.3 becomes X 9 with width 7.
+						rectangleF.Inflate(1f, 1f);
+						this.Style().FillBrush = svgPaintTransformElement.GetBrush(this.Element(), Rectangle.Truncate(rectangleF), value);
+						bool flag5 = this.Style().FillBrush is PathGradientBrush;
+						if (flag5)
+						{
+							ColorBlend interpolationColors = (this.Style().FillBrush as PathGradientBrush).InterpolationColors;
+							bool flag6 = interpolationColors.Colors.Length > 0;
+							if (flag6)
+							{
+								// A path gradient paints only inside its own boundary path. The
+								// path is first filled with the gradient's first colour so that no
+								// uncovered area shows through.
+								SolidBrush solidBrush = new SolidBrush(interpolationColors.Colors[0]);
+								try
+								{
+									graphics.FillPath(solidBrush, path);
+								}
+								finally
+								{
+									IDisposable disposable = solidBrush;
+									solidBrush = null;
+									if (disposable != null)
+									{
+										disposable.Dispose();
+									}
+								}
+							}
+						}
+						graphics.FillPath(this.Style().FillBrush, path);
+					}
+					finally
+					{
+						IDisposable disposable2 = boundsPath;
+						boundsPath = null;
+						if (disposable2 != null)
+						{
+							disposable2.Dispose();
+						}
+					}
+				}
+			}
+			else
+			{
+				num = (float)Math.Max(0.0, Math.Min((double)(num * 255f), 255.0));
+				this.Style().FillBrush = this.CreateHatchBrush(context, pathProvider.GPath.GetBounds());
+				bool flag7 = this.Style().FillBrush != null;
+				if (flag7)
+				{
+					// Gradient brushes here are built from the untransformed path bounds. For that
+					// reason they fill the untransformed GPath under the element's total matrix,
+					// not the already transformed path.
+					Matrix matrix = (pathProvider as EldaLix.SVG.SVGTransformableElement).GetTotalMatrix().Clone();
+					try
+					{
+						bool flag8 = this.Style().FillBrush is LinearGradientBrush;
+						if (flag8)
+						{
+							GraphicsContainer container = graphics.BeginContainer();
+							graphics.Transform = matrix;
+							graphics.FillPath(this.Style().FillBrush, pathProvider.GPath);
+							graphics.EndContainer(container);
+						}
+						else
+						{
+							bool flag9 = this.Style().FillBrush is PathGradientBrush;
+							if (flag9)
+							{
+								GraphicsContainer container2 = graphics.BeginContainer();
+								graphics.Transform = matrix;
+								graphics.FillPath(new SolidBrush((this.Style().FillBrush as PathGradientBrush).InterpolationColors.Colors[0]), pathProvider.GPath);
+								graphics.FillPath(this.Style().FillBrush, pathProvider.GPath);
+								graphics.EndContainer(container2);
+							}
+							else
+							{
+								bool flag10 = this.Style().FillBrush is HatchBrush;
+								if (flag10)
+								{
+									// The hatch origin is moved to the path's top-left corner so
+									// that the pattern stays fixed to the shape when it moves.
+									graphics.RenderingOrigin = Point.Round(path.GetBounds().Location);
+								}
+								graphics.FillPath(this.Style().FillBrush, path);
+							}
+						}
+					}
+					finally
+					{
+						IDisposable disposable3 = matrix;
+						matrix = null;
+						if (disposable3 != null)
+						{
+							disposable3.Dispose();
+						}
+					}
+				}
+			}
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void StrokeWithPaint(Graphics graphics, ISVGColor paint, GraphicsPath path, EldaLix.SVG.SVGStyleable element, RenderContext context)
+		{
+			bool flag = paint == null;
+			if (!flag)
+			{
+				SVGNumber groupOpacity = context.GetGroupProperties().Opacity;
+				float opacity = groupOpacity.Value;
+				SVGNumber strokeWidth = context.GetStrokeProperties().StrokeWidth;
+				float width = strokeWidth.Value;
+				// The pen starts with no colour. Its brush is assigned below only when a paint
+				// brush can be created.
+				using (Pen pen = new Pen(Color.Empty, width))
+				{
+					this.ApplyStrokeStyle(context, pen);
+					this.DrawStroke(graphics, path, width);
+					using (Brush brush = this.CreatePaintBrush(paint, path.GetBounds(), context, element, opacity))
+					{
+						bool flag3 = brush != null;
+						if (flag3)
+						{
+							pen.Brush = brush;
+							// A copy is cached because this pen is disposed when the using block
+							// ends.
+							this.Style().StrokePen = (pen.Clone() as Pen);
+							graphics.DrawPath(pen, path);
+						}
+						else
+						{
+							// A paint that yields no brush clears the cached pen, so later redraws
+							// from the cache draw no stroke.
+							this.Style().StrokePen = null;
+						}
+					}
+				}
+			}
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void ApplyStrokeStyle(RenderContext context, Pen pen)
+		{
+			SVGNumber strokeWidth = context.GetStrokeProperties().StrokeWidth;
+			float width = strokeWidth.Value;
+			SVGString lineCap = context.GetStrokeProperties().LineCap;
+			string capValue = lineCap.Value;
+			bool flag = capValue == StringTable.GetLiteral(7556);
+			if (flag)
+			{
+				pen.StartCap = (pen.EndCap = LineCap.Round);
+			}
+			else
+			{
+				bool flag2 = capValue == StringTable.GetLiteral(7570);
+				if (flag2)
+				{
+					pen.StartCap = (pen.EndCap = LineCap.Square);
+				}
+				else
+				{
+					pen.StartCap = (pen.EndCap = LineCap.Flat);
+				}
+			}
+			capValue = null;
+			SVGString lineJoin = context.GetStrokeProperties().LineJoin;
+			string joinValue = lineJoin.Value;
+			bool flag3 = joinValue == StringTable.GetLiteral(7556);
+			if (flag3)
+			{
+				pen.LineJoin = LineJoin.Round;
+			}
+			else
+			{
+				bool flag4 = joinValue == StringTable.GetLiteral(7586);
+				if (flag4)
+				{
+					pen.LineJoin = LineJoin.Bevel;
+				}
+				else
+				{
+					pen.LineJoin = LineJoin.Miter;
+				}
+			}
+			joinValue = null;
+			SVGNumber miterLimit = context.GetStrokeProperties().MiterLimit;
+			float miterValue = miterLimit.Value;
+			// A miter limit below 1 is reported as a warning and replaced by 4.
+			bool flag5 = miterValue < 1f;
+			if (flag5)
+			{
+				this.OwnerDocument().ReportError(new ObjectsEventArgs(new string[]
+				{
+					StringTable.GetLiteral(7600)
+				}, ErrorSeverity.Warning));
+				miterValue = 4f;
+			}
+			pen.MiterLimit = miterValue;
+			SVGString dashArray = context.GetStrokeProperties().DashArray;
+			string dashValue = dashArray.Value.Trim();
+			bool flag6 = dashValue != null && dashValue.Length > 0 && dashValue != StringTable.GetLiteral(2788);
+			if (flag6)
+			{
+				// The list is rewritten so that its separators become commas before the split
+				// below.
+				dashValue = DashSeparatorRegex.Replace(dashValue, StringTable.GetLiteral(72));
+				string[] parts = dashValue.Split(new char[]
+				{
+					','
+				});
+				float[] pattern = new float[parts.GetLength(0)];
+				bool valid = true;
+				int last = parts.GetLength(0) - 1;
+				for (int j = 0; j <= last; j++)
+				{
+					// GDI+ measures dash entries in multiples of the pen width, so each length is
+					// divided by the stroke width. With width 2, "6,3" becomes 3 and 1.5.
+					pattern[j] = new SVGLength(parts[j], this.Element(), EldaLix.SVG.LengthDirection.Viewport).Value / width;
+					// A zero entry drops the whole pattern and the pen stays solid. GDI+ rejects
+					// zero-length dash entries.
+					bool flag8 = pattern[j] == 0f;
+					if (flag8)
+					{
+						valid = false;
+						break;
+					}
+				}
+				if (valid)
+				{
+					// An odd-length list is repeated once so that dashes and gaps keep
+					// alternating. For example, 5,3,2 becomes 5,3,2,5,3,2. Otherwise the second
+					// pass would swap dashes for gaps.
+					bool flag10 = pattern.GetLength(0) % 2 == 1;
+					if (flag10)
+					{
+						float[] doubled = new float[pattern.GetLength(0) * 2];
+						pattern.CopyTo(doubled, 0);
+						pattern.CopyTo(doubled, pattern.GetLength(0));
+						pattern = doubled;
+						doubled = null;
+					}
+					pen.DashPattern = pattern;
+				}
+				parts = null;
+				pattern = null;
+			}
+			dashValue = null;
+			SVGLength dashOffset = context.GetStrokeProperties().DashOffset;
+			float offsetValue = dashOffset.Value;
+			bool flag11 = offsetValue > 0f;
+			if (flag11)
+			{
+				// The offset is also in pen-width units. With offset 4 and width 2 it becomes 2.
+				// Zero and negative offsets are ignored.
+				pen.DashOffset = offsetValue / width;
+			}
+			// The pen is asked to place its stroke outside the path edge.
+			pen.Alignment = PenAlignment.Outset;
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal Brush CreatePaintBrush(ISVGColor paint, RectangleF bounds, RenderContext context, EldaLix.SVG.SVGStyleable element, float opacity)
+		{
+			ulong paintType = 1uL;
+			bool flag = paint is SVGPaint;
+			if (flag)
+			{
+				SVGPaint svgPaint = (SVGPaint)paint;
+				paintType = svgPaint.PaintType;
+			}
+			ulong num2 = paintType;
+			if (num2 != 1UL)
+			{
+				if (num2 != 107UL)
+				{
+					return null;
+				}
+				SVGPaint uriPaint = (SVGPaint)paint;
+				string uri = uriPaint.Uri;
+				SVGPaintTransformElement svgPaintTransformElement = element.OwnerDocument.GetReferencedElement(uri, new string[]
+				{
+					StringTable.GetLiteral(7474),
+					StringTable.GetLiteral(7506),
+					StringTable.GetLiteral(7538)
+				}) as SVGPaintTransformElement;
+				bool flag2 = svgPaintTransformElement != null;
+				if (flag2)
+				{
+					return svgPaintTransformElement.GetBrush(this.Element(), Rectangle.Truncate(bounds), opacity);
+				}
+			}
+			else
+			{
+				// Opacity is mapped to an alpha of 0..255. For example, 0.4 gives 102.
+				float alpha = (float)Math.Max(0.0, Math.Min((double)(opacity * 255f), 255.0));
+				bool flag3 = paint.RgbColor != null;
+				if (flag3)
+				{
+					Color gdiColor = (paint.RgbColor as RGBColor).GDIColor;
+					return new SolidBrush(Color.FromArgb(Convert.ToInt32(alpha), gdiColor));
+				}
+			}
+			return null;
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private Brush CreateHatchBrush(RenderContext context, RectangleF bounds)
+		{
+			StyleProperties filterProperties = context.GetStyleProperties();
+			string value = filterProperties.GetFilter().Value;
+			EldaLix.SVG.HatchStyle hatchStyle = EldaLix.SVG.HatchStyle.None;
+			// The filter value is taken as a hatch style name. Only names the enum defines are
+			// accepted; anything else leaves None, which means a solid fill.
+			bool flag = value != null && Enum.IsDefined(typeof(EldaLix.SVG.HatchStyle), value);
+			if (flag)
+			{
+				hatchStyle = (EldaLix.SVG.HatchStyle)Enum.Parse(typeof(EldaLix.SVG.HatchStyle), value, true);
+			}
+			Color white = Color.White;
+			StyleProperties fillProperties = context.GetStyleProperties();
+			SVGPaint svgPaint = fillProperties.GetFill();
+			// The background colour stays white unless the fill is a plain colour (type 1).
+			bool flag2 = svgPaint.PaintType == 1uL;
+			if (flag2)
+			{
+				StyleProperties colorProperties = context.GetStyleProperties();
+				white = (colorProperties.GetFill().RgbColor as RGBColor).GDIColor;
+			}
+			StyleProperties opacityProperties = context.GetStyleProperties();
+			float value2 = opacityProperties.GetOpacity().Value;
+			value2 = (float)Math.Max(0.0, Math.Min((double)(value2 * 255f), 255.0));
+			white = Color.FromArgb((int)value2, white);
+			bool flag3 = hatchStyle == EldaLix.SVG.HatchStyle.None;
+			Brush result;
+			if (flag3)
+			{
+				result = new SolidBrush(white);
+			}
+			else
+			{
+				// Styles ordered before Center are converted by name to GDI+ hatch styles, so both
+				// enums must share those names. Center and the styles after it become gradients.
+				bool flag4 = hatchStyle < EldaLix.SVG.HatchStyle.Center;
+				if (flag4)
+				{
+					StyleProperties foreProperties = context.GetStyleProperties();
+					Color green = foreProperties.GetColor().GDIColor;
+					green = Color.FromArgb((int)value2, green);
+					HatchStyle hatchStyle2 = HatchStyle.Cross;
+					hatchStyle2 = (HatchStyle)Enum.Parse(typeof(HatchStyle), hatchStyle.ToString(), false);
+					result = new HatchBrush(hatchStyle2, green, white);
+				}
+				else
+				{
+					Brush brush = null;
+					ColorBlend colorBlend = new ColorBlend();
+					Color color = context.GetStyleProperties().GetColor().GDIColor;
+					color = Color.FromArgb((int)value2, color);
+					GraphicsPath graphicsPath = new GraphicsPath();
+					try
+					{
+						Matrix matrix = new Matrix();
+						EldaLix.SVG.HatchStyle hatchStyle3 = hatchStyle;
+						switch (hatchStyle3)
+						{
+						case EldaLix.SVG.HatchStyle.Center:
+						{
+							graphicsPath.AddEllipse(bounds);
+							brush = new PathGradientBrush(graphicsPath);
+							// Center gives a radial gradient, from the fill colour at the middle
+							// of the bounds to the current colour at the ellipse edge.
+							colorBlend.Positions = new float[] { 0f, 1f };
+							colorBlend.Colors = new Color[]
+							{
+								white,
+								color
+							};
+							(brush as PathGradientBrush).InterpolationColors = colorBlend;
+							(brush as PathGradientBrush).CenterPoint = new PointF(bounds.X + bounds.Width / 2f, bounds.Y + bounds.Height / 2f);
+							(brush as PathGradientBrush).WrapMode = WrapMode.Clamp;
+							break;
+						}
+						case EldaLix.SVG.HatchStyle.VerticalCenter:
+						{
+							brush = new LinearGradientBrush(bounds, white, color, LinearGradientMode.Vertical);
+							matrix.Multiply((brush as LinearGradientBrush).Transform);
+							// These styles run fill, colour, fill, so the colour band falls across
+							// the middle of the bounds.
+							colorBlend.Positions = new float[] { 0f, 0.5f, 1f };
+							colorBlend.Colors = new Color[]
+							{
+								white,
+								color,
+								white
+							};
+							(brush as LinearGradientBrush).InterpolationColors = colorBlend;
+							(brush as LinearGradientBrush).Transform = matrix;
+							break;
+						}
+						case EldaLix.SVG.HatchStyle.HorizontalCenter:
+						{
+							brush = new LinearGradientBrush(bounds, white, color, LinearGradientMode.Horizontal);
+							matrix.Multiply((brush as LinearGradientBrush).Transform);
+							colorBlend.Positions = new float[] { 0f, 0.5f, 1f };
+							colorBlend.Colors = new Color[]
+							{
+								white,
+								color,
+								white
+							};
+							(brush as LinearGradientBrush).InterpolationColors = colorBlend;
+							(brush as LinearGradientBrush).Transform = matrix;
+							break;
+						}
+						case EldaLix.SVG.HatchStyle.DiagonalLeft:
+						{
+							brush = new LinearGradientBrush(bounds, white, color, LinearGradientMode.ForwardDiagonal);
+							// The gradient is turned 45 degrees about the centre of the bounds.
+							// DiagonalRight uses -45.
+							matrix.RotateAt(45f, new PointF(bounds.X + bounds.Width / 2f, bounds.Y + bounds.Height / 2f));
+							colorBlend.Positions = new float[] { 0f, 0.5f, 1f };
+							colorBlend.Colors = new Color[]
+							{
+								white,
+								color,
+								white
+							};
+							(brush as LinearGradientBrush).InterpolationColors = colorBlend;
+							(brush as LinearGradientBrush).Transform = matrix;
+							break;
+						}
+						case EldaLix.SVG.HatchStyle.DiagonalRight:
+						{
+							brush = new LinearGradientBrush(bounds, white, color, LinearGradientMode.BackwardDiagonal);
+							matrix.RotateAt(-45f, new PointF(bounds.X + bounds.Width / 2f, bounds.Y + bounds.Height / 2f));
+							colorBlend.Positions = new float[] { 0f, 0.5f, 1f };
+							colorBlend.Colors = new Color[]
+							{
+								white,
+								color,
+								white
+							};
+							(brush as LinearGradientBrush).InterpolationColors = colorBlend;
+							(brush as LinearGradientBrush).Transform = matrix;
+							break;
+						}
+						case EldaLix.SVG.HatchStyle.LeftRight:
+						{
+							brush = new LinearGradientBrush(bounds, white, color, LinearGradientMode.Horizontal);
+							matrix.Multiply((brush as LinearGradientBrush).Transform);
+							// These styles blend in one step, from the fill colour at one edge to
+							// the current colour at the other.
+							colorBlend.Positions = new float[] { 0f, 1f };
+							colorBlend.Colors = new Color[]
+							{
+								white,
+								color
+							};
+							(brush as LinearGradientBrush).InterpolationColors = colorBlend;
+							(brush as LinearGradientBrush).Transform = matrix;
+							break;
+						}
+						case EldaLix.SVG.HatchStyle.TopBottom:
+						{
+							brush = new LinearGradientBrush(bounds, white, color, LinearGradientMode.Vertical);
+							matrix.Multiply((brush as LinearGradientBrush).Transform);
+							colorBlend.Positions = new float[] { 0f, 1f };
+							colorBlend.Colors = new Color[]
+							{
+								white,
+								color
+							};
+							(brush as LinearGradientBrush).InterpolationColors = colorBlend;
+							(brush as LinearGradientBrush).Transform = matrix;
+							break;
+						}
+						}
+						colorBlend = null;
+						Brush brush2 = brush;
+						brush = null;
+						result = brush2;
+					}
+					finally
+					{
+						IDisposable disposable = graphicsPath;
+						graphicsPath = null;
+						if (disposable != null)
+						{
+							disposable.Dispose();
+						}
+					}
+				}
+			}
+			return result;
+		}
+		
+		/// <summary>
+		/// Connection points are rebuilt only when the element marks them as changed. Otherwise the
+		/// stored array is returned.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		[SpecialName]
+		public override PointF[] Outline()
+		{
+			bool flag = this.Element().ConnectionPointsChanged();
+			if (flag)
+			{
+				this.UpdateConnectionPoints();
+				this.Element().SetConnectionPointsChanged(false);
+			}
+			return this.outlinePoints;
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal virtual void DrawConnectors(Graphics graphics, RenderContext context)
+		{
+			this.DrawConnectionPoints(graphics, context, true);
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal virtual void DrawConnectionPoints(Graphics graphics, RenderContext context, bool drawMarks)
+		{
+			bool connectable = this.Element().Connectable;
+			if (connectable)
+			{
+				bool flag = this.Element().ConnectionPointsChanged();
+				if (flag)
+				{
+					this.UpdateConnectionPoints();
+					this.Element().SetConnectionPointsChanged(false);
+				}
+				bool flag2 = context.ConnectableElements != null;
+				if (flag2)
+				{
+					PointF[] connectionPoints = this.Element().ConnectionPoints;
+					bool flag3 = connectionPoints != null && context.ShowConnectionPoints;
+					if (flag3)
+					{
+						bool drawConnectionMarks = context.DrawConnectionMarks;
+						if (drawConnectionMarks)
+						{
+							bool flag4 = drawMarks && connectionPoints.Length > 0;
+							if (flag4)
+							{
+								// Each mark is an X with arms of half the mark size. A size of 9
+								// gives arms of 4 pixels, because of integer division.
+								int halfSize = context.ConnectionMarkSize / 2;
+								// The copy keeps the stored points in element space. Only the copy
+								// is moved into element space and then view space.
+								connectionPoints = (connectionPoints.Clone() as PointF[]);
+								this.Element().GetTotalMatrix().TransformPoints(connectionPoints);
+								context.ViewMatrix.TransformPoints(connectionPoints);
+								for (int i = 0; i < connectionPoints.Length; i++)
+								{
+									PointF pointF = connectionPoints[i];
+									// A custom drawer can replace the default X. The default is
+									// drawn only when it returns false.
+									bool flag5 = !context.DrawCustomConnectionPoint(graphics, this.Element(), pointF, i);
+									if (flag5)
+									{
+										graphics.DrawLine(context.ConnectionMarkPen, pointF.X - (float)halfSize, pointF.Y - (float)halfSize, pointF.X + (float)halfSize, pointF.Y + (float)halfSize);
+										graphics.DrawLine(context.ConnectionMarkPen, pointF.X + (float)halfSize, pointF.Y - (float)halfSize, pointF.X - (float)halfSize, pointF.Y + (float)halfSize);
+									}
+								}
+							}
+						}
+						// Each connectable element is listed once per context, even when it draws
+						// more than once.
+						bool flag6 = !context.ConnectableElements.Contains(this.Element());
+						if (flag6)
+						{
+							context.ConnectableElements.Add(this.Element());
+						}
+					}
+				}
+			}
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal virtual void UpdateConnectionPoints()
+		{
+			bool flag = !this.Element().Connectable;
+			if (flag)
+			{
+				return;
+			}
+			IPathProvider pathProvider = this.Element() as IPathProvider;
+			bool flag2 = pathProvider == null;
+			if (flag2)
+			{
+				return;
+			}
+			bool flag3 = pathProvider.GPath != null && pathProvider.GPath.PointCount > 1;
+			if (flag3)
+			{
+				using (GraphicsPath graphicsPath = pathProvider.GPath.Clone() as GraphicsPath)
+				{
+					// Flattening turns curves into line segments before the bounds are taken, so
+					// the points sit on the visible shape.
+					graphicsPath.Flatten();
+					RectangleF bounds = graphicsPath.GetBounds();
+					PointF[] array = null;
+					bool useDefaultConnectedPoint = this.Element().UseDefaultConnectedPoint;
+					if (useDefaultConnectedPoint)
+					{
+						// The default points are the middles of the top, right, bottom and left
+						// edges of the bounds.
+						array = new PointF[]
+						{
+							new PointF(bounds.X + bounds.Width / 2f, bounds.Y),
+							new PointF(bounds.Right, bounds.Height / 2f + bounds.Y),
+							new PointF(bounds.X + bounds.Width / 2f, bounds.Bottom),
+							new PointF(bounds.X, bounds.Y + bounds.Height / 2f)
+						};
+					}
+					else
+					{
+						SVGPointList baseConnectionPoints = this.Element().BaseConnectionPoints;
+						array = new PointF[baseConnectionPoints.NumberOfItems];
+						for (int i = 0; i < baseConnectionPoints.NumberOfItems; i++)
+						{
+							SVGPoint svgPoint = (SVGPoint)baseConnectionPoints.GetItem(i);
+							// Stored points are percentages of the bounds, clamped to 0..100. For
+							// example, 25 gives a quarter of the width and 150 gives the far edge.
+							float relativeX = (float)Math.Max(0.0, Math.Min((double)(svgPoint.X / 100f), 1.0));
+							float relativeY = (float)Math.Max(0.0, Math.Min((double)(svgPoint.Y / 100f), 1.0));
+							array[i] = new PointF(bounds.X + bounds.Width * relativeX, bounds.Y + bounds.Height * relativeY);
+						}
+					}
+					this.outlinePoints = array;
+				}
+			}
+			// The changed flag is cleared even when the path has fewer than two points. In that
+			// case the previous points stay in use.
+			this.Element().SetConnectionPointsChanged(false);
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal virtual void RenderWithoutFill(Graphics graphics, RenderContext context)
+		{
+			SmoothingMode smoothingMode = graphics.SmoothingMode;
+			System.Drawing.Text.TextRenderingHint textRenderingHint = graphics.TextRenderingHint;
+			InterpolationMode interpolationMode = graphics.InterpolationMode;
+			GraphicsContainer container = graphics.BeginContainer();
+			graphics.SmoothingMode = smoothingMode;
+			graphics.InterpolationMode = interpolationMode;
+			graphics.TextRenderingHint = textRenderingHint;
+			try
+			{
+				IPathProvider pathProvider = this.Element() as IPathProvider;
+				GraphicsPath path = pathProvider.GPath;
+				bool flag = this.StyleSheet().IsLoaded();
+				if (flag)
+				{
+					SVGString display = this.StyleSheet().GetVisibilityProperties().Display;
+					bool flag2 = display.Value != StringTable.GetLiteral(7396);
+					if (flag2)
+					{
+						SVGString visibility = this.StyleSheet().GetVisibilityProperties().Visibility;
+						bool flag3 = visibility.Value != StringTable.GetLiteral(2788);
+						if (flag3)
+						{
+							this.Element().ApplyClipPath(graphics, context);
+							GraphicsPath transformedPath = path.Clone() as GraphicsPath;
+							try
+							{
+								this.Element().TransformPath(graphics, transformedPath, context);
+								// Outline mode draws only the outline pen, with no shadow, fill or
+								// stroke.
+								bool flag4 = !context.IsOutlineMode();
+								if (flag4)
+								{
+									this.DrawShadowLayer(context, graphics, transformedPath);
+									bool flag5 = this.Style().StrokePen != null;
+									if (flag5)
+									{
+										this.DrawStroke(graphics, transformedPath, this.Style().StrokePen.Width);
+									}
+									bool flag6 = this.Style().FillBrush != null;
+									if (flag6)
+									{
+										bool flag7 = this.Style().FillBrush is PathGradientBrush;
+										if (flag7)
+										{
+											ColorBlend interpolationColors = (this.Style().FillBrush as PathGradientBrush).InterpolationColors;
+											bool flag8 = interpolationColors.Colors.Length > 0;
+											if (flag8)
+											{
+												SolidBrush solidBrush = new SolidBrush(interpolationColors.Colors[0]);
+												try
+												{
+													graphics.FillPath(solidBrush, transformedPath);
+												}
+												finally
+												{
+													IDisposable disposable = solidBrush;
+													solidBrush = null;
+													if (disposable != null)
+													{
+														disposable.Dispose();
+													}
+												}
+											}
+										}
+										// As in FillWithPaint, a path gradient is laid over a
+										// solid fill of its first colour.
+										graphics.FillPath(this.Style().FillBrush, transformedPath);
+									}
+									bool flag9 = this.Style().StrokePen != null;
+									if (flag9)
+									{
+										graphics.DrawPath(this.Style().StrokePen, transformedPath);
+									}
+								}
+								else
+								{
+									graphics.DrawPath(context.OutlinePen, transformedPath);
+								}
+								bool flag10 = this.Element().MarkerStart != null;
+								if (flag10)
+								{
+									this.Element().MarkerStart.DrawStartMarker(graphics, transformedPath, context);
+								}
+								bool flag11 = this.Element().MarkerEnd != null;
+								if (flag11)
+								{
+									this.Element().MarkerEnd.DrawEndMarker(graphics, transformedPath, context);
+								}
+								this.ApplyClipImage(transformedPath, graphics);
+								this.DrawLines(graphics, context, this.Style().Font);
+								this.RenderTextBlocks(graphics, context, this.Element());
+								this.DrawConnectors(graphics, context);
+							}
+							finally
+							{
+								IDisposable disposable2 = transformedPath;
+								transformedPath = null;
+								if (disposable2 != null)
+								{
+									disposable2.Dispose();
+								}
+							}
+						}
+					}
+				}
+			}
+			catch (Exception)
+			{
+			}
+			finally
+			{
+				this.TrackRenderedElement(context);
+				this.Element().SetUpdateState(this.OwnerDocument().GetUpdateState());
+				graphics.EndContainer(container);
+			}
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal virtual void DrawShadowLayer(RenderContext context, Graphics graphics, GraphicsPath path)
+		{
+			bool flag = context.ShadowsEnabled() && this.StyleSheet().GetShadow().Enabled && path != null;
+			if (flag)
+			{
+				SmoothingMode smoothingMode = graphics.SmoothingMode;
+				GraphicsContainer container = graphics.BeginContainer();
+				graphics.SmoothingMode = smoothingMode;
+				graphics.SetClip(path, CombineMode.Exclude);
+				graphics.TranslateTransform((float)this.StyleSheet().GetShadow().OffsetX, (float)this.StyleSheet().GetShadow().OffsetY);
+				// The shadow is filled only when the element asks for it and a brush was cached by
+				// an earlier full render.
+				bool flag3 = this.Element().FillShadow && this.Style().ShadowBrush != null;
+				if (flag3)
+				{
+					graphics.FillPath(this.Style().ShadowBrush, path);
+				}
+				bool flag4 = this.Style().ShadowPen != null;
+				if (flag4)
+				{
+					graphics.DrawPath(this.Style().ShadowPen, path);
+				}
+				graphics.EndContainer(container);
+			}
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal override bool TryRenderElement(Graphics graphics, RenderContext context)
+		{
+			bool flag = base.TryRenderElement(graphics, context);
+			bool flag2 = !flag;
+			if (flag2)
+			{
+				// If the base renderer does not draw the element, connection points are still
+				// registered, but without marks. The update state is still set.
+				this.DrawConnectionPoints(graphics, context, false);
+				this.TrackRenderedElement(context);
+				this.Element().SetUpdateState(this.OwnerDocument().GetUpdateState());
+			}
+			return flag;
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void RenderTextBlocks(Graphics graphics, RenderContext context, EldaLix.SVG.SVGTransformableElement element)
+		{
+			// The combined path is rebuilt from scratch on each render, so text block outlines do
+			// not pile up across passes.
+			element.ResetTextBlockPath();
+			foreach (EldaLix.SVG.SVGElement childElement in element.ChildElements)
+			{
+				bool flag = childElement is SVGTextBlockElement && (childElement as EldaLix.SVG.SVGTransformableElement).SVGRenderer != null;
+				if (flag)
+				{
+					SVGTextBlockElement textBlockElement = childElement as SVGTextBlockElement;
+					textBlockElement.SVGRenderer.Render(graphics, context);
+					bool flag2 = textBlockElement.GPath != null && textBlockElement.GPath.PointCount > 1;
+					if (flag2)
+					{
+						// A new figure keeps the text outline from being joined to the previous
+						// figure.
+						element.GraphicsPathIncludingTextBlock.StartFigure();
+						GraphicsPath textPath = textBlockElement.GPath.Clone() as GraphicsPath;
+						try
+						{
+							// The text block path is moved by the block's own total matrix before
+							// it joins the element's combined path.
+							textPath.Transform(textBlockElement.GetTotalMatrix());
+							element.GraphicsPathIncludingTextBlock.AddPath(textPath, false);
+						}
+						finally
+						{
+							IDisposable disposable = textPath;
+							textPath = null;
+							if (disposable != null)
+							{
+								disposable.Dispose();
+							}
+						}
+					}
+				}
+			}
+		}
+	}
+}
