@@ -227,9 +227,9 @@ using System.Linq;
                             }
 
                             System.Drawing.Point mouseClientPos = e.Location;
-                            if (e is RErmGEysfdJOMqpbP7K.ScaledMouseEventArgs)
+                            if (e is InputEvents.ScaledMouseEventArgs)
                             {
-                                mouseClientPos = (e as RErmGEysfdJOMqpbP7K.ScaledMouseEventArgs).J7dErufUO0();
+                                mouseClientPos = (e as InputEvents.ScaledMouseEventArgs).J7dErufUO0();
                             }
 
                             this.lastMousePoint = new System.Drawing.PointF(e.X, e.Y);
@@ -254,7 +254,7 @@ using System.Linq;
                             // Once the pointer has gone more than 5 units from the start point,
                             // the flag stays set for the rest of the gesture. Mouse up uses it to
                             // treat a simple click as no edit.
-                            this.isMouseMoved = this.isMouseMoved || m62ufvxaXVjRTv0ul8h.GeometryUtil.TJVS3Z5gvr(new System.Drawing.PointF(e.X, e.Y), this.startPoint) > 5f;
+                            this.isMouseMoved = this.isMouseMoved || EldaLix.Forms.Geometry.GeometryUtil.GetDistance(new System.Drawing.PointF(e.X, e.Y), this.startPoint) > 5f;
                             bool tryAddBranch = false;
                             if (this.isDragging)
                             {
@@ -543,7 +543,7 @@ using System.Linq;
                         }
                         catch (Exception exp)
                         {
-                            this.canvas.GetDocument().OnLoadError(new Messages.ObjectsEventArgs(new object[] { exp.Message, exp.StackTrace }, G9aeEiqPXOt0Ko1RmVf.ErrorSeverity.Error));
+                            this.canvas.GetDocument().OnLoadError(new Messages.ObjectsEventArgs(new object[] { exp.Message, exp.StackTrace }, Messages.ErrorSeverity.Error));
                         }
                     }
 
@@ -578,9 +578,9 @@ using System.Linq;
                             this.secondaryPath.Reset();
                             this.primaryPath.Reset();
                             System.Drawing.Point mouseClientPos = e.Location;
-                            if (e is RErmGEysfdJOMqpbP7K.ScaledMouseEventArgs)
+                            if (e is InputEvents.ScaledMouseEventArgs)
                             {
-                                mouseClientPos = (e as RErmGEysfdJOMqpbP7K.ScaledMouseEventArgs).J7dErufUO0();
+                                mouseClientPos = (e as InputEvents.ScaledMouseEventArgs).J7dErufUO0();
                             }
 
                             this.canvas.SetContentVisible(true);
@@ -709,7 +709,7 @@ using System.Linq;
                                 case DragMode.MoveConnection:
                                     {
                                         System.Drawing.PointF startClientPoint = this.canvas.PointViewToClient(this.startPoint);
-                                        if (this.activeConnection == null || m62ufvxaXVjRTv0ul8h.GeometryUtil.TL8SFxS8mr(startClientPoint.X, mousePointView.X) && m62ufvxaXVjRTv0ul8h.GeometryUtil.TL8SFxS8mr(startClientPoint.Y, mousePointView.Y))
+                                        if (this.activeConnection == null || EldaLix.Forms.Geometry.GeometryUtil.TL8SFxS8mr(startClientPoint.X, mousePointView.X) && EldaLix.Forms.Geometry.GeometryUtil.TL8SFxS8mr(startClientPoint.Y, mousePointView.Y))
                                         {
                                             break;
                                         }
@@ -874,7 +874,7 @@ using System.Linq;
                         }
                         catch (Exception exp)
                         {
-                            this.canvas.GetDocument().OnLoadError(new Messages.ObjectsEventArgs(new object[] { exp.Message, exp.StackTrace }, G9aeEiqPXOt0Ko1RmVf.ErrorSeverity.Error));
+                            this.canvas.GetDocument().OnLoadError(new Messages.ObjectsEventArgs(new object[] { exp.Message, exp.StackTrace }, Messages.ErrorSeverity.Error));
                         }
                         finally
                         {
@@ -1215,9 +1215,9 @@ using System.Linq;
                         EldaLix.SVG.SVGElementCollection elements = new EldaLix.SVG.SVGElementCollection();
                         // A container scene's children are hit tested; any other scene is tested
                         // as a single element.
-                        if (this.canvas.CurrentScene is cZEChDyLxSNn3eMJnsc.ContainerElement)
+                        if (this.canvas.CurrentScene is EldaLix.SVG.ContainerElement)
                         {
-                            elements = (this.canvas.CurrentScene as cZEChDyLxSNn3eMJnsc.ContainerElement).ChildElements;
+                            elements = (this.canvas.CurrentScene as EldaLix.SVG.ContainerElement).ChildElements;
                         }
                         else
                         {
@@ -1307,7 +1307,7 @@ using System.Linq;
                             // index is its position in the path.
                             nearPoints =
                                 from t in path.PathPoints
-                                where m62ufvxaXVjRTv0ul8h.GeometryUtil.TJVS3Z5gvr(t, viewPoint) < EldaLix.Forms.VectorControl.PenWidth
+                                where EldaLix.Forms.Geometry.GeometryUtil.GetDistance(t, viewPoint) < EldaLix.Forms.VectorControl.PenWidth
                                 select t;
 
                             if (nearPoints.Count() > 0)
@@ -1359,7 +1359,7 @@ using System.Linq;
                                             // When both projections exist, the one whose distances
                                             // to the two ends sum lower is kept, because that sum
                                             // is smallest for a point lying on the segment.
-                                            return m62ufvxaXVjRTv0ul8h.GeometryUtil.TJVS3Z5gvr(verticalHit.Value, segmentStart) + m62ufvxaXVjRTv0ul8h.GeometryUtil.TJVS3Z5gvr(verticalHit.Value, segmentEnd) < m62ufvxaXVjRTv0ul8h.GeometryUtil.TJVS3Z5gvr(horizontalHit.Value, segmentStart) + m62ufvxaXVjRTv0ul8h.GeometryUtil.TJVS3Z5gvr(horizontalHit.Value, segmentEnd) ? verticalHit.Value : horizontalHit.Value;
+                                            return EldaLix.Forms.Geometry.GeometryUtil.GetDistance(verticalHit.Value, segmentStart) + EldaLix.Forms.Geometry.GeometryUtil.GetDistance(verticalHit.Value, segmentEnd) < EldaLix.Forms.Geometry.GeometryUtil.GetDistance(horizontalHit.Value, segmentStart) + EldaLix.Forms.Geometry.GeometryUtil.GetDistance(horizontalHit.Value, segmentEnd) ? verticalHit.Value : horizontalHit.Value;
                                         }
 
                                         // If neither projection exists, for example at an endpoint

@@ -11,10 +11,8 @@ using EldaLix.SVG.BasicShapes;
 using EldaLix.SVG.Document;
 using EldaLix.SVG.DocumentStructure;
 using EldaLix.Forms;
-using EldaLix.Forms.Clipboard;
 using ConnectionTools;
 using EventArguments;
-using srRBeByGyFA07M4rFRR;
 
 namespace DragDropBehaviors
 {

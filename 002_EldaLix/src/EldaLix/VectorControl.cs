@@ -486,7 +486,7 @@ namespace ImageLoading {
 	}
 }
 namespace UndoableText {
-  internal class TextContentCommand : oiyEOjQfYwrvs2uL89.EditBase {
+  internal class TextContentCommand : SvgUndoRedo.EditBase {
     private string oldText;
     private string newText;
     EldaLix.SVG.SVGElement element;
@@ -499,7 +499,7 @@ namespace UndoableText {
 			this.element=element;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void PgVadjIonm() {
+    public void Redo() {
 			if(element!=null) {
 				// Applies the new text. The method just below restores the old text. Both do
 				// nothing when no element was given.
@@ -507,7 +507,7 @@ namespace UndoableText {
 			}
     }
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void FXya7XMron() {
+		public void Undo() {
 			if(element!=null) {
 				element.InnerText = oldText;
 			}

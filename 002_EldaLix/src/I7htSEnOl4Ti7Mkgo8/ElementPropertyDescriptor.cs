@@ -5,7 +5,6 @@ namespace I7htSEnOl4Ti7Mkgo8
 {
     using EldaLix.SVG;
     using EldaLix.Forms.Property;
-    using QwQbLDxNVtEB5Qiar06;
 
     /// <summary>
     /// Exposes an IProperty of an element to a property grid; values are read and written only when

@@ -2,7 +2,6 @@ namespace OGenD8IAkijnQFalODr
 {
 	using SvgChangeTracking;
 	using StylesheetParsing;
-	using NgYUSAcaCujkqyNTYd;
 	using EldaLix.SVG;
 	using EldaLix.SVG.Document;
 
@@ -11,7 +10,7 @@ namespace OGenD8IAkijnQFalODr
 	/// construction and never change.
 	/// </summary>
 	internal class TextEditCommand :
-		oiyEOjQfYwrvs2uL89.EditBase
+		SvgUndoRedo.EditBase
 	{
 		private readonly SvgTextEditing2.TextEditBehavior behavior;
 		private readonly int position;

@@ -2,7 +2,6 @@ namespace ReferenceCollections
 {
     using ReferenceKeys;
     using ReferenceModel;
-    using StylesheetContracts;
     using StylesheetParsing;
     using System;
     using System.Collections;

@@ -1,4 +1,3 @@
-using Selection;
 
 namespace StatusEvents
 {

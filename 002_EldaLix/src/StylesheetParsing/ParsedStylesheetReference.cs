@@ -7,7 +7,6 @@ namespace StylesheetParsing
     using ContentParsing;
     using Collections;
     using Headers.Parsing;
-    using NgYUSAcaCujkqyNTYd;
     using Resources2;
     using System.Text.RegularExpressions;
     using System;

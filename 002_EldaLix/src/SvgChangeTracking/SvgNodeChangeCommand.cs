@@ -1,7 +1,6 @@
 namespace SvgChangeTracking
 {
     using System.Xml;
-	using oiyEOjQfYwrvs2uL89;
 	using EldaLix.SVG;
 	using EldaLix.SVG.Document;
 	using System;
@@ -10,7 +9,7 @@ namespace SvgChangeTracking
 	/// Undo or redo record for one XML node change: insert, change or remove, for elements,
 	/// attributes, or text inside attributes.
 	/// </summary>
-	internal class SvgNodeChangeCommand : oiyEOjQfYwrvs2uL89.EditBase
+	internal class SvgNodeChangeCommand : SvgUndoRedo.EditBase
 	{
 
 		private SVGDocument document;

@@ -49,30 +49,30 @@ namespace SvgRendering
 		{
 			// Nothing is drawn while the document suspends rendering or when the element supplies
 			// no path.
-			bool flag = this.OwnerDocument().IsRenderingSuspended() || !(this.Element() is IPathProvider);
+			bool flag = this.OwnerDocument.IsRenderingSuspended() || !(this.Element is IPathProvider);
 			if (flag)
 			{
 				return;
 			}
-			IPathProvider pathProvider = this.Element() as IPathProvider;
+			IPathProvider pathProvider = this.Element as IPathProvider;
 			GraphicsPath path = pathProvider.GPath;
 			bool flag2 = !this.TryRenderElement(graphics, context);
 			if (flag2)
 			{
-				this.RenderTextBlocks(graphics, context, this.Element());
+				this.RenderTextBlocks(graphics, context, this.Element);
 			}
 			else
 			{
 				// When the document holds a cached style for this element, drawing reuses the pens
 				// and brushes that an earlier full pass stored on Style().
-				bool flag3 = this.OwnerDocument().HasCachedStyle(this.Element());
+				bool flag3 = this.OwnerDocument.HasCachedStyle(this.Element);
 				if (flag3)
 				{
 					this.RenderWithoutFill(graphics, context);
 				}
 				else
 				{
-					context.PushElement(this.Element());
+					context.PushElement(this.Element);
 					SmoothingMode smoothingMode = graphics.SmoothingMode;
 					System.Drawing.Text.TextRenderingHint textRenderingHint = graphics.TextRenderingHint;
 					InterpolationMode interpolationMode = graphics.InterpolationMode;
@@ -88,7 +88,7 @@ namespace SvgRendering
 						bool flag4 = context.CanRender();
 						if (flag4)
 						{
-							bool flag5 = this.StyleSheet().GetVisibilityProperties().Display.Value != StringTable.GetLiteral(7396) && this.StyleSheet().GetVisibilityProperties().Visibility.Value != StringTable.GetLiteral(2788);
+							bool flag5 = this.StyleSheet.GetVisibilityProperties().Display.Value != StringTable.GetLiteral(7396) && this.StyleSheet.GetVisibilityProperties().Visibility.Value != StringTable.GetLiteral(2788);
 							if (flag5)
 							{
 								// The path is transformed on a copy, so the element's own GPath
@@ -107,8 +107,8 @@ namespace SvgRendering
 									{
 										transformedPath.FillMode = FillMode.Winding;
 									}
-									this.Element().ApplyClipPath(graphics, context);
-									this.Element().TransformPath(graphics, transformedPath, context);
+									this.Element.ApplyClipPath(graphics, context);
+									this.Element.TransformPath(graphics, transformedPath, context);
 									bool flag7 = !context.IsOutlineMode();
 									if (flag7)
 									{
@@ -119,32 +119,32 @@ namespace SvgRendering
 										bool flag8 = !fill.IsEmpty && transformedPath.PointCount > 2;
 										if (flag8)
 										{
-											this.FillWithPaint(graphics, fill, transformedPath, this.Element(), context);
+											this.FillWithPaint(graphics, fill, transformedPath, this.Element, context);
 										}
 										SVGPaint stroke = context.GetStrokeProperties().Stroke;
 										bool flag9 = !stroke.IsEmpty;
 										if (flag9)
 										{
-											this.StrokeWithPaint(graphics, stroke, transformedPath, this.Element(), context);
+											this.StrokeWithPaint(graphics, stroke, transformedPath, this.Element, context);
 										}
 									}
 									else
 									{
 										graphics.DrawPath(context.OutlinePen, transformedPath);
 									}
-									bool flag10 = this.Element().MarkerStart != null;
+									bool flag10 = this.Element.MarkerStart != null;
 									if (flag10)
 									{
-										this.Element().MarkerStart.DrawStartMarker(graphics, transformedPath, context);
+										this.Element.MarkerStart.DrawStartMarker(graphics, transformedPath, context);
 									}
-									bool flag11 = this.Element().MarkerEnd != null;
+									bool flag11 = this.Element.MarkerEnd != null;
 									if (flag11)
 									{
-										this.Element().MarkerEnd.DrawEndMarker(graphics, transformedPath, context);
+										this.Element.MarkerEnd.DrawEndMarker(graphics, transformedPath, context);
 									}
 									this.ApplyClipImage(transformedPath, graphics);
 									this.Draw(graphics, context);
-									this.RenderTextBlocks(graphics, context, this.Element());
+									this.RenderTextBlocks(graphics, context, this.Element);
 									this.DrawConnectors(graphics, context);
 								}
 								finally
@@ -163,7 +163,7 @@ namespace SvgRendering
 					{
 						// Any failure while drawing becomes a warning on the document. The finally
 						// block still pops the element and closes the container.
-						this.OwnerDocument().ReportError(new ObjectsEventArgs(new object[]
+						this.OwnerDocument.ReportError(new ObjectsEventArgs(new object[]
 						{
 							ex.Message
 						}, ErrorSeverity.Warning));
@@ -172,9 +172,9 @@ namespace SvgRendering
 					{
 						// This step runs on every exit, so the element stack in the context stays
 						// balanced even after an error.
-						context.PopElement(this.Element());
+						context.PopElement(this.Element);
 						this.TrackRenderedElement(context);
-						this.Element().SetUpdateState(this.OwnerDocument().GetUpdateState());
+						this.Element.SetUpdateState(this.OwnerDocument.GetUpdateState());
 						graphics.EndContainer(container);
 					}
 				}
@@ -185,10 +185,10 @@ namespace SvgRendering
 		internal virtual void TrackRenderedElement(RenderContext context)
 		{
 			// An element is recorded only once, and only while the context is collecting.
-			bool flag = context.CollectRenderedElements && context.RenderedElements != null && !context.RenderedElements.Contains(this.Element());
+			bool flag = context.CollectRenderedElements && context.RenderedElements != null && !context.RenderedElements.Contains(this.Element);
 			if (flag)
 			{
-				context.RenderedElements.Add(this.Element());
+				context.RenderedElements.Add(this.Element);
 			}
 		}
 		
@@ -213,7 +213,7 @@ namespace SvgRendering
 						// the shape does not cover it.
 						graphics.SetClip(path, CombineMode.Exclude);
 						graphics.TranslateTransform((float)context.GetShadow().OffsetX, (float)context.GetShadow().OffsetY);
-						bool fillShadow = this.Element().FillShadow;
+						bool fillShadow = this.Element.FillShadow;
 						if (fillShadow)
 						{
 							graphics.FillPath(brush, path);
@@ -222,8 +222,8 @@ namespace SvgRendering
 						graphics.EndContainer(container);
 						// Copies are stored because the originals are disposed by the using
 						// blocks. DrawShadowLayer draws from these copies.
-						this.Style().ShadowPen = (pen.Clone() as Pen);
-						this.Style().ShadowBrush = (brush.Clone() as Brush);
+						this.Style.ShadowPen = (pen.Clone() as Pen);
+						this.Style.ShadowBrush = (brush.Clone() as Brush);
 					}
 				}
 			}
@@ -272,7 +272,7 @@ namespace SvgRendering
 				}
 				else
 				{
-					this.Style().FillBrush = null;
+					this.Style.FillBrush = null;
 					return;
 				}
 				SVGPaint uriPaint = (SVGPaint)paint;
@@ -295,11 +295,11 @@ namespace SvgRendering
 						// pixels, so truncation cannot cut off the edge. For example, X 10.6 with
 						// width 5.3 becomes X 9 with width 7.
 						rectangleF.Inflate(1f, 1f);
-						this.Style().FillBrush = svgPaintTransformElement.GetBrush(this.Element(), Rectangle.Truncate(rectangleF), value);
-						bool flag5 = this.Style().FillBrush is PathGradientBrush;
+						this.Style.FillBrush = svgPaintTransformElement.GetBrush(this.Element, Rectangle.Truncate(rectangleF), value);
+						bool flag5 = this.Style.FillBrush is PathGradientBrush;
 						if (flag5)
 						{
-							ColorBlend interpolationColors = (this.Style().FillBrush as PathGradientBrush).InterpolationColors;
+							ColorBlend interpolationColors = (this.Style.FillBrush as PathGradientBrush).InterpolationColors;
 							bool flag6 = interpolationColors.Colors.Length > 0;
 							if (flag6)
 							{
@@ -322,7 +322,7 @@ namespace SvgRendering
 								}
 							}
 						}
-						graphics.FillPath(this.Style().FillBrush, path);
+						graphics.FillPath(this.Style.FillBrush, path);
 					}
 					finally
 					{
@@ -338,8 +338,8 @@ namespace SvgRendering
 			else
 			{
 				num = (float)Math.Max(0.0, Math.Min((double)(num * 255f), 255.0));
-				this.Style().FillBrush = this.CreateHatchBrush(context, pathProvider.GPath.GetBounds());
-				bool flag7 = this.Style().FillBrush != null;
+				this.Style.FillBrush = this.CreateHatchBrush(context, pathProvider.GPath.GetBounds());
+				bool flag7 = this.Style.FillBrush != null;
 				if (flag7)
 				{
 					// Gradient brushes here are built from the untransformed path bounds. For that
@@ -348,35 +348,35 @@ namespace SvgRendering
 					Matrix matrix = (pathProvider as EldaLix.SVG.SVGTransformableElement).GetTotalMatrix().Clone();
 					try
 					{
-						bool flag8 = this.Style().FillBrush is LinearGradientBrush;
+						bool flag8 = this.Style.FillBrush is LinearGradientBrush;
 						if (flag8)
 						{
 							GraphicsContainer container = graphics.BeginContainer();
 							graphics.Transform = matrix;
-							graphics.FillPath(this.Style().FillBrush, pathProvider.GPath);
+							graphics.FillPath(this.Style.FillBrush, pathProvider.GPath);
 							graphics.EndContainer(container);
 						}
 						else
 						{
-							bool flag9 = this.Style().FillBrush is PathGradientBrush;
+							bool flag9 = this.Style.FillBrush is PathGradientBrush;
 							if (flag9)
 							{
 								GraphicsContainer container2 = graphics.BeginContainer();
 								graphics.Transform = matrix;
-								graphics.FillPath(new SolidBrush((this.Style().FillBrush as PathGradientBrush).InterpolationColors.Colors[0]), pathProvider.GPath);
-								graphics.FillPath(this.Style().FillBrush, pathProvider.GPath);
+								graphics.FillPath(new SolidBrush((this.Style.FillBrush as PathGradientBrush).InterpolationColors.Colors[0]), pathProvider.GPath);
+								graphics.FillPath(this.Style.FillBrush, pathProvider.GPath);
 								graphics.EndContainer(container2);
 							}
 							else
 							{
-								bool flag10 = this.Style().FillBrush is HatchBrush;
+								bool flag10 = this.Style.FillBrush is HatchBrush;
 								if (flag10)
 								{
 									// The hatch origin is moved to the path's top-left corner so
 									// that the pattern stays fixed to the shape when it moves.
 									graphics.RenderingOrigin = Point.Round(path.GetBounds().Location);
 								}
-								graphics.FillPath(this.Style().FillBrush, path);
+								graphics.FillPath(this.Style.FillBrush, path);
 							}
 						}
 					}
@@ -417,14 +417,14 @@ namespace SvgRendering
 							pen.Brush = brush;
 							// A copy is cached because this pen is disposed when the using block
 							// ends.
-							this.Style().StrokePen = (pen.Clone() as Pen);
+							this.Style.StrokePen = (pen.Clone() as Pen);
 							graphics.DrawPath(pen, path);
 						}
 						else
 						{
 							// A paint that yields no brush clears the cached pen, so later redraws
 							// from the cache draw no stroke.
-							this.Style().StrokePen = null;
+							this.Style.StrokePen = null;
 						}
 					}
 				}
@@ -482,7 +482,7 @@ namespace SvgRendering
 			bool flag5 = miterValue < 1f;
 			if (flag5)
 			{
-				this.OwnerDocument().ReportError(new ObjectsEventArgs(new string[]
+				this.OwnerDocument.ReportError(new ObjectsEventArgs(new string[]
 				{
 					StringTable.GetLiteral(7600)
 				}, ErrorSeverity.Warning));
@@ -508,7 +508,7 @@ namespace SvgRendering
 				{
 					// GDI+ measures dash entries in multiples of the pen width, so each length is
 					// divided by the stroke width. With width 2, "6,3" becomes 3 and 1.5.
-					pattern[j] = new SVGLength(parts[j], this.Element(), EldaLix.SVG.LengthDirection.Viewport).Value / width;
+					pattern[j] = new SVGLength(parts[j], this.Element, EldaLix.SVG.LengthDirection.Viewport).Value / width;
 					// A zero entry drops the whole pattern and the pen stays solid. GDI+ rejects
 					// zero-length dash entries.
 					bool flag8 = pattern[j] == 0f;
@@ -579,7 +579,7 @@ namespace SvgRendering
 				bool flag2 = svgPaintTransformElement != null;
 				if (flag2)
 				{
-					return svgPaintTransformElement.GetBrush(this.Element(), Rectangle.Truncate(bounds), opacity);
+					return svgPaintTransformElement.GetBrush(this.Element, Rectangle.Truncate(bounds), opacity);
 				}
 			}
 			else
@@ -791,19 +791,32 @@ namespace SvgRendering
 		/// Connection points are rebuilt only when the element marks them as changed. Otherwise the
 		/// stored array is returned.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
-		[SpecialName]
-		public override PointF[] Outline()
+		public override PointF[] Outline
 		{
-			bool flag = this.Element().ConnectionPointsChanged();
-			if (flag)
+			get
 			{
-				this.UpdateConnectionPoints();
-				this.Element().SetConnectionPointsChanged(false);
+				bool flag = this.Element.ConnectionPointsChanged();
+				if (flag)
+				{
+					this.UpdateConnectionPoints();
+					this.Element.SetConnectionPointsChanged(false);
+				}
+				return this.outlinePoints;
 			}
-			return this.outlinePoints;
 		}
 		
+		/// <summary>
+		/// Pops the style of the parent element that was pushed for this element's render.
+		/// </summary>
+		internal virtual void PopParentStyle(RenderContext context)
+		{
+			SVGStyleable parent = this.Element.ParentElement as SVGStyleable;
+			if (parent != null)
+			{
+				context.PopStyle(parent);
+			}
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal virtual void DrawConnectors(Graphics graphics, RenderContext context)
 		{
@@ -813,19 +826,19 @@ namespace SvgRendering
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal virtual void DrawConnectionPoints(Graphics graphics, RenderContext context, bool drawMarks)
 		{
-			bool connectable = this.Element().Connectable;
+			bool connectable = this.Element.Connectable;
 			if (connectable)
 			{
-				bool flag = this.Element().ConnectionPointsChanged();
+				bool flag = this.Element.ConnectionPointsChanged();
 				if (flag)
 				{
 					this.UpdateConnectionPoints();
-					this.Element().SetConnectionPointsChanged(false);
+					this.Element.SetConnectionPointsChanged(false);
 				}
 				bool flag2 = context.ConnectableElements != null;
 				if (flag2)
 				{
-					PointF[] connectionPoints = this.Element().ConnectionPoints;
+					PointF[] connectionPoints = this.Element.ConnectionPoints;
 					bool flag3 = connectionPoints != null && context.ShowConnectionPoints;
 					if (flag3)
 					{
@@ -841,14 +854,14 @@ namespace SvgRendering
 								// The copy keeps the stored points in element space. Only the copy
 								// is moved into element space and then view space.
 								connectionPoints = (connectionPoints.Clone() as PointF[]);
-								this.Element().GetTotalMatrix().TransformPoints(connectionPoints);
+								this.Element.GetTotalMatrix().TransformPoints(connectionPoints);
 								context.ViewMatrix.TransformPoints(connectionPoints);
 								for (int i = 0; i < connectionPoints.Length; i++)
 								{
 									PointF pointF = connectionPoints[i];
 									// A custom drawer can replace the default X. The default is
 									// drawn only when it returns false.
-									bool flag5 = !context.DrawCustomConnectionPoint(graphics, this.Element(), pointF, i);
+									bool flag5 = !context.DrawCustomConnectionPoint(graphics, this.Element, pointF, i);
 									if (flag5)
 									{
 										graphics.DrawLine(context.ConnectionMarkPen, pointF.X - (float)halfSize, pointF.Y - (float)halfSize, pointF.X + (float)halfSize, pointF.Y + (float)halfSize);
@@ -859,10 +872,10 @@ namespace SvgRendering
 						}
 						// Each connectable element is listed once per context, even when it draws
 						// more than once.
-						bool flag6 = !context.ConnectableElements.Contains(this.Element());
+						bool flag6 = !context.ConnectableElements.Contains(this.Element);
 						if (flag6)
 						{
-							context.ConnectableElements.Add(this.Element());
+							context.ConnectableElements.Add(this.Element);
 						}
 					}
 				}
@@ -872,12 +885,12 @@ namespace SvgRendering
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal virtual void UpdateConnectionPoints()
 		{
-			bool flag = !this.Element().Connectable;
+			bool flag = !this.Element.Connectable;
 			if (flag)
 			{
 				return;
 			}
-			IPathProvider pathProvider = this.Element() as IPathProvider;
+			IPathProvider pathProvider = this.Element as IPathProvider;
 			bool flag2 = pathProvider == null;
 			if (flag2)
 			{
@@ -893,7 +906,7 @@ namespace SvgRendering
 					graphicsPath.Flatten();
 					RectangleF bounds = graphicsPath.GetBounds();
 					PointF[] array = null;
-					bool useDefaultConnectedPoint = this.Element().UseDefaultConnectedPoint;
+					bool useDefaultConnectedPoint = this.Element.UseDefaultConnectedPoint;
 					if (useDefaultConnectedPoint)
 					{
 						// The default points are the middles of the top, right, bottom and left
@@ -908,7 +921,7 @@ namespace SvgRendering
 					}
 					else
 					{
-						SVGPointList baseConnectionPoints = this.Element().BaseConnectionPoints;
+						SVGPointList baseConnectionPoints = this.Element.BaseConnectionPoints;
 						array = new PointF[baseConnectionPoints.NumberOfItems];
 						for (int i = 0; i < baseConnectionPoints.NumberOfItems; i++)
 						{
@@ -925,7 +938,7 @@ namespace SvgRendering
 			}
 			// The changed flag is cleared even when the path has fewer than two points. In that
 			// case the previous points stay in use.
-			this.Element().SetConnectionPointsChanged(false);
+			this.Element.SetConnectionPointsChanged(false);
 		}
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -940,42 +953,42 @@ namespace SvgRendering
 			graphics.TextRenderingHint = textRenderingHint;
 			try
 			{
-				IPathProvider pathProvider = this.Element() as IPathProvider;
+				IPathProvider pathProvider = this.Element as IPathProvider;
 				GraphicsPath path = pathProvider.GPath;
-				bool flag = this.StyleSheet().IsLoaded();
+				bool flag = this.StyleSheet.IsLoaded();
 				if (flag)
 				{
-					SVGString display = this.StyleSheet().GetVisibilityProperties().Display;
+					SVGString display = this.StyleSheet.GetVisibilityProperties().Display;
 					bool flag2 = display.Value != StringTable.GetLiteral(7396);
 					if (flag2)
 					{
-						SVGString visibility = this.StyleSheet().GetVisibilityProperties().Visibility;
+						SVGString visibility = this.StyleSheet.GetVisibilityProperties().Visibility;
 						bool flag3 = visibility.Value != StringTable.GetLiteral(2788);
 						if (flag3)
 						{
-							this.Element().ApplyClipPath(graphics, context);
+							this.Element.ApplyClipPath(graphics, context);
 							GraphicsPath transformedPath = path.Clone() as GraphicsPath;
 							try
 							{
-								this.Element().TransformPath(graphics, transformedPath, context);
+								this.Element.TransformPath(graphics, transformedPath, context);
 								// Outline mode draws only the outline pen, with no shadow, fill or
 								// stroke.
 								bool flag4 = !context.IsOutlineMode();
 								if (flag4)
 								{
 									this.DrawShadowLayer(context, graphics, transformedPath);
-									bool flag5 = this.Style().StrokePen != null;
+									bool flag5 = this.Style.StrokePen != null;
 									if (flag5)
 									{
-										this.DrawStroke(graphics, transformedPath, this.Style().StrokePen.Width);
+										this.DrawStroke(graphics, transformedPath, this.Style.StrokePen.Width);
 									}
-									bool flag6 = this.Style().FillBrush != null;
+									bool flag6 = this.Style.FillBrush != null;
 									if (flag6)
 									{
-										bool flag7 = this.Style().FillBrush is PathGradientBrush;
+										bool flag7 = this.Style.FillBrush is PathGradientBrush;
 										if (flag7)
 										{
-											ColorBlend interpolationColors = (this.Style().FillBrush as PathGradientBrush).InterpolationColors;
+											ColorBlend interpolationColors = (this.Style.FillBrush as PathGradientBrush).InterpolationColors;
 											bool flag8 = interpolationColors.Colors.Length > 0;
 											if (flag8)
 											{
@@ -997,31 +1010,31 @@ namespace SvgRendering
 										}
 										// As in FillWithPaint, a path gradient is laid over a
 										// solid fill of its first colour.
-										graphics.FillPath(this.Style().FillBrush, transformedPath);
+										graphics.FillPath(this.Style.FillBrush, transformedPath);
 									}
-									bool flag9 = this.Style().StrokePen != null;
+									bool flag9 = this.Style.StrokePen != null;
 									if (flag9)
 									{
-										graphics.DrawPath(this.Style().StrokePen, transformedPath);
+										graphics.DrawPath(this.Style.StrokePen, transformedPath);
 									}
 								}
 								else
 								{
 									graphics.DrawPath(context.OutlinePen, transformedPath);
 								}
-								bool flag10 = this.Element().MarkerStart != null;
+								bool flag10 = this.Element.MarkerStart != null;
 								if (flag10)
 								{
-									this.Element().MarkerStart.DrawStartMarker(graphics, transformedPath, context);
+									this.Element.MarkerStart.DrawStartMarker(graphics, transformedPath, context);
 								}
-								bool flag11 = this.Element().MarkerEnd != null;
+								bool flag11 = this.Element.MarkerEnd != null;
 								if (flag11)
 								{
-									this.Element().MarkerEnd.DrawEndMarker(graphics, transformedPath, context);
+									this.Element.MarkerEnd.DrawEndMarker(graphics, transformedPath, context);
 								}
 								this.ApplyClipImage(transformedPath, graphics);
-								this.DrawLines(graphics, context, this.Style().Font);
-								this.RenderTextBlocks(graphics, context, this.Element());
+								this.DrawLines(graphics, context, this.Style.Font);
+								this.RenderTextBlocks(graphics, context, this.Element);
 								this.DrawConnectors(graphics, context);
 							}
 							finally
@@ -1043,7 +1056,7 @@ namespace SvgRendering
 			finally
 			{
 				this.TrackRenderedElement(context);
-				this.Element().SetUpdateState(this.OwnerDocument().GetUpdateState());
+				this.Element.SetUpdateState(this.OwnerDocument.GetUpdateState());
 				graphics.EndContainer(container);
 			}
 		}
@@ -1051,25 +1064,25 @@ namespace SvgRendering
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal virtual void DrawShadowLayer(RenderContext context, Graphics graphics, GraphicsPath path)
 		{
-			bool flag = context.ShadowsEnabled() && this.StyleSheet().GetShadow().Enabled && path != null;
+			bool flag = context.ShadowsEnabled() && this.StyleSheet.GetShadow().Enabled && path != null;
 			if (flag)
 			{
 				SmoothingMode smoothingMode = graphics.SmoothingMode;
 				GraphicsContainer container = graphics.BeginContainer();
 				graphics.SmoothingMode = smoothingMode;
 				graphics.SetClip(path, CombineMode.Exclude);
-				graphics.TranslateTransform((float)this.StyleSheet().GetShadow().OffsetX, (float)this.StyleSheet().GetShadow().OffsetY);
+				graphics.TranslateTransform((float)this.StyleSheet.GetShadow().OffsetX, (float)this.StyleSheet.GetShadow().OffsetY);
 				// The shadow is filled only when the element asks for it and a brush was cached by
 				// an earlier full render.
-				bool flag3 = this.Element().FillShadow && this.Style().ShadowBrush != null;
+				bool flag3 = this.Element.FillShadow && this.Style.ShadowBrush != null;
 				if (flag3)
 				{
-					graphics.FillPath(this.Style().ShadowBrush, path);
+					graphics.FillPath(this.Style.ShadowBrush, path);
 				}
-				bool flag4 = this.Style().ShadowPen != null;
+				bool flag4 = this.Style.ShadowPen != null;
 				if (flag4)
 				{
-					graphics.DrawPath(this.Style().ShadowPen, path);
+					graphics.DrawPath(this.Style.ShadowPen, path);
 				}
 				graphics.EndContainer(container);
 			}
@@ -1086,7 +1099,7 @@ namespace SvgRendering
 				// registered, but without marks. The update state is still set.
 				this.DrawConnectionPoints(graphics, context, false);
 				this.TrackRenderedElement(context);
-				this.Element().SetUpdateState(this.OwnerDocument().GetUpdateState());
+				this.Element.SetUpdateState(this.OwnerDocument.GetUpdateState());
 			}
 			return flag;
 		}

@@ -86,9 +86,9 @@ namespace SvgShapeTools
 		}
 
 
-		internal override bool IsSnapSuppressed
+		internal override bool IsSnapSuppressed()
 		{
-			get{return true;}
+			return true;
 		}
 
 		internal bool IsConstrained

@@ -10,7 +10,6 @@ using Editing.Undo;
 using EldaLix.SVG;
 using EldaLix.SVG.Document;
 using EldaLix.SVG.Interface;
-using EldaLix.SVG.Interface.CTS;
 using EldaLix.SVG.Text;
 using EldaLix.SVG.DataType;
 

@@ -8,7 +8,7 @@ using System.Xml;
 using CollapseCommands;
 using ConnectionTools;
 using Drawing;
-using Editing2;
+using OGenD8IAkijnQFalODr;
 using Editor.Commands.CaretUndo;
 using EventArguments;
 using ExpandCommands;
@@ -210,7 +210,7 @@ namespace SvgTextEditing2
                     canvas.GetDocument().SetSelection(textBlock.ParentElement);
                     canvas.IsDetached = false;
                 }
-                textBlock.SVGRenderer.IsDirty(false);
+                textBlock.SVGRenderer.IsDirty = false;
             }
             canvas.SetContentVisible(true);
             canvas.IsDetached = false;
@@ -294,7 +294,7 @@ namespace SvgTextEditing2
                 if (textBlock != null)
                 {
                     textBlock.Selected = false;
-                    textBlock.SVGRenderer.IsDirty(false);
+                    textBlock.SVGRenderer.IsDirty = false;
                 }
 
                 textBlock = element;
@@ -307,7 +307,7 @@ namespace SvgTextEditing2
                     //テキストブロックだけを選択状態にする
                     if (textBlock.OwnerDocument.GetSelection().Count > 1 || textBlock.OwnerDocument.GetSelection()[0] != textBlock)
                         textBlock.OwnerDocument.SetSelection(textBlock);
-                    textBlock.SVGRenderer.IsDirty(true);
+                    textBlock.SVGRenderer.IsDirty = true;
                 }
 
                 //変形モードでテキストブロックが外れたら操作をリセット
@@ -373,7 +373,7 @@ namespace SvgTextEditing2
                     // The outline and viewport frame are drawn only while the renderer's dirty
                     // flag is set. SetTextBlock and OnMouseDown set this flag, and releasing the
                     // block clears it.
-                    if (element.SVGRenderer.IsDirty())
+                    if (element.SVGRenderer.IsDirty)
                     {
                         using (Pen outlinePen = new Pen(Color.White, 0.5f))
                         {
@@ -451,7 +451,7 @@ namespace SvgTextEditing2
                     {
                         //対象座標のインデックスを取得
                         PointF viewPoint = canvas.PointClientToView(new PointF(e.X, e.Y));
-                        textBlock.SVGRenderer.IsDirty(true);
+                        textBlock.SVGRenderer.IsDirty = true;
                         int indexInText = textBlock.SVGRenderer.HitTestIndex(viewPoint, graphics);
                         pendingIndexOfMouseDown = indexInText;
 

@@ -78,7 +78,7 @@ namespace Templating
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public virtual void Apply(RenderContext context, ValueCollection collection)
+		public virtual void Render(RenderContext context, ValueCollection collection)
 		{
 		}
 

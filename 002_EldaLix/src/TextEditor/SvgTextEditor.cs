@@ -6,6 +6,7 @@ using System.Threading;
 namespace TextEditor
 {
 	using System.Runtime.CompilerServices;
+	using Editor.Commands.PreviousCharacter;
 
 	/// <summary>
 	/// Text-editing tool bound to one SVG text element while it is in edit mode. The element's own
@@ -390,7 +391,7 @@ namespace TextEditor
 				// exception ends up in OnPaint's empty catch.
 				System.Drawing.PointF location = layout.GetCharLocation(this.Caret().Offset());
 				float lineHeight = 100f;
-				if (layout.DisplayFont() != null)
+				if (layout.DisplayFont != null)
 				{
 					// Line height = line spacing / em height * font size. For example, spacing
 					// 2355, em 2048 and size 12 give about 13.8 units.
@@ -528,9 +529,9 @@ namespace TextEditor
 							if (index < layouts.Count)
 							{
 								SvgTextEditing.SvgTextLayout layout = layouts[index];
-								System.Drawing.RectangleF bounds = layout.Bounds();
+								System.Drawing.RectangleF bounds = layout.Bounds;
 								int from = 0;
-								int to = layout.Text().Length;
+								int to = layout.Text.Length;
 								if (index == first)
 								{
 									from = start.Offset;
@@ -583,7 +584,7 @@ namespace TextEditor
 				{
 					System.Drawing.PointF location = layout.GetCharLocation(offset);
 					float lineHeight = 100f;
-					if (layout.DisplayFont() != null)
+					if (layout.DisplayFont != null)
 					{
 						lineHeight = (float)layout.FontInstance.FontFamily.GetLineSpacing(System.Drawing.FontStyle.Regular) / (float)layout.FontInstance.FontFamily.GetEmHeight(System.Drawing.FontStyle.Regular) * layout.FontInstance.Size;
 					}
@@ -622,16 +623,16 @@ namespace TextEditor
 			{
 				if (this.textElement != null && layout != null && this.textElement.GetLayouts().Contains(layout) && length > 0)
 				{
-					System.Drawing.RectangleF bounds = layout.Bounds();
+					System.Drawing.RectangleF bounds = layout.Bounds;
 					float lineHeight = 100f;
 					float extra = 100f;
-					if (layout.DisplayFont() != null)
+					if (layout.DisplayFont != null)
 					{
 						// The growth is estimated as layout height * (length + 1). For example,
 						// height 14 and one inserted character give 28. A height of 3 or less (an
 						// empty line) falls back to the font line height * length.
-						extra = layout.Bounds().Height * (length + 1);
-						lineHeight = layout.Bounds().Height * 2;
+						extra = layout.Bounds.Height * (length + 1);
+						lineHeight = layout.Bounds.Height * 2;
 						if (extra <= 3)
 						{
 							extra = (float)layout.FontInstance.FontFamily.GetLineSpacing(System.Drawing.FontStyle.Regular) / (float)layout.FontInstance.FontFamily.GetEmHeight(System.Drawing.FontStyle.Regular) * layout.FontInstance.Size;
@@ -664,7 +665,7 @@ namespace TextEditor
 						}
 						// The widened bounds are written back into the layout. This is a side
 						// effect on layout state, not just an invalidation.
-						layout.Bounds(bounds);
+						layout.Bounds = bounds;
 						// The rectangle is padded by the control's handle size on all sides.
 						path.AddRectangle(new System.Drawing.RectangleF(origin.X - this.control.HandleSize, origin.Y - this.control.HandleSize, area.Width + 2 * this.control.HandleSize, area.Height + 2 * this.control.HandleSize));
 						path.Transform(this.control.GetElementMatrix(this.textElement));
@@ -722,9 +723,9 @@ namespace TextEditor
 							if (index >= 0 && index < layouts.Count)
 							{
 								SvgTextEditing.SvgTextLayout layout = layouts[index];
-								System.Drawing.RectangleF bounds = layout.Bounds();
+								System.Drawing.RectangleF bounds = layout.Bounds;
 								int from = 0;
-								int to = layout.Text().Length;
+								int to = layout.Text.Length;
 								if (index == first)
 								{
 									from = start.Offset;
@@ -892,12 +893,12 @@ namespace TextEditor
 				// end of the last layout, since the text after the range moves.
 				if (first == last)
 				{
-					this.InvalidateSelectionRange(this.selection.Start(), new Positioning.NodePosition(this.selection.End().Node, this.selection.End().Node.Text().Length));
+					this.InvalidateSelectionRange(this.selection.Start(), new Positioning.NodePosition(this.selection.End().Node, this.selection.End().Node.Text.Length));
 				}
 				else
 				{
 					SvgTextEditing.SvgTextLayout lastLayout = layouts[layouts.Count - 1];
-					this.InvalidateSelectionRange(this.selection.Start(), new Positioning.NodePosition(lastLayout, lastLayout.Text().Length));
+					this.InvalidateSelectionRange(this.selection.Start(), new Positioning.NodePosition(lastLayout, lastLayout.Text.Length));
 				}
 				// The loop stops before the end run, which is handled separately below. The start
 				// run keeps its text before the start offset.
@@ -907,7 +908,7 @@ namespace TextEditor
 					{
 						SvgTextEditing.SvgTextLayout layout = layouts[index];
 						int from = 0;
-						int to = layout.Text().Length;
+						int to = layout.Text.Length;
 						if (index == first)
 						{
 							from = startOffset;
@@ -919,13 +920,13 @@ namespace TextEditor
 						string remaining = layout.RemoveText(from, to - from);
 						if (remaining.Length == 0 && index != first)
 						{
-							if (layout.TextNode() != null && layout.TextNode().ParentNode != null)
+							if (layout.TextNode != null && layout.TextNode.ParentNode != null)
 							{
-								((EldaLix.SVG.SVGElement)layout.TextNode().ParentNode).RemoveChildNode(layout.TextNode());
+								((EldaLix.SVG.SVGElement)layout.TextNode.ParentNode).RemoveChildNode(layout.TextNode);
 							}
-							if (layout.ContentElement().ParentNode != null)
+							if (layout.ContentElement.ParentNode != null)
 							{
-								((EldaLix.SVG.SVGElement)layout.ContentElement().ParentNode).RemoveChildNode(layout.ContentElement());
+								((EldaLix.SVG.SVGElement)layout.ContentElement.ParentNode).RemoveChildNode(layout.ContentElement);
 							}
 							this.textElement.RemoveLayout(layout);
 							// After removing a layout from the list, both bounds are stepped back
@@ -939,18 +940,18 @@ namespace TextEditor
 				// start run, and the end run's nodes and layout are dropped.
 				if (last > first)
 				{
-					string tail = endLayout.Text().Substring(endOffset);
+					string tail = endLayout.Text.Substring(endOffset);
 					if (tail.Length > 0)
 					{
 						startLayout.AppendText(tail);
 					}
-					if (endLayout.TextNode() != null && endLayout.TextNode().ParentNode != null)
+					if (endLayout.TextNode != null && endLayout.TextNode.ParentNode != null)
 					{
-						((EldaLix.SVG.SVGElement)endLayout.TextNode().ParentNode).RemoveChildNode(endLayout.TextNode());
+						((EldaLix.SVG.SVGElement)endLayout.TextNode.ParentNode).RemoveChildNode(endLayout.TextNode);
 					}
-					if (endLayout.ContentElement() != null && endLayout.ContentElement().ParentNode != null)
+					if (endLayout.ContentElement != null && endLayout.ContentElement.ParentNode != null)
 					{
-						((EldaLix.SVG.SVGElement)endLayout.ContentElement().ParentNode).RemoveChildNode(endLayout.ContentElement());
+						((EldaLix.SVG.SVGElement)endLayout.ContentElement.ParentNode).RemoveChildNode(endLayout.ContentElement);
 					}
 					this.textElement.RemoveLayout(endLayout);
 				}
@@ -1047,7 +1048,7 @@ namespace TextEditor
 			{
 				SvgTextEditing.SvgTextLayout layout = this.textElement.GetLayouts()[index];
 				int from = 0;
-				int to = layout.Text().Length;
+				int to = layout.Text.Length;
 				if (index == first)
 				{
 					from = this.selection.Start().Offset;
@@ -1056,7 +1057,7 @@ namespace TextEditor
 				{
 					to = this.selection.End().Offset;
 				}
-				EldaLix.SVG.Text.SVGTSpanElement span = layout.ContentElement() as EldaLix.SVG.Text.SVGTSpanElement;
+				EldaLix.SVG.Text.SVGTSpanElement span = layout.ContentElement as EldaLix.SVG.Text.SVGTSpanElement;
 				if (span != null)
 				{
 					if (span.Dy.NumberOfItems > 0 && this.isVertical == false || this.isVertical && span.Dx.NumberOfItems > 0)
@@ -1069,7 +1070,7 @@ namespace TextEditor
 						}
 					}
 				}
-				builder.Append(layout.Text().Substring(from, to - from));
+				builder.Append(layout.Text.Substring(from, to - from));
 			}
 			if (builder.Length > 0)
 			{
@@ -1091,11 +1092,11 @@ namespace TextEditor
 			{
 				SvgTextEditing.SvgTextLayout layout = this.textElement.GetLayouts()[index];
 				int from = 0;
-				int to = layout.Text().Length;
+				int to = layout.Text.Length;
 				string remaining = layout.RemoveText(from, to - from);
 				if (remaining.Length == 0)
 				{
-					((EldaLix.SVG.SVGElement)layout.TextNode().ParentNode).RemoveChildNode(layout.TextNode());
+					((EldaLix.SVG.SVGElement)layout.TextNode.ParentNode).RemoveChildNode(layout.TextNode);
 					this.textElement.RemoveLayout(layout);
 					last--;
 					index--;
@@ -1132,8 +1133,8 @@ namespace TextEditor
 				// Auto-update is suspended so the document is not re-laid out between the node
 				// inserts and removals below. It is restored before the undo state is pushed.
 				this.textElement.AutoUpdate = false;
-				string headText = layout.Text().Substring(0, offset);
-				string tailText = layout.Text().Substring(offset);
+				string headText = layout.Text.Substring(0, offset);
+				string tailText = layout.Text.Substring(offset);
 				System.Xml.XmlText headNode = this.control.GetDocument().CreateTextNode(headText);
 				System.Xml.XmlText tailNode = this.control.GetDocument().CreateTextNode(tailText);
 				EldaLix.SVG.Text.SVGTSpanElement template = null;
@@ -1142,17 +1143,17 @@ namespace TextEditor
 				EldaLix.SVG.Document.SVGDocument document = this.control.GetDocument();
 				// A run that is already a tspan is replaced by two clones of itself. A bare text
 				// node inside the text element is wrapped in two new tspans instead.
-				if (layout.ContentElement() is EldaLix.SVG.Text.SVGTSpanElement)
+				if (layout.ContentElement is EldaLix.SVG.Text.SVGTSpanElement)
 				{
-					template = (EldaLix.SVG.Text.SVGTSpanElement)layout.ContentElement();
-					parent = layout.ContentElement().ParentNode;
-					replaced = layout.ContentElement();
+					template = (EldaLix.SVG.Text.SVGTSpanElement)layout.ContentElement;
+					parent = layout.ContentElement.ParentNode;
+					replaced = layout.ContentElement;
 				}
 				else
 				{
 					template = (EldaLix.SVG.Text.SVGTSpanElement)document.CreateElement(document.Prefix, Resources2.StringTable.GetLiteral(1004), document.NamespaceURI);
-					parent = layout.ContentElement();
-					replaced = layout.TextNode();
+					parent = layout.ContentElement;
+					replaced = layout.TextNode;
 				}
 				if (parent != null && replaced != null)
 				{
@@ -1163,7 +1164,7 @@ namespace TextEditor
 					EldaLix.SVG.Text.SVGTSpanElement headSpan = (EldaLix.SVG.Text.SVGTSpanElement)template.CloneNode(false);
 					headSpan.AppendChildNode(headNode);
 					EldaLix.SVG.Text.SVGTSpanElement tailSpan = (EldaLix.SVG.Text.SVGTSpanElement)template.CloneNode(false);
-					float lineHeight = (float)layout.DisplayFont().FontFamily.GetLineSpacing(System.Drawing.FontStyle.Regular) / (float)layout.DisplayFont().FontFamily.GetEmHeight(System.Drawing.FontStyle.Regular) * layout.DisplayFont().Size;
+					float lineHeight = (float)layout.DisplayFont.FontFamily.GetLineSpacing(System.Drawing.FontStyle.Regular) / (float)layout.DisplayFont.FontFamily.GetEmHeight(System.Drawing.FontStyle.Regular) * layout.DisplayFont.Size;
 					string lineHeightText = lineHeight.ToString();
 					if (this.isVertical == false)
 					{
@@ -1196,7 +1197,7 @@ namespace TextEditor
 					headNode = (System.Xml.XmlText)headSpan.FirstChild;
 					// Each new layout gets its own Font and StringFormat copy, so that disposing
 					// the old layout does not affect them.
-					System.Drawing.Font font = new System.Drawing.Font(layout.DisplayFont().FontFamily.Name, layout.DisplayFont().Size, layout.DisplayFont().Style);
+					System.Drawing.Font font = new System.Drawing.Font(layout.DisplayFont.FontFamily.Name, layout.DisplayFont.Size, layout.DisplayFont.Style);
 					System.Drawing.StringFormat format = new System.Drawing.StringFormat(layout.GetStringFormat());
 					SvgTextEditing.SvgTextLayout headLayout = new SvgTextEditing.SvgTextLayout(headNode.Value, font, format, (EldaLix.SVG.Text.SVGTextContentElement)headSpan);
 					headLayout.AttachTextNode(headNode);
@@ -1244,13 +1245,13 @@ namespace TextEditor
 				this.compositionWindow.Font = this.control.Font;
 			}
 			SvgTextEditing.SvgTextLayout layout = this.Caret().Layout();
-			if (layout != null && layout.DisplayFont() != null)
+			if (layout != null && layout.DisplayFont != null)
 			{
 				System.Drawing.PointF location = layout.GetCharLocation(this.Caret().Offset());
 				float lineHeight = 100f;
-				if (layout.DisplayFont() != null)
+				if (layout.DisplayFont != null)
 				{
-					lineHeight = (float)layout.DisplayFont().FontFamily.GetLineSpacing(System.Drawing.FontStyle.Regular) / (float)layout.DisplayFont().FontFamily.GetEmHeight(System.Drawing.FontStyle.Regular) * layout.DisplayFont().Size;
+					lineHeight = (float)layout.DisplayFont.FontFamily.GetLineSpacing(System.Drawing.FontStyle.Regular) / (float)layout.DisplayFont.FontFamily.GetEmHeight(System.Drawing.FontStyle.Regular) * layout.DisplayFont.Size;
 				}
 				System.Drawing.PointF[] line = new[] { new System.Drawing.PointF(location.X, location.Y), new System.Drawing.PointF(location.X, location.Y + lineHeight) };
 				if (this.isVertical)
@@ -1325,7 +1326,7 @@ namespace TextEditor
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal Boolean CanMergeRun(SvgTextEditing.SvgTextLayout layout)
 		{
-			EldaLix.SVG.SVGElement element = layout.ContentElement();
+			EldaLix.SVG.SVGElement element = layout.ContentElement;
 			string value = element.GetAttribute(Resources2.StringTable.GetLiteral(1018));
 			if (value.Length > 0)
 			{
@@ -1405,27 +1406,27 @@ namespace TextEditor
 							int offset = this.caret.Offset();
 							// The offset is clamped to the run length, so Substring cannot throw
 							// on a stale caret.
-							offset = Math.Max(0, Math.Min(offset, layout.Text().Length));
+							offset = Math.Max(0, Math.Min(offset, layout.Text.Length));
 							// Example: run "Hello", caret at 2, and clipboard "ab\ncd" give the
 							// lines "Heab" and "cdllo".
-							string firstLine = layout.Text().Substring(0, offset) + lines[0];
-							lines[lines.Length - 1] = lines[lines.Length - 1] + layout.Text().Substring(offset);
+							string firstLine = layout.Text.Substring(0, offset) + lines[0];
+							lines[lines.Length - 1] = lines[lines.Length - 1] + layout.Text.Substring(offset);
 							System.Xml.XmlText firstNode = this.control.GetDocument().CreateTextNode(firstLine);
 							EldaLix.SVG.Text.SVGTSpanElement template = null;
 							System.Xml.XmlNode parent = null;
 							System.Xml.XmlNode replaced = null;
 							EldaLix.SVG.Document.SVGDocument document = this.control.GetDocument();
-							if (layout.ContentElement() is EldaLix.SVG.Text.SVGTSpanElement)
+							if (layout.ContentElement is EldaLix.SVG.Text.SVGTSpanElement)
 							{
-								template = (EldaLix.SVG.Text.SVGTSpanElement)layout.ContentElement();
-								parent = layout.ContentElement().ParentNode;
-								replaced = layout.ContentElement();
+								template = (EldaLix.SVG.Text.SVGTSpanElement)layout.ContentElement;
+								parent = layout.ContentElement.ParentNode;
+								replaced = layout.ContentElement;
 							}
 							else
 							{
 								template = (EldaLix.SVG.Text.SVGTSpanElement)document.CreateElement(document.Prefix, Resources2.StringTable.GetLiteral(1004), document.NamespaceURI);
-								parent = layout.ContentElement();
-								replaced = layout.TextNode();
+								parent = layout.ContentElement;
+								replaced = layout.TextNode;
 							}
 							if (parent != null && replaced != null)
 							{
@@ -1484,7 +1485,7 @@ namespace TextEditor
 								this.PushUndoState();
 								if (newLayout != null)
 								{
-									this.Caret().MoveTo(newLayout, newLayout.Text().Length);
+									this.Caret().MoveTo(newLayout, newLayout.Text.Length);
 								}
 								this.control.Invalidate();
 							}

@@ -12,17 +12,15 @@ using EldaLix.SVG.Text;
 using EldaLix.SVG;
 using Options;
 using System.Drawing;
-using d4XwJqy9CnIC1fGd4Nj;
+using EldaLix.SVG.Interface;
 using System.Drawing.Drawing2D;
-using wQaZLpd9sDvr68avYOH;
 using System.Collections;
 using Messages;
 using Resources2;
 using System.Windows.Forms;
-using m62ufvxaXVjRTv0ul8h;
-using eEiuuGyiYiHyIy1tFjj;
+using EldaLix.Forms.Geometry;
 using SvgRendering;
-using G9aeEiqPXOt0Ko1RmVf;
+using Messages;
 
 namespace TextRendering
 {

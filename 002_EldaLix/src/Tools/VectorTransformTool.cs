@@ -7,14 +7,12 @@ namespace Tools
     using System.Runtime.CompilerServices;
     using System.Windows.Forms;
     using System.Xml;
-    using A9o2e3151oykPv4oOC6;
-    using cZEChDyLxSNn3eMJnsc;
     using ConnectionEditing;
     using ConnectionTools;
     using Drawing;
     using EventArguments;
     using Events;
-    using G9aeEiqPXOt0Ko1RmVf;
+    using Messages;
     using Handlers;
     using Messages;
     using Operators;
@@ -26,10 +24,9 @@ namespace Tools
     using EldaLix.SVG.DocumentStructure;
     using EldaLix.SVG.Text;
     using Resources2;
-    using RErmGEysfdJOMqpbP7K;
+    using InputEvents;
     using SvgRendering;
     using UICursors;
-    using wmjXyX1vO05JCRQqfSO;
 
     internal class VectorTransformTool : ConnectionEditTool
     {
@@ -314,7 +311,7 @@ namespace Tools
                 }
 
                 base.OnMouseDown(sender, e);
-                if (this.dragMode != VectorEditorState.None)
+                if (this.dragMode != DragMode.None)
                 {
                     return;
                 }
@@ -434,7 +431,7 @@ namespace Tools
                     }
 
                     base.OnMouseMove(sender, e);
-                    if (this.dragMode != VectorEditorState.None)
+                    if (this.dragMode != DragMode.None)
                     {
                         return;
                     }
@@ -525,7 +522,7 @@ namespace Tools
                 }
                 else if ((e.Button == MouseButtons.Left) && this.isDragging)
                 {
-                    if (this.dragMode != VectorEditorState.None)
+                    if (this.dragMode != DragMode.None)
                     {
                         base.OnMouseMove(sender, e);
                     }
@@ -1153,7 +1150,7 @@ namespace Tools
                 {
                     if (this.isDragging)
                     {
-                        if (this.dragMode != VectorEditorState.None)
+                        if (this.dragMode != DragMode.None)
                         {
                             base.OnMouseUp(sender, e);
                         }

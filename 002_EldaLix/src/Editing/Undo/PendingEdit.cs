@@ -5,7 +5,7 @@ namespace Editing.Undo {
     /// One reversible replacement of a text range in a layout; both directions do nothing without a
     /// layout.
     /// </summary>
-    class PendingEdit : oiyEOjQfYwrvs2uL89.EditBase {
+    class PendingEdit : SvgUndoRedo.EditBase {
         SvgTextEditing.SvgTextLayout layout;
         int start;
         int length;

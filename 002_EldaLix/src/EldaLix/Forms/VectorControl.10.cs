@@ -13,8 +13,6 @@ using EldaLix.SVG.BasicShapes;
 using EldaLix.SVG.ClipAndMask;
 using EldaLix.SVG.DataType;
 using EldaLix.SVG.Document;
-using EldaLix.SVG.Enums;
-using EldaLix.SVG.Filter;
 using EldaLix.SVG.Interface;
 using EldaLix.SVG.Paint;
 using EldaLix.SVG.Text;
@@ -261,7 +259,7 @@ namespace EldaLix.Forms
 			}
 
 			// now if this is a container, look for a text block child
-			if ( ( element is d4XwJqy9CnIC1fGd4Nj.IViewportElement || element is SVGTextBlockElement ) )
+			if ( ( element is EldaLix.SVG.Interface.IViewportElement || element is SVGTextBlockElement ) )
 			{
 				SVGTextBlockElement textBlock = ( element as SVGTextBlockElement );
 				if ( textBlock == null )

@@ -153,7 +153,7 @@ namespace EldaLix.Forms
                 // when it has a parent, before the attribute below is set on the new path. The
                 // recursion's tail then checks this original connection, not the new path, when it
                 // appends to target.
-                EldaLix.SVG.SVGElement path = ((RZEc2XyUMlh1ZlwKa7s.IPathConvertible)connection).ConvertToPath() as EldaLix.SVG.SVGElement;
+                EldaLix.SVG.SVGElement path = ((EldaLix.SVG.Interface.IPathConvertible)connection).ConvertToPath() as EldaLix.SVG.SVGElement;
 
                 if (connection.ParentElement != null)
                 {
@@ -448,7 +448,7 @@ namespace EldaLix.Forms
                     builder.Append(Resources2.StringTable.GetLiteral(2984));
                 }
             }
-            else if (element is RZEc2XyUMlh1ZlwKa7s.IPathConvertible)
+            else if (element is EldaLix.SVG.Interface.IPathConvertible)
             {
                 EldaLix.SVG.SVGTransformableElement shape = element as EldaLix.SVG.SVGTransformableElement;
 

@@ -23,9 +23,6 @@ using Events;
 using EnumNames;
 using Resources2;
 using ilw19VIryIF3EQ2gqgV;
-using eEiuuGyiYiHyIy1tFjj;
-using cZEChDyLxSNn3eMJnsc;
-using wmjXyX1vO05JCRQqfSO;
 
 namespace EldaLix.Forms
 {

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
-using A9o2e3151oykPv4oOC6;
 using Drawing;
 using Events;
 using Operators;

@@ -9,7 +9,6 @@ using EldaLix.SVG.Document;
 using EldaLix.SVG.Paths;
 using EldaLix.SVG.BasicShapes;
 using EldaLix.SVG.Text;
-using cZEChDyLxSNn3eMJnsc;
 using EldaLix.SVG.Interface;
 using Drawing;
 using EldaLix.SVG.ClipAndMask;

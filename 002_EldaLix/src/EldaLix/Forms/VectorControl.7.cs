@@ -14,15 +14,8 @@ using System.Runtime.InteropServices;
 using EldaLix.SVG;
 using EldaLix.SVG.Document;
 using EldaLix.SVG.Coordinates;
-using EldaLix.SVG.Exceptions;
-using EldaLix.SVG.Constants;
-using EldaLix.SVG.Enumerations;
-using EldaLix.SVG.Style;
-using EldaLix.SVG.Data;
 using EldaLix.SVG.Interface;
-using EldaLix.SVG.Utility;
 using EldaLix.SVG.Events;
-using EldaLix.SVG.Geometry;
 using EldaLix.SVG.Paths;
 using UICursors;
 using Tools;
@@ -36,9 +29,6 @@ using SvgEditing.Tools;
 using ConnectionTools;
 using SvgTextEditing2;
 using Drawing;
-using DocumentLoading;
-using SvgContainers;
-using ViewTools;
 
 
 namespace EldaLix.Forms

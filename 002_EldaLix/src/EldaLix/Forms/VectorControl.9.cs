@@ -12,8 +12,6 @@ using PrintLayout;
 using SvgExport;
 using Rendering;
 using Resources2;
-using cZEChDyLxSNn3eMJnsc;
-using l4hyM3djUoyq0hQ7dsp;
 using ilw19VIryIF3EQ2gqgV;
 
 namespace EldaLix.Forms

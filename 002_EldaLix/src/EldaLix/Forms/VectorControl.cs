@@ -3,9 +3,7 @@ namespace EldaLix.Forms
     using global::EldaLix.SVG;
     using global::EldaLix.SVG.DataType;
     using global::EldaLix.SVG.Document;
-    using global::EldaLix.SVG.Geometry;
     using global::EldaLix.SVG.Paths;
-    using global::EldaLix.SVG.Shapes;
     using System;
     using System.Collections;
     using System.ComponentModel;

@@ -15,8 +15,6 @@ using Drawing;
 using UICursors;
 using EventArguments;
 using App.PointEditing;
-using cZEChDyLxSNn3eMJnsc;
-using j60VbBdvAMpQefNTjf6;
 
 namespace SvgEditing.Tools
 {
@@ -187,7 +185,7 @@ namespace SvgEditing.Tools
 
 				base.OnMouseDown(d, e);
 
-				if (this.dragMode != EditorState.NONE)
+				if (this.dragMode != DragMode.None)
 				{
 					return;
 				}
@@ -241,7 +239,7 @@ namespace SvgEditing.Tools
 
                     this.canvas.PendingPoint = null;
 
-                    if (this.dragMode != EditorState.NONE)
+                    if (this.dragMode != DragMode.None)
 					{
 						return;
 					}
@@ -308,7 +306,7 @@ namespace SvgEditing.Tools
 						return;
 					}
 
-					if (this.dragMode != EditorState.NONE)
+					if (this.dragMode != DragMode.None)
 					{
 						base.OnMouseMove(d, e);
 					}
@@ -883,7 +881,7 @@ namespace SvgEditing.Tools
                         return;
                     }
 
-                    if (this.dragMode != EditorState.NONE)
+                    if (this.dragMode != DragMode.None)
                     {
                         base.OnMouseMove(d, e);
                     }

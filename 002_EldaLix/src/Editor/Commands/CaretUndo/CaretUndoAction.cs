@@ -9,7 +9,7 @@ namespace Editor.Commands.CaretUndo
     /// <summary>
     /// Undoable change of the caret position of a text edit behavior.
     /// </summary>
-    class CaretUndoAction : oiyEOjQfYwrvs2uL89.EditBase
+    class CaretUndoAction : SvgUndoRedo.EditBase
     {
         private TextEditBehavior edit_behavior;
         /// <summary>

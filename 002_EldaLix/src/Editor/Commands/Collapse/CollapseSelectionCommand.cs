@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using ActionHandling;
 using Positioning;
-using TextEditing;
+using TextEditor;
 
 namespace Editor.Commands.Collapse
 {

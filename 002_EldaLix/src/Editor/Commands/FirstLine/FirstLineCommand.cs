@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using ActionHandling;
 using SvgTextEditing;
-using TextEditing;
+using TextEditor;
 
 namespace Editor.Commands.FirstLine
 {

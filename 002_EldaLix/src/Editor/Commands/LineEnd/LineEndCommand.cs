@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using ActionHandling;
 using SvgTextEditing;
-using TextEditing;
+using TextEditor;
 
 namespace Editor.Commands.LineEnd
 {
@@ -27,7 +27,7 @@ namespace Editor.Commands.LineEnd
                     // Going to the last line of the merged run puts the caret at the end of the
                     // whole run, not just at the end of its current line.
                     line = context.GetMergeEnd(line);
-                    context.Caret().SetCursor(line, line.Text().Length);
+                    context.Caret().SetCursor(line, line.Text.Length);
                 }
             }
         }

@@ -7,7 +7,7 @@ using System.Xml.Serialization;
 using ActionHandling;
 using Positioning;
 using SvgTextEditing;
-using TextEditing;
+using TextEditor;
 
 namespace Editor.Commands.NextCharacter
 {
@@ -30,7 +30,7 @@ namespace Editor.Commands.NextCharacter
                     position++;
                     // Passing the end of the line moves to position 0 of the next line; on the
                     // last line the clamp below pulls the position back to the line's length.
-                    if (position > line.Text().Length)
+                    if (position > line.Text.Length)
                     {
                         int line_index = lines.IndexOf(line);
                         if (line_index + 1 < lines.Count)
@@ -39,7 +39,7 @@ namespace Editor.Commands.NextCharacter
                             position = 0;
                         }
                     }
-                    else if (position == line.Text().Length)
+                    else if (position == line.Text.Length)
                     {
                         int line_index = lines.IndexOf(line);
                         // Crosses into the next line.
@@ -54,7 +54,7 @@ namespace Editor.Commands.NextCharacter
                         }
                     }
                     // Clamps to 0..length, e.g. length+1 on the last line becomes length.
-                    position = Math.Max(0, Math.Min(position, line.Text().Length));
+                    position = Math.Max(0, Math.Min(position, line.Text.Length));
                     context.Caret().UserSetsCursor(true);
                     context.Caret().SetCursor(line, position);
                     NodePosition cursor_position = new NodePosition(line, position);

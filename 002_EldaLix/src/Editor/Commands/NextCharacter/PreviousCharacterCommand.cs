@@ -6,7 +6,7 @@ using System.Xml.Serialization;
 using ActionHandling;
 using Positioning;
 using SvgTextEditing;
-using TextEditing;
+using TextEditor;
 
 namespace Editor.Commands.NextCharacter
 {
@@ -42,7 +42,7 @@ namespace Editor.Commands.PreviousCharacter
                         if (line_index - 1 >= 0)
                         {
                             line = context.TextElement().Lines()[line_index - 1];
-                            position = line.Text().Length;
+                            position = line.Text.Length;
                         }
                     }
                     else if (position == 0)
@@ -55,12 +55,12 @@ namespace Editor.Commands.PreviousCharacter
                             if (context.CanMergeRun(previous_line))
                             {
                                 line = previous_line;
-                                position = line.Text().Length;
+                                position = line.Text.Length;
                             }
                         }
                     }
                     // Clamps to 0..length, e.g. -1 on the first line becomes 0.
-                    position = Math.Max(0, Math.Min(position, line.Text().Length));
+                    position = Math.Max(0, Math.Min(position, line.Text.Length));
                     // The cursor is flagged as user-set before it moves.
                     context.Caret().UserSetsCursor(true);
                     context.Caret().SetCursor(line, position);

@@ -1,18 +1,11 @@
 using System;
 using System.Drawing;
 using EldaLix.SVG.DataType;
-using EldaLix.Common;
 using EldaLix.SVG.Document;
-using EldaLix.SVG.DOM;
 using EldaLix.SVG.Interface.DataType;
-using EldaLix.SVG.Interface.DOM;
-using EldaLix.SVG.Interface.DocumentStructure;
 using EldaLix.SVG.Interface;
 using EldaLix.Rendering.SVG;
-using EldaLix.SVG.Generic;
-using EldaLix.SVG.Interface.CTS;
 using System.Drawing.Drawing2D;
-using EldaLix.HW;
 using Drawing;
 
 namespace EldaLix.SVG.DocumentStructure

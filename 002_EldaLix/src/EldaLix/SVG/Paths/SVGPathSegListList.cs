@@ -5,7 +5,6 @@ using EldaLix.SVG.DataType;
 using EldaLix.SVG.Paths;
 using EldaLix.SVG.Interface.Paint;
 using System.Drawing;
-using EldaLix.SVG.Interface.Filter;
 
 namespace EldaLix.SVG.Paths
 {

@@ -1,5 +1,4 @@
 using EldaLix.SVG.Interface.Paths;
-using EldaLix.SVG.Presentation;
 
 namespace EldaLix.SVG.Paths {
 	public class SVGPathSegMovetoRel : SVGPathSegMove, ISVGPathSegMovetoRel {

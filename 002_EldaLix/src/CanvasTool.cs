@@ -1,0 +1,14 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Windows.Forms;
+using System.Xml;
+
+public partial class CanvasTool
+{
+    public CanvasTool() { } // SKEL
+    public virtual void Dispose() { throw new NotImplementedException("SKEL"); }
+}

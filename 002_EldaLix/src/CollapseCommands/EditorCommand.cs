@@ -1,0 +1,16 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Windows.Forms;
+using System.Xml;
+
+namespace CollapseCommands
+{
+    public partial class EditorCommand
+    {
+        internal void Execute(global::SvgTextEditing2.TextEditBehavior p0) { throw new NotImplementedException("SKEL"); }
+    }
+}

@@ -1,0 +1,62 @@
+using System;
+using System.Drawing;
+
+namespace EldaLix.Forms.Geometry
+{
+    /// <summary>
+    /// Plane geometry helpers shared by the canvas and its tools.
+    /// </summary>
+    public static class GeometryUtil
+    {
+        /// <summary>
+        /// The direction from <paramref name="start"/> to <paramref name="end"/> in degrees,
+        /// measured from the positive x axis towards the positive y axis.
+        /// </summary>
+        public static float RadFromPoints(PointF start, PointF end)
+        {
+            return GetAngle(start, end);
+        }
+
+        /// <summary>
+        /// The direction from <paramref name="start"/> to <paramref name="end"/> in degrees.
+        /// </summary>
+        public static float GetAngle(PointF start, PointF end)
+        {
+            return (float)(Math.Atan2(end.Y - start.Y, end.X - start.X) * 180.0 / Math.PI);
+        }
+
+        /// <summary>
+        /// The distance between two points.
+        /// </summary>
+        public static float GetDistance(PointF first, PointF second)
+        {
+            float dx = second.X - first.X;
+            float dy = second.Y - first.Y;
+            return (float)Math.Sqrt(dx * dx + dy * dy);
+        }
+
+        /// <summary>
+        /// The distance between two points.
+        /// </summary>
+        public static float YylS0v84F3(PointF first, PointF second)
+        {
+            return GetDistance(first, second);
+        }
+
+        /// <summary>
+        /// The distance between two points.
+        /// </summary>
+        public static float TJVS3Z5gvr(PointF first, PointF second)
+        {
+            return GetDistance(first, second);
+        }
+
+        /// <summary>
+        /// Whether two coordinates are equal within a small tolerance.
+        /// </summary>
+        public static bool TL8SFxS8mr(float first, float second)
+        {
+            return Math.Abs(first - second) < 0.0001f;
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Windows.Forms;
+using System.Xml;
+
+namespace EldaLix.SVG.BasicShapes
+{
+    public enum HitArea
+    {
+        CenterPoint,
+        LabelPoint,
+        None,
+        Rotate,
+        ScaleBottomLeft,
+        ScaleBottomMiddle,
+        ScaleBottomRight,
+        ScaleMiddleLeft,
+        ScaleMiddleRight,
+        ScaleTopLeft,
+        ScaleTopMiddle,
+        ScaleTopRight,
+        SkewXBottom,
+        SkewXTop,
+        SkewYLeft,
+        SkewYRight,
+        Translate
+    }
+}

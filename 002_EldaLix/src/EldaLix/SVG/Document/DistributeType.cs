@@ -1,0 +1,21 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Windows.Forms;
+using System.Xml;
+
+namespace EldaLix.SVG.Document
+{
+    public enum DistributeType
+    {
+        Bottom,
+        HorizontalCenter,
+        Left,
+        Right,
+        Top,
+        VerticalCenter
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Windows.Forms;
+using System.Xml;
+
+namespace EldaLix.SVG.DocumentStructure
+{
+    public partial class SVGSymbolElement : global::EldaLix.SVG.SVGElement
+    {
+        public SVGSymbolElement(string p0, string p1, string p2, global::EldaLix.SVG.Document.SVGDocument p3) { } // SKEL
+        public const string DefaultName = "DefaultName"; // SKEL
+        public string GetAttribute(global::EldaLix.SVG.BasicShapes.EldaLixAttributes p0) { throw new NotImplementedException("SKEL"); }
+        public bool HasAttribute(global::EldaLix.SVG.BasicShapes.EldaLixAttributes p0) { throw new NotImplementedException("SKEL"); }
+    }
+}

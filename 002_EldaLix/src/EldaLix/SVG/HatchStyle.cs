@@ -1,0 +1,23 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Windows.Forms;
+using System.Xml;
+
+namespace EldaLix.SVG
+{
+    public enum HatchStyle
+    {
+        Center,
+        DiagonalLeft,
+        DiagonalRight,
+        HorizontalCenter,
+        LeftRight,
+        None,
+        TopBottom,
+        VerticalCenter
+    }
+}

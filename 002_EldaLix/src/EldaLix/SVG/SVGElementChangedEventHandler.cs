@@ -1,0 +1,13 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Windows.Forms;
+using System.Xml;
+
+namespace EldaLix.SVG
+{
+    public delegate void SVGElementChangedEventHandler(object sender, global::EldaLix.SVG.SVGElementChangedEventArgs e);
+}

@@ -1,0 +1,26 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Windows.Forms;
+using System.Xml;
+
+namespace EldaLix.SVG.Text
+{
+    public partial class SVGTextBlockElement : global::EldaLix.SVG.SVGTransformableElement, global::Drawing.IPathProvider
+    {
+        public SVGTextBlockElement(string p0, string p1, string p2, global::EldaLix.SVG.Document.SVGDocument p3) { } // SKEL
+        public const string DefaultName = "DefaultName"; // SKEL
+        public GraphicsPath GPath { get; private set; } // SKEL
+        public object Height { get; private set; } // SKEL
+        public bool Selected { get; set; } // SKEL
+        public global::EldaLix.SVG.SVGElement ViewPortElement { get; private set; } // SKEL
+        public object Width { get; private set; } // SKEL
+        public object X { get; private set; } // SKEL
+        public object Y { get; private set; } // SKEL
+        public Matrix GetTransformIncludingViewbox() { throw new NotImplementedException("SKEL"); }
+        public bool IsInDocument() { throw new NotImplementedException("SKEL"); }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Windows.Forms;
+using System.Xml;
+
+namespace TextEditor
+{
+    public partial class CompositionWindow
+    {
+        public CompositionWindow(IntPtr p0, Font p1) { } // SKEL
+        public Font Font { get; set; } // SKEL
+    }
+}

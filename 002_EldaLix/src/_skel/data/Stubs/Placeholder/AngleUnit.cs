@@ -1,0 +1,19 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Windows.Forms;
+using System.Xml;
+
+namespace Stubs.Placeholder
+{
+    public enum AngleUnit
+    {
+        Deg,
+        Grad,
+        Rad,
+        Unspecified
+    }
+}

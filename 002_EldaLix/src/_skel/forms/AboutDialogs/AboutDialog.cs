@@ -1,0 +1,18 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Windows.Forms;
+using System.Xml;
+
+namespace AboutDialogs
+{
+    public partial class AboutDialog
+    {
+        public AboutDialog() { } // SKEL
+        public string MessageText { get; set; } // SKEL
+        public void ShowDialog(global::EldaLix.Forms.VectorControl p0) { throw new NotImplementedException("SKEL"); }
+    }
+}
