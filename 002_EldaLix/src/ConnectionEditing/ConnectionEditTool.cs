@@ -177,7 +177,7 @@ using System.Linq;
                             if (target != null)
                             {
                                 this.startTargetPoint = start;
-                                this.startPoint = this.canvas.TransformPoint(start);
+                                this.startPoint = this.canvas.PointClientToView(start);
                             }
                             else if (this.canvas.PendingPoint.HasValue)
                             {
@@ -185,7 +185,7 @@ using System.Linq;
                             }
                             else
                             {
-                                this.startPoint = this.canvas.TransformPoint(new System.Drawing.PointF(e.X, e.Y));
+                                this.startPoint = this.canvas.PointClientToView(new System.Drawing.PointF(e.X, e.Y));
                             }
 
                             this.startElement = target;
@@ -610,7 +610,7 @@ using System.Linq;
                                             bool wasRecording = branchDocument.IsRecording();
                                             branchDocument.SetRecording(false);
 
-                                            EldaLix.SVG.SVGElement newBranch = this.SplitBranchAt(this.branchForSnap, this.canvas.TransformPoint(mousePointView), null);
+                                            EldaLix.SVG.SVGElement newBranch = this.SplitBranchAt(this.branchForSnap, this.canvas.PointClientToView(mousePointView), null);
                                             if (newBranch == null)
                                             {
                                                 break;
@@ -689,7 +689,7 @@ using System.Linq;
                                             new System.Drawing.PointF(e.X, e.Y),
                                             this.nodeIndex,
                                             null);
-                                        this.activeBranch.UpdateConnect(this.nodeIndex, this.canvas.TransformPoint(mousePointView), snappedElement, geomPointIndexTemp);
+                                        this.activeBranch.UpdateConnect(this.nodeIndex, this.canvas.PointClientToView(mousePointView), snappedElement, geomPointIndexTemp);
 
                                         this.canvas.InvalidateSelection();
 
@@ -714,7 +714,7 @@ using System.Linq;
                                             break;
                                         }
 
-                                        mousePointView = this.canvas.TransformPoint(mousePointView);
+                                        mousePointView = this.canvas.PointClientToView(mousePointView);
                                         int startIndex = this.startTargetPointIndex;
                                         int endIndex = this.targetPointIndex;
                                         this.canvas.SetContentVisible(true);
@@ -736,7 +736,7 @@ using System.Linq;
                                 case DragMode.None:
                                     if (this.canvas.CurrentOperator == EldaLix.Forms.Operator.Connection)
                                     {
-                                        mousePointView = this.canvas.TransformPoint(mousePointView);
+                                        mousePointView = this.canvas.PointClientToView(mousePointView);
                                         if (this.startPoint != mousePointView)
                                         {
                                             EldaLix.SVG.Document.SVGDocument document = this.canvas.GetDocument();

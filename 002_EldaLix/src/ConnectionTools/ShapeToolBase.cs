@@ -480,7 +480,7 @@ namespace ConnectionTools
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected global::Drawing.IPathProvider FindConnectionTargetCore(PointF point, ref PointF snappedPoint, ref RectangleF bounds, ref int index, ConnectionTargetType targetType, SVGConnectionElement connection)
         {
-            SVGElementCollection items = this.canvas.T3FUgdSNeg;
+            SVGElementCollection items = this.canvas.ConnectionSources;
             // Index is reset up front, so a null result, or a hit on the element outline rather
             // than a connection point, always reports -1.
             index = -1;
@@ -1420,7 +1420,7 @@ namespace ConnectionTools
                             }
                         }
 
-                        if (ySnap == null && this.canvas.X8LUdgeddY.Count > 0)
+                        if (ySnap == null && this.canvas.HorizontalGuides.Count > 0)
                         {
                             for (int n = 0; n < arrayY.Count; n++)
                             {

@@ -531,8 +531,8 @@ namespace DragDropBehaviors
 
 							// Preview points are screen points and are converted back into
 							// document coordinates for the x1, y1, x2 and y2 attributes.
-							ptStartView = this.canvas.TransformPoint(ptStartView);
-							ptEndView = this.canvas.TransformPoint(ptEndView);
+							ptStartView = this.canvas.PointClientToView(ptStartView);
+							ptEndView = this.canvas.PointClientToView(ptEndView);
 
 							connection.SetAttribute(EldaLixAttributes.x1Attribute, ptStartView.X.ToString());
 							connection.SetAttribute(EldaLixAttributes.y1Attribute, ptStartView.Y.ToString());

@@ -94,7 +94,7 @@ namespace Modes {
 						// Attribute setup runs with recording off so only the import below is
 						// recorded, then the caller's recording state is restored.
 						document.SetRecording(false);
-						PointF location = canvas.TransformPoint(new PointF(e.X, e.Y));
+						PointF location = canvas.PointClientToView(new PointF(e.X, e.Y));
 						newText.SetAttributeValue(Resources2.StringTable.GetLiteral(1018), location.X.ToString());
 						newText.SetAttributeValue(Resources2.StringTable.GetLiteral(1038), location.Y.ToString());
 						newText.SetAttributeValue(Resources2.StringTable.GetLiteral(3804), Resources2.StringTable.GetLiteral(7294));

@@ -24,7 +24,7 @@ namespace OGenD8IAkijnQFalODr
 			this.text = text;
 			// The element is captured now so the command can still act through the renderer after
 			// the editing behavior goes inactive.
-			this.element = this.behavior.EdydV8wN0F();
+			this.element = this.behavior.GetTextBlock();
 		}
 
 		/// <summary>
@@ -39,7 +39,7 @@ namespace OGenD8IAkijnQFalODr
 			}
 			else if (this.element != null && this.element.ParentNode != null)
 			{
-				this.element.SVGRenderer.sx1QSujCfj(position, text.Length);
+				this.element.SVGRenderer.RemoveText(position, text.Length);
 			}
 		}
 
@@ -51,7 +51,7 @@ namespace OGenD8IAkijnQFalODr
 			}
 			else if (this.element != null && this.element.ParentNode != null)
 			{
-				this.element.SVGRenderer.IjAQG1OEIt(position, text);
+				this.element.SVGRenderer.InsertText(position, text);
 			}
 		}
 	}

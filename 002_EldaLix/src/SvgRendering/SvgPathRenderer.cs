@@ -49,7 +49,7 @@ namespace SvgRendering
 		{
 			// Nothing is drawn while the document suspends rendering or when the element supplies
 			// no path.
-			bool flag = this.OwnerDocument.IsRenderingSuspended() || !(this.Element is IPathProvider);
+			bool flag = this.OwnerDocument.IsMuted() || !(this.Element is IPathProvider);
 			if (flag)
 			{
 				return;
@@ -65,7 +65,7 @@ namespace SvgRendering
 			{
 				// When the document holds a cached style for this element, drawing reuses the pens
 				// and brushes that an earlier full pass stored on Style().
-				bool flag3 = this.OwnerDocument.HasCachedStyle(this.Element);
+				bool flag3 = this.OwnerDocument.ShouldApplyStyle(this.Element);
 				if (flag3)
 				{
 					this.RenderWithoutFill(graphics, context);
@@ -88,7 +88,7 @@ namespace SvgRendering
 						bool flag4 = context.CanRender();
 						if (flag4)
 						{
-							bool flag5 = this.StyleSheet.GetVisibilityProperties().Display.Value != StringTable.GetLiteral(7396) && this.StyleSheet.GetVisibilityProperties().Visibility.Value != StringTable.GetLiteral(2788);
+							bool flag5 = this.StyleSheet.GetFontAttributes().Display.Value != StringTable.GetLiteral(7396) && this.StyleSheet.GetFontAttributes().Visibility.Value != StringTable.GetLiteral(2788);
 							if (flag5)
 							{
 								// The path is transformed on a copy, so the element's own GPath
@@ -163,7 +163,7 @@ namespace SvgRendering
 					{
 						// Any failure while drawing becomes a warning on the document. The finally
 						// block still pops the element and closes the container.
-						this.OwnerDocument.ReportError(new ObjectsEventArgs(new object[]
+						this.OwnerDocument.OnLoadError(new ObjectsEventArgs(new object[]
 						{
 							ex.Message
 						}, ErrorSeverity.Warning));
@@ -174,7 +174,7 @@ namespace SvgRendering
 						// balanced even after an error.
 						context.PopElement(this.Element);
 						this.TrackRenderedElement(context);
-						this.Element.SetUpdateState(this.OwnerDocument.GetUpdateState());
+						this.Element.SetUpdateState(this.OwnerDocument.GetActiveIndex());
 						graphics.EndContainer(container);
 					}
 				}
@@ -277,7 +277,7 @@ namespace SvgRendering
 				}
 				SVGPaint uriPaint = (SVGPaint)paint;
 				string uri = uriPaint.Uri;
-				SVGPaintTransformElement svgPaintTransformElement = element.OwnerDocument.GetReferencedElement(uri, new string[]
+				SVGPaintTransformElement svgPaintTransformElement = element.OwnerDocument.SelectElementById(uri, new string[]
 				{
 					StringTable.GetLiteral(7474),
 					StringTable.GetLiteral(7506),
@@ -482,7 +482,7 @@ namespace SvgRendering
 			bool flag5 = miterValue < 1f;
 			if (flag5)
 			{
-				this.OwnerDocument.ReportError(new ObjectsEventArgs(new string[]
+				this.OwnerDocument.OnLoadError(new ObjectsEventArgs(new string[]
 				{
 					StringTable.GetLiteral(7600)
 				}, ErrorSeverity.Warning));
@@ -570,7 +570,7 @@ namespace SvgRendering
 				}
 				SVGPaint uriPaint = (SVGPaint)paint;
 				string uri = uriPaint.Uri;
-				SVGPaintTransformElement svgPaintTransformElement = element.OwnerDocument.GetReferencedElement(uri, new string[]
+				SVGPaintTransformElement svgPaintTransformElement = element.OwnerDocument.SelectElementById(uri, new string[]
 				{
 					StringTable.GetLiteral(7474),
 					StringTable.GetLiteral(7506),
@@ -958,11 +958,11 @@ namespace SvgRendering
 				bool flag = this.StyleSheet.IsLoaded();
 				if (flag)
 				{
-					SVGString display = this.StyleSheet.GetVisibilityProperties().Display;
+					SVGString display = this.StyleSheet.GetFontAttributes().Display;
 					bool flag2 = display.Value != StringTable.GetLiteral(7396);
 					if (flag2)
 					{
-						SVGString visibility = this.StyleSheet.GetVisibilityProperties().Visibility;
+						SVGString visibility = this.StyleSheet.GetFontAttributes().Visibility;
 						bool flag3 = visibility.Value != StringTable.GetLiteral(2788);
 						if (flag3)
 						{
@@ -1056,7 +1056,7 @@ namespace SvgRendering
 			finally
 			{
 				this.TrackRenderedElement(context);
-				this.Element.SetUpdateState(this.OwnerDocument.GetUpdateState());
+				this.Element.SetUpdateState(this.OwnerDocument.GetActiveIndex());
 				graphics.EndContainer(container);
 			}
 		}
@@ -1064,14 +1064,14 @@ namespace SvgRendering
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal virtual void DrawShadowLayer(RenderContext context, Graphics graphics, GraphicsPath path)
 		{
-			bool flag = context.ShadowsEnabled() && this.StyleSheet.GetShadow().Enabled && path != null;
+			bool flag = context.ShadowsEnabled() && this.StyleSheet.GetCounterInfo().Enabled && path != null;
 			if (flag)
 			{
 				SmoothingMode smoothingMode = graphics.SmoothingMode;
 				GraphicsContainer container = graphics.BeginContainer();
 				graphics.SmoothingMode = smoothingMode;
 				graphics.SetClip(path, CombineMode.Exclude);
-				graphics.TranslateTransform((float)this.StyleSheet.GetShadow().OffsetX, (float)this.StyleSheet.GetShadow().OffsetY);
+				graphics.TranslateTransform((float)this.StyleSheet.GetCounterInfo().OffsetX, (float)this.StyleSheet.GetCounterInfo().OffsetY);
 				// The shadow is filled only when the element asks for it and a brush was cached by
 				// an earlier full render.
 				bool flag3 = this.Element.FillShadow && this.Style.ShadowBrush != null;
@@ -1099,7 +1099,7 @@ namespace SvgRendering
 				// registered, but without marks. The update state is still set.
 				this.DrawConnectionPoints(graphics, context, false);
 				this.TrackRenderedElement(context);
-				this.Element.SetUpdateState(this.OwnerDocument.GetUpdateState());
+				this.Element.SetUpdateState(this.OwnerDocument.GetActiveIndex());
 			}
 			return flag;
 		}

@@ -365,8 +365,8 @@ namespace SvgShapeTools
 		{
 
 			//do the changes on screen coords to support zoom and pan
-			start = canvas.TransformPoint( start );
-			endPoint = canvas.TransformPoint( endPoint );
+			start = canvas.PointClientToView( start );
+			endPoint = canvas.PointClientToView( endPoint );
 
 			using( GraphicsPath agp = new GraphicsPath() )
 			{
@@ -707,8 +707,8 @@ namespace SvgShapeTools
 		/// <returns>The created svg element.</returns>
 		private IPathProvider CreateElement( PointF start, PointF endPoint, Operator op)
 		{
-			PointF sStart = this.canvas.TransformPoint(start);
-			PointF sEnd = this.canvas.TransformPoint(endPoint);
+			PointF sStart = this.canvas.PointClientToView(start);
+			PointF sEnd = this.canvas.PointClientToView(endPoint);
 
 			// first calculate the x and y  and height and width float values
 			float rectTop = (float)Math.Round(Math.Min(sStart.X, sEnd.X), 2);
@@ -1036,7 +1036,7 @@ namespace SvgShapeTools
 						PointF center = new PointF(_rect.X + _rect.Width/2, _rect.Y + _rect.Height/2);
 						// The final mouse point is converted here, because the stored first-phase
 						// end point is already in transformed space.
-						PointF endPointScaled = this.canvas.TransformPoint( endPoint );
+						PointF endPointScaled = this.canvas.PointClientToView( endPoint );
 						endPoint = _pieEndPoint;
 						float start2 = _pieStart;
 						float end = _pieEnd;

@@ -61,7 +61,7 @@ namespace SvgText
                         // an inactive element is left unregistered and gets no change event.
                         if (element != null && element.IsActive)
                         {
-                            element.OwnerDocument.OnAttributeChanged(new EldaLix.SVG.AttributeChangedEventArgs(element, "__image__text"));
+                            element.OwnerDocument.OnElementChanged(new EldaLix.SVG.AttributeChangedEventArgs(element, "__image__text"));
                             element.OwnerDocument.RegisterElement(element);
                         }
                     }

@@ -92,7 +92,7 @@ namespace SvgTextRendering
                 return;
             }
 
-            if (OwnerDocument.IsSuspended())
+            if (OwnerDocument.IsMuted())
             {
                 return;
             }
@@ -116,7 +116,7 @@ namespace SvgTextRendering
                 // document, the text is not being edited and no attributes were loaded since the
                 // last pass. In that case the paths kept in pathStore are redrawn instead of
                 // laying the text out again.
-                if (StyleSheet != null && Element.GetUpdateState() == OwnerDocument.CurrentUpdateState() &&
+                if (StyleSheet != null && Element.GetUpdateState() == OwnerDocument.GetActiveIndex() &&
                     !textElement.InEdit && !Element.attributesLoaded)
                 {
                     RenderWithoutFill(graphics, context);
@@ -382,7 +382,7 @@ namespace SvgTextRendering
                     ex.Message,
                     ex.StackTrace
                 };
-                OwnerDocument.RaiseMessage(new ObjectsEventArgs(messageArray, ErrorSeverity.LogWin));
+                OwnerDocument.OnLoadError(new ObjectsEventArgs(messageArray, ErrorSeverity.LogWin));
             }
             finally
             {
@@ -393,7 +393,7 @@ namespace SvgTextRendering
 
                 // This always runs, even after an error, so the next pass sees the element as up
                 // to date and takes the fast path.
-                Element.SetUpdateState(OwnerDocument.CurrentUpdateState());
+                Element.SetUpdateState(OwnerDocument.GetActiveIndex());
             }
         }
 
@@ -407,10 +407,10 @@ namespace SvgTextRendering
             graphics.TextRenderingHint = textRenderingHint;
             try
             {
-                string display = StyleSheet.DisplayProperties().Display.Value;
+                string display = StyleSheet.GetFontAttributes().Display.Value;
                 if (display != StringTable.GetLiteral(7396))
                 {
-                    string visibility = StyleSheet.DisplayProperties().Visibility.Value;
+                    string visibility = StyleSheet.GetFontAttributes().Visibility.Value;
                     if (visibility != StringTable.GetLiteral(2788))
                     {
                         Element.TransformPath(graphics, null, context);
@@ -474,7 +474,7 @@ namespace SvgTextRendering
             }
             catch (Exception ex)
             {
-                OwnerDocument.RaiseMessage(new ObjectsEventArgs(
+                OwnerDocument.OnLoadError(new ObjectsEventArgs(
                     new[]
                     {
                         ex.Message
@@ -482,7 +482,7 @@ namespace SvgTextRendering
             }
             finally
             {
-                Element.SetUpdateState(OwnerDocument.CurrentUpdateState());
+                Element.SetUpdateState(OwnerDocument.GetActiveIndex());
                 graphics.EndContainer(graphicsContainer);
             }
         }

@@ -460,7 +460,7 @@ namespace TextEditor
 			System.Drawing.PointF[] points = new[] { new System.Drawing.PointF(x, y), new System.Drawing.PointF(x, y + height) };
 			// GetLayoutAtChar takes the index by ref, and charIndex is not read after this call.
 			SvgTextEditing.SvgTextLayout layout = this.textElement.GetLayoutAtChar(ref charIndex);
-			if (layout != null && (layout.GetStringFormat().FormatFlags & System.Drawing.StringFormatFlags.DirectionVertical) == System.Drawing.StringFormatFlags.DirectionVertical)
+			if (layout != null && (layout.LayoutFormat.FormatFlags & System.Drawing.StringFormatFlags.DirectionVertical) == System.Drawing.StringFormatFlags.DirectionVertical)
 			{
 				// For vertical layouts the glyph width becomes the caret length, and the second
 				// point runs along x.
@@ -543,7 +543,7 @@ namespace TextEditor
 								System.Drawing.PointF fromPoint = layout.GetCharLocation(from);
 								System.Drawing.PointF toPoint = layout.GetCharLocation(to);
 								path.Reset();
-								if ((layout.GetStringFormat().FormatFlags & System.Drawing.StringFormatFlags.DirectionVertical) != System.Drawing.StringFormatFlags.DirectionVertical)
+								if ((layout.LayoutFormat.FormatFlags & System.Drawing.StringFormatFlags.DirectionVertical) != System.Drawing.StringFormatFlags.DirectionVertical)
 								{
 									// Horizontal runs are filled over the full layout height. The
 									// width is the distance between the two character positions.
@@ -737,7 +737,7 @@ namespace TextEditor
 								System.Drawing.PointF fromPoint = layout.GetCharLocation(from);
 								System.Drawing.PointF toPoint = layout.GetCharLocation(to);
 								int margin = this.control.HandleSize / 2;
-								if ((layout.GetStringFormat().FormatFlags & System.Drawing.StringFormatFlags.DirectionVertical) != System.Drawing.StringFormatFlags.DirectionVertical)
+								if ((layout.LayoutFormat.FormatFlags & System.Drawing.StringFormatFlags.DirectionVertical) != System.Drawing.StringFormatFlags.DirectionVertical)
 								{
 									path.AddRectangle(new System.Drawing.RectangleF(fromPoint.X - margin, fromPoint.Y - margin, toPoint.X - fromPoint.X + 2 * margin, bounds.Height + 2 * margin));
 								}
@@ -1198,9 +1198,9 @@ namespace TextEditor
 					// Each new layout gets its own Font and StringFormat copy, so that disposing
 					// the old layout does not affect them.
 					System.Drawing.Font font = new System.Drawing.Font(layout.DisplayFont.FontFamily.Name, layout.DisplayFont.Size, layout.DisplayFont.Style);
-					System.Drawing.StringFormat format = new System.Drawing.StringFormat(layout.GetStringFormat());
+					System.Drawing.StringFormat format = new System.Drawing.StringFormat(layout.LayoutFormat);
 					SvgTextEditing.SvgTextLayout headLayout = new SvgTextEditing.SvgTextLayout(headNode.Value, font, format, (EldaLix.SVG.Text.SVGTextContentElement)headSpan);
-					headLayout.AttachTextNode(headNode);
+					headLayout.TextNode = headNode;
 					this.textElement.InsertLayout(layoutIndex, headLayout);
 					layoutIndex = layoutIndex + 1;
 					if (nextSibling != null)
@@ -1213,7 +1213,7 @@ namespace TextEditor
 					}
 					tailNode = (System.Xml.XmlText)tailSpan.FirstChild;
 					SvgTextEditing.SvgTextLayout tailLayout = new SvgTextEditing.SvgTextLayout(tailNode.Value, font, format, (EldaLix.SVG.Text.SVGTextContentElement)tailSpan);
-					tailLayout.AttachTextNode(tailNode);
+					tailLayout.TextNode = tailNode;
 					this.textElement.InsertLayout(layoutIndex, tailLayout);
 					if (replaced.ParentNode is EldaLix.SVG.SVGElement)
 					{
@@ -1441,9 +1441,9 @@ namespace TextEditor
 								EldaLix.SVG.Text.SVGTSpanElement span = (EldaLix.SVG.Text.SVGTSpanElement)template.CloneNode(false);
 								span.AppendChildNode(firstNode);
 								System.Drawing.Font font = new System.Drawing.Font(layout.FontInstance.FontFamily.Name, layout.FontInstance.Size, layout.FontInstance.Style);
-								System.Drawing.StringFormat format = new System.Drawing.StringFormat(layout.GetStringFormat());
+								System.Drawing.StringFormat format = new System.Drawing.StringFormat(layout.LayoutFormat);
 								SvgTextEditing.SvgTextLayout newLayout = new SvgTextEditing.SvgTextLayout(firstNode.Value, font, format, (EldaLix.SVG.Text.SVGTextContentElement)span);
-								newLayout.AttachTextNode(firstNode);
+								newLayout.TextNode = firstNode;
 								if (nextSibling != null)
 								{
 									((EldaLix.SVG.SVGElement)parent).InsertChildBefore(span, nextSibling);
@@ -1465,9 +1465,9 @@ namespace TextEditor
 									span.SetAttributeValue(Resources2.StringTable.GetLiteral(1030), lineHeightText);
 									span.AppendChildNode(lineNode);
 									font = new System.Drawing.Font(layout.FontInstance.FontFamily.Name, layout.FontInstance.Size, layout.FontInstance.Style);
-									format = new System.Drawing.StringFormat(layout.GetStringFormat());
+									format = new System.Drawing.StringFormat(layout.LayoutFormat);
 									newLayout = new SvgTextEditing.SvgTextLayout(lineNode.Value, font, format, (EldaLix.SVG.Text.SVGTextContentElement)span);
-									newLayout.AttachTextNode(lineNode);
+									newLayout.TextNode = lineNode;
 									if (nextSibling != null)
 									{
 										((EldaLix.SVG.SVGElement)parent).InsertChildBefore(span, nextSibling);

@@ -64,23 +64,23 @@ namespace TextRendering
 				if (base.IsDirty != value)
 				{
 					base.IsDirty = value;
-					OwnerDocument.InvalidateElement(Element);
+					OwnerDocument.NotifyElementChanged(Element);
 					// On entering the dirty state, a fill equal to literal 7396 is swapped for a
 					// copy with fill literal 2954. The original container is kept so the swap can
 					// be undone when the flag clears.
 					if (value)
 					{
-						var fill = Element.StyleContainer.GetAttributes().Fill;
+						var fill = Element.StyleContainer.GetFontAttributes().Fill;
 						if (fill.Value == StringTable.GetLiteral(7396))
 						{
 							savedStyleContainer = new SessionState(Element.StyleContainer);
 							SessionState styleState = new SessionState(Element.StyleContainer);
-							FontAttributes attributes = new FontAttributes(styleState.GetAttributes());
+							FontAttributes attributes = new FontAttributes(styleState.GetFontAttributes());
 							attributes.Fill = new SVGString(StringTable.GetLiteral(2954));
-							styleState.SetAttributes(attributes);
+							styleState.SetFontAttributes(attributes);
 							Element.StyleContainer = styleState;
 							Element.UpdatePath(false);
-							OwnerDocument.RefreshElement(Element, true);
+							OwnerDocument.QueueOrNotify(Element, true);
 						}
 					}
 					else
@@ -91,7 +91,7 @@ namespace TextRendering
 						{
 							Element.StyleContainer = savedStyleContainer;
 							Element.UpdatePath(false);
-							OwnerDocument.RefreshElement(Element, true);
+							OwnerDocument.QueueOrNotify(Element, true);
 						}
 					}
 				}
@@ -112,7 +112,7 @@ namespace TextRendering
 
 		public override void Render(System.Drawing.Graphics graphics, RenderContext context)
 		{
-			if (OwnerDocument.IsRenderSuspended())
+			if (OwnerDocument.IsMuted())
 			{
 				return;
 			}
@@ -144,7 +144,7 @@ namespace TextRendering
 				}
 				// An element being edited is drawn by RenderWithoutFill instead, which skips paint
 				// servers and draws text with the editing brush.
-				if (OwnerDocument.IsElementEdited(Element))
+				if (OwnerDocument.ShouldApplyStyle(Element))
 				{
 					RenderWithoutFill(graphics, context);
 					return;
@@ -152,10 +152,10 @@ namespace TextRendering
 				Element.attributesLoaded = false;
 				if (context.CanRender())
 				{
-					var display = StyleSheet.GetAttributes().Display;
+					var display = StyleSheet.GetFontAttributes().Display;
 					if (display.Value != StringTable.GetLiteral(7396))
 					{
-						var visibility = StyleSheet.GetAttributes().Visibility;
+						var visibility = StyleSheet.GetFontAttributes().Visibility;
 						if (visibility.Value != StringTable.GetLiteral(2788))
 						{
 							Element.ApplyClipPath(graphics, context);
@@ -201,13 +201,13 @@ namespace TextRendering
 			}
 			catch (System.Exception ex)
 			{
-				OwnerDocument.ReportError(new ObjectsEventArgs(new object[] { ex.Message }, ErrorSeverity.Error));
+				OwnerDocument.OnLoadError(new ObjectsEventArgs(new object[] { ex.Message }, ErrorSeverity.Error));
 			}
 			finally
 			{
 				context.PopStyle(Element);
 				PopParentStyle(context);
-				Element.SetUpdateState(OwnerDocument.GetUpdateState());
+				Element.SetUpdateState(OwnerDocument.GetActiveIndex());
 				graphics.EndContainer(container);
 			}
 		}
@@ -584,7 +584,7 @@ namespace TextRendering
 			}
 			catch (System.Exception ex)
 			{
-				OwnerDocument.ReportError(new ObjectsEventArgs(new object[] { ex.Message, ex.StackTrace }, ErrorSeverity.Error));
+				OwnerDocument.OnLoadError(new ObjectsEventArgs(new object[] { ex.Message, ex.StackTrace }, ErrorSeverity.Error));
 			}
 			return null;
 		}

@@ -31,7 +31,7 @@ namespace App.Session
 			if(initializeDefaults)
 			{
 			style = StyleModel.StyleProperties.GetDefaultStyle();
-			svgStyle = SvgStyling.SvgStyle.CreateDefault();
+			svgStyle = SvgStyling.SvgStyle.GetDefault();
 			fontAttributes = Options.FontAttributes.CreateDefault();
 			presentationAttributes = SvgPresentation.SvgPresentationAttributes.GetDefault();
 			cursorInfo = Cursors2.CursorInfo.CreateDefault();

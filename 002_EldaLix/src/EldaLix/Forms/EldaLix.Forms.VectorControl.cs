@@ -354,7 +354,7 @@ namespace EldaLix.Forms
                         copy.PrependChild(defs);
                     }
                     doc2.SetRecording(oldUpdateCache);
-                    DataObject obj = new DataObject(DataFormats.SerializedObject, copy.OuterXml);
+                    DataObject obj = new DataObject(DataFormats.Serializable, copy.OuterXml);
                     Clipboard.SetDataObject(obj);
                     copy = null;
                     doc.isRendering = oldCacheUpdate;
@@ -369,7 +369,7 @@ namespace EldaLix.Forms
         {
             this.svgDocument.DoAction(() =>
             {
-                PasteElements();
+                PasteCommand();
             }, true);
         }
 
@@ -394,9 +394,9 @@ namespace EldaLix.Forms
                 IDataObject iData = Clipboard.GetDataObject();
                 try
                 {
-                    if (iData.GetDataPresent(DataFormats.SerializedObject))
+                    if (iData.GetDataPresent(DataFormats.Serializable))
                     {
-                        string clipString = iData.GetData(DataFormats.SerializedObject).ToString();
+                        string clipString = iData.GetData(DataFormats.Serializable).ToString();
                         if (clipString.Length > 0)
                         {
 
@@ -456,7 +456,7 @@ namespace EldaLix.Forms
                                             // connector end agrees on it.
                                             if (!changes.ContainsKey(el1))
                                             {
-                                                el1Id = svgDocument.CreateUnqElementId(el1, this.svgDocument.RootElement, false);
+                                                el1Id = svgDocument.GenerateUniqueId(el1, this.svgDocument.RootElement, false);
                                                 changes[el1] = el1Id;
                                             }
                                             else
@@ -484,7 +484,7 @@ namespace EldaLix.Forms
                                             }
                                             if (!changes.ContainsKey(el2))
                                             {
-                                                el2Id = svgDocument.CreateUnqElementId(el2, this.svgDocument.RootElement, false);
+                                                el2Id = svgDocument.GenerateUniqueId(el2, this.svgDocument.RootElement, false);
                                                 changes[el2] = el2Id;
                                             }
                                             else
@@ -689,7 +689,7 @@ namespace EldaLix.Forms
         {
             this.svgDocument.DoAction(() =>
             {
-                this.AlignSelectedElements(align);
+                this.AlignElements(align);
             }, true);
         }
 

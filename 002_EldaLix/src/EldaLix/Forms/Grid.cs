@@ -94,7 +94,7 @@ public struct Grid
     /// <summary>
     /// Stores every argument as given. Size is not range-checked here or in its setter.
     /// </summary>
-    public Grid(bool visible, int size, Color color, bool drawBorder, GridType gridType)
+    public Grid(bool visible, int size, Color color, bool drawBorder, GridType gridType = GridType.Line)
     {
         _size = size;
         _color = color;

@@ -1,16 +1,17 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
-
 namespace EldaLix.Forms
 {
+    /// <summary>
+    /// How the canvas grid is drawn.
+    /// </summary>
     public enum GridType
     {
-        Line
+        /// <summary>
+        /// Marks at the crossings of the grid lines.
+        /// </summary>
+        Line,
+        /// <summary>
+        /// Dotted grid lines.
+        /// </summary>
+        Normal
     }
 }

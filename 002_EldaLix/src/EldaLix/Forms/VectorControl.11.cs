@@ -679,9 +679,9 @@ namespace EldaLix.Forms
                     ConnectionTargets.Remove(pathProvider);
                 }
 
-                if (T3FUgdSNeg.Contains(pathProvider))
+                if (ConnectionSources.Contains(pathProvider))
                 {
-                    T3FUgdSNeg.Remove(pathProvider);
+                    ConnectionSources.Remove(pathProvider);
                 }
 
                 SelectElement(pathProvider);
@@ -771,7 +771,7 @@ namespace EldaLix.Forms
         internal void SetElements(EldaLix.SVG.SVGElement[] elements)
         {
             EldaLix.SVG.SVGElementCollection collection = new EldaLix.SVG.SVGElementCollection(elements);
-            SelectElements(collection);
+            InvalidateElements(collection);
         }
     }
 }

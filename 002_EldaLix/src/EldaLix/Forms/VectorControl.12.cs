@@ -231,7 +231,7 @@ namespace EldaLix.Forms
                 return;
             }
 
-            this.aVShXiay1M(new SVGElementCollection(e.Elements));
+            this.InvalidateElements(new SVGElementCollection(e.Elements()));
 
             if (this.GetContentVisible() == false)
             {
@@ -241,7 +241,7 @@ namespace EldaLix.Forms
             // Once a hit element has been found the flag stays set and the scan is skipped.
             if (this.HasHitElement == false)
             {
-                foreach (SVGElement iterElm in e.Elements)
+                foreach (SVGElement iterElm in e.Elements())
                 {
                     if (ContainsElementRecursive(iterElm, false) == true)
                     {
@@ -349,7 +349,7 @@ namespace EldaLix.Forms
             this.IsDetached = false;
 
             this.ConnectionTargets.Clear();
-            this.T3FUgdSNeg.Clear();
+            this.ConnectionSources.Clear();
 
             this.Invalidate();
 
@@ -557,14 +557,14 @@ namespace EldaLix.Forms
                                 }
                                 else
                                 {
-                                    StyleProperties fillStyle = transformalbeElm.StyleContainer.xe6LjnNCWG();
+                                    StyleProperties fillStyle = transformalbeElm.StyleContainer.GetStyle();
                                     // A fully transparent element, or one whose fill paint type is
                                     // 101, is not hit by its interior; only its outline or text
                                     // block can match.
                                     if (fillStyle.GetOpacity().Value != 0)
                                     {
 
-                                        SVGPaint paintStyle = transformalbeElm.StyleContainer.xe6LjnNCWG().GetFill();
+                                        SVGPaint paintStyle = transformalbeElm.StyleContainer.GetStyle().GetFill();
                                         if (paintStyle.PaintType != 101)
                                         {
                                             isVisible = mtxPath.IsVisible(ptDown);

@@ -72,7 +72,7 @@ namespace EldaLix.Forms
 
             ClickLocation = Point.Empty;
 
-            WindowBufferElements = new SVGElementCollection();
+            ConnectionSources = new SVGElementCollection();
             ConnectionTargets = new SVGElementCollection();
 
             CanvasBounds = RectangleF.Empty;
@@ -145,7 +145,7 @@ namespace EldaLix.Forms
             clipboardHistory = new ArrayList();
             autoSave = true;
             lastSaveTime = DateTime.Now;
-            contentVisible = true;
+            renderEnabled = true;
             lastRenderTime = DateTime.Now;
             ClipRegion = new Region();
 
@@ -336,16 +336,16 @@ namespace EldaLix.Forms
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void SetContentVisible(bool value)
         {
-            if (contentVisible != value)
+            if (renderEnabled != value)
             {
-                contentVisible = value;
+                renderEnabled = value;
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal bool GetContentVisible()
         {
-            return contentVisible;
+            return renderEnabled;
         }
 
         /// <summary>

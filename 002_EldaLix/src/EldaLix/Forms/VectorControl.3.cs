@@ -197,7 +197,7 @@ namespace EldaLix.Forms
             {
                 return point;
             }
-            var n = this.TransformPoint(point);
+            var n = this.PointClientToView(point);
             var s = this.gridSettings.Size;
             float height = s;
             float width = s;
@@ -578,7 +578,7 @@ namespace EldaLix.Forms
                 pen.DashStyle = DashStyle.Dot;
                 using (Graphics textureGraphics = Graphics.FromImage(backColorBitmap))
                 {
-                    if (gridSettings.GridType != Grid.Type.Normal)
+                    if (gridSettings.GridType != GridType.Normal)
                     {
                         // For non-normal grid types the dot pattern spaces dashes by the
                         // horizontal step, so lines render as dots at crossing points.

@@ -516,11 +516,11 @@ namespace EldaLix.Forms
 
 		private void PaintGuides(PaintEventArgs e)
 		{
-            if (Csl9qrUctb.Visible)
+            if (guideSettings.Visible)
             {
-                if (VerticalGuides.Count > 0 || X8LUdgeddY.Count > 0)
+                if (VerticalGuides.Count > 0 || HorizontalGuides.Count > 0)
                 {
-                    using (Pen pen = new Pen(Csl9qrUctb.Color, 1))
+                    using (Pen pen = new Pen(guideSettings.Color, 1))
                     {
                         pen.DashStyle = DashStyle.Dash;
                         for (int i = 0; i < VerticalGuides.Count; i++)
@@ -531,9 +531,9 @@ namespace EldaLix.Forms
                             PointF pointF = this.PointViewToClient(new PointF((float)position, 0f));
                             e.Graphics.DrawLine(pen, (int)pointF.X, 0, (int)pointF.X, base.Height);
                         }
-                        for (int j = 0; j < X8LUdgeddY.Count; j++)
+                        for (int j = 0; j < HorizontalGuides.Count; j++)
                         {
-                            int position2 = (int)X8LUdgeddY[j];
+                            int position2 = (int)HorizontalGuides[j];
                             PointF pointF2 = this.PointViewToClient(new PointF(0f, (float)position2));
                             e.Graphics.DrawLine(pen, 0, (int)pointF2.Y, base.Width, (int)pointF2.Y);
                         }

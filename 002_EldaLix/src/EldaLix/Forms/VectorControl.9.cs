@@ -326,7 +326,7 @@ namespace EldaLix.Forms
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void AddGuide(int axis, bool isVertical)
         {
-            // Vertical guides go to VerticalGuides and the other axis to X8LUdgeddY; both need a
+            // Vertical guides go to VerticalGuides and the other axis to HorizontalGuides; both need a
             // repaint to show.
             if (isVertical)
             {
@@ -335,7 +335,7 @@ namespace EldaLix.Forms
             }
             else
             {
-                X8LUdgeddY.Add(axis);
+                HorizontalGuides.Add(axis);
                 this.Invalidate();    
             }
         }
@@ -572,7 +572,7 @@ namespace EldaLix.Forms
                         // reset changes the root's stored transform.
                         context.RenderingArea.MakeEmpty();
                         sceneObject.GetLocalTransform().Reset();
-                        sceneObject.SVGRenderer.DrawTo(graphics, context);
+                        sceneObject.SVGRenderer.Render(graphics, context);
                     }
                 }
             }

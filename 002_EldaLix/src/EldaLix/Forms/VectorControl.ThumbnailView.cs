@@ -38,7 +38,7 @@ namespace EldaLix.Forms {
 
       this.vectorControl = vectorControl;
       this.vectorControl.Document.ElementRemoved += new SVGElementChangedEventHandler(vectorControl_ElementRemoved);
-      this.vectorControl.Document.ElementModified += new Handlers.ElementEventHandler(vectorControl_ElementModified);
+      this.vectorControl.Document.ElementsChanged += new Handlers.ElementEventHandler(vectorControl_ElementModified);
       this.vectorControl.ScaleChanged += new EventHandler(vectorControl_ScaleChanged);
       this.vectorControl.SceneChanged += new EventHandler(vectorControl_SceneChanged);
 

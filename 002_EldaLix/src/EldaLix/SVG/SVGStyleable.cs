@@ -11,11 +11,7 @@ namespace EldaLix.SVG
 {
     public partial class SVGStyleable : global::EldaLix.SVG.SVGElement, global::ReferenceModel.RenderContext
     {
-        internal global::App.Session.SessionState StyleContainer { get; private set; } // SKEL
-        public bool attributesLoaded; // SKEL
         public global::EldaLix.SVG.Text.LinkTarget GetElementLink() { throw new NotImplementedException("SKEL"); }
-        public object GetPresentationValues() { throw new NotImplementedException("SKEL"); }
-        public int GetUpdateState() { throw new NotImplementedException("SKEL"); }
         public void SetAttributeValue(string p0, string p1) { throw new NotImplementedException("SKEL"); }
         public void UpdateAttribute(string p0, string p1) { throw new NotImplementedException("SKEL"); }
         public void UpdateElement() { throw new NotImplementedException("SKEL"); }

@@ -12,42 +12,22 @@ namespace EldaLix.SVG
     public partial class SVGTransformableElement : global::EldaLix.SVG.SVGStyleable
     {
         public global::EldaLix.SVG.SVGElementCollection ChildElements { get; private set; } // SKEL
-        public bool Connectable { get; private set; } // SKEL
-        public PointF[] ConnectionPoints { get; private set; } // SKEL
-        public bool FillShadow { get; private set; } // SKEL
-        public GraphicsPath GraphicsPathIncludingTextBlock { get; private set; } // SKEL
         public string Label { get; private set; } // SKEL
-        public global::EldaLix.SVG.ClipAndMask.SVGMarkerElement MarkerEnd { get; private set; } // SKEL
-        public global::EldaLix.SVG.ClipAndMask.SVGMarkerElement MarkerStart { get; private set; } // SKEL
-        internal global::TextRendering.TextBlockView SVGRenderer { get; private set; } // SKEL
-        public bool SupportMarker { get; private set; } // SKEL
         public object Transform { get; private set; } // SKEL
         public global::EldaLix.SVG.ConnectionType Type { get; private set; } // SKEL
-        internal void ApplyClipPath(Graphics p0, global::Rendering.RenderContext p1) { throw new NotImplementedException("SKEL"); }
         public object GetAnchors() { throw new NotImplementedException("SKEL"); }
         public string GetAttribute(global::EldaLix.SVG.BasicShapes.EldaLixAttributes p0) { throw new NotImplementedException("SKEL"); }
         public object GetBBox() { throw new NotImplementedException("SKEL"); }
         public global::EldaLix.SVG.BasicShapes.SVGBranchElement[] GetBranches() { throw new NotImplementedException("SKEL"); }
         public object GetLocalTransform() { throw new NotImplementedException("SKEL"); }
         public object GetLocation() { throw new NotImplementedException("SKEL"); }
-        public Color GetOutlineColor() { throw new NotImplementedException("SKEL"); }
-        public object GetPaintValues() { throw new NotImplementedException("SKEL"); }
         public PointF GetPosition() { throw new NotImplementedException("SKEL"); }
-        public object GetRenderState() { throw new NotImplementedException("SKEL"); }
-        public object GetStyle() { throw new NotImplementedException("SKEL"); }
         public Matrix GetTotalMatrix() { throw new NotImplementedException("SKEL"); }
         public Matrix GetTotalTransform() { throw new NotImplementedException("SKEL"); }
         public Matrix GetTransformMatrix() { throw new NotImplementedException("SKEL"); }
-        public object HGsBO4OuBm() { throw new NotImplementedException("SKEL"); }
         public Matrix IbfByAaQrc() { throw new NotImplementedException("SKEL"); }
         public global::EldaLix.SVG.Text.SVGTextBlockElement MhrBrbn9vA() { throw new NotImplementedException("SKEL"); }
-        public void ResetTextBlockPath() { throw new NotImplementedException("SKEL"); }
-        internal bool RjvQ804OfG(Graphics p0, global::Rendering.RenderContext p1) { throw new NotImplementedException("SKEL"); }
         public void SetAttribute(global::EldaLix.SVG.BasicShapes.EldaLixAttributes p0, string p1) { throw new NotImplementedException("SKEL"); }
-        public void SetUpdateState(int p0) { throw new NotImplementedException("SKEL"); }
-        internal void TransformPath(Graphics p0, GraphicsPath p1, global::Rendering.RenderContext p2) { throw new NotImplementedException("SKEL"); }
-        public void UpdatePath(bool p0) { throw new NotImplementedException("SKEL"); }
-        public void UpdatePath() { throw new NotImplementedException("SKEL"); }
         public void vCtEoRoYhf(global::EldaLix.SVG.Text.SVGTextBlockElement p0) { throw new NotImplementedException("SKEL"); }
     }
 }

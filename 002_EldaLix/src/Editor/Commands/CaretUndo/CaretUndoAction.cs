@@ -36,8 +36,8 @@ namespace Editor.Commands.CaretUndo
             // not recorded then.
             if (edit_behavior != null && !edit_behavior.IsInactive())
             {
-                new_cursor_position = edit_behavior.GetCaret().Position();
-                edit_behavior.GetCaret().SetPosition(original_cursor_position);
+                new_cursor_position = edit_behavior.GetCaret().GetCurrentValue();
+                edit_behavior.GetCaret().SetCurrentValue(original_cursor_position);
             }
         }
 
@@ -46,7 +46,7 @@ namespace Editor.Commands.CaretUndo
         {
             if (edit_behavior != null && !edit_behavior.IsInactive())
             {
-                edit_behavior.GetCaret().SetPosition(new_cursor_position);
+                edit_behavior.GetCaret().SetCurrentValue(new_cursor_position);
             }
         }
     }

@@ -2320,7 +2320,7 @@ namespace EldaLix.SVG.Document
                     SVGTransformableElement shape = element as SVGTransformableElement;
                     if (shape.StyleContainer != null)
                     {
-                        CounterInfo shadow = shape.StyleContainer.GetShadow();
+                        CounterInfo shadow = shape.StyleContainer.GetCounterInfo();
                         if (shadow.Enabled)
                         {
                             // Shadows are inserted before the shape, so they draw underneath it.
@@ -2355,7 +2355,7 @@ namespace EldaLix.SVG.Document
                     SVGTransformableElement shape = element as SVGTransformableElement;
                     // Extra renderer output is inserted right after the element. With no parent,
                     // it is dropped.
-                    SVGElement extra = shape.SVGRenderer.CreateExportElement(graphics);
+                    SVGElement extra = shape.SVGRenderer.CreateTextElement(graphics);
                     if (extra != null)
                     {
                         bool recording = element.OwnerDocument.IsRecording();
@@ -2538,7 +2538,7 @@ namespace EldaLix.SVG.Document
                 if (element is SVGTransformableElement && !(element is SVGImageElement) && !(element is SVGLineElement))
                 {
                     SVGTransformableElement shape = element as SVGTransformableElement;
-                    string hatchName = shape.StyleContainer.GetFillValues().GetHatchStyle().Value;
+                    string hatchName = shape.StyleContainer.GetStyle().GetHatchStyle().Value;
                     HatchStyle hatch = HatchStyle.None;
                     // A hatch name not defined in HatchStyle gives None, and then no pattern or
                     // gradient is exported.
@@ -2549,13 +2549,13 @@ namespace EldaLix.SVG.Document
 
                     if (hatch != HatchStyle.None)
                     {
-                        Color foreColor = shape.StyleContainer.GetFillValues().GetHatchColor().GDIColor;
+                        Color foreColor = shape.StyleContainer.GetStyle().GetHatchColor().GDIColor;
                         Color backColor = Color.White;
                         // The back colour comes from the fill's RGB only when its paint type
                         // equals 1. Otherwise it stays white.
                         if (shape.GetPaintValues().GetFill().PaintType == 1ul)
                         {
-                            backColor = ((RGBColor)shape.StyleContainer.GetFillValues().GetFill().RgbColor).GDIColor;
+                            backColor = ((RGBColor)shape.StyleContainer.GetStyle().GetFill().RgbColor).GDIColor;
                         }
 
                         // Hatch values below 56 become a tiled bitmap pattern. The others become a
