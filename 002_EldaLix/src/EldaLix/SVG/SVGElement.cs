@@ -1,52 +1,481 @@
-using System;
 using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
 using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
 using System.Xml;
+using EldaLix.SVG.BasicShapes;
+using EldaLix.SVG.Document;
+using EldaLix.SVG.Interface;
+using EldaLix.SVG.Interface.DataType;
+using EldaLix.SVG.Text;
 
 namespace EldaLix.SVG
 {
-    public partial class SVGElement : XmlElement
+    /// <summary>
+    /// An element of an SVG document. Every element the document creates derives from it; an
+    /// element whose tag has no class of its own is a plain SVGElement.
+    /// </summary>
+    public partial class SVGElement : XmlElement, ISVGElement
     {
-        public SVGElement(string p0, string p1, string p2, global::EldaLix.SVG.Document.SVGDocument p3) { } // SKEL
-        public const string DefaultName = "DefaultName"; // SKEL
-        public global::EldaLix.SVG.SVGElement FirstChildElement { get; private set; } // SKEL
-        public string ID { get; private set; } // SKEL
-        public virtual string InnerText { get; set; } // SKEL
-        public virtual string InnerXml { get; set; } // SKEL
-        public bool IsActive { get; private set; } // SKEL
-        public global::EldaLix.SVG.SVGElement NextElement { get; private set; } // SKEL
-        public new global::EldaLix.SVG.Document.SVGDocument OwnerDocument { get; private set; } // SKEL
-        public global::EldaLix.SVG.SVGElement ParentElement { get; private set; } // SKEL
-        public XmlNode PreviousElement { get; private set; } // SKEL
-        public bool Tag { get; set; } // SKEL
-        public static bool AThEpAcMyj(global::EldaLix.SVG.SVGElement p0, string p1, string p2, string p3, ArrayList p4, Graphics p5) { throw new NotImplementedException("SKEL"); }
-        public global::EldaLix.SVG.Text.SVGTSpanElement AppendChildNode(XmlLinkedNode p0) { throw new NotImplementedException("SKEL"); }
-        internal void ApplyTo(global::EldaLix.SVG.SVGStyleable p0, global::Headers.Parsing.ValueCollection p1) { throw new NotImplementedException("SKEL"); }
-        public global::EldaLix.SVG.Text.SVGTSpanElement InsertChildBefore(global::EldaLix.SVG.Text.SVGTSpanElement p0, XmlNode p1) { throw new NotImplementedException("SKEL"); }
-        public void InsertChildNodeAfter(XmlText p0, global::EldaLix.SVG.SVGElement p1) { throw new NotImplementedException("SKEL"); }
-        public XmlNode InternalAppendChild(XmlLinkedNode p0) { throw new NotImplementedException("SKEL"); }
-        public void InternalInsertBefore(global::EldaLix.SVG.SVGElement p0, global::EldaLix.SVG.SVGTransformableElement p1) { throw new NotImplementedException("SKEL"); }
-        public void InternalPrependChild(global::EldaLix.SVG.SVGElement p0) { throw new NotImplementedException("SKEL"); }
-        public void InternalRemoveAttribute(string p0) { throw new NotImplementedException("SKEL"); }
-        public void InternalSetAttribute(string p0, string p1) { throw new NotImplementedException("SKEL"); }
-        public void InternalSetAttributeNS(string p0, string p1, string p2) { throw new NotImplementedException("SKEL"); }
-        public void OnAttributeValueChanged(string p0, string p1) { throw new NotImplementedException("SKEL"); }
-        public global::EldaLix.SVG.SVGElement PrependChild(global::EldaLix.SVG.SVGElement p0) { throw new NotImplementedException("SKEL"); }
-        public void PrependChildNode(XmlLinkedNode p0) { throw new NotImplementedException("SKEL"); }
-        public void RemoveChild(global::EldaLix.SVG.SVGElement p0) { throw new NotImplementedException("SKEL"); }
-        public void RemoveChildNode(XmlNode p0) { throw new NotImplementedException("SKEL"); }
-        public void RemoveSvgAttribute(string p0) { throw new NotImplementedException("SKEL"); }
-        public void ReplaceChildElement(global::EldaLix.SVG.SVGElement p0, global::EldaLix.SVG.BasicShapes.SVGConnectionElement p1) { throw new NotImplementedException("SKEL"); }
-        public void SetSvgAttribute(string p0, string p1) { throw new NotImplementedException("SKEL"); }
-        public void Wp4E8p2Zme(XmlNode p0, XmlNode p1) { throw new NotImplementedException("SKEL"); }
-        public void YcGEi78MEo(global::EldaLix.SVG.SVGElement p0) { throw new NotImplementedException("SKEL"); }
-        public void kp2Eb0VO4P(string p0, string p1) { throw new NotImplementedException("SKEL"); }
-        public void lt8EHOcgZh(XmlNode p0, XmlNode p1) { throw new NotImplementedException("SKEL"); }
-        public void mFs3v4Rhce(string p0) { throw new NotImplementedException("SKEL"); }
-        public global::EldaLix.SVG.SVGElement vCtEoRoYhf(XmlNode p0) { throw new NotImplementedException("SKEL"); }
+        /// <summary>
+        /// The element's application data, kept with the element and never written to the
+        /// document.
+        /// </summary>
+        private object tag;
+
+        /// <summary>
+        /// Creates an element; only the document creates elements.
+        /// </summary>
+        public SVGElement(string prefix, string localName, string ns, SVGDocument doc)
+            : base(prefix, localName, ns, doc)
+        {
+        }
+
+        #region Tree
+        /// <summary>
+        /// The document this element belongs to.
+        /// </summary>
+        public new SVGDocument OwnerDocument
+        {
+            get { return base.OwnerDocument as SVGDocument; }
+        }
+
+        /// <summary>
+        /// The value of the id attribute.
+        /// </summary>
+        public string ID
+        {
+            get { return GetAttribute("id"); }
+            set { SetAttribute("id", value); }
+        }
+
+        /// <summary>
+        /// Application data of the element.
+        /// </summary>
+        public object Tag
+        {
+            get { return tag; }
+            set { tag = value; }
+        }
+
+        /// <summary>
+        /// The parent node when it is an element of the document, otherwise null.
+        /// </summary>
+        public SVGElement ParentElement
+        {
+            get { return ParentNode as SVGElement; }
+        }
+
+        /// <summary>
+        /// The first child that is an element, skipping text and comments.
+        /// </summary>
+        public SVGElement FirstChildElement
+        {
+            get
+            {
+                for (XmlNode node = FirstChild; node != null; node = node.NextSibling)
+                {
+                    if (node is SVGElement)
+                    {
+                        return (SVGElement)node;
+                    }
+                }
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The next sibling that is an element.
+        /// </summary>
+        public SVGElement NextElement
+        {
+            get
+            {
+                for (XmlNode node = NextSibling; node != null; node = node.NextSibling)
+                {
+                    if (node is SVGElement)
+                    {
+                        return (SVGElement)node;
+                    }
+                }
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The previous sibling that is an element.
+        /// </summary>
+        public XmlNode PreviousElement
+        {
+            get
+            {
+                for (XmlNode node = PreviousSibling; node != null; node = node.PreviousSibling)
+                {
+                    if (node is SVGElement)
+                    {
+                        return node;
+                    }
+                }
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Whether the element stands in the document's tree, so that it is drawn with its
+        /// ancestors. A detached element, or one under a detached subtree, is not active.
+        /// </summary>
+        public bool IsActive
+        {
+            get
+            {
+                XmlNode node = this;
+                while (node.ParentNode != null)
+                {
+                    node = node.ParentNode;
+                }
+                return node is XmlDocument;
+            }
+        }
+        #endregion
+
+        #region Attributes
+        /// <summary>
+        /// Called by the document when an attribute of this element is set, changed or removed
+        /// (removal passes an empty value).
+        /// </summary>
+        public void OnAttributeValueChanged(string attributeName, string attributeValue)
+        {
+            SetSVGAttribute(attributeName, attributeValue);
+            InvalidateOutlines();
+        }
+
+        /// <summary>
+        /// Marks the cached outlines of this element's groups, itself included, for rebuilding.
+        /// </summary>
+        internal void InvalidateOutlines()
+        {
+            for (XmlNode node = this; node != null; node = node.ParentNode)
+            {
+                DocumentStructure.SVGGElement group = node as DocumentStructure.SVGGElement;
+                if (group != null)
+                {
+                    group.m_rebuildaltGraphicspath = true;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Brings the element's typed state in line with a changed attribute. Elements that keep
+        /// typed values override it and call the base.
+        /// </summary>
+        internal virtual void SetSVGAttribute(string attributeName, string attributeValue)
+        {
+        }
+
+        /// <summary>
+        /// What a change of the named attribute affects.
+        /// </summary>
+        internal virtual AttributeChangeFlags AttributeChangeTest(string attributeName)
+        {
+            return AttributeChangeFlags.None;
+        }
+
+        /// <summary>
+        /// Sets an attribute as an edit of the document.
+        /// </summary>
+        public void SetSvgAttribute(string name, string value)
+        {
+            SetAttribute(name, value);
+        }
+
+        /// <summary>
+        /// Removes an attribute as an edit of the document.
+        /// </summary>
+        public void RemoveSvgAttribute(string name)
+        {
+            RemoveAttribute(name);
+        }
+
+        /// <summary>
+        /// Sets an attribute directly on the node.
+        /// </summary>
+        public void InternalSetAttribute(string name, string value)
+        {
+            base.SetAttribute(name, value);
+        }
+
+        /// <summary>
+        /// Sets a namespaced attribute directly on the node.
+        /// </summary>
+        public void InternalSetAttributeNS(string localName, string namespaceUri, string value)
+        {
+            base.SetAttribute(localName, namespaceUri, value);
+        }
+
+        /// <summary>
+        /// Removes an attribute directly from the node.
+        /// </summary>
+        public void InternalRemoveAttribute(string name)
+        {
+            base.RemoveAttribute(name);
+        }
+
+        /// <summary>
+        /// Sets an attribute; the undo history replays changes through it.
+        /// </summary>
+        public void kp2Eb0VO4P(string name, string value)
+        {
+            SetAttribute(name, value);
+        }
+
+        /// <summary>
+        /// Removes an attribute; the undo history replays changes through it.
+        /// </summary>
+        public void mFs3v4Rhce(string name)
+        {
+            RemoveAttribute(name);
+        }
+
+        /// <summary>
+        /// Reads one of the application's own attributes.
+        /// </summary>
+        public string GetAttribute(EldaLixAttributes attribute)
+        {
+            return GetAttribute(attribute.ToString());
+        }
+
+        /// <summary>
+        /// Whether one of the application's own attributes is set.
+        /// </summary>
+        public bool HasAttribute(EldaLixAttributes attribute)
+        {
+            return HasAttribute(attribute.ToString());
+        }
+
+        /// <summary>
+        /// Sets one of the application's own attributes.
+        /// </summary>
+        public void SetAttribute(EldaLixAttributes attribute, string value)
+        {
+            SetAttribute(attribute.ToString(), value);
+        }
+
+        /// <summary>
+        /// Sets a style attribute on the element, and on the elements of a container, where the
+        /// element's tag is one of <paramref name="elementNames"/>. A value equal to
+        /// <paramref name="defaultValue"/> removes the attribute, so the default applies again.
+        /// Returns whether any element changed.
+        /// </summary>
+        public static bool AThEpAcMyj(SVGElement element, string defaultValue, string attributeName, string attributeValue, ArrayList elementNames, Graphics g)
+        {
+            if (element == null)
+            {
+                return false;
+            }
+            bool changed = false;
+            if (element is ContainerElement)
+            {
+                foreach (SVGElement child in ((ContainerElement)element).ChildElements.ToArray())
+                {
+                    changed = AThEpAcMyj(child, defaultValue, attributeName, attributeValue, elementNames, g) || changed;
+                }
+            }
+            if (elementNames != null && !elementNames.Contains(element.LocalName))
+            {
+                return changed;
+            }
+            if (attributeValue == null || attributeValue == defaultValue)
+            {
+                if (element.HasAttribute(attributeName))
+                {
+                    element.RemoveAttribute(attributeName);
+                    changed = true;
+                }
+            }
+            else if (element.GetAttribute(attributeName) != attributeValue)
+            {
+                element.SetAttribute(attributeName, attributeValue);
+                changed = true;
+            }
+            return changed;
+        }
+        #endregion
+
+        #region Children
+        public override XmlNode AppendChild(XmlNode newChild)
+        {
+            XmlNode result = base.AppendChild(newChild);
+            InvalidateOutlines();
+            return result;
+        }
+
+        public override XmlNode PrependChild(XmlNode newChild)
+        {
+            XmlNode result = base.PrependChild(newChild);
+            InvalidateOutlines();
+            return result;
+        }
+
+        public override XmlNode InsertBefore(XmlNode newChild, XmlNode refChild)
+        {
+            XmlNode result = base.InsertBefore(newChild, refChild);
+            InvalidateOutlines();
+            return result;
+        }
+
+        public override XmlNode InsertAfter(XmlNode newChild, XmlNode refChild)
+        {
+            XmlNode result = base.InsertAfter(newChild, refChild);
+            InvalidateOutlines();
+            return result;
+        }
+
+        public override XmlNode RemoveChild(XmlNode oldChild)
+        {
+            XmlNode result = base.RemoveChild(oldChild);
+            InvalidateOutlines();
+            return result;
+        }
+
+        public override XmlNode ReplaceChild(XmlNode newChild, XmlNode oldChild)
+        {
+            XmlNode result = base.ReplaceChild(newChild, oldChild);
+            InvalidateOutlines();
+            return result;
+        }
+
+        public override void RemoveAll()
+        {
+            base.RemoveAll();
+            InvalidateOutlines();
+        }
+
+        /// <summary>
+        /// Appends a child directly to the node.
+        /// </summary>
+        public XmlNode InternalAppendChild(XmlLinkedNode node)
+        {
+            return AppendChild((XmlNode)node);
+        }
+
+        /// <summary>
+        /// Inserts a child directly at the start of the node's children.
+        /// </summary>
+        public SVGElement InternalPrependChild(XmlLinkedNode node)
+        {
+            return PrependChild((XmlNode)node) as SVGElement;
+        }
+
+        /// <summary>
+        /// Inserts an element directly before one of this node's children.
+        /// </summary>
+        public void InternalInsertBefore(SVGElement element, SVGTransformableElement reference)
+        {
+            InsertBefore(element, reference);
+        }
+
+        /// <summary>
+        /// Inserts a text node directly after one of this node's children.
+        /// </summary>
+        public void InternalInsertAfter(XmlText text, SVGElement reference)
+        {
+            InsertAfter(text, reference);
+        }
+
+        /// <summary>
+        /// Appends a child.
+        /// </summary>
+        public SVGElement vCtEoRoYhf(XmlNode node)
+        {
+            return AppendChild(node) as SVGElement;
+        }
+
+        /// <summary>
+        /// Inserts a child before <paramref name="next"/>.
+        /// </summary>
+        public void Wp4E8p2Zme(XmlNode node, XmlNode next)
+        {
+            InsertBefore(node, next);
+        }
+
+        /// <summary>
+        /// Inserts a child after <paramref name="previous"/>.
+        /// </summary>
+        public void lt8EHOcgZh(XmlNode node, XmlNode previous)
+        {
+            InsertAfter(node, previous);
+        }
+
+        /// <summary>
+        /// Removes a child.
+        /// </summary>
+        public void YcGEi78MEo(XmlNode node)
+        {
+            RemoveChild(node);
+        }
+
+        /// <summary>
+        /// Appends a child node.
+        /// </summary>
+        public SVGTSpanElement AppendChildNode(XmlLinkedNode node)
+        {
+            return AppendChild(node) as SVGTSpanElement;
+        }
+
+        /// <summary>
+        /// Inserts a child node at the start of the children.
+        /// </summary>
+        public void PrependChildNode(XmlLinkedNode node)
+        {
+            PrependChild(node);
+        }
+
+        /// <summary>
+        /// Inserts an element at the start of the children.
+        /// </summary>
+        public SVGElement PrependChild(SVGElement element)
+        {
+            return PrependChild((XmlNode)element) as SVGElement;
+        }
+
+        /// <summary>
+        /// Inserts a text node after one of the children.
+        /// </summary>
+        public void InsertChildNodeAfter(XmlText text, SVGElement reference)
+        {
+            InsertAfter(text, reference);
+        }
+
+        /// <summary>
+        /// Inserts a span before <paramref name="next"/>, or appends it when there is none.
+        /// </summary>
+        public SVGTSpanElement InsertChildBefore(SVGTSpanElement span, XmlNode next)
+        {
+            return InsertBefore(span, next) as SVGTSpanElement;
+        }
+
+        /// <summary>
+        /// Removes a child element.
+        /// </summary>
+        public void RemoveChild(SVGElement element)
+        {
+            RemoveChild((XmlNode)element);
+        }
+
+        /// <summary>
+        /// Removes a child node.
+        /// </summary>
+        public void RemoveChildNode(XmlNode node)
+        {
+            RemoveChild(node);
+        }
+
+        /// <summary>
+        /// Puts <paramref name="element"/> where the connector <paramref name="connection"/>
+        /// stands.
+        /// </summary>
+        public void ReplaceChildElement(SVGElement element, SVGConnectionElement connection)
+        {
+            ReplaceChild(element, connection);
+        }
+        #endregion
     }
 }

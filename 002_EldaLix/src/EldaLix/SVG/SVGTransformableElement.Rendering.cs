@@ -17,7 +17,7 @@ namespace EldaLix.SVG
         public GraphicsPath GraphicsPathIncludingTextBlock { get; private set; } // SKEL
         public global::EldaLix.SVG.ClipAndMask.SVGMarkerElement MarkerEnd { get; private set; } // SKEL
         public global::EldaLix.SVG.ClipAndMask.SVGMarkerElement MarkerStart { get; private set; } // SKEL
-        internal global::TextRendering.TextBlockView SVGRenderer { get; private set; } // SKEL
+        internal virtual global::Elements.TextLayout SVGRenderer { get { throw new NotImplementedException("SKEL"); } }
         public bool SupportMarker { get; private set; } // SKEL
         internal void ApplyClipPath(Graphics p0, global::Rendering.RenderContext p1) { throw new NotImplementedException("SKEL"); }
         public Color GetOutlineColor() { throw new NotImplementedException("SKEL"); }

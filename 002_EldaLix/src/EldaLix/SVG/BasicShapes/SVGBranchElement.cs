@@ -11,8 +11,8 @@ namespace EldaLix.SVG.BasicShapes
 {
     public partial class SVGBranchElement : global::EldaLix.SVG.SVGTransformableElement
     {
-        public SVGBranchElement(string p0, string p1, string p2, global::EldaLix.SVG.Document.SVGDocument p3) { } // SKEL
-        public const string DefaultName = "DefaultName"; // SKEL
+        public SVGBranchElement(string prefix, string localName, string ns, global::EldaLix.SVG.Document.SVGDocument doc) : base(prefix, localName, ns, doc) { }
+        public const string DefaultName = "branch";
         public global::EldaLix.SVG.SVGTransformableElement EndElement { get; private set; } // SKEL
         public global::EldaLix.SVG.SVGTransformableElement OwnerConnection { get; private set; } // SKEL
         public static void F8DqkRW5qb(GraphicsPath p0, object p1, PointF p2, PointF p3, global::EldaLix.SVG.ConnectionType p4, global::EldaLix.SVG.SVGTransformableElement p5, global::EldaLix.SVG.SVGTransformableElement p6, int p7, int p8, object p9) { throw new NotImplementedException("SKEL"); }

@@ -11,9 +11,9 @@ namespace EldaLix.SVG.BasicShapes
 {
     public partial class SVGConnectionElement : global::EldaLix.SVG.BasicShapes.SVGBranchElement
     {
-        public SVGConnectionElement(string p0, string p1, string p2, global::EldaLix.SVG.Document.SVGDocument p3) { } // SKEL
-        public const string DefaultName = "DefaultName"; // SKEL
-        public const string DefaultName_Next = "DefaultName_Next"; // SKEL
+        public SVGConnectionElement(string prefix, string localName, string ns, global::EldaLix.SVG.Document.SVGDocument doc) : base(prefix, localName, ns, doc) { }
+        public new const string DefaultName = "connection";
+        public const string DefaultName_Next = "connector";
         public global::EldaLix.SVG.SVGTransformableElement StartElement { get; private set; } // SKEL
         public object X1 { get; private set; } // SKEL
         public object X2 { get; private set; } // SKEL

@@ -1,17 +1,72 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
+using Drawing;
+using EldaLix.SVG.Document;
 
 namespace EldaLix.SVG.BasicShapes
 {
-    public partial class SVGEllipseElement : global::EldaLix.SVG.SVGElement
+    /// <summary>
+    /// The ellipse element.
+    /// </summary>
+    public class SVGEllipseElement : SVGTransformableElement, IPathProvider
     {
-        public SVGEllipseElement(string p0, string p1, string p2, global::EldaLix.SVG.Document.SVGDocument p3) { } // SKEL
-        public const string DefaultName = "DefaultName"; // SKEL
+        /// <summary>
+        /// The tag of the element.
+        /// </summary>
+        public const string DefaultName = "ellipse";
+
+        private GraphicsPath path;
+
+        /// <summary>
+        /// Creates the element; only the document creates elements.
+        /// </summary>
+        public SVGEllipseElement(string prefix, string localName, string ns, SVGDocument doc)
+            : base(prefix, localName, ns, doc)
+        {
+        }
+
+        internal override void SetSVGAttribute(string attributeName, string attributeValue)
+        {
+            path = null;
+            base.SetSVGAttribute(attributeName, attributeValue);
+        }
+
+        /// <summary>
+        /// The outline of the ellipse in its own coordinates.
+        /// </summary>
+        public GraphicsPath GPath
+        {
+            get
+            {
+                if (path == null)
+                {
+                    path = new GraphicsPath();
+                    float rx = GetLengthAttribute("rx", LengthDirection.Hori, 0f);
+                    float ry = GetLengthAttribute("ry", LengthDirection.Vect, 0f);
+                    if (rx > 0f && ry > 0f)
+                    {
+                        PointF centre = GetCentre();
+                        path.AddEllipse(centre.X - rx, centre.Y - ry, rx * 2f, ry * 2f);
+                    }
+                }
+                return path;
+            }
+        }
+
+        /// <summary>
+        /// The handles: the centre, the end of the x radius and the end of the y radius.
+        /// </summary>
+        public override PointF[] GetAnchors()
+        {
+            PointF centre = GetCentre();
+            float rx = GetLengthAttribute("rx", LengthDirection.Hori, 0f);
+            float ry = GetLengthAttribute("ry", LengthDirection.Vect, 0f);
+            return new PointF[] { centre, new PointF(centre.X + rx, centre.Y), new PointF(centre.X, centre.Y + ry) };
+        }
+
+        private PointF GetCentre()
+        {
+            return new PointF(GetLengthAttribute("cx", LengthDirection.Hori, 0f), GetLengthAttribute("cy", LengthDirection.Vect, 0f));
+        }
     }
 }

@@ -1,22 +1,96 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
+using Drawing;
+using EldaLix.SVG.DataType;
+using EldaLix.SVG.Document;
 
 namespace EldaLix.SVG.BasicShapes
 {
-    public partial class SVGLineElement : global::EldaLix.SVG.SVGTransformableElement, global::Drawing.IPathProvider
+    /// <summary>
+    /// The line element.
+    /// </summary>
+    public class SVGLineElement : SVGTransformableElement, IPathProvider
     {
-        public SVGLineElement(string p0, string p1, string p2, global::EldaLix.SVG.Document.SVGDocument p3) { } // SKEL
-        public const string DefaultName = "DefaultName"; // SKEL
-        public GraphicsPath GPath { get; private set; } // SKEL
-        public object X1 { get; private set; } // SKEL
-        public object X2 { get; private set; } // SKEL
-        public object Y1 { get; private set; } // SKEL
-        public object Y2 { get; private set; } // SKEL
+        /// <summary>
+        /// The tag of the element.
+        /// </summary>
+        public const string DefaultName = "line";
+
+        private GraphicsPath path;
+
+        /// <summary>
+        /// Creates the element; only the document creates elements.
+        /// </summary>
+        public SVGLineElement(string prefix, string localName, string ns, SVGDocument doc)
+            : base(prefix, localName, ns, doc)
+        {
+        }
+
+        /// <summary>
+        /// The x1 attribute.
+        /// </summary>
+        public SVGLength X1
+        {
+            get { return new SVGLength(GetAttribute("x1"), this, LengthDirection.Hori); }
+        }
+
+        /// <summary>
+        /// The y1 attribute.
+        /// </summary>
+        public SVGLength Y1
+        {
+            get { return new SVGLength(GetAttribute("y1"), this, LengthDirection.Vect); }
+        }
+
+        /// <summary>
+        /// The x2 attribute.
+        /// </summary>
+        public SVGLength X2
+        {
+            get { return new SVGLength(GetAttribute("x2"), this, LengthDirection.Hori); }
+        }
+
+        /// <summary>
+        /// The y2 attribute.
+        /// </summary>
+        public SVGLength Y2
+        {
+            get { return new SVGLength(GetAttribute("y2"), this, LengthDirection.Vect); }
+        }
+
+        internal override void SetSVGAttribute(string attributeName, string attributeValue)
+        {
+            path = null;
+            base.SetSVGAttribute(attributeName, attributeValue);
+        }
+
+        /// <summary>
+        /// The line as a path in its own coordinates.
+        /// </summary>
+        public GraphicsPath GPath
+        {
+            get
+            {
+                if (path == null)
+                {
+                    PointF[] ends = GetAnchors();
+                    path = new GraphicsPath();
+                    path.AddLine(ends[0], ends[1]);
+                }
+                return path;
+            }
+        }
+
+        /// <summary>
+        /// The handles: both ends.
+        /// </summary>
+        public override PointF[] GetAnchors()
+        {
+            return new PointF[]
+            {
+                new PointF(GetLengthAttribute("x1", LengthDirection.Hori, 0f), GetLengthAttribute("y1", LengthDirection.Vect, 0f)),
+                new PointF(GetLengthAttribute("x2", LengthDirection.Hori, 0f), GetLengthAttribute("y2", LengthDirection.Vect, 0f))
+            };
+        }
     }
 }

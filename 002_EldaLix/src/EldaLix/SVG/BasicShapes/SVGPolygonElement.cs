@@ -1,17 +1,31 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
+using EldaLix.SVG.Document;
 
 namespace EldaLix.SVG.BasicShapes
 {
-    public partial class SVGPolygonElement : global::EldaLix.SVG.SVGElement
+    /// <summary>
+    /// The polygon element.
+    /// </summary>
+    public class SVGPolygonElement : SVGPointsElement
     {
-        public SVGPolygonElement(string p0, string p1, string p2, global::EldaLix.SVG.Document.SVGDocument p3) { } // SKEL
-        public const string DefaultName = "DefaultName"; // SKEL
+        /// <summary>
+        /// The tag of the element.
+        /// </summary>
+        public const string DefaultName = "polygon";
+
+        /// <summary>
+        /// Creates the element; only the document creates elements.
+        /// </summary>
+        public SVGPolygonElement(string prefix, string localName, string ns, SVGDocument doc)
+            : base(prefix, localName, ns, doc)
+        {
+        }
+
+        /// <summary>
+        /// Whether the last point joins the first.
+        /// </summary>
+        protected override bool IsClosed
+        {
+            get { return true; }
+        }
     }
 }

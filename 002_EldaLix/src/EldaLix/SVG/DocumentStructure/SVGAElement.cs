@@ -1,16 +1,13 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
-
 namespace EldaLix.SVG.DocumentStructure
 {
+    /// <summary>
+    /// The a element. The document builds it as a group, so only its tag is declared here.
+    /// </summary>
     public static class SVGAElement
     {
-        public const string DefaultName = "DefaultName"; // SKEL
+        /// <summary>
+        /// The tag of the element.
+        /// </summary>
+        public const string DefaultName = "a";
     }
 }

@@ -1,28 +1,125 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using System.Windows.Forms;
 using System.Xml;
+using Drawing;
+using EldaLix.SVG.Document;
+using EldaLix.SVG.Interface;
 
 namespace EldaLix.SVG.DocumentStructure
 {
-    public partial class SVGGElement : global::EldaLix.SVG.SVGTransformableElement, global::Drawing.IPathProvider, global::EldaLix.SVG.ContainerElement
+    /// <summary>
+    /// The g element: a group of elements drawn with the group's transform and style. The svg
+    /// element derives from it.
+    /// </summary>
+    public class SVGGElement : SVGTransformableElement, IPathProvider, ContainerElement
     {
-        public SVGGElement(string p0, string p1, string p2, global::EldaLix.SVG.Document.SVGDocument p3) { } // SKEL
-        public const string DefaultName = "DefaultName"; // SKEL
-        public GraphicsPath GPath { get; private set; } // SKEL
-        internal virtual global::Elements.TextLayout SVGRenderer { get; private set; } // SKEL
-        public global::EldaLix.SVG.Interface.ISVGElement ViewPortElement { get; private set; } // SKEL
-        public bool m_rebuildaltGraphicspath; // SKEL
-        internal virtual global::EldaLix.SVG.Interface.DataType.AttributeChangeFlags AttributeChangeTest(string attributeName) { throw new NotImplementedException("SKEL"); }
-        public static RectangleF ComputeGPathBoundingBox(GraphicsPath p0) { throw new NotImplementedException("SKEL"); }
-        public void InternalInsertAfter(XmlText p0, global::EldaLix.SVG.SVGElement p1) { throw new NotImplementedException("SKEL"); }
-        public global::EldaLix.SVG.SVGElement InternalPrependChild(XmlLinkedNode p0) { throw new NotImplementedException("SKEL"); }
-        internal virtual void SetSVGAttribute(string attributeName, string attributeValue) { throw new NotImplementedException("SKEL"); }
-        public bool ValidChild(global::EldaLix.SVG.SVGElement p0) { throw new NotImplementedException("SKEL"); }
-        public GraphicsPath getAdaptedGraphicsPath() { throw new NotImplementedException("SKEL"); }
+        /// <summary>
+        /// The tag of the element.
+        /// </summary>
+        public const string DefaultName = "g";
+
+        /// <summary>
+        /// Set when the group's outline must be built again before its next use.
+        /// </summary>
+        internal bool m_rebuildaltGraphicspath;
+
+        private GraphicsPath outline;
+
+        /// <summary>
+        /// Creates the element; only the document creates elements.
+        /// </summary>
+        internal SVGGElement(string prefix, string localName, string ns, SVGDocument doc)
+            : base(prefix, localName, ns, doc)
+        {
+            m_rebuildaltGraphicspath = true;
+        }
+
+        /// <summary>
+        /// The nearest enclosing svg element, or null for an element outside any.
+        /// </summary>
+        public ISVGElement ViewPortElement
+        {
+            get
+            {
+                for (XmlNode node = ParentNode; node != null; node = node.ParentNode)
+                {
+                    if (node is SVGSVGElement)
+                    {
+                        return (ISVGElement)node;
+                    }
+                }
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The outlines of the children, each moved by its own transform, in the group's
+        /// coordinates.
+        /// </summary>
+        public GraphicsPath GPath
+        {
+            get { return getAdaptedGraphicsPath(); }
+        }
+
+        /// <summary>
+        /// The outlines of the children, each moved by its own transform, in the group's
+        /// coordinates. The path is built again after any child changed.
+        /// </summary>
+        public GraphicsPath getAdaptedGraphicsPath()
+        {
+            if (outline != null && !m_rebuildaltGraphicspath)
+            {
+                return outline;
+            }
+            GraphicsPath result = new GraphicsPath();
+            foreach (SVGElement child in ChildElements)
+            {
+                IPathProvider provider = child as IPathProvider;
+                SVGTransformableElement transformable = child as SVGTransformableElement;
+                if (provider == null || transformable == null || provider.GPath == null || provider.GPath.PointCount == 0)
+                {
+                    continue;
+                }
+                using (GraphicsPath childPath = (GraphicsPath)provider.GPath.Clone())
+                using (Matrix matrix = transformable.GetTransformMatrix())
+                {
+                    childPath.Transform(matrix);
+                    result.AddPath(childPath, false);
+                }
+            }
+            outline = result;
+            m_rebuildaltGraphicspath = false;
+            return outline;
+        }
+
+        /// <summary>
+        /// Marks the outline for rebuilding; called by the document when the group or a
+        /// descendant changed.
+        /// </summary>
+        internal override void SetSVGAttribute(string attributeName, string attributeValue)
+        {
+            m_rebuildaltGraphicspath = true;
+            base.SetSVGAttribute(attributeName, attributeValue);
+        }
+
+        /// <summary>
+        /// Whether the element may be placed in the group: any element but an svg root.
+        /// </summary>
+        public bool ValidChild(SVGElement element)
+        {
+            return element != null && element != this && !(element is SVGSVGElement);
+        }
+
+        /// <summary>
+        /// The bounding box of a path.
+        /// </summary>
+        public static RectangleF ComputeGPathBoundingBox(GraphicsPath path)
+        {
+            if (path == null || path.PointCount == 0)
+            {
+                return RectangleF.Empty;
+            }
+            return path.GetBounds();
+        }
     }
 }

@@ -1,19 +1,23 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
+using EldaLix.SVG.Document;
 
 namespace EldaLix.SVG.DocumentStructure
 {
-    public partial class SVGSymbolElement : global::EldaLix.SVG.SVGElement
+    /// <summary>
+    /// The symbol element: a template that is drawn only where a use element names it.
+    /// </summary>
+    public class SVGSymbolElement : SVGElement
     {
-        public SVGSymbolElement(string p0, string p1, string p2, global::EldaLix.SVG.Document.SVGDocument p3) { } // SKEL
-        public const string DefaultName = "DefaultName"; // SKEL
-        public string GetAttribute(global::EldaLix.SVG.BasicShapes.EldaLixAttributes p0) { throw new NotImplementedException("SKEL"); }
-        public bool HasAttribute(global::EldaLix.SVG.BasicShapes.EldaLixAttributes p0) { throw new NotImplementedException("SKEL"); }
+        /// <summary>
+        /// The tag of the element.
+        /// </summary>
+        public const string DefaultName = "symbol";
+
+        /// <summary>
+        /// Creates the element; only the document creates elements.
+        /// </summary>
+        public SVGSymbolElement(string prefix, string localName, string ns, SVGDocument doc)
+            : base(prefix, localName, ns, doc)
+        {
+        }
     }
 }

@@ -1,25 +1,165 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
+using System.Globalization;
+using System.Text;
+using Drawing;
+using EldaLix.SVG.Document;
+using EldaLix.SVG.Interface;
+using EldaLix.SVG.Interface.Paths;
 
 namespace EldaLix.SVG.Paths
 {
-    public partial class SVGPathElement : global::EldaLix.SVG.SVGTransformableElement, global::EldaLix.SVG.Interface.ISVGPathSegListElement
+    /// <summary>
+    /// The path element: its geometry is the segment list of its d attribute.
+    /// </summary>
+    public class SVGPathElement : SVGTransformableElement, ISVGPathSegListElement, IPathProvider
     {
-        public SVGPathElement(string p0, string p1, string p2, global::EldaLix.SVG.Document.SVGDocument p3) { } // SKEL
-        public const string DefaultName = "DefaultName"; // SKEL
-        public object PathData { get; private set; } // SKEL
-        public object PathSegList { get; private set; } // SKEL
-        public object SVGPathSegList { get; private set; } // SKEL
-        public static string GetPathString(GraphicsPath p0) { throw new NotImplementedException("SKEL"); }
-        public void InternalSetAttribute(string p0, object p1) { throw new NotImplementedException("SKEL"); }
-        public void SetSvgAttribute(string p0, object p1) { throw new NotImplementedException("SKEL"); }
-        public void TransformPath(Matrix p0) { throw new NotImplementedException("SKEL"); }
-        public void TransformSegments(Matrix p0) { throw new NotImplementedException("SKEL"); }
+        /// <summary>
+        /// The tag of the element.
+        /// </summary>
+        public const string DefaultName = "path";
+
+        private SVGPathSegList segments;
+        private GraphicsPath path;
+
+        /// <summary>
+        /// Creates the element; only the document creates elements.
+        /// </summary>
+        public SVGPathElement(string prefix, string localName, string ns, SVGDocument doc)
+            : base(prefix, localName, ns, doc)
+        {
+        }
+
+        internal override void SetSVGAttribute(string attributeName, string attributeValue)
+        {
+            if (attributeName == "d")
+            {
+                segments = null;
+                path = null;
+            }
+            base.SetSVGAttribute(attributeName, attributeValue);
+        }
+
+        /// <summary>
+        /// The segments of the d attribute.
+        /// </summary>
+        public SVGPathSegList PathSegList
+        {
+            get
+            {
+                if (segments == null)
+                {
+                    segments = new SVGPathSegList(GetAttribute("d"));
+                }
+                return segments;
+            }
+        }
+
+        /// <summary>
+        /// The segments of the d attribute.
+        /// </summary>
+        public SVGPathSegList PathData
+        {
+            get { return PathSegList; }
+        }
+
+        /// <summary>
+        /// The segments of the d attribute.
+        /// </summary>
+        public SVGPathSegList SVGPathSegList
+        {
+            get { return PathSegList; }
+        }
+
+        /// <summary>
+        /// The segments as a path in the element's own coordinates.
+        /// </summary>
+        public GraphicsPath GPath
+        {
+            get
+            {
+                if (path == null)
+                {
+                    path = PathSegList.GetGDIPath();
+                }
+                return path;
+            }
+        }
+
+        /// <summary>
+        /// The handles: the segments' anchor points.
+        /// </summary>
+        public override PointF[] GetAnchors()
+        {
+            return PathSegList.GetAnchors();
+        }
+
+        /// <summary>
+        /// Moves the segments by a matrix. The d attribute is not written: the caller writes
+        /// PathSegList.PathString when it wants the change kept.
+        /// </summary>
+        public void TransformSegments(Matrix matrix)
+        {
+            using (GraphicsPath transformed = (GraphicsPath)PathSegList.GetGDIPath().Clone())
+            {
+                transformed.Transform(matrix);
+                segments = new SVGPathSegList(GetPathString(transformed));
+                path = null;
+            }
+        }
+
+        /// <summary>
+        /// Moves the segments by a matrix; the caller writes the d attribute.
+        /// </summary>
+        public void TransformPath(Matrix matrix)
+        {
+            TransformSegments(matrix);
+        }
+
+        /// <summary>
+        /// Path data that draws the given path: moves, lines, cubic curves and closes.
+        /// </summary>
+        public static string GetPathString(GraphicsPath graphicsPath)
+        {
+            StringBuilder builder = new StringBuilder();
+            if (graphicsPath == null || graphicsPath.PointCount == 0)
+            {
+                return string.Empty;
+            }
+            PointF[] points = graphicsPath.PathPoints;
+            byte[] types = graphicsPath.PathTypes;
+            for (int i = 0; i < points.Length; i++)
+            {
+                int type = types[i] & (int)PathPointType.PathTypeMask;
+                if (type == (int)PathPointType.Start)
+                {
+                    Append(builder, "M", points[i]);
+                }
+                else if (type == (int)PathPointType.Bezier && i + 2 < points.Length)
+                {
+                    Append(builder, "C", points[i]);
+                    Append(builder, " ", points[i + 1]);
+                    Append(builder, " ", points[i + 2]);
+                    i += 2;
+                }
+                else
+                {
+                    Append(builder, "L", points[i]);
+                }
+                if ((types[i] & (int)PathPointType.CloseSubpath) != 0)
+                {
+                    builder.Append("Z");
+                }
+            }
+            return builder.ToString();
+        }
+
+        private static void Append(StringBuilder builder, string command, PointF point)
+        {
+            builder.Append(command);
+            builder.Append(point.X.ToString(CultureInfo.InvariantCulture));
+            builder.Append(' ');
+            builder.Append(point.Y.ToString(CultureInfo.InvariantCulture));
+        }
     }
 }

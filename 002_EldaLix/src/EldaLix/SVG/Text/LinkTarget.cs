@@ -1,17 +1,20 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
 
 namespace EldaLix.SVG.Text
 {
+    /// <summary>
+    /// How an element takes part in editing.
+    /// </summary>
     [Flags]
     public enum LinkTarget
     {
-        Locked
+        /// <summary>
+        /// The element is edited normally.
+        /// </summary>
+        None = 0,
+        /// <summary>
+        /// The element cannot be hit or selected with the mouse.
+        /// </summary>
+        Locked = 1
     }
 }

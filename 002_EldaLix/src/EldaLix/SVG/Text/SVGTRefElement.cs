@@ -9,9 +9,9 @@ using System.Xml;
 
 namespace EldaLix.SVG.Text
 {
-    public partial class SVGTRefElement : global::EldaLix.SVG.SVGElement
+    public partial class SVGTRefElement : global::EldaLix.SVG.Text.SVGTextContentElement
     {
-        public SVGTRefElement(string p0, string p1, string p2, global::EldaLix.SVG.Document.SVGDocument p3) { } // SKEL
-        public const string DefaultName = "DefaultName"; // SKEL
+        public SVGTRefElement(string prefix, string localName, string ns, global::EldaLix.SVG.Document.SVGDocument doc) : base(prefix, localName, ns, doc) { }
+        public const string DefaultName = "tref";
     }
 }

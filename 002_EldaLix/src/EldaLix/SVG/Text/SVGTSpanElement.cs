@@ -9,10 +9,10 @@ using System.Xml;
 
 namespace EldaLix.SVG.Text
 {
-    public partial class SVGTSpanElement : global::EldaLix.SVG.SVGElement
+    public partial class SVGTSpanElement : global::EldaLix.SVG.Text.SVGTextContentElement
     {
-        public SVGTSpanElement(string p0, string p1, string p2, global::EldaLix.SVG.Document.SVGDocument p3) { } // SKEL
-        public const string DefaultName = "DefaultName"; // SKEL
+        public SVGTSpanElement(string prefix, string localName, string ns, global::EldaLix.SVG.Document.SVGDocument doc) : base(prefix, localName, ns, doc) { }
+        public const string DefaultName = "tspan";
         public object Dx { get; private set; } // SKEL
         public object Dy { get; private set; } // SKEL
         public void AppendChildNode(XmlText p0) { throw new NotImplementedException("SKEL"); }

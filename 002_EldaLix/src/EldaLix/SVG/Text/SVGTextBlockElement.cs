@@ -11,8 +11,8 @@ namespace EldaLix.SVG.Text
 {
     public partial class SVGTextBlockElement : global::EldaLix.SVG.SVGTransformableElement, global::Drawing.IPathProvider
     {
-        public SVGTextBlockElement(string p0, string p1, string p2, global::EldaLix.SVG.Document.SVGDocument p3) { } // SKEL
-        public const string DefaultName = "DefaultName"; // SKEL
+        public SVGTextBlockElement(string prefix, string localName, string ns, global::EldaLix.SVG.Document.SVGDocument doc) : base(prefix, localName, ns, doc) { }
+        public const string DefaultName = "textblock";
         public GraphicsPath GPath { get; private set; } // SKEL
         public object Height { get; private set; } // SKEL
         public bool Selected { get; set; } // SKEL

@@ -9,11 +9,11 @@ using System.Xml;
 
 namespace EldaLix.SVG.Text
 {
-    public partial class SVGTextElement : global::EldaLix.SVG.SVGTransformableElement, global::EldaLix.SVG.Interface.ISVGElement
+    public partial class SVGTextElement : global::EldaLix.SVG.Text.SVGTextContentElement, global::EldaLix.SVG.Interface.ISVGElement
     {
-        public SVGTextElement(string p0, string p1, string p2, global::EldaLix.SVG.Document.SVGDocument p3) { } // SKEL
+        public SVGTextElement(string prefix, string localName, string ns, global::EldaLix.SVG.Document.SVGDocument doc) : base(prefix, localName, ns, doc) { }
         public bool AutoUpdate { get; set; } // SKEL
-        public const string DefaultName = "DefaultName"; // SKEL
+        public const string DefaultName = "text";
         public global::EldaLix.SVG.Text.SVGLengthList Dx { get; private set; } // SKEL
         public global::EldaLix.SVG.Text.SVGLengthList Dy { get; private set; } // SKEL
         public bool InEdit { get; set; } // SKEL

@@ -1,16 +1,17 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
-
 namespace EldaLix.SVG.Interface.DataType
 {
+    /// <summary>
+    /// What the change of an attribute affects in an element's drawing.
+    /// </summary>
     public enum AttributeChangeFlags
     {
+        /// <summary>
+        /// The change needs the element's geometry and style to be taken again.
+        /// </summary>
+        None,
+        /// <summary>
+        /// The change moves or resizes the element only.
+        /// </summary>
         Affects_OnlyPositionAndSizePerSVGEleemnt
     }
 }

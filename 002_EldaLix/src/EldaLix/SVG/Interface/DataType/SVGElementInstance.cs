@@ -1,16 +1,26 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
-
 namespace EldaLix.SVG.Interface.DataType
 {
-    public partial class SVGElementInstance
+    /// <summary>
+    /// The instance of an element that a use element draws.
+    /// </summary>
+    public class SVGElementInstance
     {
-        public global::EldaLix.SVG.SVGElement CorrespondingElement { get; private set; } // SKEL
+        private SVGElement correspondingElement;
+
+        /// <summary>
+        /// Creates the instance of an element.
+        /// </summary>
+        internal SVGElementInstance(SVGElement element)
+        {
+            correspondingElement = element;
+        }
+
+        /// <summary>
+        /// The element the instance shows.
+        /// </summary>
+        public SVGElement CorrespondingElement
+        {
+            get { return correspondingElement; }
+        }
     }
 }

@@ -1,0 +1,9 @@
+using System;
+
+namespace EldaLix.SVG
+{
+    public partial class SVGTransformableElement
+    {
+        public global::EldaLix.SVG.ConnectionType Type { get { throw new NotImplementedException("SKEL"); } }
+    }
+}
