@@ -518,7 +518,7 @@ namespace TextEditor
 				// in between, and an exception inside the block skips the release.
 				IntPtr hdc = graphics.GetHdc();
 				// The raster operation code is passed to GDI as is, for the whole fill below.
-				GdiNative.SetRasterOperation(hdc, 6);
+				GdiNative.SetRop2(hdc, 6);
 				using (System.Drawing.Drawing2D.Matrix matrix = this.control.GetElementMatrix(this.textElement))
 				{
 					using (System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath())
