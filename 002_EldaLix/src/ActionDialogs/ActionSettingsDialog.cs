@@ -264,7 +264,7 @@ namespace ActionDialogs {
                         break;
                 }
                 if (d != null) {
-                    d.Text = value.GetText();
+                    d.Text = value.GetValue();
                 }
             }
         }

@@ -1,6 +1,5 @@
 using Headers.Parsing;
-using Items;
-using Rendering;
+using ReferenceModel;
 
 namespace Collections
 {

@@ -8,6 +8,7 @@ using TokenParsing;
 using Headers.Attributes;
 using XPathRules;
 using Collections;
+using ReferenceModel;
 
 namespace ContentParsing
 {
@@ -29,7 +30,7 @@ namespace ContentParsing
 
         static ParsedRuleList()
         {
-            skipAtRuleRegex = new Regex("");
+            skipAtRuleRegex = new Regex(@"^@[^;{]*(?:;|\{(?:[^{}]|\{(?:[^{}]|\{[^{}]*\})*\})*\}|$)?");
         }
 
         /// <summary>
@@ -169,8 +170,8 @@ namespace ContentParsing
                                         if (item == null)
                                         {
                                             // an at-rule no parser claims is skipped without
-                                            // adding an item; if the regex does not match, content
-                                            // is not advanced here.
+                                            // adding an item; the pattern matches at least the
+                                            // at-keyword, so content always advances here.
                                             Match match = skipAtRuleRegex.Match(content);
                                             if (match.Success)
                                             {

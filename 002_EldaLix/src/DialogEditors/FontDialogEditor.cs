@@ -11,6 +11,7 @@ using System.Windows.Forms.Design.Behavior;
 
 
 using EldaLix.Forms;
+using Dialogs = ActionDialogs;
 
 namespace DialogEditors {
 	/// <summary>

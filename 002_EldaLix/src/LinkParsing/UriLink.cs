@@ -5,6 +5,7 @@ using ReferenceModel;
 using StylesheetParsing;
 using Headers.Parsing;
 using EldaLix.SVG.Interface;
+using Collections;
 
 namespace LinkParsing
 {
@@ -21,7 +22,7 @@ namespace LinkParsing
 
         static UriLink()
         {
-            importRegex = new Regex("");
+            importRegex = new Regex(@"^@import\s+(?:url\(\s*)?[""']?(?<filename>[^""'\s;)]*)[""']?\s*\)?[^;]*;?");
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
+using Styles = ValueTypes;
 
 namespace Parsing2 {
 internal class AngleValue : Styles.ValueBase

@@ -2,7 +2,6 @@ namespace ReferenceCollections
 {
     using ReferenceKeys;
     using ReferenceModel;
-    using StylesheetContracts;
     using StylesheetParsing;
     using System;
     using System.Collections;
@@ -34,7 +33,7 @@ namespace ReferenceCollections
 
         public IReference AddReference(Uri location, string title, string media)
         {
-            IReference reference = new ParsedStylesheetReference(location, title, media);
+            IReference reference = new ParsedStylesheetReference(location, media, title);
             base.List.Add(reference);
             return reference;
         }

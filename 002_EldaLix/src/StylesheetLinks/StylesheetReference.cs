@@ -7,7 +7,6 @@ namespace StylesheetLinks
     using ReferenceModel;
     using EldaLix.SVG.Document;
     using ReferenceKeys;
-    using NgYUSAcaCujkqyNTYd;
 
 	/// <summary>
 	/// Linked stylesheet whose content comes either from the link element's inner text or from a

@@ -1,13 +1,12 @@
 namespace StylesheetParsing
 {
-    using fOlaYXIN115JKhbaVGA;
+    using Templating;
     using ReferenceModel;
     using ReferenceKeys;
     using StylesheetLinks;
     using ContentParsing;
     using Collections;
     using Headers.Parsing;
-    using NgYUSAcaCujkqyNTYd;
     using Resources2;
     using System.Text.RegularExpressions;
     using System;
@@ -75,7 +74,7 @@ namespace StylesheetParsing
 
         public void RenderTo(RenderContext render, ValueCollection values)
         {
-            GetRules().eH05WNURO1(render, values);
+            GetRules().Render(render, values);
         }
     }
 }

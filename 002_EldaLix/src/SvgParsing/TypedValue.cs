@@ -1,3 +1,5 @@
+using gZe6TH147RT0buK1N08 = ActionModel;
+
 namespace SvgParsing
 {
     using System;

@@ -6,6 +6,7 @@ using ReferenceModel;
 using Resources2;
 using StylesheetParsing;
 using Stubs;
+using Collections;
 
 namespace Templating
 {
@@ -78,7 +79,7 @@ namespace Templating
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public virtual void Apply(RenderContext context, ValueCollection collection)
+		public virtual void Render(RenderContext context, ValueCollection collection)
 		{
 		}
 

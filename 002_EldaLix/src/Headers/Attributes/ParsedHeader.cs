@@ -1,4 +1,6 @@
 using System.Text.RegularExpressions;
+using QnwGbYyPZ4FdgVs7HgS = Collections;
+using fOlaYXIN115JKhbaVGA = Templating;
 
 namespace Headers.Attributes {
     /// <summary>

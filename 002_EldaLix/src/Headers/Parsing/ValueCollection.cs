@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Text.RegularExpressions;
+using QnwGbYyPZ4FdgVs7HgS = Collections;
 
 namespace Headers.Parsing {
     /// <summary>
@@ -167,7 +168,7 @@ namespace Headers.Parsing {
                 replace = false;
             }
             else {
-                replace = priority >= existing.annnRfonFM;
+                replace = priority >= existing.Order;
             }
             if (replace) {
                 this.items[key] = new Fonts.FontDescriptor(key, attribute, value, priority);

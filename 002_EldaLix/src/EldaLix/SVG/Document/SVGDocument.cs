@@ -1087,7 +1087,7 @@ namespace EldaLix.SVG.Document
             XmlProcessingInstruction instruction = base.CreateProcessingInstruction(target, data);
             if (Regex.IsMatch(instruction.Data, @"href\s*=\s*'([^']+)'|href\s*=\s*""([^""]+)"""))
             {
-                Regex Re = new Regex(@"(\S+)=[""']?((?:.(?![""']?\s+(?:\S+)=|[>""']))+.)[""']?");
+                Regex Re = new Regex(@"(?<attrname>\S+)=[""']?(?<attrvalue>(?:.(?![""']?\s+(?:\S+)=|[>""']))+.)[""']?");
                 Match mt = Re.Match(instruction.Data);
                 Uri uri = null;
                 string txt = string.Empty;
@@ -1684,7 +1684,7 @@ namespace EldaLix.SVG.Document
             foreach (SVGElement element in styleElements)
             {
                 SVGStyleElement styleElement = (SVGStyleElement)element;
-                styleElement.ApplyTo(target, values);
+                styleElement.EvaluateStylesOf(target, values);
             }
         }
         #endregion

@@ -12,7 +12,7 @@ namespace EldaLix.SVG.DocumentStructure
     /// <summary>
     /// Summary description for SVGStyleElement.
     /// </summary>
-    public class SVGStyleElement : SVGElement
+    public class SVGStyleElement : SVGElement, LinkElement
     {
         /// <summary>
         /// Parsed rules are cached here and rebuilt lazily after InvalidateStyle clears them.

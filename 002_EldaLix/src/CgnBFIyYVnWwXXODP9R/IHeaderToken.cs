@@ -1,0 +1,9 @@
+namespace CgnBFIyYVnWwXXODP9R
+{
+    /// <summary>
+    /// An at-rule header that carries an attribute list after its prefix.
+    /// </summary>
+    internal interface IHeaderToken
+    {
+    }
+}

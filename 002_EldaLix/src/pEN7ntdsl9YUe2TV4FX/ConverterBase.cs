@@ -1,0 +1,12 @@
+namespace pEN7ntdsl9YUe2TV4FX
+{
+    /// <summary>
+    /// Base of the markup converters that turn source text into HTML.
+    /// </summary>
+    internal abstract class ConverterBase
+    {
+        protected ConverterBase()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace pFY5npd1yaXynkFrPeV
+{
+    /// <summary>
+    /// A set of named style values, such as the declarations of a rule or the values collected
+    /// for one element.
+    /// </summary>
+    internal interface IValueCollection
+    {
+    }
+}
