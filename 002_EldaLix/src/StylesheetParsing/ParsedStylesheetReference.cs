@@ -1,6 +1,6 @@
 namespace StylesheetParsing
 {
-    using fOlaYXIN115JKhbaVGA;
+    using Templating;
     using ReferenceModel;
     using ReferenceKeys;
     using StylesheetLinks;
@@ -74,7 +74,7 @@ namespace StylesheetParsing
 
         public void RenderTo(RenderContext render, ValueCollection values)
         {
-            GetRules().eH05WNURO1(render, values);
+            GetRules().Render(render, values);
         }
     }
 }

@@ -6,6 +6,7 @@ using ReferenceModel;
 using Resources2;
 using StylesheetParsing;
 using Stubs;
+using Collections;
 
 namespace Templating
 {
