@@ -9,8 +9,9 @@ using System.Xml;
 
 namespace EldaLix.SVG.Interface
 {
-    public partial class ExtendedStyleElement
+    public abstract partial class ExtendedStyleElement : global::EldaLix.SVG.SVGTransformableElement
     {
-        public void UpdateText() { throw new NotImplementedException("SKEL"); }
+        protected ExtendedStyleElement(string prefix, string localName, string ns, global::EldaLix.SVG.Document.SVGDocument doc) : base(prefix, localName, ns, doc) { }
+        public virtual void UpdateText() { throw new NotImplementedException("SKEL"); }
     }
 }

@@ -9,7 +9,7 @@ using System.Xml;
 
 namespace EldaLix.SVG.Text
 {
-    public partial class SVGTextBlockElement : global::EldaLix.SVG.SVGTransformableElement, global::Drawing.IPathProvider
+    public partial class SVGTextBlockElement : global::EldaLix.SVG.Interface.ExtendedStyleElement, global::Drawing.IPathProvider
     {
         public SVGTextBlockElement(string prefix, string localName, string ns, global::EldaLix.SVG.Document.SVGDocument doc) : base(prefix, localName, ns, doc) { }
         public const string DefaultName = "textblock";

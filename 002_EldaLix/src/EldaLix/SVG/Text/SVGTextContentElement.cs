@@ -9,9 +9,9 @@ using System.Xml;
 
 namespace EldaLix.SVG.Text
 {
-    public partial class SVGTextContentElement : global::EldaLix.SVG.SVGTransformableElement, global::EldaLix.SVG.Interface.ISVGElement
+    public partial class SVGTextContentElement : global::EldaLix.SVG.Interface.ExtendedStyleElement, global::EldaLix.SVG.Interface.ISVGElement
     {
-        public SVGTextContentElement(string prefix, string localName, string ns, global::EldaLix.SVG.Document.SVGDocument doc) : base(prefix, localName, ns, doc) { }
+        protected SVGTextContentElement(string prefix, string localName, string ns, global::EldaLix.SVG.Document.SVGDocument doc) : base(prefix, localName, ns, doc) { }
         public bool IsLayoutReady { get; private set; } // SKEL
         public bool KVe0101iml { get; set; } // SKEL
         public static float GetReferencedShiftBy(float p0, string p1) { throw new NotImplementedException("SKEL"); }

@@ -12,6 +12,6 @@ namespace EldaLix.SVG.Interface
     public interface ISVGPathSegListElement
     {
         XmlDocument OwnerDocument { get; }
-        object SVGPathSegList { get; }
+        global::EldaLix.SVG.Interface.Paths.SVGPathSegList SVGPathSegList { get; }
     }
 }
