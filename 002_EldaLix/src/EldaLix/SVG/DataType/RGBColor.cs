@@ -1,6 +1,7 @@
 using System;
 using EldaLix.SVG.Interface.DataType;
 using System.Drawing;
+using ilw19VIryIF3EQ2gqgV;
 
 namespace EldaLix.SVG.DataType
 {

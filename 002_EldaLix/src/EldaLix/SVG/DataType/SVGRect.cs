@@ -25,7 +25,7 @@ namespace EldaLix.SVG.DataType
 			rect = RectangleF.Empty;
 			isChanged = false;
 			String trimstr = Regex.Replace(rectstr, @"(\s+)|(,)", " ");
-			String[] fields = trimstr.Split(new Char[]{','});
+			String[] fields = trimstr.Split(new Char[]{' '}, StringSplitOptions.RemoveEmptyEntries);
 			// anything other than exactly four fields leaves the rect empty.
 			if (fields.Length == 4) {
 				float x = SVGNumber.ParseNumberStr(fields[0]);

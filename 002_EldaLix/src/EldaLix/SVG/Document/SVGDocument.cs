@@ -37,7 +37,7 @@ using StylesheetParsing;
 using StyleSheetLists;
 using Messages;
 using Factories;
-using ColorFormatting;
+using ilw19VIryIF3EQ2gqgV;
 using Resources2;
 using SvgText;
 using ReferenceCollections;
