@@ -119,6 +119,25 @@ namespace EldaLix.SVG
         }
 
         /// <summary>
+        /// The nearest enclosing svg element, or null for an element outside any: the viewport
+        /// that percentages of the element's lengths refer to.
+        /// </summary>
+        public ISVGElement ViewPortElement
+        {
+            get
+            {
+                for (XmlNode node = ParentNode; node != null; node = node.ParentNode)
+                {
+                    if (node is DocumentStructure.SVGSVGElement)
+                    {
+                        return (ISVGElement)node;
+                    }
+                }
+                return null;
+            }
+        }
+
+        /// <summary>
         /// Whether the element stands in the document's tree, so that it is drawn with its
         /// ancestors. A detached element, or one under a detached subtree, is not active.
         /// </summary>

@@ -30,7 +30,7 @@ using SvgChangeTracking;
 using StylesheetParsing;
 using StyleSheetLists;
 using Messages;
-using ColorFormatting;
+using ilw19VIryIF3EQ2gqgV;
 using Resources2;
 using SvgText;
 using ReferenceCollections;

@@ -35,24 +35,6 @@ namespace EldaLix.SVG.DocumentStructure
         }
 
         /// <summary>
-        /// The nearest enclosing svg element, or null for an element outside any.
-        /// </summary>
-        public ISVGElement ViewPortElement
-        {
-            get
-            {
-                for (XmlNode node = ParentNode; node != null; node = node.ParentNode)
-                {
-                    if (node is SVGSVGElement)
-                    {
-                        return (ISVGElement)node;
-                    }
-                }
-                return null;
-            }
-        }
-
-        /// <summary>
         /// The outlines of the children, each moved by its own transform, in the group's
         /// coordinates.
         /// </summary>

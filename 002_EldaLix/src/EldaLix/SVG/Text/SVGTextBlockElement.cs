@@ -16,7 +16,6 @@ namespace EldaLix.SVG.Text
         public GraphicsPath GPath { get; private set; } // SKEL
         public object Height { get; private set; } // SKEL
         public bool Selected { get; set; } // SKEL
-        public global::EldaLix.SVG.SVGElement ViewPortElement { get; private set; } // SKEL
         public object Width { get; private set; } // SKEL
         public object X { get; private set; } // SKEL
         public object Y { get; private set; } // SKEL
