@@ -520,9 +520,9 @@ namespace EldaLix.SVG.Paths {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public SVGPathSegLinetoHorizontalRel(float x)
             : base(x, 0f) {
-            aojeKRHRn = 13;
-            lWPXfFuvc = Resources2.StringTable.GetLiteral(13604);
-            ue05GQk3v = true;
+            pathSegType = 13;
+            pathLetter = Resources2.StringTable.GetLiteral(13604);
+            isRelative = true;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -8,11 +8,11 @@ namespace EldaLix.SVG.Paths
         public SVGPathSegArcRel(float x, float y, float r1, float r2, float angle, bool largeArcFlag, bool sweepFlag)
             : base(x, y, r1, r2, angle, largeArcFlag, sweepFlag)
         {
-            // Lowercase letter marks relative coordinates; Relative is set after the base
+            // Lowercase letter marks relative coordinates; isRelative is set after the base
             // constructor so it overrides any default there.
             this.pathLetter = "a";
-            this.parameterCount = 11;
-            this.Relative = true;
+            this.pathSegType = 11;
+            this.isRelative = true;
         }
 
         public override string PathString

@@ -9,9 +9,9 @@ namespace EldaLix.SVG.Paths
             : base(x, y, x1, y1, x2, y2)
         {
             // Absolute cubic segment; the letter is uppercase because coordinates are absolute,
-            // and six numbers follow it in path text.
+            // and 6 is the type code of an absolute cubic.
             this.pathLetter = "C";
-            parameterCount = 6;
+            pathSegType = 6;
         }
 
         /// <summary>

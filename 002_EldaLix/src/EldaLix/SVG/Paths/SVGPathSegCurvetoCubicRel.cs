@@ -18,7 +18,7 @@ namespace EldaLix.SVG.Paths
 		/// </summary>
 		public SVGPathSegCurvetoCubicRel(float x,float y, float x1, float y1, float x2, float y2) : base(x, y, x1, y1, x2, y2)
 		{
-			pathSegTypeAsLetter = "c";
+			pathLetter = "c";
 			pathSegType = SVGPathSeg.SVG_PATHSEG_CURVETO_CUBIC_REL;
 			isRelative = true;
 		}

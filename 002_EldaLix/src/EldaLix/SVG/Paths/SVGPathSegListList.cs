@@ -5,7 +5,6 @@ using EldaLix.SVG.DataType;
 using EldaLix.SVG.Paths;
 using EldaLix.SVG.Interface.Paint;
 using System.Drawing;
-using EldaLix.SVG.Interface.Filter;
 
 namespace EldaLix.SVG.Paths
 {
@@ -54,10 +53,10 @@ namespace EldaLix.SVG.Paths
             : base(x, y, x1, y1, 0, 0)
         {
             // Fixed type code for this segment kind.
-            unitType = 9;
-            displayName = 
+            pathSegType = 9;
+            pathLetter = 
                 Resources2.StringTable.GetLiteral(14494);
-            RelativeNotation = true;
+            isRelative = true;
         }
 
         /// <summary>

@@ -1,11 +1,10 @@
 using EldaLix.SVG.Interface.Paths;
-using EldaLix.SVG.Presentation;
 
 namespace EldaLix.SVG.Paths {
 	public class SVGPathSegMovetoRel : SVGPathSegMove, ISVGPathSegMovetoRel {
 		public SVGPathSegMovetoRel(float x, float y)
 			: base(x, y) {
-			segmentType = 3;
+			pathSegType = 3;
 			pathLetter = "m";
 			isRelative = true;
 		}

@@ -1,0 +1,9 @@
+namespace EldaLix.SVG.Interface.Paths
+{
+    /// <summary>
+    /// Marks the absolute cubic Bezier segment (path letter C).
+    /// </summary>
+    public interface ISVGPathSegCurvetoCubicAbs
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace EldaLix.SVG.Interface.Paths
+{
+    /// <summary>
+    /// Marks the relative horizontal line segment (path letter h).
+    /// </summary>
+    public interface ISVGPathSegLinetoHorizontalRel
+    {
+    }
+}
