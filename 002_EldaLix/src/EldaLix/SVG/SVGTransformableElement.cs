@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Xml;
 using Drawing;
 using EldaLix.SVG.BasicShapes;
+using EldaLix.Forms.Adorners;
 using EldaLix.SVG.DataType;
 using EldaLix.SVG.Document;
 using EldaLix.SVG.Text;
@@ -254,7 +255,7 @@ namespace EldaLix.SVG
         }
 
         /// <summary>
-        /// Reads a length attribute in user units; a missing or unreadable value gives
+        /// Reads a length attribute in user units; a missing value, or one that is not a length, gives
         /// <paramref name="defaultValue"/>.
         /// </summary>
         internal float GetLengthAttribute(string name, LengthDirection direction, float defaultValue)
@@ -265,7 +266,7 @@ namespace EldaLix.SVG
                 return defaultValue;
             }
             SVGLength length = new SVGLength(text, this, direction);
-            return length.IsEmpty ? defaultValue : length.Value;
+            return length.UnitType == LengthType.SVG_LENGTHTYPE_UNKNOWN ? defaultValue : length.Value;
         }
         #endregion
     }
