@@ -10,10 +10,9 @@ using System.Reflection;
 
 using EldaLix.SVG;
 using EldaLix.SVG.BasicShapes;
-using EldaLix.SVG.Path;
+using EldaLix.SVG.Paths;
 using EldaLix.SVG.Document;
 using EldaLix.Forms;
-using EldaLix.Common;
 
 using ArrayList = System.Collections.ArrayList;
 using Point = EldaLix.SVG.DataType.SVGPoint;
