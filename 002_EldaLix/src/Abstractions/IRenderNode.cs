@@ -1,15 +1,10 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
-
 namespace Abstractions
 {
-    public interface IRenderNode
+    /// <summary>
+    /// Marks a renderer: an object that draws one element of a document onto a Graphics. The
+    /// renderer base and the renderers derived from it carry it.
+    /// </summary>
+    internal interface IRenderNode
     {
     }
 }

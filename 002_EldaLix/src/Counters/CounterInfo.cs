@@ -1,22 +1,90 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
 using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
 
 namespace Counters
 {
-    public partial class CounterInfo
+    /// <summary>
+    /// The shadow part of an element's style snapshot: whether a shadow is drawn under the
+    /// element, its colour and opacity, and how far it is moved from the element.
+    /// </summary>
+    internal class CounterInfo
     {
-        public CounterInfo(global::Counters.CounterInfo p0) { } // SKEL
-        public Color Color { get; private set; } // SKEL
-        public bool Enabled { get; private set; } // SKEL
-        public object OffsetX { get; private set; } // SKEL
-        public object OffsetY { get; private set; } // SKEL
-        public object Opacity { get; private set; } // SKEL
-        public static global::Counters.CounterInfo CreateDefault() { throw new NotImplementedException("SKEL"); }
+        private bool enabled;
+        private Color color;
+        private float opacity;
+        private float offsetX;
+        private float offsetY;
+
+        private CounterInfo(bool enabled, Color color, float opacity, float offsetX, float offsetY)
+        {
+            this.enabled = enabled;
+            this.color = color;
+            this.opacity = opacity;
+            this.offsetX = offsetX;
+            this.offsetY = offsetY;
+        }
+
+        /// <summary>
+        /// Copies every field of <paramref name="source"/>. A null source gives the default
+        /// shadow settings.
+        /// </summary>
+        internal CounterInfo(CounterInfo source)
+        {
+            CounterInfo from = source ?? CreateDefault();
+            enabled = from.enabled;
+            color = from.color;
+            opacity = from.opacity;
+            offsetX = from.offsetX;
+            offsetY = from.offsetY;
+        }
+
+        /// <summary>
+        /// Whether a shadow is drawn.
+        /// </summary>
+        internal bool Enabled
+        {
+            get { return enabled; }
+        }
+
+        /// <summary>
+        /// The shadow colour.
+        /// </summary>
+        internal Color Color
+        {
+            get { return color; }
+        }
+
+        /// <summary>
+        /// The shadow opacity, from 0 (transparent) to 1 (opaque).
+        /// </summary>
+        internal float Opacity
+        {
+            get { return opacity; }
+        }
+
+        /// <summary>
+        /// How far the shadow is moved to the right, in the units of the element's drawing.
+        /// </summary>
+        internal float OffsetX
+        {
+            get { return offsetX; }
+        }
+
+        /// <summary>
+        /// How far the shadow is moved down, in the units of the element's drawing.
+        /// </summary>
+        internal float OffsetY
+        {
+            get { return offsetY; }
+        }
+
+        /// <summary>
+        /// The settings of an element without a shadow: none is drawn. Colour, opacity and
+        /// offset are those a shadow takes when drawn: half-transparent grey, moved 4 units
+        /// right and down.
+        /// </summary>
+        internal static CounterInfo CreateDefault()
+        {
+            return new CounterInfo(false, Color.Gray, 0.5f, 4f, 4f);
+        }
     }
 }

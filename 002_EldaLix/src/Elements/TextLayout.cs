@@ -255,7 +255,7 @@ namespace Elements
 		{
 			alignment = EldaLix.SVG.Alignment.Center;
 			format.Alignment = StringAlignment.Center;
-			string anchor = context.J4WfVK2eKy().a9wOTPkDSj.Value.ToLower();
+			string anchor = context.TextProperties().TextAnchor.Value.ToLower();
 			if (anchor == "start" || anchor == "left")
 			{
 				format.Alignment = StringAlignment.Near;
@@ -273,7 +273,7 @@ namespace Elements
 			}
 			verticalAlignment = EldaLix.SVG.VerticalAlignment.Middle;
 			format.LineAlignment = StringAlignment.Center;
-			string baseline = context.J4WfVK2eKy().yvnOaMh3eB.Value;
+			string baseline = context.TextProperties().yvnOaMh3eB.Value;
 			if (baseline == "text-before-edge")
 			{
 				verticalAlignment = EldaLix.SVG.VerticalAlignment.Top;
@@ -298,9 +298,9 @@ namespace Elements
 				format.FormatFlags = StringFormatFlags.FitBlackBox;
 			}
 			string writingMode = string.Empty;
-			if (!context.J4WfVK2eKy().SCgOpmsPhC.IsEmpty)
+			if (!context.TextProperties().WritingMode.IsEmpty)
 			{
-				writingMode = context.J4WfVK2eKy().SCgOpmsPhC.Value.Trim();
+				writingMode = context.TextProperties().WritingMode.Value.Trim();
 			}
 			if (writingMode == "tb" || writingMode == "tb-rl")
 			{
@@ -318,25 +318,25 @@ namespace Elements
 			string familyName = "Arial";
 			float size = 12f;
 			FontStyle fontStyle = FontStyle.Regular;
-			if (context.xNYfgfcW1N().vOnPIlGeEI.Value == "bold" || context.xNYfgfcW1N().vOnPIlGeEI.Value == "700")
+			if (context.FontProperties().FontWeight.Value == "bold" || context.FontProperties().FontWeight.Value == "700")
 			{
 				fontStyle |= FontStyle.Bold;
 			}
-			if (context.xNYfgfcW1N().AUaPnKpciX.Value == "italic")
+			if (context.FontProperties().FontStyle.Value == "italic")
 			{
 				fontStyle |= FontStyle.Italic;
 			}
-			if (context.J4WfVK2eKy().jJ9O53om0s.Value == "underline")
+			if (context.TextProperties().TextDecoration.Value == "underline")
 			{
 				fontStyle |= FontStyle.Underline;
 			}
-			if (!context.xNYfgfcW1N().LbdPVBOuQM.IsEmpty)
+			if (!context.FontProperties().FontFamily.IsEmpty)
 			{
-				familyName = context.xNYfgfcW1N().LbdPVBOuQM.Value;
+				familyName = context.FontProperties().FontFamily.Value;
 			}
-			if (!context.xNYfgfcW1N().x9APgE54gZ.IsEmpty)
+			if (!context.FontProperties().FontSize.IsEmpty)
 			{
-				size = context.xNYfgfcW1N().x9APgE54gZ.Value;
+				size = context.FontProperties().FontSize.Value;
 			}
 			return new Font(familyName, size, fontStyle);
 		}
@@ -1093,6 +1093,29 @@ namespace Elements
 		internal virtual bool TryRenderElement(Graphics graphics, Rendering.RenderContext context)
 		{
 			return element.RjvQ804OfG(graphics, context);
+		}
+
+		/// <summary>
+		/// Where the element's label stands in the document's user space: the element's label
+		/// position moved by its total matrix.
+		/// </summary>
+		internal PointF CalcLabelPoint()
+		{
+			PointF[] points = new PointF[] { element.GetPosition() };
+			using (Matrix matrix = element.GetTotalMatrix())
+			{
+				matrix.TransformPoints(points);
+			}
+			return points[0];
+		}
+
+		/// <summary>
+		/// Gives the Graphics the clip it had before the element's clip path was applied, and
+		/// takes the element's clip path out of the context.
+		/// </summary>
+		internal virtual void ResetClip(Rendering.RenderContext context)
+		{
+			context.RestoreClip(element);
 		}
 	}
 }

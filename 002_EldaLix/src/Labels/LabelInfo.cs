@@ -1,17 +1,99 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
+using EldaLix.SVG.DataType;
+using StyleMerging;
 
 namespace Labels
 {
-    public partial class LabelInfo
+    /// <summary>
+    /// The text layout part of an element's style snapshot: text-anchor, dominant-baseline,
+    /// writing-mode, text-decoration, baseline-shift, letter-spacing and word-spacing. A field
+    /// that the element does not set is Empty and takes the inherited value when the snapshot
+    /// is built.
+    /// </summary>
+    internal class LabelInfo
     {
-        public LabelInfo(global::Labels.LabelInfo p0) { } // SKEL
-        public static global::Labels.LabelInfo CreateDefault() { throw new NotImplementedException("SKEL"); }
+        /// <summary>
+        /// The text-anchor keyword.
+        /// </summary>
+        internal SVGString TextAnchor;
+
+        /// <summary>
+        /// The dominant-baseline keyword.
+        /// </summary>
+        internal SVGString yvnOaMh3eB;
+
+        /// <summary>
+        /// The writing-mode keyword.
+        /// </summary>
+        internal SVGString WritingMode;
+
+        /// <summary>
+        /// The text-decoration keyword.
+        /// </summary>
+        internal SVGString TextDecoration;
+
+        /// <summary>
+        /// The baseline-shift keyword or length, as written.
+        /// </summary>
+        internal SVGString BaselineShift;
+
+        /// <summary>
+        /// The letter-spacing length or keyword, as written.
+        /// </summary>
+        internal SVGString VUBOX7b5gK;
+
+        /// <summary>
+        /// The word-spacing length or keyword, as written.
+        /// </summary>
+        internal SVGString X4mOKr2qhG;
+
+        /// <summary>
+        /// Creates a label style in which every field is Empty.
+        /// </summary>
+        internal LabelInfo()
+        {
+        }
+
+        /// <summary>
+        /// Copies every field of <paramref name="source"/>. A null source gives a label style in
+        /// which every field is Empty.
+        /// </summary>
+        internal LabelInfo(LabelInfo source)
+        {
+            if (source != null)
+            {
+                TextAnchor = source.TextAnchor;
+                yvnOaMh3eB = source.yvnOaMh3eB;
+                WritingMode = source.WritingMode;
+                TextDecoration = source.TextDecoration;
+                BaselineShift = source.BaselineShift;
+                VUBOX7b5gK = source.VUBOX7b5gK;
+                X4mOKr2qhG = source.X4mOKr2qhG;
+            }
+        }
+
+        /// <summary>
+        /// The label style of an element that inherits nothing: every field Empty, so that the
+        /// text renderers use their own defaults.
+        /// </summary>
+        internal static LabelInfo CreateDefault()
+        {
+            return new LabelInfo();
+        }
+
+        /// <summary>
+        /// Fills or replaces each field with the matching field of <paramref name="own"/>: a set
+        /// field of own wins, an Empty one leaves this field as it is. Returns this instance.
+        /// </summary>
+        internal LabelInfo Merge(LabelInfo own)
+        {
+            TextAnchor = SvgValueMerger.MergeString(TextAnchor, own.TextAnchor);
+            yvnOaMh3eB = SvgValueMerger.MergeString(yvnOaMh3eB, own.yvnOaMh3eB);
+            WritingMode = SvgValueMerger.MergeString(WritingMode, own.WritingMode);
+            TextDecoration = SvgValueMerger.MergeString(TextDecoration, own.TextDecoration);
+            BaselineShift = SvgValueMerger.MergeString(BaselineShift, own.BaselineShift);
+            VUBOX7b5gK = SvgValueMerger.MergeString(VUBOX7b5gK, own.VUBOX7b5gK);
+            X4mOKr2qhG = SvgValueMerger.MergeString(X4mOKr2qhG, own.X4mOKr2qhG);
+            return this;
+        }
     }
 }

@@ -121,7 +121,7 @@ namespace SvgRendering
 										{
 											this.FillWithPaint(graphics, fill, transformedPath, this.Element, context);
 										}
-										SVGPaint stroke = context.GetStrokeProperties().Stroke;
+										SVGPaint stroke = context.GetStrokeProperties().Paint;
 										bool flag9 = !stroke.IsEmpty;
 										if (flag9)
 										{
@@ -401,7 +401,7 @@ namespace SvgRendering
 			{
 				SVGNumber groupOpacity = context.GetGroupProperties().Opacity;
 				float opacity = groupOpacity.Value;
-				SVGNumber strokeWidth = context.GetStrokeProperties().StrokeWidth;
+				SVGNumber strokeWidth = context.GetStrokeProperties().Width;
 				float width = strokeWidth.Value;
 				// The pen starts with no colour. Its brush is assigned below only when a paint
 				// brush can be created.
@@ -434,7 +434,7 @@ namespace SvgRendering
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void ApplyStrokeStyle(RenderContext context, Pen pen)
 		{
-			SVGNumber strokeWidth = context.GetStrokeProperties().StrokeWidth;
+			SVGNumber strokeWidth = context.GetStrokeProperties().Width;
 			float width = strokeWidth.Value;
 			SVGString lineCap = context.GetStrokeProperties().LineCap;
 			string capValue = lineCap.Value;
@@ -810,7 +810,7 @@ namespace SvgRendering
 		/// </summary>
 		internal virtual void PopParentStyle(RenderContext context)
 		{
-			SVGStyleable parent = this.Element.ParentElement as SVGStyleable;
+			EldaLix.SVG.SVGStyleable parent = this.Element.ParentElement as EldaLix.SVG.SVGStyleable;
 			if (parent != null)
 			{
 				context.PopStyle(parent);
@@ -855,7 +855,7 @@ namespace SvgRendering
 								// is moved into element space and then view space.
 								connectionPoints = (connectionPoints.Clone() as PointF[]);
 								this.Element.GetTotalMatrix().TransformPoints(connectionPoints);
-								context.ViewMatrix.TransformPoints(connectionPoints);
+								context.ViewTransform.TransformPoints(connectionPoints);
 								for (int i = 0; i < connectionPoints.Length; i++)
 								{
 									PointF pointF = connectionPoints[i];
@@ -955,7 +955,7 @@ namespace SvgRendering
 			{
 				IPathProvider pathProvider = this.Element as IPathProvider;
 				GraphicsPath path = pathProvider.GPath;
-				bool flag = this.StyleSheet.IsLoaded();
+				bool flag = this.StyleSheet.IsSpecified();
 				if (flag)
 				{
 					SVGString display = this.StyleSheet.GetFontAttributes().Display;

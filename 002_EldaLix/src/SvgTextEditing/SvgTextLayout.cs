@@ -177,7 +177,7 @@ namespace SvgTextEditing
             // whatever was parsed before the failure, or zero.
             try
             {
-                SVGString firstString = context.J4WfVK2eKy().VUBOX7b5gK;
+                SVGString firstString = context.TextProperties().VUBOX7b5gK;
                 firstValue = firstString.Value.Trim();
 
                 if (firstValue.Length > 0 && firstValue != Resources2.StringTable.GetLiteral(5372) && firstValue != Resources2.StringTable.GetLiteral(3988))
@@ -187,7 +187,7 @@ namespace SvgTextEditing
                     spacing = firstSpacing;
                 }
 
-                SVGString secondString = context.J4WfVK2eKy().X4mOKr2qhG;
+                SVGString secondString = context.TextProperties().X4mOKr2qhG;
 
                 secondValue = secondString.Value.Trim();
                 if (secondValue.Length > 0 && secondValue != Resources2.StringTable.GetLiteral(5372) && secondValue != Resources2.StringTable.GetLiteral(3988))

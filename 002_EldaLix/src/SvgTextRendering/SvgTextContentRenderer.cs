@@ -142,8 +142,8 @@ namespace SvgTextRendering
                 context.PushStyle(Element);
                 graphics.SmoothingMode = smoothingMode;
                 SVGElementCollection visitedElements = new();
-                string display = context.DisplayProperties().Display.Value;
-                string visibility = context.DisplayProperties().Visibility.Value;
+                string display = context.FontProperties().Display.Value;
+                string visibility = context.FontProperties().Visibility.Value;
                 if (display != StringTable.GetLiteral(7396) &&
                     visibility != StringTable.GetLiteral(2788))
                 {
@@ -333,13 +333,13 @@ namespace SvgTextRendering
                                 // The shadow is drawn first so that stroke and fill paint over it.
                                 // Here the stroke is drawn before the fill.
                                 DrawShadow(context, graphics, graphicsPath);
-                                SVGPaint strokePaint = context.StrokeProperties().Stroke;
+                                SVGPaint strokePaint = context.GetStrokeProperties().Paint;
                                 if (!strokePaint.IsEmpty)
                                 {
                                     StrokeWithPaint(graphics, (ISVGColor)strokePaint, graphicsPath, textElement, context);
                                 }
 
-                                SVGPaint fillPaint = context.FillProperties().GetFill();
+                                SVGPaint fillPaint = context.GetStyleProperties().GetFill();
                                 if (!fillPaint.IsEmpty)
                                 {
                                     FillWithPaint(graphics, (ISVGColor)fillPaint, graphicsPath, textElement, context);
@@ -874,6 +874,15 @@ namespace SvgTextRendering
                     graphicsPath?.Dispose();
                 }
             }
+        }
+
+        /// <summary>
+        /// Draws the text element the way a render pass does. A text editor draws the element it
+        /// edits through this call, after switching its rendering back on for the call.
+        /// </summary>
+        internal override void Draw(Graphics graphics, RenderContext context)
+        {
+            Render(graphics, context);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -166,14 +166,14 @@ namespace TextRendering
 								DrawShadow(context, graphics, transformedPath);
 								if (!context.IsOutlineMode())
 								{
-									SVGPaint fillPaint = context.GetFillStyle().GetPaint();
+									SVGPaint fillPaint = context.GetStyleProperties().GetFill();
 									// A fill needs at least three points to enclose an area;
 									// smaller paths are only stroked.
 									if (!fillPaint.IsEmpty && transformedPath.PointCount > 2)
 									{
 										FillWithPaint(graphics, fillPaint as ISVGColor, transformedPath, Element, context);
 									}
-									SVGPaint strokePaint = context.GetStrokeStyle().Paint;
+									SVGPaint strokePaint = context.GetStrokeProperties().Paint;
 									if (!strokePaint.IsEmpty)
 									{
 										StrokeWithPaint(graphics, strokePaint as ISVGColor, transformedPath, Element, context);
@@ -191,7 +191,7 @@ namespace TextRendering
 									((System.IDisposable)(transformedPath)).Dispose();
 								}
 							}
-							DrawText(graphics, context.Transform, false, context);
+							DrawText(graphics, context.ViewTransform, false, context);
 							// The cache is emptied after each full render, so the next caret or
 							// hit-test query remeasures against the layout just drawn.
 							characterBoundsCache.Clear();
@@ -263,7 +263,7 @@ namespace TextRendering
 				{
 					// The fill brush is rebuilt on each normal draw from the current fill paint
 					// and bounds.
-					textBrush = CreatePaintBrush(StyleSheet.GetFillAttributes().Paint as ISVGColor, Bounds, context, Element, 1f);
+					textBrush = CreatePaintBrush(new SVGPaint(StyleSheet.GetFontAttributes().Fill.Value, Element, string.Empty) as ISVGColor, Bounds, context, Element, 1f);
 					if (IsDirty)
 					{
 						graphics.DrawString(Element.InnerText, font, System.Drawing.Brushes.Black, Bounds, stringFormat);
@@ -747,7 +747,7 @@ namespace TextRendering
 			}
 			// Text is drawn in editing mode here, so the brush from the last normal render is
 			// reused.
-			DrawText(graphics, context.Transform, true, context);
+			DrawText(graphics, context.ViewTransform, true, context);
 
 			graphics.EndContainer(container);
 		}

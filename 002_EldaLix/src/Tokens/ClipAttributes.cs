@@ -1,17 +1,66 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
+using EldaLix.SVG.DataType;
+using StyleMerging;
 
 namespace Tokens
 {
-    public partial class ClipAttributes
+    /// <summary>
+    /// The overflow part of an element's style snapshot: whether content may spill out of its
+    /// box (overflow) and whether text may wrap (white-space). A field that the element does
+    /// not set is Empty and takes the inherited value when the snapshot is built.
+    /// </summary>
+    internal class ClipAttributes
     {
-        public ClipAttributes(global::Tokens.ClipAttributes p0) { } // SKEL
-        public static global::Tokens.ClipAttributes CreateDefault() { throw new NotImplementedException("SKEL"); }
+        /// <summary>
+        /// The overflow keyword.
+        /// </summary>
+        internal SVGString dYZSpAV9jg;
+
+        /// <summary>
+        /// The white-space keyword.
+        /// </summary>
+        internal SVGString SgmSixNR2J;
+
+        /// <summary>
+        /// Creates attributes in which every field is Empty.
+        /// </summary>
+        internal ClipAttributes()
+        {
+        }
+
+        /// <summary>
+        /// Copies every field of <paramref name="source"/>. A null source gives attributes in
+        /// which every field is Empty.
+        /// </summary>
+        internal ClipAttributes(ClipAttributes source)
+        {
+            if (source != null)
+            {
+                dYZSpAV9jg = source.dYZSpAV9jg;
+                SgmSixNR2J = source.SgmSixNR2J;
+            }
+        }
+
+        /// <summary>
+        /// The attributes of an element that inherits nothing: content is shown outside its box
+        /// and text wraps.
+        /// </summary>
+        internal static ClipAttributes CreateDefault()
+        {
+            ClipAttributes attributes = new ClipAttributes();
+            attributes.dYZSpAV9jg = new SVGString("visible");
+            attributes.SgmSixNR2J = new SVGString("normal");
+            return attributes;
+        }
+
+        /// <summary>
+        /// Fills or replaces each field with the matching field of <paramref name="own"/>: a set
+        /// field of own wins, an Empty one leaves this field as it is. Returns this instance.
+        /// </summary>
+        internal ClipAttributes Merge(ClipAttributes own)
+        {
+            dYZSpAV9jg = SvgValueMerger.MergeString(dYZSpAV9jg, own.dYZSpAV9jg);
+            SgmSixNR2J = SvgValueMerger.MergeString(SgmSixNR2J, own.SgmSixNR2J);
+            return this;
+        }
     }
 }

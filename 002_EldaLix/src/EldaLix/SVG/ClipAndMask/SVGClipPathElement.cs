@@ -1,17 +1,67 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using System.Windows.Forms;
 using System.Xml;
+using Drawing;
+using EldaLix.SVG.DataType;
+using EldaLix.SVG.Document;
 
 namespace EldaLix.SVG.ClipAndMask
 {
-    public partial class SVGClipPathElement : global::EldaLix.SVG.SVGElement
+    /// <summary>
+    /// The clipPath element: the outlines of its children limit where the elements that name it
+    /// in their clip-path are drawn.
+    /// </summary>
+    public class SVGClipPathElement : SVGElement
     {
-        public SVGClipPathElement(string p0, string p1, string p2, global::EldaLix.SVG.Document.SVGDocument p3) { } // SKEL
-        public const string DefaultName = "DefaultName"; // SKEL
+        /// <summary>
+        /// The tag of the element.
+        /// </summary>
+        public const string DefaultName = "clipPath";
+
+        /// <summary>
+        /// Creates the element; only the document creates elements.
+        /// </summary>
+        public SVGClipPathElement(string prefix, string localName, string ns, SVGDocument doc)
+            : base(prefix, localName, ns, doc)
+        {
+        }
+
+        /// <summary>
+        /// A new path of the clip region in the coordinates of the clipped element: the outlines
+        /// of the children, each moved by its own transform, then by the clip path's transform,
+        /// and, for objectBoundingBox clipPathUnits, fitted onto <paramref name="elementBox"/>,
+        /// the clipped element's bounding box.
+        /// </summary>
+        internal GraphicsPath GetClipPath(RectangleF elementBox)
+        {
+            GraphicsPath result = new GraphicsPath(FillMode.Winding);
+            for (XmlNode node = FirstChild; node != null; node = node.NextSibling)
+            {
+                IPathProvider provider = node as IPathProvider;
+                SVGTransformableElement child = node as SVGTransformableElement;
+                if (provider == null || child == null || provider.GPath == null || provider.GPath.PointCount == 0)
+                {
+                    continue;
+                }
+                using (GraphicsPath childPath = (GraphicsPath)provider.GPath.Clone())
+                using (Matrix matrix = child.GetTransformMatrix())
+                {
+                    childPath.Transform(matrix);
+                    result.AddPath(childPath, false);
+                }
+            }
+            using (Matrix own = new SVGTransformList(GetAttribute("transform")).FinalMatrix.GetGDIMatrix())
+            {
+                if (GetAttribute("clipPathUnits").Trim() == "objectBoundingBox")
+                {
+                    using (Matrix box = new Matrix(elementBox.Width, 0f, 0f, elementBox.Height, elementBox.X, elementBox.Y))
+                    {
+                        own.Multiply(box, MatrixOrder.Append);
+                    }
+                }
+                result.Transform(own);
+            }
+            return result;
+        }
     }
 }

@@ -1,16 +1,18 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
-
 namespace EldaLix.SVG.Interface.DataType
 {
-    internal partial class ElementRenderer : global::Elements.TextLayout
+    /// <summary>
+    /// The renderer of an svg element. It draws the element as a path renderer draws a group:
+    /// the svg element has no shape of its own, so the render draws its children and then its
+    /// text blocks, and registers the element with the pass.
+    /// </summary>
+    internal class ElementRenderer : global::SvgRendering.SvgPathRenderer
     {
-        public ElementRenderer(global::EldaLix.SVG.DocumentStructure.SVGSVGElement p0) { } // SKEL
+        /// <summary>
+        /// Creates the renderer of <paramref name="element"/>.
+        /// </summary>
+        internal ElementRenderer(global::EldaLix.SVG.DocumentStructure.SVGSVGElement element)
+            : base(element)
+        {
+        }
     }
 }

@@ -1,17 +1,16 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
 using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
 
 namespace EldaLix.SVG.Interface.DataType
 {
-    public partial class PathEntry : global::d2J8AXg7MVHyDeYCCV.ElementStyle
+    /// <summary>
+    /// One drawn piece of a text element: the glyph path of a text chunk, in the element's own
+    /// coordinates, with the pens and brushes it was drawn with.
+    /// </summary>
+    internal class PathEntry : global::d2J8AXg7MVHyDeYCCV.ElementStyle
     {
-        public PathEntry() { } // SKEL
-        public GraphicsPath Path { get; set; } // SKEL
+        /// <summary>
+        /// The untransformed glyph path of the chunk.
+        /// </summary>
+        internal GraphicsPath Path { get; set; }
     }
 }

@@ -1,17 +1,29 @@
-using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
 
 namespace EldaLix.SVG.Interface.DataType
 {
-    public partial class PathStore
+    /// <summary>
+    /// The pieces a text renderer drew in its last full pass, kept so that a redraw from the
+    /// cache paints the same paths with the same pens and brushes.
+    /// </summary>
+    internal class PathStore
     {
-        public PathStore() { } // SKEL
-        public object Entries { get; private set; } // SKEL
+        private List<global::d2J8AXg7MVHyDeYCCV.ElementStyle> entries;
+
+        /// <summary>
+        /// Creates an empty store.
+        /// </summary>
+        internal PathStore()
+        {
+            entries = new List<global::d2J8AXg7MVHyDeYCCV.ElementStyle>();
+        }
+
+        /// <summary>
+        /// The stored pieces in drawing order; each is a <see cref="PathEntry"/>.
+        /// </summary>
+        internal List<global::d2J8AXg7MVHyDeYCCV.ElementStyle> Entries
+        {
+            get { return entries; }
+        }
     }
 }
