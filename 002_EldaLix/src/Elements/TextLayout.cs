@@ -289,7 +289,7 @@ namespace Elements
 				format.LineAlignment = StringAlignment.Center;
 				verticalAlignment = EldaLix.SVG.VerticalAlignment.Middle;
 			}
-			if (context.oPifyy0AeW().dYZSpAV9jg.Value != "hidden")
+			if (context.GetGroupProperties().dYZSpAV9jg.Value != "hidden")
 			{
 				format.FormatFlags = StringFormatFlags.NoClip;
 			}
@@ -306,7 +306,7 @@ namespace Elements
 			{
 				format.FormatFlags |= StringFormatFlags.DirectionVertical;
 			}
-			if (context.oPifyy0AeW().SgmSixNR2J.Value == "nowrap")
+			if (context.GetGroupProperties().SgmSixNR2J.Value == "nowrap")
 			{
 				format.FormatFlags |= StringFormatFlags.NoWrap;
 			}

@@ -509,12 +509,12 @@ namespace Rendering
         }
 
         /// <summary>
-        /// The presentation part of the style in force; its opacity is the opacity of the
-        /// element together with its groups.
+        /// The compositing part of the style in force: the opacity of the element together with
+        /// its groups, overflow and white-space.
         /// </summary>
-        internal SvgPresentation.SvgPresentationAttributes GetGroupProperties()
+        internal Tokens.ClipAttributes GetGroupProperties()
         {
-            return CurrentState.GetPresentationAttributes();
+            return CurrentState.GetClipAttributes() ?? Tokens.ClipAttributes.CreateDefault();
         }
 
         /// <summary>
@@ -539,14 +539,6 @@ namespace Rendering
         internal Labels.LabelInfo TextProperties()
         {
             return CurrentState.GetLabelInfo() ?? new Labels.LabelInfo();
-        }
-
-        /// <summary>
-        /// The overflow part of the style in force.
-        /// </summary>
-        internal Tokens.ClipAttributes oPifyy0AeW()
-        {
-            return CurrentState.GetClipAttributes() ?? new Tokens.ClipAttributes();
         }
         #endregion
 

@@ -4,12 +4,19 @@ using StyleMerging;
 namespace Tokens
 {
     /// <summary>
-    /// The overflow part of an element's style snapshot: whether content may spill out of its
-    /// box (overflow) and whether text may wrap (white-space). A field that the element does
-    /// not set is Empty and takes the inherited value when the snapshot is built.
+    /// The compositing part of an element's style snapshot: the opacity of the element together
+    /// with its groups, whether content may spill out of its box (overflow) and whether text may
+    /// wrap (white-space). A field that the element does not set is Empty and takes the
+    /// inherited value when the snapshot is built, so the opacity of a group reaches the
+    /// elements in it.
     /// </summary>
     internal class ClipAttributes
     {
+        /// <summary>
+        /// The opacity, from 0 (transparent) to 1 (opaque).
+        /// </summary>
+        internal SVGNumber Opacity;
+
         /// <summary>
         /// The overflow keyword.
         /// </summary>
@@ -35,18 +42,20 @@ namespace Tokens
         {
             if (source != null)
             {
+                Opacity = source.Opacity;
                 dYZSpAV9jg = source.dYZSpAV9jg;
                 SgmSixNR2J = source.SgmSixNR2J;
             }
         }
 
         /// <summary>
-        /// The attributes of an element that inherits nothing: content is shown outside its box
-        /// and text wraps.
+        /// The attributes of an element that inherits nothing: opaque, content is shown outside
+        /// its box and text wraps.
         /// </summary>
         internal static ClipAttributes CreateDefault()
         {
             ClipAttributes attributes = new ClipAttributes();
+            attributes.Opacity = new SVGNumber(1f);
             attributes.dYZSpAV9jg = new SVGString("visible");
             attributes.SgmSixNR2J = new SVGString("normal");
             return attributes;
@@ -58,6 +67,7 @@ namespace Tokens
         /// </summary>
         internal ClipAttributes Merge(ClipAttributes own)
         {
+            Opacity = SvgValueMerger.MergeNumber(Opacity, own.Opacity);
             dYZSpAV9jg = SvgValueMerger.MergeString(dYZSpAV9jg, own.dYZSpAV9jg);
             SgmSixNR2J = SvgValueMerger.MergeString(SgmSixNR2J, own.SgmSixNR2J);
             return this;

@@ -213,6 +213,7 @@ namespace EldaLix.SVG
             if (TryGetValue(values, "opacity", out value))
             {
                 presentation.Opacity = ReadNumber(value, 1f);
+                clip.Opacity = ReadNumber(value, 1f);
             }
             if (TryGetValue(values, "display", out value))
             {
