@@ -98,7 +98,8 @@ namespace EldaLix.SVG
         /// Draws the children of a container in document order, with the container's style in
         /// force and its clip path applied. Text blocks are left to the renderer, which draws
         /// them after the other children; elements that are not drawn (definitions, style
-        /// elements, paint servers) are skipped.
+        /// elements, paint servers) are skipped. A child that fails to draw is reported to the
+        /// document as a warning.
         /// </summary>
         private void RenderChildren(Graphics graphics, RenderContext context)
         {
@@ -127,7 +128,19 @@ namespace EldaLix.SVG
                     {
                         continue;
                     }
-                    drawn.SVGRenderer.Render(graphics, context);
+                    try
+                    {
+                        drawn.SVGRenderer.Render(graphics, context);
+                    }
+                    catch (Exception ex)
+                    {
+                        // A child that fails to draw becomes a warning on the document, as a
+                        // failing shape does in its renderer, and its siblings are still drawn.
+                        if (OwnerDocument != null)
+                        {
+                            OwnerDocument.OnLoadError(new Messages.ObjectsEventArgs(new object[] { ex.Message }, Messages.ErrorSeverity.Warning));
+                        }
+                    }
                 }
             }
             finally
