@@ -41,8 +41,14 @@ namespace EldaLix.SVG
         /// </summary>
         private const int StyleAttributePriority = 1000000;
 
+        /// <summary>
+        /// The update state of an element that was never drawn; no document update state equals
+        /// it, so the first pass always draws the element in full.
+        /// </summary>
+        private const int NeverDrawn = int.MinValue;
+
         private SessionState styleContainer;
-        private int updateState = -1;
+        private int updateState = NeverDrawn;
 
         /// <summary>
         /// Set when an attribute of the element, or of an ancestor, changed after the element was
@@ -63,8 +69,8 @@ namespace EldaLix.SVG
         }
 
         /// <summary>
-        /// The document update state in which the element was last drawn; -1 before it was
-        /// drawn.
+        /// The document update state in which the element was last drawn; int.MinValue before
+        /// it was drawn.
         /// </summary>
         public int GetUpdateState()
         {

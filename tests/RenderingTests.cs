@@ -1,0 +1,204 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using EldaLix.Forms;
+using EldaLix.SVG.Document;
+using Xunit;
+
+namespace EldaLix.Tests
+{
+    /// <summary>
+    /// Drawing a document: shapes, strokes, fills, inherited styles, transforms, clip paths,
+    /// dashes, images and use elements, rendered through the document's own render call and
+    /// through the canvas, checked at a few pixels. Every shape names its fill and stroke, since
+    /// the default paints are decided by the hidden string table.
+    /// </summary>
+    public class RenderingTests
+    {
+        private static readonly int Red = Color.FromArgb(255, 255, 0, 0).ToArgb();
+        private static readonly int Green = Color.FromArgb(255, 0, 255, 0).ToArgb();
+        private static readonly int Blue = Color.FromArgb(255, 0, 0, 255).ToArgb();
+        private static readonly int White = Color.White.ToArgb();
+
+        private static Bitmap Render(string content, int width, int height)
+        {
+            string svg = "<svg xmlns='http://www.w3.org/2000/svg' xmlns:xlink='http://www.w3.org/1999/xlink' width='"
+                + width + "' height='" + height + "'>" + content + "</svg>";
+            SVGDocument document = new SVGDocument();
+            document.LoadXml(svg);
+            Bitmap bitmap = new Bitmap(width, height);
+            using (Graphics graphics = Graphics.FromImage(bitmap))
+            {
+                graphics.Clear(Color.White);
+                document.RenderToGraphics(graphics);
+            }
+            return bitmap;
+        }
+
+        private static int At(Bitmap bitmap, int x, int y)
+        {
+            return bitmap.GetPixel(x, y).ToArgb();
+        }
+
+        [Fact]
+        public void FillsAndStrokesArePainted()
+        {
+            string content = "<rect x='10' y='10' width='50' height='40' fill='#ff0000' stroke='none'/>"
+                + "<circle cx='130' cy='50' r='30' fill='#0000ff' stroke='#00ff00' stroke-width='6'/>";
+            using (Bitmap bitmap = Render(content, 200, 100))
+            {
+                Assert.Equal(Red, At(bitmap, 30, 30));
+                Assert.Equal(Blue, At(bitmap, 130, 50));
+                Assert.Equal(Green, At(bitmap, 130, 18));
+                Assert.Equal(White, At(bitmap, 5, 95));
+                Assert.Equal(White, At(bitmap, 80, 30));
+            }
+        }
+
+        [Fact]
+        public void GroupStyleIsInheritedAndOwnStyleWins()
+        {
+            string content = "<g fill='#00ff00' stroke='none'>"
+                + "<rect x='10' y='10' width='30' height='30'/>"
+                + "<rect x='60' y='10' width='30' height='30' fill='#ff0000'/>"
+                + "<g><rect x='110' y='10' width='30' height='30'/></g>"
+                + "</g>";
+            using (Bitmap bitmap = Render(content, 160, 60))
+            {
+                Assert.Equal(Green, At(bitmap, 25, 25));
+                Assert.Equal(Red, At(bitmap, 75, 25));
+                Assert.Equal(Green, At(bitmap, 125, 25));
+            }
+        }
+
+        [Fact]
+        public void TransformsMoveTheShapes()
+        {
+            string content = "<g transform='translate(100,0)'>"
+                + "<rect x='0' y='10' width='20' height='20' fill='#0000ff' stroke='none'/></g>"
+                + "<rect x='0' y='0' width='20' height='20' fill='#ff0000' stroke='none' transform='scale(2)'/>";
+            using (Bitmap bitmap = Render(content, 160, 60))
+            {
+                Assert.Equal(Blue, At(bitmap, 110, 20));
+                Assert.Equal(White, At(bitmap, 10, 50));
+                Assert.Equal(Red, At(bitmap, 35, 35));
+            }
+        }
+
+        [Fact]
+        public void ClipPathLimitsTheShape()
+        {
+            string content = "<defs><clipPath id='c'><circle cx='50' cy='50' r='20'/></clipPath></defs>"
+                + "<rect x='10' y='10' width='80' height='80' fill='#ff0000' stroke='none' clip-path='url(#c)'/>";
+            using (Bitmap bitmap = Render(content, 100, 100))
+            {
+                Assert.Equal(Red, At(bitmap, 50, 50));
+                Assert.Equal(White, At(bitmap, 15, 15));
+                Assert.Equal(White, At(bitmap, 85, 50));
+            }
+        }
+
+        [Fact]
+        public void DashesLeaveGaps()
+        {
+            string content = "<line x1='20' y1='20' x2='180' y2='20' fill='none' stroke='#0000ff' stroke-width='4' stroke-dasharray='10,5'/>";
+            using (Bitmap bitmap = Render(content, 200, 40))
+            {
+                Assert.Equal(Blue, At(bitmap, 25, 20));
+                Assert.Equal(White, At(bitmap, 32, 20));
+                Assert.Equal(Blue, At(bitmap, 40, 20));
+            }
+        }
+
+        [Fact]
+        public void UseDrawsTheNamedElementAtItsOffset()
+        {
+            string content = "<defs><rect id='r' x='0' y='0' width='20' height='20' fill='#00ff00' stroke='none'/></defs>"
+                + "<use xlink:href='#r' x='50' y='10'/>";
+            using (Bitmap bitmap = Render(content, 100, 50))
+            {
+                Assert.Equal(Green, At(bitmap, 60, 20));
+                Assert.Equal(White, At(bitmap, 10, 10));
+            }
+        }
+
+        [Fact]
+        public void ImageIsDrawnIntoItsRectangle()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "eldalix-rendering-" + Guid.NewGuid().ToString("N") + ".png");
+            try
+            {
+                using (Bitmap image = new Bitmap(8, 8))
+                {
+                    using (Graphics graphics = Graphics.FromImage(image))
+                    {
+                        graphics.Clear(Color.Blue);
+                    }
+                    image.Save(path, ImageFormat.Png);
+                }
+                string content = "<image x='20' y='20' width='40' height='40' fill='none' stroke='none' xlink:href='" + path + "'/>";
+                using (Bitmap bitmap = Render(content, 100, 100))
+                {
+                    Assert.Equal(Blue, At(bitmap, 40, 40));
+                    Assert.Equal(White, At(bitmap, 80, 80));
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void CanvasShowsTheDocument()
+        {
+            Type providerType = typeof(VectorControl).Assembly.GetType("Licensing.TrialLicenseProvider", true);
+            FieldInfo field = providerType.GetField("currentLicense", BindingFlags.NonPublic | BindingFlags.Static);
+            Exception failure = null;
+            Thread thread = new Thread(() =>
+            {
+                try
+                {
+                    field.SetValue(null, new TrialLicense(30));
+                    using (Form form = new Form())
+                    using (VectorControl control = new VectorControl())
+                    {
+                        form.ClientSize = new Size(300, 200);
+                        control.Dock = DockStyle.Fill;
+                        form.Controls.Add(control);
+                        control.Document.LoadXml("<svg xmlns='http://www.w3.org/2000/svg' width='100' height='60'>"
+                            + "<rect x='0' y='0' width='100' height='60' fill='#ff0000' stroke='none'/></svg>");
+                        form.Show();
+                        Application.DoEvents();
+                        using (Bitmap bitmap = new Bitmap(control.Width, control.Height))
+                        {
+                            control.DrawToBitmap(bitmap, new Rectangle(0, 0, control.Width, control.Height));
+                            // The page starts at the canvas margin; its middle is red.
+                            Point middle = Point.Round(control.PointViewToClient(new PointF(50f, 30f)));
+                            Assert.Equal(Red, At(bitmap, middle.X, middle.Y));
+                        }
+                    }
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                }
+                finally
+                {
+                    field.SetValue(null, null);
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+            if (failure != null)
+            {
+                throw new Exception(failure.Message, failure);
+            }
+        }
+    }
+}
