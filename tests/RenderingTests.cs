@@ -154,6 +154,38 @@ namespace EldaLix.Tests
         }
 
         [Fact]
+        public void SecondRenderShowsTheSameAndAChangedFillShowsTheNewColour()
+        {
+            SVGDocument document = new SVGDocument();
+            document.LoadXml("<svg xmlns='http://www.w3.org/2000/svg' width='100' height='50'>"
+                + "<rect id='r' x='10' y='10' width='30' height='30' fill='#ff0000' stroke='#0000ff' stroke-width='4'/></svg>");
+            using (Bitmap first = new Bitmap(100, 50))
+            using (Bitmap second = new Bitmap(100, 50))
+            using (Bitmap third = new Bitmap(100, 50))
+            {
+                foreach (Bitmap bitmap in new Bitmap[] { first, second })
+                {
+                    using (Graphics graphics = Graphics.FromImage(bitmap))
+                    {
+                        graphics.Clear(Color.White);
+                        document.RenderToGraphics(graphics);
+                    }
+                }
+                Assert.Equal(Red, At(first, 25, 25));
+                Assert.Equal(Red, At(second, 25, 25));
+                Assert.Equal(Blue, At(second, 10, 25));
+
+                ((System.Xml.XmlElement)document.DocumentElement.FirstChild).SetAttribute("fill", "#00ff00");
+                using (Graphics graphics = Graphics.FromImage(third))
+                {
+                    graphics.Clear(Color.White);
+                    document.RenderToGraphics(graphics);
+                }
+                Assert.Equal(Green, At(third, 25, 25));
+            }
+        }
+
+        [Fact]
         public void CanvasShowsTheDocument()
         {
             Type providerType = typeof(VectorControl).Assembly.GetType("Licensing.TrialLicenseProvider", true);

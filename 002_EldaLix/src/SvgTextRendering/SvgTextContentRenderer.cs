@@ -10,7 +10,6 @@ using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using Drawing;
 using Messages;
-using Messages;
 using EldaLix.SVG;
 using EldaLix.SVG.DataType;
 using EldaLix.SVG.Interface;

@@ -20,7 +20,6 @@ using Resources2;
 using System.Windows.Forms;
 using EldaLix.Forms.Geometry;
 using SvgRendering;
-using Messages;
 
 namespace TextRendering
 {
