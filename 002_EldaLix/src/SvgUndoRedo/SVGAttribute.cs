@@ -1,16 +1,24 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
 using System.Xml;
+using EldaLix.SVG.Document;
 
 namespace SvgUndoRedo
 {
-    public partial class SVGAttribute : XmlAttribute
+    /// <summary>
+    /// The attribute node of an SVG document. The document creates every attribute as this type,
+    /// which is how its change handler tells attribute changes apart from other node changes.
+    /// </summary>
+    public class SVGAttribute : XmlAttribute
     {
-        public SVGAttribute(string p0, string p1, string p2, global::EldaLix.SVG.Document.SVGDocument p3) { } // SKEL
+        /// <summary>
+        /// Creates an attribute; only the document creates attributes.
+        /// </summary>
+        /// <param name="prefix">The namespace prefix.</param>
+        /// <param name="localName">The local name.</param>
+        /// <param name="namespaceURI">The namespace.</param>
+        /// <param name="document">The owning document.</param>
+        public SVGAttribute(string prefix, string localName, string namespaceURI, SVGDocument document)
+            : base(prefix, localName, namespaceURI, document)
+        {
+        }
     }
 }

@@ -1,18 +1,22 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
 
 namespace EldaLix.SVG.Document
 {
+    /// <summary>
+    /// Options of the canvas that the document takes over when it is attached to it. The canvas
+    /// tests single bits, so every member is a bit of its own.
+    /// </summary>
     [Flags]
     public enum ConnectionFlags
     {
-        DisableThumbnail,
-        Marker
+        /// <summary>
+        /// The canvas offers no thumbnail view.
+        /// </summary>
+        DisableThumbnail = 1,
+
+        /// <summary>
+        /// Style sheets and style elements are not applied to the elements of the document.
+        /// </summary>
+        Marker = 2
     }
 }

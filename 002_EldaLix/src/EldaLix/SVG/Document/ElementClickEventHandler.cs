@@ -1,13 +1,11 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
+using EldaLix.SVG.BasicShapes;
 
 namespace EldaLix.SVG.Document
 {
-    public delegate void ElementClickEventHandler(object sender, EventArgs e);
+    /// <summary>
+    /// Handles the canvas's ElementClick event: an element was clicked.
+    /// </summary>
+    /// <param name="sender">The canvas.</param>
+    /// <param name="e">The clicked element and the click.</param>
+    public delegate void ElementClickEventHandler(object sender, ElementClickEventArgs e);
 }

@@ -1,13 +1,13 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
+using EldaLix.SVG.BasicShapes;
 
 namespace EldaLix.SVG.Document
 {
-    public delegate bool ElementConnectEventHandler(object sender, EventArgs e);
+    /// <summary>
+    /// Handles the canvas's ElementConnecting event: a connector is about to attach to an
+    /// element.
+    /// </summary>
+    /// <param name="sender">The canvas.</param>
+    /// <param name="e">The element, the point and the connector end.</param>
+    /// <returns>False to refuse the connection.</returns>
+    public delegate bool ElementConnectEventHandler(object sender, ElementConnectEventArgs e);
 }

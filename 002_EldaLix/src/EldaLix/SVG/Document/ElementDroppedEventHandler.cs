@@ -1,13 +1,11 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
+using EldaLix.Forms;
 
 namespace EldaLix.SVG.Document
 {
-    public delegate void ElementDroppedEventHandler(object sender, EventArgs e);
+    /// <summary>
+    /// Handles the canvas's ElementDropped event: an element was dropped onto the canvas.
+    /// </summary>
+    /// <param name="sender">The canvas.</param>
+    /// <param name="e">The dropped element.</param>
+    public delegate void ElementDroppedEventHandler(object sender, ElementDroppedEventArgs e);
 }

@@ -1,17 +1,18 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
-
 namespace EldaLix.SVG.Document
 {
+    /// <summary>
+    /// Which extent of the selected elements is made equal to that of the reference element.
+    /// </summary>
     public enum ElementSizeAdjustment
     {
+        /// <summary>
+        /// Only the height is matched; the width is kept.
+        /// </summary>
         Height,
+
+        /// <summary>
+        /// Only the width is matched; the height is kept.
+        /// </summary>
         Width
     }
 }

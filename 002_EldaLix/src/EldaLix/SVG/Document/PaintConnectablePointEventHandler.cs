@@ -1,13 +1,12 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
+using EldaLix.SVG.Paint;
 
 namespace EldaLix.SVG.Document
 {
-    public delegate void PaintConnectablePointEventHandler(object sender, EventArgs e);
+    /// <summary>
+    /// Handles the canvas's PaintConnectablePoint event: a connection point of an element is
+    /// about to be drawn.
+    /// </summary>
+    /// <param name="sender">The canvas.</param>
+    /// <param name="e">The point and the graphics to draw it on.</param>
+    public delegate void PaintConnectablePointEventHandler(object sender, PaintConnectablePointEventArgs e);
 }

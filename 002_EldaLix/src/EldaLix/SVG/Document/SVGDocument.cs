@@ -46,7 +46,7 @@ namespace EldaLix.SVG.Document
     /// <summary>
     /// 文档类
     /// </summary>
-    public class SVGDocument : XmlDocument, ISVGDocument
+    public partial class SVGDocument : XmlDocument, ISVGDocument
     {
         internal static string DefaultNamespaceUri = @"http://www.w3.org/2000/svg";
         internal static string XlinkNamespaceUri = @"http://www.w3.org/1999/xlink";
@@ -1479,9 +1479,9 @@ namespace EldaLix.SVG.Document
                     ContainerElement container = e.OldParent as ContainerElement;
                     // The container's own child list is updated only when it still holds the node.
                     // A repeated removal is therefore harmless.
-                    if (container != null && container.ChildElements.Contains((ISVGElement)e.Node))
+                    if (container != null && container.ChildElements.Contains((SVGElement)e.Node))
                     {
-                        container.ChildElements.Remove((ISVGElement)e.Node);
+                        container.ChildElements.Remove((SVGElement)e.Node);
                     }
                 }
             }

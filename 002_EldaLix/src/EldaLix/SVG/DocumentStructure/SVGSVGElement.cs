@@ -12,6 +12,7 @@ namespace EldaLix.SVG.DocumentStructure
 {
     public class SVGSVGElement : SVGGElement, ISVGSVGElement, ISVGTests, ISVGLangSpace, ISVGExternalResourcesRequired, ISVGStylable, ISVGLocatable, ISVGElement, ISVGFitToViewBox, ISVGZoomAndPan, IPathProvider, IViewportElement, ContainerElement
     {
+        public new const string DefaultName = "svg";
 
         private SVGLength m_X;
         private SVGLength m_Y;

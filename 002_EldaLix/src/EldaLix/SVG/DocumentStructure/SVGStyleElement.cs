@@ -25,6 +25,8 @@ namespace EldaLix.SVG.DocumentStructure
         /// </summary>
         private System.Collections.ArrayList InitializedElements;
 
+        public const string DefaultName = "style";
+
         internal SVGStyleElement(string prefix, string localname, string ns, SVGDocument doc)
             : base(prefix, localname, ns, doc)
         {

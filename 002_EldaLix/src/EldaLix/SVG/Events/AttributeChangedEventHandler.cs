@@ -1,13 +1,10 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
-
 namespace EldaLix.SVG.Events
 {
-    public delegate void AttributeChangedEventHandler(object sender, EventArgs e);
+    /// <summary>
+    /// Handles the document's ElementChanged event: an attribute of an element was set, changed
+    /// or removed.
+    /// </summary>
+    /// <param name="sender">The document.</param>
+    /// <param name="e">The element and the name of the attribute.</param>
+    public delegate void AttributeChangedEventHandler(object sender, AttributeChangedEventArgs e);
 }

@@ -1,13 +1,10 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
-
 namespace EldaLix.SVG.Events
 {
-    public delegate void ConnectionChangedEventHandler(object sender, EventArgs e);
+    /// <summary>
+    /// Handles the document's ConnectionChanged event: a connector end was attached to or
+    /// detached from an element.
+    /// </summary>
+    /// <param name="sender">The document.</param>
+    /// <param name="e">The connector, the old and new element and the end.</param>
+    public delegate void ConnectionChangedEventHandler(object sender, ConnectionChangedEventArgs e);
 }
