@@ -1,5 +1,5 @@
 using Headers.Parsing;
-using XPathRules;
+using ReferenceModel;
 
 namespace Collections
 {

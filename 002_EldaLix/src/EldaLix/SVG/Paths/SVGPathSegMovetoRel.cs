@@ -4,7 +4,7 @@ namespace EldaLix.SVG.Paths {
 	public class SVGPathSegMovetoRel : SVGPathSegMove, ISVGPathSegMovetoRel {
 		public SVGPathSegMovetoRel(float x, float y)
 			: base(x, y) {
-			segmentType = 3;
+			pathSegType = 3;
 			pathLetter = "m";
 			isRelative = true;
 		}
