@@ -1,21 +1,33 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
-
 namespace EldaLix.Forms
 {
+    /// <summary>
+    /// Which end of a connection a connection target is being looked for.
+    /// </summary>
     public enum ConnectionTargetType
     {
-        Any,
-        Branch,
-        EndElement,
+        /// <summary>
+        /// No particular end.
+        /// </summary>
         None,
+        /// <summary>
+        /// Either end.
+        /// </summary>
+        Any,
+        /// <summary>
+        /// The start of a connection.
+        /// </summary>
+        StartElement,
+        /// <summary>
+        /// The end of a connection.
+        /// </summary>
+        EndElement,
+        /// <summary>
+        /// A source element: it connects without asking the control.
+        /// </summary>
         Source,
-        StartElement
+        /// <summary>
+        /// A branch split off an existing connection.
+        /// </summary>
+        Branch
     }
 }

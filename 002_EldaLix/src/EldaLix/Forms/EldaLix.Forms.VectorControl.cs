@@ -43,7 +43,7 @@ namespace EldaLix.Forms
                 var doc = this.svgDocument;
                 bool oldUpdateCache = doc.IsRecording();
                 doc.SetRecording(true);
-                var groupElement = svgDocument.GetSelection()[0] as ContainerElement;
+                var groupElement = svgDocument.GetSelection()[0] as SVGGElement;
                 var cEl = groupElement.ParentElement;
                 XmlNode node = groupElement.NextSibling;
                 // The whitespace text nodes on both sides of the group are removed first, so that

@@ -1,17 +1,24 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
 
 namespace EldaLix.Forms
 {
-    public partial class ElementDroppedEventArgs : EventArgs
+    /// <summary>
+    /// Arguments of <see cref="VectorControl.ElementDropped"/>: the element a drag and drop created.
+    /// </summary>
+    public class ElementDroppedEventArgs : EventArgs
     {
-        public ElementDroppedEventArgs(global::EldaLix.SVG.SVGElement p0) { } // SKEL
-        public global::EldaLix.SVG.SVGElement DroppedInstance { get; private set; } // SKEL
+        /// <summary>
+        /// Creates the arguments for a dropped element.
+        /// </summary>
+        /// <param name="droppedInstance">The element created by the drop.</param>
+        public ElementDroppedEventArgs(global::EldaLix.SVG.SVGElement droppedInstance)
+        {
+            this.DroppedInstance = droppedInstance;
+        }
+
+        /// <summary>
+        /// The element created by the drop.
+        /// </summary>
+        public global::EldaLix.SVG.SVGElement DroppedInstance { get; private set; }
     }
 }

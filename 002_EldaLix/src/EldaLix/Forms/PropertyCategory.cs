@@ -1,16 +1,16 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
 
 namespace EldaLix.Forms
 {
+    /// <summary>
+    /// The groups of element properties the document offers by default, one bit per group.
+    /// </summary>
+    [Flags]
     public enum PropertyCategory
     {
-        All
+        /// <summary>
+        /// Every one of the seven property groups.
+        /// </summary>
+        All = 127
     }
 }

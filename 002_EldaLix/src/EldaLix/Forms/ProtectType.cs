@@ -1,19 +1,24 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
 
 namespace EldaLix.Forms
 {
+    /// <summary>
+    /// Edits that are refused, for the whole control or for one element type.
+    /// </summary>
     [Flags]
     public enum ProtectType
     {
-        Delete,
-        NodeEdit,
-        None
+        /// <summary>
+        /// Nothing is protected.
+        /// </summary>
+        None = 0,
+        /// <summary>
+        /// Elements cannot be deleted.
+        /// </summary>
+        Delete = 1,
+        /// <summary>
+        /// The nodes of elements cannot be edited.
+        /// </summary>
+        NodeEdit = 2
     }
 }

@@ -1,13 +1,8 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
-
 namespace EldaLix.Forms
 {
+    /// <summary>
+    /// Handles the control's internal notification to its tools that a value was entered into an
+    /// element.
+    /// </summary>
     internal delegate void ScaleChangedHandler(object sender, global::EventArguments.ElementValueEventArgs e);
 }

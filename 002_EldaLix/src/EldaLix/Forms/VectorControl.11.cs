@@ -657,11 +657,12 @@ namespace EldaLix.Forms
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal void OnScaleChanged2(string scale)
         {
-            if (ScaleChanged2 != null)
+            if (ScaleChanged3 != null)
             {
                 ImeMode = System.Windows.Forms.ImeMode.On;
-                // The sender argument is the scale string, not the control.
-                ScaleChanged2(scale, System.EventArgs.Empty);
+                // The tools are told through ScaleChanged3, the event they subscribe to; the
+                // entered string is the value, with no attribute name and no element.
+                ScaleChanged3(this, new global::EventArguments.ElementValueEventArgs(string.Empty, scale));
             }
         }
 
@@ -674,14 +675,14 @@ namespace EldaLix.Forms
 
             if (pathProvider != null)
             {
-                if (ConnectionTargets.Contains(pathProvider))
+                if (ConnectionTargets.Contains((EldaLix.SVG.SVGElement)pathProvider))
                 {
-                    ConnectionTargets.Remove(pathProvider);
+                    ConnectionTargets.Remove((EldaLix.SVG.SVGElement)pathProvider);
                 }
 
-                if (ConnectionSources.Contains(pathProvider))
+                if (ConnectionSources.Contains((EldaLix.SVG.SVGElement)pathProvider))
                 {
-                    ConnectionSources.Remove(pathProvider);
+                    ConnectionSources.Remove((EldaLix.SVG.SVGElement)pathProvider);
                 }
 
                 SelectElement(pathProvider);

@@ -484,11 +484,11 @@ namespace EldaLix.Forms
 									float origin = array[0].Y;
 									for (int i = 0; (float)i * tickSpacing + origin <= (float)this.Height; i += 10)
 									{
-										e.Graphics.DrawString(Math.Round((double)((float)this.FromPixels((float)i * tickSpacing, this.ruler.UnitType) / scale), 0).ToString(), font, Brushes.Black, new RectangleF(0f, (float)i * tickSpacing + origin + 5f, 30f, 100f), stringFormat);
+										e.Graphics.DrawString(Math.Round((double)((float)VectorControl.FromPixels((float)i * tickSpacing, this.ruler.UnitType) / scale), 0).ToString(), font, Brushes.Black, new RectangleF(0f, (float)i * tickSpacing + origin + 5f, 30f, 100f), stringFormat);
 									}
 									for (int i = -10; (float)i * tickSpacing + origin >= 0f; i -= 10)
 									{
-										e.Graphics.DrawString(Math.Round((double)((float)this.FromPixels((float)i * tickSpacing, this.ruler.UnitType) / scale), 0).ToString(), font, Brushes.Black, new RectangleF(0f, (float)i * tickSpacing + origin + 5f, 30f, 100f), stringFormat);
+										e.Graphics.DrawString(Math.Round((double)((float)VectorControl.FromPixels((float)i * tickSpacing, this.ruler.UnitType) / scale), 0).ToString(), font, Brushes.Black, new RectangleF(0f, (float)i * tickSpacing + origin + 5f, 30f, 100f), stringFormat);
 									}
 									e.Graphics.DrawLine(pen, this.RulerSize - 1, 0, this.RulerSize - 1, this.Height);
 								}

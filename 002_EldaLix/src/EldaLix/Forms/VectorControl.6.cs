@@ -140,7 +140,7 @@ namespace EldaLix.Forms
             step = (float)(step * Math.Pow((double)baseValue, (double)(int)exponent));
             // Sets a floor of one ruler unit in pixels, so ticks never come closer together than
             // one unit.
-            float minimum = this.ToPixels(1f, this.ruler.UnitType);
+            float minimum = VectorControl.ToPixels(1f, this.ruler.UnitType);
             if (step < minimum)
             {
                 step = minimum;

@@ -473,8 +473,8 @@ namespace EldaLix.Forms
                     this.Invalidate(new Rectangle(0, 0, Width, this.RulerSize));
                     this.Invalidate(new Rectangle(0, 0, this.RulerSize, Height));
                     this.ruler.Visible = value;
-                    this.maxZoomPercent = (int)this.FromPixels(100f, this.ruler.UnitType);
-                    this.maxZoomPercent = this.ToPixels(this.maxZoomPercent, this.ruler.UnitType);
+                    this.maxZoomPercent = (int)VectorControl.FromPixels(100f, this.ruler.UnitType);
+                    this.maxZoomPercent = VectorControl.ToPixels(this.maxZoomPercent, this.ruler.UnitType);
                 }
                 this.ruler.Visible = value;
             }

@@ -1,20 +1,28 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
 
 namespace EldaLix.Forms
 {
+    /// <summary>
+    /// What the mouse snaps to while drawing and moving, one bit per target.
+    /// </summary>
     [Flags]
     public enum VisualAlignment
     {
-        All,
-        Element,
-        Grid,
-        Guide
+        /// <summary>
+        /// The edges and centres of other elements.
+        /// </summary>
+        Element = 1,
+        /// <summary>
+        /// The grid.
+        /// </summary>
+        Grid = 2,
+        /// <summary>
+        /// The guides.
+        /// </summary>
+        Guide = 4,
+        /// <summary>
+        /// Elements, grid and guides.
+        /// </summary>
+        All = Element | Grid | Guide
     }
 }

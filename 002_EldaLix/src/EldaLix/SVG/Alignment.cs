@@ -1,18 +1,21 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
-
 namespace EldaLix.SVG
 {
+    /// <summary>
+    /// Horizontal alignment of the text in a text block.
+    /// </summary>
     public enum Alignment
     {
-        Center,
+        /// <summary>
+        /// Aligned to the left edge.
+        /// </summary>
         Left,
+        /// <summary>
+        /// Centred.
+        /// </summary>
+        Center,
+        /// <summary>
+        /// Aligned to the right edge.
+        /// </summary>
         Right
     }
 }

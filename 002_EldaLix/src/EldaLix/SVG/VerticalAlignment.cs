@@ -1,18 +1,21 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
-
 namespace EldaLix.SVG
 {
+    /// <summary>
+    /// Vertical alignment of the text in a text block.
+    /// </summary>
     public enum VerticalAlignment
     {
-        Bottom,
+        /// <summary>
+        /// Aligned to the top edge.
+        /// </summary>
+        Top,
+        /// <summary>
+        /// Centred.
+        /// </summary>
         Middle,
-        Top
+        /// <summary>
+        /// Aligned to the bottom edge.
+        /// </summary>
+        Bottom
     }
 }

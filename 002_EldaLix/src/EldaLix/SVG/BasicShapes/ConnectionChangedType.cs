@@ -1,17 +1,17 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
-
 namespace EldaLix.SVG.BasicShapes
 {
+    /// <summary>
+    /// Which end of a connection changed.
+    /// </summary>
     public enum ConnectionChangedType
     {
-        EndElement,
-        StartElement
+        /// <summary>
+        /// The element at the start of the connection.
+        /// </summary>
+        StartElement,
+        /// <summary>
+        /// The element at the end of the connection.
+        /// </summary>
+        EndElement
     }
 }

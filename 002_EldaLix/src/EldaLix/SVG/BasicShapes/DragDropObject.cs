@@ -1,16 +1,14 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
-
 namespace EldaLix.SVG.BasicShapes
 {
+    /// <summary>
+    /// The drag and drop data format under which a shape (an <see cref="IPathElement"/>) is
+    /// dragged onto the control.
+    /// </summary>
     public static class DragDropObject
     {
-        public static string DataFormat { get; set; } // SKEL
+        /// <summary>
+        /// The data format name.
+        /// </summary>
+        public static readonly string DataFormat = typeof(DragDropObject).FullName;
     }
 }

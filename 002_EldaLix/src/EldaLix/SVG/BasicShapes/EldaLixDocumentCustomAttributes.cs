@@ -1,16 +1,13 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
-
 namespace EldaLix.SVG.BasicShapes
 {
+    /// <summary>
+    /// Names of the attributes the document searches for dropped symbols.
+    /// </summary>
     public static class EldaLixDocumentCustomAttributes
     {
-        public static string SymbolIDAttribute { get; set; } // SKEL
+        /// <summary>
+        /// The attribute a symbol already imported into the definitions is found by: its id.
+        /// </summary>
+        public const string SymbolIDAttribute = EldaLixAttributes.IDAttribute;
     }
 }

@@ -1,17 +1,17 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
-
 namespace EldaLix.SVG.BasicShapes
 {
+    /// <summary>
+    /// The kind of click reported by <see cref="ElementClickEventArgs"/>.
+    /// </summary>
     public enum MouseClickType
     {
-        DoubleClick,
-        SingleClick
+        /// <summary>
+        /// A single click.
+        /// </summary>
+        SingleClick,
+        /// <summary>
+        /// A double click.
+        /// </summary>
+        DoubleClick
     }
 }

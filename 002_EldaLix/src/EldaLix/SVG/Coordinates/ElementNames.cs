@@ -1,16 +1,13 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
-
 namespace EldaLix.SVG.Coordinates
 {
+    /// <summary>
+    /// Element names the control creates.
+    /// </summary>
     public static class ElementNames
     {
-        public static string NAME_g { get; set; } // SKEL
+        /// <summary>
+        /// The group element; the same name the document creates an SVGGElement for.
+        /// </summary>
+        public const string NAME_g = global::EldaLix.SVG.DocumentStructure.SVGGElement.DefaultName;
     }
 }

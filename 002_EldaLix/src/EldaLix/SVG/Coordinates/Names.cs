@@ -1,17 +1,18 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
-
 namespace EldaLix.SVG.Coordinates
 {
+    /// <summary>
+    /// Names of the size attributes of an svg element.
+    /// </summary>
     public static class Names
     {
-        public static string NAME_HEIGHT { get; set; } // SKEL
-        public static string NAME_WIDTH { get; set; } // SKEL
+        /// <summary>
+        /// The width attribute.
+        /// </summary>
+        public const string NAME_WIDTH = "width";
+
+        /// <summary>
+        /// The height attribute.
+        /// </summary>
+        public const string NAME_HEIGHT = "height";
     }
 }

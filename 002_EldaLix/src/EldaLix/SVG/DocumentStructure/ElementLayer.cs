@@ -1,19 +1,26 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
-
 namespace EldaLix.SVG.DocumentStructure
 {
+    /// <summary>
+    /// Where <see cref="EldaLix.Forms.VectorControl.UpdateElementsLayer"/> moves the selection in
+    /// the stacking order of its parent.
+    /// </summary>
     public enum ElementLayer
     {
-        Bottom,
-        Down,
+        /// <summary>
+        /// To the top, above every sibling.
+        /// </summary>
         Top,
-        Up
+        /// <summary>
+        /// To the bottom, below every sibling.
+        /// </summary>
+        Bottom,
+        /// <summary>
+        /// One step up, above the next sibling.
+        /// </summary>
+        Up,
+        /// <summary>
+        /// One step down, below the previous sibling.
+        /// </summary>
+        Down
     }
 }
