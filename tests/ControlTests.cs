@@ -1,0 +1,191 @@
+using System;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using EldaLix.Forms;
+using EldaLix.SVG;
+using Xunit;
+
+namespace EldaLix.Tests
+{
+    /// <summary>
+    /// The control layer: construction behind the licence check, the designer's settings, and
+    /// the edit commands on a loaded document.
+    /// </summary>
+    public class ControlTests
+    {
+        private const string TwoRects =
+            "<svg xmlns='http://www.w3.org/2000/svg' width='200' height='100'>"
+            + "<rect id='a' x='10' y='10' width='30' height='20'/>"
+            + "<rect id='b' x='60' y='10' width='30' height='20'/></svg>";
+
+        /// <summary>
+        /// Runs the body with a trial licence in the provider's cache, on an STA thread as
+        /// WinForms and the clipboard need, and clears the cache afterwards.
+        /// </summary>
+        private static void BehindLicence(Action body)
+        {
+            Type providerType = typeof(VectorControl).Assembly.GetType("Licensing.TrialLicenseProvider", true);
+            FieldInfo field = providerType.GetField("currentLicense", BindingFlags.NonPublic | BindingFlags.Static);
+            Exception failure = null;
+            Thread thread = new Thread(() =>
+            {
+                try
+                {
+                    field.SetValue(null, new TrialLicense(30));
+                    body();
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                }
+                finally
+                {
+                    field.SetValue(null, null);
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+            if (failure != null)
+            {
+                throw new Exception(failure.Message, failure);
+            }
+        }
+
+        private static VectorControl CreateLoaded()
+        {
+            VectorControl control = new VectorControl();
+            control.Document.LoadXml(TwoRects);
+            return control;
+        }
+
+        [Fact]
+        public void ParameterlessControlHoldsADocument()
+        {
+            BehindLicence(() =>
+            {
+                using (VectorControl control = new VectorControl())
+                {
+                    Assert.NotNull(control.Document);
+                    Assert.Null(control.Document.RootElement);
+                    Assert.False(control.ExecuteBehaviorPresent(Behavior.SelectAll));
+
+                    control.Document.LoadXml(TwoRects);
+                    Assert.NotNull(control.Document.RootElement);
+                    Assert.Equal(2, control.Document.RootElement.ChildElements.Count);
+                }
+            });
+        }
+
+        [Fact]
+        public void DesignerSettingsMeanWhatTheDemoIntends()
+        {
+            BehindLicence(() =>
+            {
+                using (VectorControl control = new VectorControl())
+                {
+                    // The values Form1.Designer.cs writes as casts.
+                    control.ConnectionType = (ConnectionType)3;
+                    control.CurrentOperator = (Operator)1;
+                    control.DefaultProperties = (PropertyCategory)127;
+                    control.TransformBehavior = (TransformBehavior)47;
+                    control.VisualAlignment = (VisualAlignment)7;
+                    control.ProtectType = (ProtectType)0;
+                    control.DocumentSize = new System.Drawing.Size(744, 1052);
+
+                    Assert.Equal(ConnectionType.Dynamic, control.ConnectionType);
+                    Assert.Equal(Operator.Browser, control.CurrentOperator);
+                    Assert.Equal(PropertyCategory.All, control.DefaultProperties);
+                    Assert.Equal(TransformBehavior.All, control.TransformBehavior);
+                    Assert.Equal(VisualAlignment.All, control.VisualAlignment);
+                    Assert.Equal(ProtectType.None, control.ProtectType);
+                    foreach (TransformBehavior part in new[] { TransformBehavior.Translate, TransformBehavior.Scale, TransformBehavior.Rotate, TransformBehavior.Skew })
+                    {
+                        Assert.Equal(part, control.TransformBehavior & part);
+                    }
+                }
+            });
+        }
+
+        [Fact]
+        public void BehaviorsFollowTheSelection()
+        {
+            BehindLicence(() =>
+            {
+                using (VectorControl control = CreateLoaded())
+                {
+                    SVGElement a = control.Document.GetElementById("a");
+                    SVGElement b = control.Document.GetElementById("b");
+
+                    Assert.True(control.ExecuteBehaviorPresent(Behavior.SelectAll));
+                    Assert.False(control.ExecuteBehaviorPresent(Behavior.Delete));
+                    Assert.False(control.ExecuteBehaviorPresent(Behavior.Copy));
+                    Assert.False(control.ExecuteBehaviorPresent(Behavior.SelectNone));
+
+                    control.Document.SetSelection(a);
+                    Assert.True(control.ExecuteBehaviorPresent(Behavior.Delete));
+                    Assert.True(control.ExecuteBehaviorPresent(Behavior.Copy));
+                    Assert.True(control.ExecuteBehaviorPresent(Behavior.Cut));
+                    Assert.True(control.ExecuteBehaviorPresent(Behavior.Transform));
+                    Assert.True(control.ExecuteBehaviorPresent(Behavior.AdjustLayer));
+                    Assert.False(control.ExecuteBehaviorPresent(Behavior.Group));
+                    Assert.False(control.ExecuteBehaviorPresent(Behavior.UnGroup));
+
+                    control.Document.SetSelectionFromArray(new[] { a, b });
+                    Assert.True(control.ExecuteBehaviorPresent(Behavior.Group));
+                    Assert.True(control.ExecuteBehaviorPresent(Behavior.AlignElements));
+                    Assert.True(control.ExecuteBehaviorPresent(Behavior.AdjustSize));
+                    Assert.False(control.ExecuteBehaviorPresent(Behavior.Distriute));
+                }
+            });
+        }
+
+        [Fact]
+        public void DeleteRemovesTheSelectionAsOneUndoStep()
+        {
+            BehindLicence(() =>
+            {
+                using (VectorControl control = CreateLoaded())
+                {
+                    SVGElement a = control.Document.GetElementById("a");
+                    control.Document.SetSelection(a);
+
+                    control.Delete();
+
+                    Assert.Null(control.Document.GetElementById("a"));
+                    Assert.NotNull(control.Document.GetElementById("b"));
+                    Assert.Equal(0, control.Document.GetSelection().Count);
+                    Assert.True(control.ExecuteBehaviorPresent(Behavior.Undo));
+                }
+            });
+        }
+
+        [Fact]
+        public void CopyPutsTheSelectionOnTheClipboard()
+        {
+            BehindLicence(() =>
+            {
+                using (VectorControl control = CreateLoaded())
+                {
+                    control.Document.SetSelection(control.Document.GetElementById("a"));
+
+                    control.Copy();
+
+                    IDataObject data = Clipboard.GetDataObject();
+                    Assert.True(data.GetDataPresent(DataFormats.Serializable));
+                    string text = data.GetData(DataFormats.Serializable).ToString();
+                    Assert.Contains("id=\"a\"", text);
+                    Assert.DoesNotContain("id=\"b\"", text);
+                    Assert.Contains("translate(20,20)", text);
+
+                    // Paste availability is decided by a clipboard format with a hidden name,
+                    // which copy does not write: Paste then changes nothing.
+                    Assert.False(control.ExecuteBehaviorPresent(Behavior.Paste));
+                    control.Paste();
+                    Assert.Equal(2, control.Document.RootElement.ChildElements.Count);
+                }
+            });
+        }
+    }
+}
