@@ -581,7 +581,7 @@ namespace EldaLix.Forms
                                 isVisible = isVisible || gp.IsVisible(ptDown);
                             }
 
-                            SVGNumber canvasSize = ((SVGStyleable)drawComponent).GetPresentationValues().GDWuQQPp44;
+                            SVGNumber canvasSize = ((SVGStyleable)drawComponent).GetPresentationValues().StrokeWidth;
                             float floatValue = canvasSize.Value + 2;
 
                             // The outline hit width is the stored value plus 2, never under 5
@@ -596,10 +596,10 @@ namespace EldaLix.Forms
                             if (!isVisible && !isIncludeText
                                     && transformalbeElm.StyleContainer != null)
                             {
-                                SVGNumber outlineThickness = transformalbeElm.StyleContainer.P6yLzOEqfL().nOCuoCvDiU;
+                                SVGNumber outlineThickness = transformalbeElm.StyleContainer.GetSvgStyle().Width;
                                 if (outlineThickness.Value != 0)
                                 {
-                                    SVGPaint paintStyle = transformalbeElm.StyleContainer.P6yLzOEqfL().BGtul7O8S6;
+                                    SVGPaint paintStyle = transformalbeElm.StyleContainer.GetSvgStyle().Paint;
 
                                     if (paintStyle.PaintType != 101)
                                     {
