@@ -30,7 +30,7 @@ using SvgChangeTracking;
 using StylesheetParsing;
 using StyleSheetLists;
 using Messages;
-using ColorFormatting;
+using ilw19VIryIF3EQ2gqgV;
 using Resources2;
 using SvgText;
 using ReferenceCollections;
@@ -1080,7 +1080,7 @@ namespace EldaLix.SVG.Document
             XmlProcessingInstruction instruction = base.CreateProcessingInstruction(target, data);
             if (Regex.IsMatch(instruction.Data, @"href\s*=\s*'([^']+)'|href\s*=\s*""([^""]+)"""))
             {
-                Regex Re = new Regex(@"(\S+)=[""']?((?:.(?![""']?\s+(?:\S+)=|[>""']))+.)[""']?");
+                Regex Re = new Regex(@"(?<attrname>\S+)=[""']?(?<attrvalue>(?:.(?![""']?\s+(?:\S+)=|[>""']))+.)[""']?");
                 Match mt = Re.Match(instruction.Data);
                 Uri uri = null;
                 string txt = string.Empty;
@@ -1677,7 +1677,7 @@ namespace EldaLix.SVG.Document
             foreach (SVGElement element in styleElements)
             {
                 SVGStyleElement styleElement = (SVGStyleElement)element;
-                styleElement.ApplyTo(target, values);
+                styleElement.EvaluateStylesOf(target, values);
             }
         }
         #endregion

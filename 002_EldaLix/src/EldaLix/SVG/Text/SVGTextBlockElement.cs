@@ -9,14 +9,13 @@ using System.Xml;
 
 namespace EldaLix.SVG.Text
 {
-    public partial class SVGTextBlockElement : global::EldaLix.SVG.SVGTransformableElement, global::Drawing.IPathProvider
+    public partial class SVGTextBlockElement : global::EldaLix.SVG.Interface.ExtendedStyleElement, global::Drawing.IPathProvider
     {
-        public SVGTextBlockElement(string p0, string p1, string p2, global::EldaLix.SVG.Document.SVGDocument p3) { } // SKEL
-        public const string DefaultName = "DefaultName"; // SKEL
+        public SVGTextBlockElement(string prefix, string localName, string ns, global::EldaLix.SVG.Document.SVGDocument doc) : base(prefix, localName, ns, doc) { }
+        public const string DefaultName = "textblock";
         public GraphicsPath GPath { get; private set; } // SKEL
         public object Height { get; private set; } // SKEL
         public bool Selected { get; set; } // SKEL
-        public global::EldaLix.SVG.SVGElement ViewPortElement { get; private set; } // SKEL
         public object Width { get; private set; } // SKEL
         public object X { get; private set; } // SKEL
         public object Y { get; private set; } // SKEL
