@@ -1,13 +1,26 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
+using CollapseCommands;
+using SvgTextEditing2;
 
-public partial class BackspaceKeyCommand
+/// <summary>
+/// Backspace in a text block: deletes the selected text, or the character before the caret.
+/// </summary>
+internal class BackspaceKeyCommand : EditorCommand
 {
-    public BackspaceKeyCommand() { } // SKEL
+    internal override void Execute(TextEditBehavior behavior)
+    {
+        if (!behavior.IsSelectionOnly())
+        {
+            return;
+        }
+        if (!behavior.GetSelection().IsEmpty())
+        {
+            behavior.CutSelection();
+            return;
+        }
+        int caret = GetCaretIndex(behavior);
+        if (caret > 0)
+        {
+            behavior.ApplyRangeStyle(caret - 1, 1);
+        }
+    }
 }

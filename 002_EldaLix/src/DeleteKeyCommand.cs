@@ -1,13 +1,26 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
+using CollapseCommands;
+using SvgTextEditing2;
 
-public partial class DeleteKeyCommand
+/// <summary>
+/// Delete in a text block: deletes the selected text, or the character after the caret.
+/// </summary>
+internal class DeleteKeyCommand : EditorCommand
 {
-    public DeleteKeyCommand() { } // SKEL
+    internal override void Execute(TextEditBehavior behavior)
+    {
+        if (!behavior.IsSelectionOnly())
+        {
+            return;
+        }
+        if (!behavior.GetSelection().IsEmpty())
+        {
+            behavior.CutSelection();
+            return;
+        }
+        int caret = GetCaretIndex(behavior);
+        if (caret < GetText(behavior).Length)
+        {
+            behavior.ApplyRangeStyle(caret, 1);
+        }
+    }
 }

@@ -1,13 +1,16 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
+using CollapseCommands;
+using SvgTextEditing2;
 
-public partial class TabKeyCommand
+/// <summary>
+/// Tab in a text block: types a tab character at the caret, in place of the selection.
+/// </summary>
+internal class TabKeyCommand : EditorCommand
 {
-    public TabKeyCommand() { } // SKEL
+    internal override void Execute(TextEditBehavior behavior)
+    {
+        if (behavior.IsSelectionOnly())
+        {
+            behavior.InsertText(behavior.GetCaret().GetCurrentValue(), "\t");
+        }
+    }
 }

@@ -1,16 +1,21 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
-
 namespace CollapseCommands
 {
-    public partial class CollapseCommand
+    /// <summary>
+    /// Down: moves the caret to the line below, keeping its column.
+    /// </summary>
+    internal class CollapseCommand : EditorCommand
     {
-        public CollapseCommand() { } // SKEL
+        internal override void Execute(SvgTextEditing2.TextEditBehavior behavior)
+        {
+            if (!behavior.IsSelectionOnly())
+            {
+                return;
+            }
+            behavior.MoveCaretLine(false);
+            if (!IsShiftDown())
+            {
+                behavior.GetSelection().Set(behavior.GetCaret().GetCurrentValue(), 0);
+            }
+        }
     }
 }

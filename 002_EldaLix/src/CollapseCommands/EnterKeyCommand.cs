@@ -1,16 +1,16 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
-
 namespace CollapseCommands
 {
-    public partial class EnterKeyCommand
+    /// <summary>
+    /// Enter: breaks the line at the caret, in place of the selection.
+    /// </summary>
+    internal class EnterKeyCommand : EditorCommand
     {
-        public EnterKeyCommand() { } // SKEL
+        internal override void Execute(SvgTextEditing2.TextEditBehavior behavior)
+        {
+            if (behavior.IsSelectionOnly())
+            {
+                behavior.InsertText(behavior.GetCaret().GetCurrentValue(), "\n");
+            }
+        }
     }
 }

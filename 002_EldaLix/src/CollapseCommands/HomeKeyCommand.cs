@@ -1,16 +1,19 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
-
 namespace CollapseCommands
 {
-    public partial class HomeKeyCommand
+    /// <summary>
+    /// Home: moves the caret to the start of its line, just after the line break before it.
+    /// </summary>
+    internal class HomeKeyCommand : EditorCommand
     {
-        public HomeKeyCommand() { } // SKEL
+        internal override void Execute(SvgTextEditing2.TextEditBehavior behavior)
+        {
+            if (!behavior.IsSelectionOnly())
+            {
+                return;
+            }
+            int caret = GetCaretIndex(behavior);
+            int lineStart = caret > 0 ? GetText(behavior).LastIndexOf('\n', caret - 1) + 1 : 0;
+            MoveCaret(behavior, lineStart);
+        }
     }
 }

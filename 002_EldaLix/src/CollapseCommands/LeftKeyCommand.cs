@@ -1,16 +1,23 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
-
 namespace CollapseCommands
 {
-    public partial class LeftKeyCommand
+    /// <summary>
+    /// Left: moves the caret one character back; without Shift, a selection collapses to its
+    /// start instead.
+    /// </summary>
+    internal class LeftKeyCommand : EditorCommand
     {
-        public LeftKeyCommand() { } // SKEL
+        internal override void Execute(SvgTextEditing2.TextEditBehavior behavior)
+        {
+            if (!behavior.IsSelectionOnly())
+            {
+                return;
+            }
+            if (!IsShiftDown() && !behavior.GetSelection().IsEmpty())
+            {
+                MoveCaret(behavior, behavior.GetSelection().GetStart());
+                return;
+            }
+            MoveCaret(behavior, GetCaretIndex(behavior) - 1);
+        }
     }
 }

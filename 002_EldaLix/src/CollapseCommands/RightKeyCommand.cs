@@ -1,16 +1,23 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
-
 namespace CollapseCommands
 {
-    public partial class RightKeyCommand
+    /// <summary>
+    /// Right: moves the caret one character on; without Shift, a selection collapses to its end
+    /// instead.
+    /// </summary>
+    internal class RightKeyCommand : EditorCommand
     {
-        public RightKeyCommand() { } // SKEL
+        internal override void Execute(SvgTextEditing2.TextEditBehavior behavior)
+        {
+            if (!behavior.IsSelectionOnly())
+            {
+                return;
+            }
+            if (!IsShiftDown() && !behavior.GetSelection().IsEmpty())
+            {
+                MoveCaret(behavior, behavior.GetSelection().GetStart() + behavior.GetSelection().GetLength());
+                return;
+            }
+            MoveCaret(behavior, GetCaretIndex(behavior) + 1);
+        }
     }
 }

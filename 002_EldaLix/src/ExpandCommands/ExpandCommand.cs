@@ -1,16 +1,23 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
+using CollapseCommands;
 
 namespace ExpandCommands
 {
-    public partial class ExpandCommand
+    /// <summary>
+    /// Up: moves the caret to the line above, keeping its column.
+    /// </summary>
+    internal class ExpandCommand : EditorCommand
     {
-        public ExpandCommand() { } // SKEL
+        internal override void Execute(SvgTextEditing2.TextEditBehavior behavior)
+        {
+            if (!behavior.IsSelectionOnly())
+            {
+                return;
+            }
+            behavior.MoveCaretLine(true);
+            if (!IsShiftDown())
+            {
+                behavior.GetSelection().Set(behavior.GetCaret().GetCurrentValue(), 0);
+            }
+        }
     }
 }

@@ -1,16 +1,21 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
+using CollapseCommands;
 
 namespace SelectionCommands
 {
-    public partial class SelectNodeCommand
+    /// <summary>
+    /// End: moves the caret to the end of its line, just before the line break after it.
+    /// </summary>
+    internal class SelectNodeCommand : EditorCommand
     {
-        public SelectNodeCommand() { } // SKEL
+        internal override void Execute(SvgTextEditing2.TextEditBehavior behavior)
+        {
+            if (!behavior.IsSelectionOnly())
+            {
+                return;
+            }
+            string text = GetText(behavior);
+            int lineEnd = text.IndexOf('\n', GetCaretIndex(behavior));
+            MoveCaret(behavior, lineEnd < 0 ? text.Length : lineEnd);
+        }
     }
 }

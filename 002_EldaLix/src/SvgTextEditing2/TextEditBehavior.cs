@@ -20,6 +20,7 @@ using EldaLix.SVG.DocumentStructure;
 using EldaLix.SVG.Text;
 using Resources2;
 using SelectionCommands;
+using SvgUndoRedo;
 using TextRendering;
 
 namespace SvgTextEditing2
@@ -118,6 +119,8 @@ namespace SvgTextEditing2
         /// 記録待ちの編集操作のリスト
         /// </summary>
         private ArrayList pendingAction;
+
+        private bool isDisposed;
 
         #endregion
         #region コンストラクタ

@@ -15,15 +15,12 @@ using EldaLix.SVG;
 using EldaLix.SVG.DataType;
 using EldaLix.SVG.Interface;
 using EldaLix.SVG.Interface.DataType;
-using EldaLix.SVG.Interface.Text;
 using EldaLix.SVG.Paint;
 using EldaLix.SVG.Text;
 using Rendering;
 using Resources2;
 using SvgRendering;
 using SvgTextEditing;
-using SvgTextReferences;
-using SvgTextSpans;
 
 #endregion
 
@@ -248,7 +245,7 @@ namespace SvgTextRendering
                         // start again at 0.
                         if (!visitedElements.Contains(contentElement))
                         {
-                            SVGTextPositionElement positionElement = contentElement as SVGTextPositionElement;
+                            SVGTextContentElement positionElement = contentElement as SVGTextContentElement;
                             if (positionElement != null)
                             {
                                 // Each list is replaced and its index set to 0 only when the
@@ -608,12 +605,12 @@ namespace SvgTextRendering
             StringFormat stringFormat = new(StringFormat.GenericTypographic);
             stringFormat.LineAlignment = StringAlignment.Near;
             bool applyAnchor = true;
-            ISVGTextPositioningElement positioningElement;
+            SVGTextContentElement positioningElement;
             // A span or reference with no x values of its own follows the text that comes before
             // it. The anchor is skipped, so the alignment stays that of GenericTypographic.
-            if (element is TextSpanElement || element is TextReferenceElement)
+            if (element is SVGTSpanElement || element is SVGTRefElement)
             {
-                positioningElement = (ISVGTextPositioningElement)element;
+                positioningElement = (SVGTextContentElement)element;
                 if (positioningElement.X.NumberOfItems == 0)
                 {
                     applyAnchor = false;
@@ -744,7 +741,7 @@ namespace SvgTextRendering
             ISVGElement currentElement;
             context.PushStyle(Element);
             SVGElementCollection visitedElements = new();
-            SVGTextPositionElement textElement = (SVGTextPositionElement)Element;
+            SVGTextContentElement textElement = (SVGTextContentElement)Element;
             pushedElements.Add(textElement);
             currentElement = textElement;
             PointF pathStartPoint = PointF.Empty;
@@ -819,7 +816,7 @@ namespace SvgTextRendering
 
                 if (!visitedElements.Contains(svgtextContentElement))
                 {
-                    if (svgtextContentElement is SVGTextPositionElement positionElement)
+                    if (svgtextContentElement is SVGTextContentElement positionElement)
                     {
                         if (positionElement.X.NumberOfItems > 0)
                         {

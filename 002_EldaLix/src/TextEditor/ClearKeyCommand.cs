@@ -1,16 +1,19 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
+using ActionHandling;
 
 namespace TextEditor
 {
-    public partial class ClearKeyCommand
+    /// <summary>
+    /// Clear: deletes the selected text, as one undo step.
+    /// </summary>
+    internal class ClearKeyCommand : ActionHandler
     {
-        public ClearKeyCommand() { } // SKEL
+        internal override void Handle(SvgTextEditor editor)
+        {
+            if (editor != null && editor.TextElement() != null && !editor.Selection().IsEmpty())
+            {
+                editor.DeleteSelection();
+                editor.PushUndoState();
+            }
+        }
     }
 }

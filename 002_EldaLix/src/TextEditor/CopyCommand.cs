@@ -1,16 +1,18 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
+using ActionHandling;
 
 namespace TextEditor
 {
-    public partial class CopyCommand
+    /// <summary>
+    /// Ctrl+C: puts the selected text on the clipboard.
+    /// </summary>
+    internal class CopyCommand : ActionHandler
     {
-        public CopyCommand() { } // SKEL
+        internal override void Handle(SvgTextEditor editor)
+        {
+            if (editor != null && editor.TextElement() != null && !editor.Selection().IsEmpty())
+            {
+                editor.CopySelection();
+            }
+        }
     }
 }

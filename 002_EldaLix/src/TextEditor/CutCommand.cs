@@ -1,16 +1,20 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
+using ActionHandling;
 
 namespace TextEditor
 {
-    public partial class CutCommand
+    /// <summary>
+    /// Ctrl+X: puts the selected text on the clipboard and deletes it, as one undo step.
+    /// </summary>
+    internal class CutCommand : ActionHandler
     {
-        public CutCommand() { } // SKEL
+        internal override void Handle(SvgTextEditor editor)
+        {
+            if (editor != null && editor.TextElement() != null && !editor.Selection().IsEmpty())
+            {
+                editor.CopySelection();
+                editor.DeleteSelection();
+                editor.PushUndoState();
+            }
+        }
     }
 }

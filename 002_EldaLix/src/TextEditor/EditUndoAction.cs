@@ -1,18 +1,60 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
+using Positioning;
 
 namespace TextEditor
 {
-    internal partial class EditUndoAction : global::SvgUndoRedo.EditBase
+    /// <summary>
+    /// Undoable change of the caret position of a text editor, recorded with each text edit.
+    /// Undo puts the caret back where it was before the edit; Redo puts it where it was when the
+    /// edit was undone.
+    /// </summary>
+    internal class EditUndoAction : SvgUndoRedo.EditBase
     {
-        public void Undo() { throw new NotImplementedException("SKEL"); }
-        public void Redo() { throw new NotImplementedException("SKEL"); }
-        public EditUndoAction(global::TextEditor.SvgTextEditor p0, global::Positioning.NodePosition p1) { } // SKEL
+        private readonly SvgTextEditor editor;
+
+        /// <summary>
+        /// The caret before the edit; Undo restores it.
+        /// </summary>
+        private readonly NodePosition originalPosition;
+
+        /// <summary>
+        /// The caret when Undo ran, so Redo only has a target after Undo has run once.
+        /// </summary>
+        private NodePosition newPosition;
+
+        /// <summary>
+        /// Records the caret at <paramref name="position"/> for the editor.
+        /// </summary>
+        internal EditUndoAction(SvgTextEditor editor, NodePosition position)
+        {
+            this.editor = editor;
+            this.originalPosition = position;
+        }
+
+        public void Undo()
+        {
+            // Nothing happens once the editor is closed.
+            if (editor != null && !editor.IsDisposed())
+            {
+                newPosition = new NodePosition(editor.Caret().Layout(), editor.Caret().Offset());
+                MoveCaret(originalPosition);
+            }
+        }
+
+        public void Redo()
+        {
+            if (editor != null && !editor.IsDisposed() && newPosition != null)
+            {
+                MoveCaret(newPosition);
+            }
+        }
+
+        /// <summary>
+        /// Puts the caret at the position, with nothing selected.
+        /// </summary>
+        private void MoveCaret(NodePosition position)
+        {
+            editor.Caret().MoveTo(position.Node, position.Offset);
+            editor.Selection().SetRange(position, position);
+        }
     }
 }

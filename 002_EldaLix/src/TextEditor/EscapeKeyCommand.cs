@@ -1,16 +1,21 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
+using Positioning;
+using ActionHandling;
 
 namespace TextEditor
 {
-    public partial class EscapeKeyCommand
+    /// <summary>
+    /// Escape: drops the selection; the caret stays where it is.
+    /// </summary>
+    internal class EscapeKeyCommand : ActionHandler
     {
-        public EscapeKeyCommand() { } // SKEL
+        internal override void Handle(SvgTextEditor editor)
+        {
+            if (editor == null || editor.TextElement() == null)
+            {
+                return;
+            }
+            NodePosition caret = new NodePosition(editor.Caret().EndLine(), editor.Caret().EndPosition());
+            editor.Selection().SetRange(caret, caret);
+        }
     }
 }

@@ -1,16 +1,20 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
+using Editor.Commands.LineEnd;
+using ActionHandling;
 
 namespace TextEditor
 {
-    public partial class LeftRightShiftCommand
+    /// <summary>
+    /// Shift+End: moves the caret to the end of its run and selects from where the selection is
+    /// held to the caret.
+    /// </summary>
+    internal class LeftRightShiftCommand : ActionHandler
     {
-        public LeftRightShiftCommand() { } // SKEL
+        internal override void Handle(SvgTextEditor editor)
+        {
+            if (editor != null && editor.TextElement() != null)
+            {
+                editor.Selection().ExtendWith(new LineEndCommand());
+            }
+        }
     }
 }

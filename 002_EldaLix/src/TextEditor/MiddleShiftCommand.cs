@@ -1,16 +1,20 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
+using Editor.Commands.FirstLine;
+using ActionHandling;
 
 namespace TextEditor
 {
-    public partial class MiddleShiftCommand
+    /// <summary>
+    /// Shift+Home: moves the caret to the start of its run and selects from where the selection
+    /// is held to the caret.
+    /// </summary>
+    internal class MiddleShiftCommand : ActionHandler
     {
-        public MiddleShiftCommand() { } // SKEL
+        internal override void Handle(SvgTextEditor editor)
+        {
+            if (editor != null && editor.TextElement() != null)
+            {
+                editor.Selection().ExtendWith(new FirstLineCommand());
+            }
+        }
     }
 }

@@ -1,16 +1,18 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
+using ActionHandling;
 
 namespace TextEditor
 {
-    public partial class PasteCommand
+    /// <summary>
+    /// Ctrl+V: inserts the text on the clipboard at the caret, in place of the selection.
+    /// </summary>
+    internal class PasteCommand : ActionHandler
     {
-        public PasteCommand() { } // SKEL
+        internal override void Handle(SvgTextEditor editor)
+        {
+            if (editor != null && editor.TextElement() != null)
+            {
+                editor.PasteText();
+            }
+        }
     }
 }

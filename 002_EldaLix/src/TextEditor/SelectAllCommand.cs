@@ -1,16 +1,30 @@
-using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
+using Positioning;
+using SvgTextEditing;
+using ActionHandling;
 
 namespace TextEditor
 {
-    public partial class SelectAllCommand
+    /// <summary>
+    /// Ctrl+A: selects the whole text and puts the caret at its end.
+    /// </summary>
+    internal class SelectAllCommand : ActionHandler
     {
-        public SelectAllCommand() { } // SKEL
+        internal override void Handle(SvgTextEditor editor)
+        {
+            if (editor == null || editor.TextElement() == null)
+            {
+                return;
+            }
+            List<SvgTextLayout> lines = editor.TextElement().Lines();
+            if (lines.Count == 0)
+            {
+                return;
+            }
+            SvgTextLayout last = lines[lines.Count - 1];
+            NodePosition end = new NodePosition(last, last.Text.Length);
+            editor.Selection().SetRange(new NodePosition(lines[0], 0), end);
+            editor.Caret().MoveTo(end.Node, end.Offset);
+        }
     }
 }

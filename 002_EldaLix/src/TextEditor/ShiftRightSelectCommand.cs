@@ -1,16 +1,20 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
+using Editor.Commands.NextCharacter;
+using ActionHandling;
 
 namespace TextEditor
 {
-    public partial class ShiftRightSelectCommand
+    /// <summary>
+    /// Shift+Right: moves the caret one character on and selects from where the selection is
+    /// held to the caret.
+    /// </summary>
+    internal class ShiftRightSelectCommand : ActionHandler
     {
-        public ShiftRightSelectCommand() { } // SKEL
+        internal override void Handle(SvgTextEditor editor)
+        {
+            if (editor != null && editor.TextElement() != null)
+            {
+                editor.Selection().ExtendWith(new NextCharacterCommand());
+            }
+        }
     }
 }

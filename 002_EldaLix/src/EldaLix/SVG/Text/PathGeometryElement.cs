@@ -1,17 +1,23 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
 using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
 
 namespace EldaLix.SVG.Text
 {
-    public partial class PathGeometryElement
+    /// <summary>
+    /// An element drawn as an open path, such as a line or a connector, whose label text block
+    /// is laid out along the path instead of in a box.
+    /// </summary>
+    public interface PathGeometryElement
     {
-        public float Distance { get; private set; } // SKEL
-        public object GetAnchorsWithDistance(float p0) { throw new NotImplementedException("SKEL"); }
+        /// <summary>
+        /// The length of the path in user units.
+        /// </summary>
+        float Distance { get; }
+
+        /// <summary>
+        /// Where a label stands at the given distance along the path: the start and the end of
+        /// the path segment at that distance (their direction turns the text), then the point
+        /// at that distance, on which the text is centred. Null when the path is empty.
+        /// </summary>
+        PointF[] GetAnchorsWithDistance(float distance);
     }
 }

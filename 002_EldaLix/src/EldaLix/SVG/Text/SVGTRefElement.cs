@@ -1,17 +1,21 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
-
 namespace EldaLix.SVG.Text
 {
-    public partial class SVGTRefElement : global::EldaLix.SVG.Text.SVGTextContentElement
+    /// <summary>
+    /// The tref element: a part of a text that refers to the characters of another element.
+    /// </summary>
+    public partial class SVGTRefElement : SVGTextContentElement
     {
-        public SVGTRefElement(string prefix, string localName, string ns, global::EldaLix.SVG.Document.SVGDocument doc) : base(prefix, localName, ns, doc) { }
+        /// <summary>
+        /// The tag of the element.
+        /// </summary>
         public const string DefaultName = "tref";
+
+        /// <summary>
+        /// Creates the element; only the document creates elements.
+        /// </summary>
+        public SVGTRefElement(string prefix, string localName, string ns, Document.SVGDocument doc)
+            : base(prefix, localName, ns, doc)
+        {
+        }
     }
 }

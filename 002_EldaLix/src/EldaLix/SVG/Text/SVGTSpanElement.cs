@@ -1,21 +1,22 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
-
 namespace EldaLix.SVG.Text
 {
-    public partial class SVGTSpanElement : global::EldaLix.SVG.Text.SVGTextContentElement
+    /// <summary>
+    /// The tspan element: a part of a text with its own position lists and style. A text editor
+    /// starts a new line with a span that carries x and dy.
+    /// </summary>
+    public partial class SVGTSpanElement : SVGTextContentElement
     {
-        public SVGTSpanElement(string prefix, string localName, string ns, global::EldaLix.SVG.Document.SVGDocument doc) : base(prefix, localName, ns, doc) { }
+        /// <summary>
+        /// The tag of the element.
+        /// </summary>
         public const string DefaultName = "tspan";
-        public object Dx { get; private set; } // SKEL
-        public object Dy { get; private set; } // SKEL
-        public void AppendChildNode(XmlText p0) { throw new NotImplementedException("SKEL"); }
-        public void SetAttributeValue(string p0, string p1) { throw new NotImplementedException("SKEL"); }
+
+        /// <summary>
+        /// Creates the element; only the document creates elements.
+        /// </summary>
+        public SVGTSpanElement(string prefix, string localName, string ns, Document.SVGDocument doc)
+            : base(prefix, localName, ns, doc)
+        {
+        }
     }
 }
