@@ -1,5 +1,5 @@
-using Positioning;
 using ActionHandling;
+using Positioning;
 
 namespace TextEditor
 {

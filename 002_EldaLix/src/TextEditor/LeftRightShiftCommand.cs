@@ -1,5 +1,5 @@
-using Editor.Commands.LineEnd;
 using ActionHandling;
+using Editor.Commands.LineEnd;
 
 namespace TextEditor
 {

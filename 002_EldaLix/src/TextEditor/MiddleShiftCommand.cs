@@ -1,5 +1,5 @@
-using Editor.Commands.FirstLine;
 using ActionHandling;
+using Editor.Commands.FirstLine;
 
 namespace TextEditor
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
+using ActionHandling;
 using Positioning;
 using SvgTextEditing;
-using ActionHandling;
 
 namespace TextEditor
 {

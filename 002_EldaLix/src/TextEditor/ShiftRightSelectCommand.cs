@@ -1,5 +1,5 @@
-using Editor.Commands.NextCharacter;
 using ActionHandling;
+using Editor.Commands.NextCharacter;
 
 namespace TextEditor
 {

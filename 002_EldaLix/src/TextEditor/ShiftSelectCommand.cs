@@ -1,5 +1,5 @@
-using Editor.Commands.PreviousCharacter;
 using ActionHandling;
+using Editor.Commands.PreviousCharacter;
 
 namespace TextEditor
 {

@@ -1,0 +1,177 @@
+using System;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using EldaLix.Forms;
+using EldaLix.SVG.Text;
+using TextEditor;
+using Xunit;
+
+namespace EldaLix.Tests
+{
+    /// <summary>
+    /// The text editor of the text tool on a text element: typing, deleting and moving the caret
+    /// change the element's text as a text editor does, and each change can be undone.
+    /// </summary>
+    public class TextEditingTests
+    {
+        private const string OneText =
+            "<svg xmlns='http://www.w3.org/2000/svg' width='200' height='100'>"
+            + "<text id='t' x='10' y='30' font-family='Arial' font-size='12'>Hello</text></svg>";
+
+        /// <summary>
+        /// Runs the body with a trial licence in the provider's cache, on an STA thread as
+        /// WinForms and the clipboard need, and clears the cache afterwards.
+        /// </summary>
+        private static void BehindLicence(Action body)
+        {
+            Type providerType = typeof(VectorControl).Assembly.GetType("Licensing.TrialLicenseProvider", true);
+            FieldInfo field = providerType.GetField("currentLicense", BindingFlags.NonPublic | BindingFlags.Static);
+            Exception failure = null;
+            Thread thread = new Thread(() =>
+            {
+                try
+                {
+                    field.SetValue(null, new TrialLicense(30));
+                    body();
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                }
+                finally
+                {
+                    field.SetValue(null, null);
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+            if (failure != null)
+            {
+                throw new Exception(failure.Message, failure);
+            }
+        }
+
+        /// <summary>
+        /// Opens an editor on the text of a newly loaded document, as the text tool does.
+        /// </summary>
+        private static SvgTextEditor OpenEditor(VectorControl control, out SVGTextElement text)
+        {
+            control.Document.LoadXml(OneText);
+            text = (SVGTextElement)control.Document.GetElementById("t");
+            return new SvgTextEditor(text, control, new Modes.TextEditTool(control));
+        }
+
+        /// <summary>
+        /// Types a character into the control, as a key press does.
+        /// </summary>
+        private static void Type(VectorControl control, char character)
+        {
+            MethodInfo onKeyPress = typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance);
+            onKeyPress.Invoke(control, new object[] { new KeyPressEventArgs(character) });
+        }
+
+        [Fact]
+        public void TypingAndBackspaceChangeTheText()
+        {
+            BehindLicence(() =>
+            {
+                using (VectorControl control = new VectorControl())
+                {
+                    SVGTextElement text;
+                    SvgTextEditor editor = OpenEditor(control, out text);
+                    try
+                    {
+                        Assert.Equal(0, editor.Caret().Offset());
+                        Type(control, 'A');
+                        Assert.Equal("AHello", text.InnerText);
+                        Assert.Equal(1, editor.Caret().Offset());
+
+                        Assert.True(editor.TryExecuteKeyCommand(Keys.End));
+                        Type(control, '!');
+                        Assert.Equal("AHello!", text.InnerText);
+
+                        Assert.True(editor.TryExecuteKeyCommand(Keys.Back));
+                        Assert.True(editor.TryExecuteKeyCommand(Keys.Back));
+                        Assert.Equal("AHell", text.InnerText);
+                        Assert.Equal(5, editor.Caret().Offset());
+
+                        Assert.True(editor.TryExecuteKeyCommand(Keys.Home));
+                        Assert.True(editor.TryExecuteKeyCommand(Keys.Delete));
+                        Assert.Equal("Hell", text.InnerText);
+                    }
+                    finally
+                    {
+                        editor.Dispose();
+                    }
+                }
+            });
+        }
+
+        [Fact]
+        public void CaretMovedPastTheEndStaysAtTheEnd()
+        {
+            BehindLicence(() =>
+            {
+                using (VectorControl control = new VectorControl())
+                {
+                    SVGTextElement text;
+                    SvgTextEditor editor = OpenEditor(control, out text);
+                    try
+                    {
+                        Assert.True(editor.TryExecuteKeyCommand(Keys.End));
+                        Assert.Equal(5, editor.Caret().Offset());
+                        Assert.True(editor.TryExecuteKeyCommand(Keys.Right));
+                        Assert.True(editor.TryExecuteKeyCommand(Keys.Right));
+                        Assert.Equal(5, editor.Caret().Offset());
+                        Assert.Same(text.GetLayouts()[0], editor.Caret().Layout());
+
+                        Assert.True(editor.TryExecuteKeyCommand(Keys.Home));
+                        Assert.True(editor.TryExecuteKeyCommand(Keys.Left));
+                        Assert.Equal(0, editor.Caret().Offset());
+                        Assert.Equal("Hello", text.InnerText);
+                    }
+                    finally
+                    {
+                        editor.Dispose();
+                    }
+                }
+            });
+        }
+
+        [Fact]
+        public void ShiftSelectionIsDeletedAndEachEditIsUndone()
+        {
+            BehindLicence(() =>
+            {
+                using (VectorControl control = new VectorControl())
+                {
+                    SVGTextElement text;
+                    SvgTextEditor editor = OpenEditor(control, out text);
+                    try
+                    {
+                        Assert.True(editor.TryExecuteKeyCommand(Keys.Right | Keys.Shift));
+                        Assert.True(editor.TryExecuteKeyCommand(Keys.Right | Keys.Shift));
+                        Assert.False(editor.Selection().IsEmpty());
+                        Type(control, 'J');
+                        Assert.Equal("Jllo", text.InnerText);
+                        Assert.True(editor.TryExecuteKeyCommand(Keys.Back));
+                        Assert.Equal("llo", text.InnerText);
+
+                        control.Document.Undo();
+                        Assert.Equal("Jllo", text.InnerText);
+                        control.Document.Undo();
+                        Assert.Equal("Hello", text.InnerText);
+                        control.Document.Redo();
+                        Assert.Equal("Jllo", text.InnerText);
+                    }
+                    finally
+                    {
+                        editor.Dispose();
+                    }
+                }
+            });
+        }
+    }
+}
