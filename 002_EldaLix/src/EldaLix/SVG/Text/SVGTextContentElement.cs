@@ -117,15 +117,16 @@ namespace EldaLix.SVG.Text
         }
 
         /// <summary>
-        /// Whether the text has been laid out since its last change, so that its outline and the
-        /// places of its characters are known. False for an element outside a text element.
+        /// Whether the text has runs of characters to lay out, so that it has an outline; the
+        /// outline and the places of the characters are measured whenever they are asked for.
+        /// False for an element outside a text element.
         /// </summary>
         public bool IsLayoutReady
         {
             get
             {
                 SVGTextElement root = GetTextRoot() as SVGTextElement;
-                return root != null && root.HasLayout();
+                return root != null && root.GetLayouts().Count > 0;
             }
         }
 

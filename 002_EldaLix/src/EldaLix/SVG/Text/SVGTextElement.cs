@@ -273,14 +273,6 @@ namespace EldaLix.SVG.Text
         }
 
         /// <summary>
-        /// Whether the runs are taken from the tree and measured since the last change.
-        /// </summary>
-        internal bool HasLayout()
-        {
-            return layouts != null && !runsChanged && !geometryChanged;
-        }
-
-        /// <summary>
         /// Notes a change of the text: its outline is measured again, and when the runs may no
         /// longer match the tree and the runs follow the tree (<see cref="AutoUpdate"/>), they
         /// are taken from it again.
