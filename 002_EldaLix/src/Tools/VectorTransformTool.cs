@@ -371,11 +371,11 @@ namespace Tools
                         this.hoverPath.AddPath(this.hoverElement.GPath, false);
                         this.hoverPath.Transform(this.canvas.GetElementMatrix((SVGTransformableElement)this.hoverElement));
                         SVGElementCollection selection = this.canvas.GetDocument().GetSelection();
-                        if (!selection.Contains(this.hoverElement) && (this.hoverElement != null))
+                        if (!selection.Contains((SVGElement)this.hoverElement) && (this.hoverElement != null))
                         {
                             if ((Control.ModifierKeys & Keys.Shift) == Keys.Shift)
                             {
-                                selection.Add(this.hoverElement);
+                                selection.Add((SVGElement)this.hoverElement);
                             }
                             else
                             {
@@ -1447,7 +1447,7 @@ namespace Tools
                                                 RectangleF childBounds = path.GetBounds();
                                                 if (selectionRect.Contains(childBounds))
                                                 {
-                                                    found.Add(child);
+                                                    found.Add((SVGElement)child);
                                                 }
                                             }
                                         }
@@ -1676,7 +1676,7 @@ namespace Tools
                         pen.Width = strokeWidth.Value + 2F;
                         if (path.IsVisible(clickPoint) || path.IsOutlineVisible(clickPoint, this.canvas.CenterPen))
                         {
-                            selection.Remove(provider);
+                            selection.Remove((SVGElement)provider);
                             // The shared CenterPen width is restored on every exit path, because
                             // the canvas draws with this pen.
                             this.canvas.CenterPen.Width = width;

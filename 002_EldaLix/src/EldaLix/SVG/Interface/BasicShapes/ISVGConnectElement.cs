@@ -1,14 +1,9 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
-
 namespace EldaLix.SVG.Interface.BasicShapes
 {
+    /// <summary>
+    /// Marks the connector elements (connections and their branches). Their geometry follows the
+    /// elements they are attached to, so the node tool neither moves nor copies them as a whole.
+    /// </summary>
     public interface ISVGConnectElement
     {
     }

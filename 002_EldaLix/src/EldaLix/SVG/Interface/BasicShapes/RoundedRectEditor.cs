@@ -1,15 +1,11 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
-
 namespace EldaLix.SVG.Interface.BasicShapes
 {
-    public partial class RoundedRectEditor
+    /// <summary>
+    /// Marks the box-shaped elements (rectangles and images) whose node handles are the four
+    /// corners, plus, for a rectangle, the two corner-radius handles. The node tool edits them as
+    /// a box through these handles.
+    /// </summary>
+    public interface RoundedRectEditor
     {
     }
 }
