@@ -304,7 +304,11 @@ namespace SvgShapeTools
 					{
 						// The snapped end point is preferred; without a snap the release position
 						// is used.
+						// CreateElement turns recording off and returns early for a shape too small to
+						// make, so the recording state is put back here.
+						bool wasRecording = canvas.GetDocument().IsRecording();
 						IPathProvider r = CreateElement( _start, _end.HasValue ? _end.Value : new PointF((float)e.X, (float)e.Y), canvas.CurrentOperator );
+						canvas.GetDocument().SetRecording(wasRecording);
 						if( r!=null )
 						{
 							// call the undo action

@@ -1,0 +1,549 @@
+using System;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Globalization;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml;
+using EldaLix.Forms;
+using EldaLix.SVG;
+using EldaLix.SVG.BasicShapes;
+using Xunit;
+
+namespace EldaLix.Tests
+{
+    /// <summary>
+    /// The canvas tools, driven as a user drives them: mouse events sent to a control that shows
+    /// a loaded document, with the operator that picks the tool.
+    /// </summary>
+    [Collection("Licence")]
+    public class ToolTests
+    {
+        private const string Shapes =
+            "<svg xmlns='http://www.w3.org/2000/svg' width='300' height='200'>"
+            + "<rect id='a' x='20' y='20' width='60' height='40' fill='red'/>"
+            + "<line id='l' x1='150' y1='30' x2='250' y2='90' stroke='black' stroke-width='3'/>"
+            + "</svg>";
+
+        /// <summary>
+        /// Runs the body with a trial licence in the provider's cache, on an STA thread as
+        /// WinForms needs, and clears the cache afterwards.
+        /// </summary>
+        private static void BehindLicence(Action body)
+        {
+            Assembly library = typeof(VectorControl).Assembly;
+            Type providerType = library.GetType("Licensing.TrialLicenseProvider", true);
+            FieldInfo field = providerType.GetField("currentLicense", BindingFlags.NonPublic | BindingFlags.Static);
+            Type licenceType = library.GetType("TrialLicense", true);
+            Exception failure = null;
+            Thread thread = new Thread(() =>
+            {
+                try
+                {
+                    field.SetValue(null, Activator.CreateInstance(licenceType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { 30 }, null));
+                    body();
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                }
+                finally
+                {
+                    field.SetValue(null, null);
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+            if (failure != null)
+            {
+                throw new Exception(failure.Message, failure);
+            }
+        }
+
+        /// <summary>
+        /// A shown canvas of 400 by 300 pixels with the document loaded, no rulers, no snapping.
+        /// </summary>
+        private static Form Show(string svg, out VectorControl canvas)
+        {
+            Form form = new Form();
+            form.ClientSize = new Size(400, 300);
+            canvas = new VectorControl();
+            canvas.Dock = DockStyle.Fill;
+            canvas.ShowRule = false;
+            canvas.VisualAlignment = 0;
+            form.Controls.Add(canvas);
+            canvas.Document.LoadXml(svg);
+            form.Show();
+            return form;
+        }
+
+        private static string Literal(int id)
+        {
+            Type table = typeof(VectorControl).Assembly.GetType("Resources2.StringTable", true);
+            return (string)table.GetMethod("GetLiteral", BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Public).Invoke(null, new object[] { id });
+        }
+
+        private static object Call(object target, string name, params object[] args)
+        {
+            for (Type type = target.GetType(); type != null; type = type.BaseType)
+            {
+                foreach (MethodInfo method in type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (method.Name == name && method.GetParameters().Length == args.Length)
+                    {
+                        ParameterInfo[] parameters = method.GetParameters();
+                        bool fits = true;
+                        for (int i = 0; i < args.Length; i++)
+                        {
+                            if (args[i] != null && !parameters[i].ParameterType.IsInstanceOfType(args[i]))
+                            {
+                                fits = false;
+                            }
+                        }
+                        if (fits)
+                        {
+                            return method.Invoke(target, args);
+                        }
+                    }
+                }
+            }
+            throw new MissingMethodException(target.GetType().Name, name);
+        }
+
+        /// <summary>
+        /// The client position of a point of the document.
+        /// </summary>
+        private static Point ToClient(VectorControl canvas, float x, float y)
+        {
+            using (Matrix view = (Matrix)Call(canvas, "GetViewTransform"))
+            {
+                PointF[] points = new PointF[] { new PointF(x, y) };
+                view.TransformPoints(points);
+                return Point.Round(points[0]);
+            }
+        }
+
+        private static void Mouse(VectorControl canvas, string kind, MouseButtons button, Point point)
+        {
+            MouseEventArgs e = new MouseEventArgs(button, kind == "OnMouseMove" ? 0 : 1, point.X, point.Y, 0);
+            typeof(Control).GetMethod(kind, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(canvas, new object[] { e });
+        }
+
+        /// <summary>
+        /// Hovers over <paramref name="from"/>, presses the left button, moves in steps to
+        /// <paramref name="to"/> and releases there.
+        /// </summary>
+        private static void Drag(VectorControl canvas, Point from, Point to)
+        {
+            Mouse(canvas, "OnMouseMove", MouseButtons.None, from);
+            Mouse(canvas, "OnMouseDown", MouseButtons.Left, from);
+            for (int step = 1; step <= 4; step++)
+            {
+                Point point = new Point(from.X + (to.X - from.X) * step / 4, from.Y + (to.Y - from.Y) * step / 4);
+                Mouse(canvas, "OnMouseMove", MouseButtons.Left, point);
+            }
+            Mouse(canvas, "OnMouseUp", MouseButtons.Left, to);
+        }
+
+        private static void Click(VectorControl canvas, Point point)
+        {
+            Mouse(canvas, "OnMouseMove", MouseButtons.None, point);
+            Mouse(canvas, "OnMouseDown", MouseButtons.Left, point);
+            Mouse(canvas, "OnMouseUp", MouseButtons.Left, point);
+        }
+
+        /// <summary>
+        /// Lets the active tool paint once, as a repaint of the canvas would.
+        /// </summary>
+        private static void PaintTool(VectorControl canvas)
+        {
+            object tool = typeof(VectorControl).GetField("ActiveTool", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(canvas);
+            using (Bitmap bitmap = new Bitmap(canvas.Width, canvas.Height))
+            using (Graphics graphics = Graphics.FromImage(bitmap))
+            {
+                Call(tool, "OnPaint", canvas, new PaintEventArgs(graphics, new Rectangle(0, 0, canvas.Width, canvas.Height)));
+            }
+        }
+
+        private static float Number(XmlElement element, string name)
+        {
+            return float.Parse(element.GetAttribute(name), NumberStyles.Float, CultureInfo.CurrentCulture);
+        }
+
+        private static SVGElement ById(VectorControl canvas, string id)
+        {
+            return (SVGElement)canvas.Document.SelectSingleNode("//*[@id='" + id + "']");
+        }
+
+        /// <summary>
+        /// The six numbers of the matrix the transform tool writes into the transform attribute.
+        /// </summary>
+        private static float[] WrittenMatrix(XmlElement element)
+        {
+            string text = element.GetAttribute(Literal(1522)).Trim();
+            Assert.False(text.Length == 0, "no transform was written");
+            string prefix = Literal(19516);
+            string suffix = Literal(762);
+            if (text.StartsWith(prefix, StringComparison.Ordinal))
+            {
+                text = text.Substring(prefix.Length);
+            }
+            if (text.EndsWith(suffix, StringComparison.Ordinal))
+            {
+                text = text.Substring(0, text.Length - suffix.Length);
+            }
+            string[] parts = text.Split(new string[] { Literal(72) }, StringSplitOptions.None);
+            Assert.Equal(6, parts.Length);
+            float[] values = new float[6];
+            for (int i = 0; i < 6; i++)
+            {
+                values[i] = float.Parse(parts[i].Trim(), NumberStyles.Float, CultureInfo.CurrentCulture);
+            }
+            return values;
+        }
+
+        [Fact]
+        public void TransformToolMovesTheElementUnderTheDragInOneUndoStep()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Show(Shapes, out canvas))
+                {
+                    canvas.CurrentOperator = Operator.Transform;
+                    SVGElement rect = ById(canvas, "a");
+                    Point from = ToClient(canvas, 50, 40);
+                    Point to = new Point(from.X + 30, from.Y + 20);
+                    PointF viewFrom = canvas.PointClientToView((PointF)from);
+                    PointF viewTo = canvas.PointClientToView((PointF)to);
+
+                    Drag(canvas, from, to);
+
+                    Assert.Equal(1, canvas.Selection.Count);
+                    Assert.Same(rect, canvas.Selection[0]);
+                    float[] matrix = WrittenMatrix(rect);
+                    Assert.Equal(1f, matrix[0], 3);
+                    Assert.Equal(0f, matrix[1], 3);
+                    Assert.Equal(0f, matrix[2], 3);
+                    Assert.Equal(1f, matrix[3], 3);
+                    Assert.Equal(viewTo.X - viewFrom.X, matrix[4], 1);
+                    Assert.Equal(viewTo.Y - viewFrom.Y, matrix[5], 1);
+
+                    canvas.Undo();
+                    Assert.Equal(string.Empty, rect.GetAttribute(Literal(1522)));
+                }
+            });
+        }
+
+        [Fact]
+        public void TransformToolRubberBandSelectsTheElementsInside()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Show(Shapes, out canvas))
+                {
+                    canvas.CurrentOperator = Operator.Transform;
+                    Drag(canvas, ToClient(canvas, 5, 5), ToClient(canvas, 120, 100));
+
+                    Assert.Equal(1, canvas.Selection.Count);
+                    Assert.Same(ById(canvas, "a"), canvas.Selection[0]);
+                }
+            });
+        }
+
+        [Fact]
+        public void ShapeToolDrawsARectangleOverTheDragInOneUndoStep()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Show(Shapes, out canvas))
+                {
+                    canvas.CurrentOperator = Operator.Rectangle;
+                    int before = canvas.Document.RootElement.ChildElements.Count;
+                    Point from = ToClient(canvas, 100, 120);
+                    Point to = ToClient(canvas, 180, 170);
+                    PointF viewFrom = canvas.PointClientToView((PointF)from);
+                    PointF viewTo = canvas.PointClientToView((PointF)to);
+
+                    Drag(canvas, from, to);
+
+                    SVGElementCollection children = canvas.Document.RootElement.ChildElements;
+                    Assert.Equal(before + 1, children.Count);
+                    SVGRectElement rect = Assert.IsType<SVGRectElement>(children[children.Count - 1]);
+                    Assert.Equal(viewFrom.X, Number(rect, "x"), 1);
+                    Assert.Equal(viewFrom.Y, Number(rect, "y"), 1);
+                    Assert.Equal(viewTo.X - viewFrom.X, Number(rect, "width"), 1);
+                    Assert.Equal(viewTo.Y - viewFrom.Y, Number(rect, "height"), 1);
+
+                    canvas.Undo();
+                    Assert.Equal(before, canvas.Document.RootElement.ChildElements.Count);
+                }
+            });
+        }
+
+        [Fact]
+        public void ShapeToolDrawsEllipsesLinesAndStars()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Show(Shapes, out canvas))
+                {
+                    Point from = ToClient(canvas, 100, 120);
+                    Point to = ToClient(canvas, 160, 160);
+                    PointF viewFrom = canvas.PointClientToView((PointF)from);
+                    PointF viewTo = canvas.PointClientToView((PointF)to);
+
+                    canvas.CurrentOperator = Operator.Ellipse;
+                    Drag(canvas, from, to);
+                    SVGElementCollection children = canvas.Document.RootElement.ChildElements;
+                    SVGEllipseElement ellipse = Assert.IsType<SVGEllipseElement>(children[children.Count - 1]);
+                    Assert.Equal((viewFrom.X + viewTo.X) / 2f, Number(ellipse, "cx"), 1);
+                    Assert.Equal((viewFrom.Y + viewTo.Y) / 2f, Number(ellipse, "cy"), 1);
+                    Assert.Equal((viewTo.X - viewFrom.X) / 2f, Number(ellipse, "rx"), 1);
+                    Assert.Equal((viewTo.Y - viewFrom.Y) / 2f, Number(ellipse, "ry"), 1);
+
+                    canvas.CurrentOperator = Operator.Line;
+                    Drag(canvas, from, to);
+                    children = canvas.Document.RootElement.ChildElements;
+                    SVGLineElement line = Assert.IsType<SVGLineElement>(children[children.Count - 1]);
+                    Assert.Equal(viewFrom.X, Number(line, "x1"), 1);
+                    Assert.Equal(viewFrom.Y, Number(line, "y1"), 1);
+                    Assert.Equal(viewTo.X, Number(line, "x2"), 1);
+                    Assert.Equal(viewTo.Y, Number(line, "y2"), 1);
+
+                    canvas.CurrentOperator = Operator.Star;
+                    Drag(canvas, from, to);
+                    children = canvas.Document.RootElement.ChildElements;
+                    SVGPolygonElement star = Assert.IsType<SVGPolygonElement>(children[children.Count - 1]);
+                    PointF[] points = new EldaLix.SVG.DataType.SVGPointList(star.GetAttribute("points")).GetGDIPoints();
+                    Assert.Equal(canvas.Star.Indent < 1 ? 2 * canvas.Star.NumberOfVertexes : canvas.Star.NumberOfVertexes, points.Length);
+                    // The first vertex lies where the drag ended, at the star's radius.
+                    Assert.InRange(points[0].X, viewTo.X - 1.5f, viewTo.X + 1.5f);
+                    Assert.InRange(points[0].Y, viewTo.Y - 1.5f, viewTo.Y + 1.5f);
+                }
+            });
+        }
+
+        [Fact]
+        public void ShapeToolDrawsAPieInTwoGestures()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Show(Shapes, out canvas))
+                {
+                    canvas.CurrentOperator = Operator.Pie;
+                    int before = canvas.Document.RootElement.ChildElements.Count;
+                    Drag(canvas, ToClient(canvas, 100, 100), ToClient(canvas, 180, 180));
+                    Assert.Equal(before, canvas.Document.RootElement.ChildElements.Count);
+
+                    Mouse(canvas, "OnMouseMove", MouseButtons.None, ToClient(canvas, 140, 190));
+                    Click(canvas, ToClient(canvas, 190, 140));
+
+                    SVGElementCollection children = canvas.Document.RootElement.ChildElements;
+                    Assert.Equal(before + 1, children.Count);
+                    // The pie starts at the centre of the ellipse the first drag drew.
+                    string data = children[children.Count - 1].GetAttribute("d").Trim();
+                    Assert.StartsWith("M", data);
+                    string[] centre = data.Substring(1, data.IndexOf('L') - 1).Trim().Split(',');
+                    Assert.InRange(float.Parse(centre[0], NumberStyles.Float, CultureInfo.CurrentCulture), 139f, 141f);
+                    Assert.InRange(float.Parse(centre[1], NumberStyles.Float, CultureInfo.CurrentCulture), 139f, 141f);
+                }
+            });
+        }
+
+        [Fact]
+        public void ZoomToolZoomsAboutTheClickAndPansOnDrag()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Show(Shapes, out canvas))
+                {
+                    float scale = canvas.ScaleRatio;
+                    Point point = ToClient(canvas, 100, 80);
+
+                    canvas.CurrentOperator = Operator.ZoomIn;
+                    Click(canvas, point);
+                    Assert.Equal(scale * 2f, canvas.ScaleRatio, 2);
+                    PointF under = canvas.PointClientToView((PointF)point);
+                    Assert.InRange(under.X, 99f, 101f);
+                    Assert.InRange(under.Y, 79f, 81f);
+
+                    canvas.CurrentOperator = Operator.ZoomOut;
+                    Click(canvas, point);
+                    Assert.Equal(scale, canvas.ScaleRatio, 2);
+
+                    canvas.ScaleRatio = 4f;
+                    canvas.CurrentOperator = Operator.Roam;
+                    Point scroll = canvas.AutoScrollPosition;
+                    Drag(canvas, new Point(300, 200), new Point(240, 160));
+                    Assert.Equal(scroll.X - 60, canvas.AutoScrollPosition.X);
+                    Assert.Equal(scroll.Y - 40, canvas.AutoScrollPosition.Y);
+                    Assert.Equal(4f, canvas.ScaleRatio, 2);
+                }
+            });
+        }
+
+        [Fact]
+        public void NodeToolDragsALineEndUnlessTheLineIsProtected()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Show(
+                    "<svg xmlns='http://www.w3.org/2000/svg' width='300' height='200'>"
+                    + "<line id='l' x1='150' y1='30' x2='250' y2='90' stroke='black'/></svg>", out canvas))
+                {
+                    SVGElement line = ById(canvas, "l");
+                    canvas.SelectAll();
+                    canvas.CurrentOperator = Operator.NodeEdit;
+                    PaintTool(canvas);
+
+                    Point end = ToClient(canvas, 250, 90);
+                    Point target = ToClient(canvas, 200, 150);
+                    PointF viewTarget = canvas.PointClientToView((PointF)target);
+                    Drag(canvas, end, target);
+
+                    Assert.Equal(150f, Number(line, "x1"), 1);
+                    Assert.Equal(viewTarget.X, Number(line, "x2"), 1);
+                    Assert.Equal(viewTarget.Y, Number(line, "y2"), 1);
+
+                    canvas.Undo();
+                    Assert.Equal(250f, Number(line, "x2"), 1);
+                    Assert.Equal(90f, Number(line, "y2"), 1);
+
+                    canvas.ProtectType = ProtectType.NodeEdit;
+                    PaintTool(canvas);
+                    Drag(canvas, end, target);
+                    Assert.Equal(250f, Number(line, "x2"), 1);
+                }
+            });
+        }
+
+        [Fact]
+        public void ConnectionToolDrawsAConnectorBetweenTheDraggedPoints()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Show(Shapes, out canvas))
+                {
+                    canvas.CurrentOperator = Operator.Connection;
+                    int before = canvas.Document.RootElement.ChildElements.Count;
+                    Point from = ToClient(canvas, 100, 150);
+                    Point to = ToClient(canvas, 200, 180);
+                    PointF viewFrom = canvas.PointClientToView((PointF)from);
+                    PointF viewTo = canvas.PointClientToView((PointF)to);
+
+                    Drag(canvas, from, to);
+
+                    SVGElementCollection children = canvas.Document.RootElement.ChildElements;
+                    Assert.Equal(before + 1, children.Count);
+                    SVGElement connector = children[children.Count - 1];
+                    Assert.Equal(viewFrom.X, Number(connector, Literal(2298)), 1);
+                    Assert.Equal(viewFrom.Y, Number(connector, Literal(2306)), 1);
+                    Assert.Equal(viewTo.X, Number(connector, Literal(2314)), 1);
+                    Assert.Equal(viewTo.Y, Number(connector, Literal(2322)), 1);
+                    Assert.Equal(canvas.ConnectionType.ToString(), connector.GetAttribute(Literal(9150)));
+
+                    canvas.Undo();
+                    Assert.Equal(before, canvas.Document.RootElement.ChildElements.Count);
+                }
+            });
+        }
+
+        private const string Connected =
+            "<svg xmlns='http://www.w3.org/2000/svg' width='300' height='200'>"
+            + "<rect id='a' x='10' y='10' width='40' height='20'/>"
+            + "<rect id='b' x='110' y='70' width='40' height='20'/>"
+            + "<connection id='c' {0}='#a' {1}='#b' {2}='0' {3}='0' {4}='0' {5}='0'/></svg>";
+
+        private static string ConnectedDocument()
+        {
+            return string.Format(Connected, Literal(1722), Literal(1794), Literal(2298), Literal(2306), Literal(2314), Literal(2322));
+        }
+
+        [Fact]
+        public void ConnectorRoutesAtRightAnglesBetweenTheElementsItIsAttachedTo()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Show(ConnectedDocument(), out canvas))
+                {
+                    SVGConnectionElement connection = Assert.IsType<SVGConnectionElement>(ById(canvas, "c"));
+                    Assert.Same(ById(canvas, "a"), connection.StartElement);
+                    Assert.Same(ById(canvas, "b"), connection.EndElement);
+                    Assert.Same(connection, connection.OwnerConnection);
+                    Assert.Equal(ConnectionType.Dynamic, connection.Type);
+
+                    PointF[] expected = new PointF[] { new PointF(50, 20), new PointF(80, 20), new PointF(80, 80), new PointF(110, 80) };
+                    Assert.Equal(expected, connection.GetAnchors());
+                    Assert.Equal(expected, connection.GPath.PathPoints);
+
+                    // The attached end follows its element.
+                    ById(canvas, "b").SetAttribute("y", "110");
+                    Assert.Equal(new PointF(110, 120), connection.GetAnchors()[3]);
+                }
+            });
+        }
+
+        [Fact]
+        public void ConnectorSegmentsMoveSidewaysAndStoreTheirBends()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Show(ConnectedDocument(), out canvas))
+                {
+                    SVGConnectionElement connection = (SVGConnectionElement)ById(canvas, "c");
+                    int count = connection.GetAnchors().Length;
+
+                    // Segment 1 is the vertical one at x = 80.
+                    int index = count + 1;
+                    using (GraphicsPath preview = new GraphicsPath())
+                    {
+                        Assert.True(connection.GetUpdatePath(preview, ref index, new PointF(95, 50), null, -1));
+                        Assert.Equal(new PointF[] { new PointF(50, 20), new PointF(95, 20), new PointF(95, 80), new PointF(110, 80) }, preview.PathPoints);
+                    }
+
+                    Call(connection, "UpdateConnect", count + 1, new PointF(95, 50), null, -1);
+                    Assert.Equal(new PointF[] { new PointF(50, 20), new PointF(95, 20), new PointF(95, 80), new PointF(110, 80) }, connection.GetAnchors());
+                    Assert.NotEqual(string.Empty, connection.GetAttribute(Literal(2912)));
+
+                    canvas.Undo();
+                    Assert.Equal(string.Empty, connection.GetAttribute(Literal(2912)));
+                    Assert.Equal(new PointF(80, 20), connection.GetAnchors()[1]);
+                }
+            });
+        }
+
+        [Fact]
+        public void ConnectorDetachesFromARemovedElementAndConvertsToAPath()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Show(ConnectedDocument(), out canvas))
+                {
+                    SVGConnectionElement connection = (SVGConnectionElement)ById(canvas, "c");
+                    PointF end = connection.GetAnchors()[3];
+                    connection.ResetConnectElement(false);
+                    Assert.Equal(string.Empty, connection.GetAttribute(Literal(1794)));
+                    Assert.Null(connection.EndElement);
+                    Assert.Equal(end, connection.GetAnchors()[connection.GetAnchors().Length - 1]);
+
+                    SVGElement path = ((EldaLix.SVG.Interface.IPathConvertible)connection).ConvertToPath();
+                    Assert.IsType<EldaLix.SVG.Paths.SVGPathElement>(path);
+                    Assert.StartsWith("M", path.GetAttribute("d").Trim());
+                }
+            });
+        }
+    }
+}
