@@ -255,6 +255,35 @@ namespace EldaLix.Tests
         }
 
         [Fact]
+        public void TransformToolSelectsAGroupAndThenTheChildClickedInIt()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Show(
+                    "<svg xmlns='http://www.w3.org/2000/svg' width='300' height='200'>"
+                    + "<g id='g'><rect id='r' x='20' y='20' width='60' height='40'/>"
+                    + "<rect id='s' x='120' y='20' width='60' height='40'/></g></svg>", out canvas))
+                {
+                    canvas.CurrentOperator = Operator.Transform;
+                    Point point = ToClient(canvas, 150, 40);
+
+                    Click(canvas, point);
+                    Assert.Equal(1, canvas.Selection.Count);
+                    Assert.Same(ById(canvas, "g"), canvas.Selection[0]);
+
+                    // The second click, on the selected group, drills into it: the canvas raises
+                    // Click after a press and release without movement.
+                    Click(canvas, point);
+                    Cursor.Position = canvas.PointToScreen(point);
+                    typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(canvas, new object[] { EventArgs.Empty });
+                    Assert.Equal(1, canvas.Selection.Count);
+                    Assert.Same(ById(canvas, "s"), canvas.Selection[0]);
+                }
+            });
+        }
+
+        [Fact]
         public void ShapeToolDrawsARectangleOverTheDragInOneUndoStep()
         {
             BehindLicence(() =>
