@@ -65,10 +65,8 @@ namespace SvgShapeTools
 			
 			_vertexList = new ArrayList();
 
-			// create an openfile dialog
+			// create an openfile dialog; its filter and title are set when it is shown
 			_dlg = new OpenFileDialog();
-			_dlg.Filter		= StringTable.GetLiteral(13800);
-			_dlg.Title		= StringTable.GetLiteral(13918);
 		}
 
 		
@@ -963,6 +961,8 @@ namespace SvgShapeTools
 				{
 					retVal = null;
 					Form frm = ( Form )canvas.FindForm();
+					_dlg.Filter		= StringTable.GetLiteral(13800);
+					_dlg.Title		= StringTable.GetLiteral(13918);
 					if(_dlg.ShowDialog( frm )==DialogResult.OK)
 					{
 						string fName = _dlg.FileName;
