@@ -1,77 +1,94 @@
 namespace EldaLix.SVG.BasicShapes
 {
     /// <summary>
-    /// The part of the selection handles under the mouse.
+    /// The part of the selection frame under the pointer, which decides what a drag with the
+    /// transform tool does.
     /// </summary>
     public enum HitArea
     {
         /// <summary>
-        /// Nothing.
+        /// Nothing of the frame: a drag draws a rubber band.
         /// </summary>
         None,
+
         /// <summary>
-        /// The body of the selection, for moving.
+        /// Inside the selection: a drag moves it.
         /// </summary>
         Translate,
+
         /// <summary>
-        /// The rotation centre.
-        /// </summary>
-        CenterPoint,
-        /// <summary>
-        /// The label of a text block.
-        /// </summary>
-        LabelPoint,
-        /// <summary>
-        /// A rotation handle.
-        /// </summary>
-        Rotate,
-        /// <summary>
-        /// The top left scale handle.
+        /// The top-left grip: scales about the bottom-right corner.
         /// </summary>
         ScaleTopLeft,
+
         /// <summary>
-        /// The top middle scale handle.
+        /// The top-middle grip: scales vertically about the bottom edge.
         /// </summary>
         ScaleTopMiddle,
+
         /// <summary>
-        /// The top right scale handle.
+        /// The top-right grip: scales about the bottom-left corner.
         /// </summary>
         ScaleTopRight,
+
         /// <summary>
-        /// The middle left scale handle.
+        /// The middle-left grip: scales horizontally about the right edge.
         /// </summary>
         ScaleMiddleLeft,
+
         /// <summary>
-        /// The middle right scale handle.
+        /// The middle-right grip: scales horizontally about the left edge.
         /// </summary>
         ScaleMiddleRight,
+
         /// <summary>
-        /// The bottom left scale handle.
+        /// The bottom-left grip: scales about the top-right corner.
         /// </summary>
         ScaleBottomLeft,
+
         /// <summary>
-        /// The bottom middle scale handle.
+        /// The bottom-middle grip: scales vertically about the top edge.
         /// </summary>
         ScaleBottomMiddle,
+
         /// <summary>
-        /// The bottom right scale handle.
+        /// The bottom-right grip: scales about the top-left corner.
         /// </summary>
         ScaleBottomRight,
+
         /// <summary>
-        /// The skew handle on the top edge.
+        /// The top edge: skews along x.
         /// </summary>
         SkewXTop,
+
         /// <summary>
-        /// The skew handle on the bottom edge.
+        /// The bottom edge: skews along x.
         /// </summary>
         SkewXBottom,
+
         /// <summary>
-        /// The skew handle on the left edge.
+        /// The left edge: skews along y.
         /// </summary>
         SkewYLeft,
+
         /// <summary>
-        /// The skew handle on the right edge.
+        /// The right edge: skews along y.
         /// </summary>
-        SkewYRight
+        SkewYRight,
+
+        /// <summary>
+        /// A rotation grip: rotates about the rotation centre.
+        /// </summary>
+        Rotate,
+
+        /// <summary>
+        /// The rotation centre: a drag moves it.
+        /// </summary>
+        CenterPoint,
+
+        /// <summary>
+        /// The label position of the selected element: a drag moves the label.
+        /// </summary>
+        LabelPoint
     }
 }
