@@ -75,8 +75,7 @@ namespace EldaLix.SVG.DataType
 
         /// <summary>
         /// A length read from attribute text. Blank text gives 0. Text that is not a length keeps
-        /// the unit type SVG_LENGTHTYPE_UNKNOWN; reading its <see cref="Value"/> raises an
-        /// SVGException.
+        /// the unit type SVG_LENGTHTYPE_UNKNOWN, and its <see cref="Value"/> is 0.
         /// </summary>
         public SVGLength(string lengthText, ISVGElement element, LengthDirection direction)
         {
@@ -151,7 +150,7 @@ namespace EldaLix.SVG.DataType
         /// <summary>
         /// The length in user units, converted at 90 pixels per inch; 0 for <see cref="Empty"/>.
         /// A percentage is worked out each time from the current viewport. Text that is not a
-        /// length raises an SVGException of type SVG_INVALID_VALUE_ERR.
+        /// length gives 0.
         /// </summary>
         public float Value
         {
@@ -183,7 +182,9 @@ namespace EldaLix.SVG.DataType
                     case LengthType.SVG_LENGTHTYPE_PERCENTAGE:
                         return number / 100f * GetPercentageBase();
                     default:
-                        throw new SVGException("Not a length: \"" + originalText + "\"", SVGExceptionType.SVG_INVALID_VALUE_ERR, null);
+                        // Text that is not a length counts as 0, which callers such as the
+                        // document size read as "not given" and replace with their own default.
+                        return 0f;
                 }
             }
         }
