@@ -2516,7 +2516,7 @@ namespace EldaLix.SVG.Document
                             // is raised to the minimum of 0.03.
                             if (matrix.Elements[0] > 1f || matrix.Elements[3] > 1f)
                             {
-                                SVGNumber strokeNumber = (element as SVGTransformableElement).GetPresentationValues().StrokeWidth;
+                                SVGNumber strokeNumber = (element as SVGTransformableElement).GetPresentationValues().Width;
                                 float strokeWidth = strokeNumber.Value;
                                 if (strokeWidth == 0f)
                                 {
@@ -2538,7 +2538,7 @@ namespace EldaLix.SVG.Document
                 if (element is SVGTransformableElement && !(element is SVGImageElement) && !(element is SVGLineElement))
                 {
                     SVGTransformableElement shape = element as SVGTransformableElement;
-                    string hatchName = shape.StyleContainer.GetStyle().GetHatchStyle().Value;
+                    string hatchName = shape.StyleContainer.GetStyle().GetFilter().Value;
                     HatchStyle hatch = HatchStyle.None;
                     // A hatch name not defined in HatchStyle gives None, and then no pattern or
                     // gradient is exported.
@@ -2549,7 +2549,7 @@ namespace EldaLix.SVG.Document
 
                     if (hatch != HatchStyle.None)
                     {
-                        Color foreColor = shape.StyleContainer.GetStyle().GetHatchColor().GDIColor;
+                        Color foreColor = shape.StyleContainer.GetStyle().GetColor().GDIColor;
                         Color backColor = Color.White;
                         // The back colour comes from the fill's RGB only when its paint type
                         // equals 1. Otherwise it stays white.
