@@ -192,9 +192,10 @@ namespace EldaLix.SVG.Document
 
         #region Registered elements
         /// <summary>
-        /// Registers an element whose text content is in the document and shown. A text node takes
-        /// its element out before its text changes and registers it again afterwards, once the
-        /// element has taken the new text; the list is emptied when a document is loaded.
+        /// Adds an element to the registered elements of the document; an element is held once,
+        /// and the list is emptied when a document is loaded. A text node takes its element out
+        /// before its text changes and registers it again once the element has taken the new
+        /// text, if the element is still in the document.
         /// </summary>
         /// <param name="element">The element.</param>
         internal void RegisterElement(SVGTransformableElement element)
