@@ -8,6 +8,7 @@ using EldaLix.SVG.BasicShapes;
 using EldaLix.Forms.Adorners;
 using EldaLix.SVG.DataType;
 using EldaLix.SVG.Document;
+using EldaLix.SVG.Interface;
 using EldaLix.SVG.Text;
 
 namespace EldaLix.SVG
@@ -16,7 +17,7 @@ namespace EldaLix.SVG
     /// An element that is drawn and can carry a transform attribute: shapes, groups, text, images
     /// and connectors. Its matrices give its place in the document's user space.
     /// </summary>
-    public partial class SVGTransformableElement : SVGStyleable
+    public partial class SVGTransformableElement : SVGStyleable, ISVGTransformable
     {
         /// <summary>
         /// The parsed transform attribute, read again after the attribute changes.

@@ -1,15 +1,15 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using System.Xml;
+using EldaLix.SVG.DataType;
 
 namespace EldaLix.SVG.Interface
 {
+    /// <summary>
+    /// An element that carries a transform attribute.
+    /// </summary>
     public interface ISVGTransformable
     {
+        /// <summary>
+        /// The element's transform attribute, parsed.
+        /// </summary>
+        SVGTransformList Transform { get; }
     }
 }
