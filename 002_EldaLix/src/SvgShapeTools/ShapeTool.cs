@@ -65,10 +65,8 @@ namespace SvgShapeTools
 			
 			_vertexList = new ArrayList();
 
-			// create an openfile dialog
+			// create an openfile dialog; its filter and title are set when it is shown
 			_dlg = new OpenFileDialog();
-			_dlg.Filter		= StringTable.GetLiteral(13800);
-			_dlg.Title		= StringTable.GetLiteral(13918);
 		}
 
 		
@@ -304,7 +302,11 @@ namespace SvgShapeTools
 					{
 						// The snapped end point is preferred; without a snap the release position
 						// is used.
+						// CreateElement turns recording off and returns early for a shape too small to
+						// make, so the recording state is put back here.
+						bool wasRecording = canvas.GetDocument().IsRecording();
 						IPathProvider r = CreateElement( _start, _end.HasValue ? _end.Value : new PointF((float)e.X, (float)e.Y), canvas.CurrentOperator );
+						canvas.GetDocument().SetRecording(wasRecording);
 						if( r!=null )
 						{
 							// call the undo action
@@ -959,6 +961,8 @@ namespace SvgShapeTools
 				{
 					retVal = null;
 					Form frm = ( Form )canvas.FindForm();
+					_dlg.Filter		= StringTable.GetLiteral(13800);
+					_dlg.Title		= StringTable.GetLiteral(13918);
 					if(_dlg.ShowDialog( frm )==DialogResult.OK)
 					{
 						string fName = _dlg.FileName;
