@@ -216,7 +216,7 @@ namespace EldaLix.Forms
                         if (elementMatrix.Elements[0] > 1 || elementMatrix.Elements[3] > 1)
                         {
                             float strokeWidth = 1;
-                            EldaLix.SVG.DataType.SVGNumber strokeWidthValue = (element as EldaLix.SVG.SVGTransformableElement).GetStyle().StrokeWidth;
+                            EldaLix.SVG.DataType.SVGNumber strokeWidthValue = (element as EldaLix.SVG.SVGTransformableElement).GetPresentationValues().Width;
                             strokeWidth = strokeWidthValue.Value;
 
                             if (strokeWidth == 0)
@@ -589,11 +589,11 @@ namespace EldaLix.Forms
                 return;
             }
 
-            // Only an element that has already been rendered has a path worth invalidating. Its
-            // cloned path is moved by the element matrix, then by the optional extra matrix in the
-            // given order, then by the render offset, so the invalidated area matches where it is
-            // drawn.
-            if (element.GetRenderState().IsRendered)
+            // Only an element drawn with a shadow has a shadow area to invalidate. Its cloned path
+            // is moved by the element matrix, then by the optional extra matrix in the given
+            // order, then by the shadow offset, so the invalidated area matches where the shadow
+            // is drawn.
+            if (element.GetRenderState().Enabled)
             {
                 using (System.Drawing.Drawing2D.GraphicsPath path = (element as global::Drawing.IPathProvider).GPath.Clone() as System.Drawing.Drawing2D.GraphicsPath)
                 {

@@ -581,7 +581,7 @@ namespace EldaLix.Forms
                                 isVisible = isVisible || gp.IsVisible(ptDown);
                             }
 
-                            SVGNumber canvasSize = ((SVGStyleable)drawComponent).GetPresentationValues().StrokeWidth;
+                            SVGNumber canvasSize = ((SVGStyleable)drawComponent).GetPresentationValues().Width;
                             float floatValue = canvasSize.Value + 2;
 
                             // The outline hit width is the stored value plus 2, never under 5
