@@ -452,6 +452,104 @@ namespace EldaLix.Tests
             });
         }
 
+        /// <summary>
+        /// The node tool on the only element of <paramref name="svg"/>, painted once together
+        /// with the editor it opens for paths and points elements.
+        /// </summary>
+        private static Form ShowNodeTool(string svg, out VectorControl canvas)
+        {
+            Form form = Show(svg, out canvas);
+            canvas.SelectAll();
+            canvas.CurrentOperator = Operator.NodeEdit;
+            // A paint of the canvas renders with the document's active index set to 0; the
+            // editors read the element's nodes when they see that index change.
+            Call(canvas.Document, "SetActiveIndex", 0);
+            PaintTool(canvas);
+            object tool = typeof(VectorControl).GetField("ActiveTool", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(canvas);
+            object child = tool.GetType().GetField("childTool", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tool);
+            Assert.NotNull(child);
+            using (Bitmap bitmap = new Bitmap(canvas.Width, canvas.Height))
+            using (Graphics graphics = Graphics.FromImage(bitmap))
+            {
+                Call(child, "OnPaint", canvas, new PaintEventArgs(graphics, new Rectangle(0, 0, canvas.Width, canvas.Height)));
+            }
+            return form;
+        }
+
+        /// <summary>
+        /// The numbers written in an attribute, in order.
+        /// </summary>
+        private static float[] Numbers(XmlElement element, string name)
+        {
+            System.Text.RegularExpressions.MatchCollection matches = System.Text.RegularExpressions.Regex.Matches(element.GetAttribute(name), @"-?\d+(\.\d+)?");
+            float[] values = new float[matches.Count];
+            for (int i = 0; i < values.Length; i++)
+            {
+                values[i] = float.Parse(matches[i].Value, CultureInfo.InvariantCulture);
+            }
+            return values;
+        }
+
+        [Fact]
+        public void PathEditorMovesTheDraggedNodeInOneUndoStep()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = ShowNodeTool(
+                    "<svg xmlns='http://www.w3.org/2000/svg' width='300' height='200'>"
+                    + "<path id='p' d='M 20 20 L 120 20 L 120 80' stroke='black' fill='none'/></svg>", out canvas))
+                {
+                    SVGElement path = ById(canvas, "p");
+                    // The press is near the node (120,20) but off the two lines through it: a
+                    // segment under the pointer takes the press before the nodes of earlier
+                    // segments. The node lands under the pointer.
+                    Point from = ToClient(canvas, 122, 18);
+                    Point to = ToClient(canvas, 150, 40);
+                    PointF view = canvas.PointClientToView((PointF)to);
+                    Drag(canvas, from, to);
+
+                    float[] numbers = Numbers(path, Literal(2912));
+                    Assert.Equal(6, numbers.Length);
+                    Assert.Equal(new float[] { 20, 20 }, new float[] { numbers[0], numbers[1] });
+                    Assert.InRange(numbers[2], view.X - 0.5f, view.X + 0.5f);
+                    Assert.InRange(numbers[3], view.Y - 0.5f, view.Y + 0.5f);
+                    Assert.Equal(new float[] { 120, 80 }, new float[] { numbers[4], numbers[5] });
+
+                    canvas.Undo();
+                    Assert.Equal(string.Empty, path.GetAttribute(Literal(2912)));
+                }
+            });
+        }
+
+        [Fact]
+        public void PointsEditorMovesTheDraggedPointInOneUndoStep()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = ShowNodeTool(
+                    "<svg xmlns='http://www.w3.org/2000/svg' width='300' height='200'>"
+                    + "<polyline id='p' points='20,20 120,20 120,80' stroke='black' fill='none'/></svg>", out canvas))
+                {
+                    SVGElement polyline = ById(canvas, "p");
+                    Point to = ToClient(canvas, 150, 40);
+                    PointF view = canvas.PointClientToView((PointF)to);
+                    Drag(canvas, ToClient(canvas, 120, 20), to);
+
+                    float[] numbers = Numbers(polyline, Literal(2896));
+                    Assert.Equal(6, numbers.Length);
+                    Assert.Equal(new float[] { 20, 20 }, new float[] { numbers[0], numbers[1] });
+                    Assert.InRange(numbers[2], view.X - 0.5f, view.X + 0.5f);
+                    Assert.InRange(numbers[3], view.Y - 0.5f, view.Y + 0.5f);
+                    Assert.Equal(new float[] { 120, 80 }, new float[] { numbers[4], numbers[5] });
+
+                    canvas.Undo();
+                    Assert.Equal(string.Empty, polyline.GetAttribute(Literal(2896)));
+                }
+            });
+        }
+
         [Fact]
         public void ConnectionToolDrawsAConnectorBetweenTheDraggedPoints()
         {
