@@ -582,6 +582,107 @@ namespace EldaLix.Tests
             });
         }
 
+        [Fact]
+        public void ConnectionToolMovesTheEndOfTheSelectedConnectorInOneUndoStep()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Show(string.Format(
+                    "<svg xmlns='http://www.w3.org/2000/svg' width='300' height='200'>"
+                    + "<connection id='c' {0}='20' {1}='20' {2}='120' {3}='80'/></svg>",
+                    Literal(2298), Literal(2306), Literal(2314), Literal(2322)), out canvas))
+                {
+                    SVGConnectionElement connection = (SVGConnectionElement)ById(canvas, "c");
+                    canvas.SelectAll();
+                    canvas.CurrentOperator = Operator.Connection;
+                    PaintTool(canvas);
+
+                    Point to = ToClient(canvas, 160, 120);
+                    PointF view = canvas.PointClientToView((PointF)to);
+                    Drag(canvas, ToClient(canvas, 120, 80), to);
+
+                    Assert.Equal(view.X, Number(connection, Literal(2314)), 1);
+                    Assert.Equal(view.Y, Number(connection, Literal(2322)), 1);
+                    PointF[] route = connection.GetAnchors();
+                    Assert.Equal(new PointF(20, 20), route[0]);
+                    Assert.Equal(view, route[route.Length - 1]);
+
+                    canvas.Undo();
+                    Assert.Equal(120f, Number(connection, Literal(2314)), 1);
+                    Assert.Equal(80f, Number(connection, Literal(2322)), 1);
+                }
+            });
+        }
+
+        [Fact]
+        public void DroppedConnectorLandsCentredOnTheDropPoint()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Show(Shapes, out canvas))
+                {
+                    EldaLix.SVG.Document.SVGDocument source = new EldaLix.SVG.Document.SVGDocument();
+                    source.LoadXml(string.Format(
+                        "<svg xmlns='http://www.w3.org/2000/svg' width='100' height='100'>"
+                        + "<connection id='d' {0}='0' {1}='0' {2}='40' {3}='30'/></svg>",
+                        Literal(2298), Literal(2306), Literal(2314), Literal(2322)));
+                    SVGConnectionElement dragged = (SVGConnectionElement)source.SelectSingleNode("//*[@id='d']");
+                    DataObject data = new DataObject(DragDropObject.DataFormat, dragged);
+                    Point drop = ToClient(canvas, 150, 120);
+                    PointF view = canvas.PointClientToView((PointF)drop);
+                    Point screen = canvas.PointToScreen(drop);
+                    int before = canvas.Document.RootElement.ChildElements.Count;
+                    SVGElement dropped = null;
+                    canvas.ElementDropped += (sender, e) => dropped = e.DroppedInstance;
+
+                    foreach (string kind in new string[] { "OnDragEnter", "OnDragOver", "OnDragDrop" })
+                    {
+                        DragEventArgs e = new DragEventArgs(data, 0, screen.X, screen.Y, DragDropEffects.Copy, DragDropEffects.None);
+                        typeof(Control).GetMethod(kind, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(canvas, new object[] { e });
+                    }
+
+                    SVGElementCollection children = canvas.Document.RootElement.ChildElements;
+                    Assert.Equal(before + 1, children.Count);
+                    SVGConnectionElement connection = Assert.IsType<SVGConnectionElement>(children[children.Count - 1]);
+                    Assert.NotNull(dropped);
+                    Assert.InRange(Number(connection, Literal(2298)), view.X - 21f, view.X - 19f);
+                    Assert.InRange(Number(connection, Literal(2306)), view.Y - 16f, view.Y - 14f);
+                    Assert.InRange(Number(connection, Literal(2314)), view.X + 19f, view.X + 21f);
+                    Assert.InRange(Number(connection, Literal(2322)), view.Y + 14f, view.Y + 16f);
+                }
+            });
+        }
+
+        [Fact]
+        public void EveryToolTakesTheCanvasToolEvent()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Show(Shapes, out canvas))
+                {
+                    Assembly library = typeof(VectorControl).Assembly;
+                    Type argsType = library.GetType("EventArguments.ElementValueEventArgs", true);
+                    FieldInfo eventField = typeof(VectorControl).GetField("ScaleChanged3", BindingFlags.Instance | BindingFlags.NonPublic);
+                    Operator[] operators = new Operator[]
+                    {
+                        Operator.Transform, Operator.Rectangle, Operator.Path, Operator.Polygon, Operator.NodeEdit,
+                        Operator.ZoomIn, Operator.Connection
+                    };
+                    foreach (Operator value in operators)
+                    {
+                        canvas.CurrentOperator = value;
+                        Delegate handlers = (Delegate)eventField.GetValue(canvas);
+                        Assert.NotNull(handlers);
+                        object args = Activator.CreateInstance(argsType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { "scale", "2", null }, null);
+                        handlers.DynamicInvoke(canvas, args);
+                    }
+                }
+            });
+        }
+
         private const string Connected =
             "<svg xmlns='http://www.w3.org/2000/svg' width='300' height='200'>"
             + "<rect id='a' x='10' y='10' width='40' height='20'/>"
