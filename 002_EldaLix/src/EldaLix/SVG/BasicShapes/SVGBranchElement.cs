@@ -283,7 +283,7 @@ namespace EldaLix.SVG.BasicShapes
                 return null;
             }
 
-            if (cachedElement != null && cachedReference == reference && cachedElement.ParentNode != null && cachedElement.OwnerDocument == OwnerDocument)
+            if (cachedElement != null && cachedReference == reference && cachedElement.ParentNode != null && cachedElement.OwnerDocument == OwnerDocument && cachedElement.ID == id)
             {
                 return cachedElement;
             }
@@ -294,10 +294,18 @@ namespace EldaLix.SVG.BasicShapes
                 element = OwnerDocument.FindElementById(id) as SVGTransformableElement;
             }
 
-            // A connector never attaches to itself or to another connector of its own tree.
+            // A connector never attaches to another connector, nor to an element it lies inside
+            // of, whose outline would then depend on the connector's own line.
             if (element is SVGBranchElement)
             {
                 element = null;
+            }
+            for (XmlNode node = ParentNode; node != null && element != null; node = node.ParentNode)
+            {
+                if (node == element)
+                {
+                    element = null;
+                }
             }
 
             cachedReference = reference;
