@@ -15,15 +15,12 @@ using EldaLix.SVG;
 using EldaLix.SVG.DataType;
 using EldaLix.SVG.Interface;
 using EldaLix.SVG.Interface.DataType;
-using EldaLix.SVG.Interface.Text;
 using EldaLix.SVG.Paint;
 using EldaLix.SVG.Text;
 using Rendering;
 using Resources2;
 using SvgRendering;
 using SvgTextEditing;
-using SvgTextReferences;
-using SvgTextSpans;
 
 #endregion
 
@@ -142,8 +139,8 @@ namespace SvgTextRendering
                 context.PushStyle(Element);
                 graphics.SmoothingMode = smoothingMode;
                 SVGElementCollection visitedElements = new();
-                string display = context.DisplayProperties().Display.Value;
-                string visibility = context.DisplayProperties().Visibility.Value;
+                string display = context.FontProperties().Display.Value;
+                string visibility = context.FontProperties().Visibility.Value;
                 if (display != StringTable.GetLiteral(7396) &&
                     visibility != StringTable.GetLiteral(2788))
                 {
@@ -248,7 +245,7 @@ namespace SvgTextRendering
                         // start again at 0.
                         if (!visitedElements.Contains(contentElement))
                         {
-                            SVGTextPositionElement positionElement = contentElement as SVGTextPositionElement;
+                            SVGTextContentElement positionElement = contentElement as SVGTextContentElement;
                             if (positionElement != null)
                             {
                                 // Each list is replaced and its index set to 0 only when the
@@ -333,13 +330,13 @@ namespace SvgTextRendering
                                 // The shadow is drawn first so that stroke and fill paint over it.
                                 // Here the stroke is drawn before the fill.
                                 DrawShadow(context, graphics, graphicsPath);
-                                SVGPaint strokePaint = context.StrokeProperties().Stroke;
+                                SVGPaint strokePaint = context.GetStrokeProperties().Paint;
                                 if (!strokePaint.IsEmpty)
                                 {
                                     StrokeWithPaint(graphics, (ISVGColor)strokePaint, graphicsPath, textElement, context);
                                 }
 
-                                SVGPaint fillPaint = context.FillProperties().GetFill();
+                                SVGPaint fillPaint = context.GetStyleProperties().GetFill();
                                 if (!fillPaint.IsEmpty)
                                 {
                                     FillWithPaint(graphics, (ISVGColor)fillPaint, graphicsPath, textElement, context);
@@ -608,12 +605,12 @@ namespace SvgTextRendering
             StringFormat stringFormat = new(StringFormat.GenericTypographic);
             stringFormat.LineAlignment = StringAlignment.Near;
             bool applyAnchor = true;
-            ISVGTextPositioningElement positioningElement;
+            SVGTextContentElement positioningElement;
             // A span or reference with no x values of its own follows the text that comes before
             // it. The anchor is skipped, so the alignment stays that of GenericTypographic.
-            if (element is TextSpanElement || element is TextReferenceElement)
+            if (element is SVGTSpanElement || element is SVGTRefElement)
             {
-                positioningElement = (ISVGTextPositioningElement)element;
+                positioningElement = (SVGTextContentElement)element;
                 if (positioningElement.X.NumberOfItems == 0)
                 {
                     applyAnchor = false;
@@ -744,7 +741,7 @@ namespace SvgTextRendering
             ISVGElement currentElement;
             context.PushStyle(Element);
             SVGElementCollection visitedElements = new();
-            SVGTextPositionElement textElement = (SVGTextPositionElement)Element;
+            SVGTextContentElement textElement = (SVGTextContentElement)Element;
             pushedElements.Add(textElement);
             currentElement = textElement;
             PointF pathStartPoint = PointF.Empty;
@@ -819,7 +816,7 @@ namespace SvgTextRendering
 
                 if (!visitedElements.Contains(svgtextContentElement))
                 {
-                    if (svgtextContentElement is SVGTextPositionElement positionElement)
+                    if (svgtextContentElement is SVGTextContentElement positionElement)
                     {
                         if (positionElement.X.NumberOfItems > 0)
                         {
@@ -874,6 +871,15 @@ namespace SvgTextRendering
                     graphicsPath?.Dispose();
                 }
             }
+        }
+
+        /// <summary>
+        /// Draws the text element the way a render pass does. A text editor draws the element it
+        /// edits through this call, after switching its rendering back on for the call.
+        /// </summary>
+        internal override void Draw(Graphics graphics, RenderContext context)
+        {
+            Render(graphics, context);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
