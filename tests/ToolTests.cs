@@ -452,6 +452,104 @@ namespace EldaLix.Tests
             });
         }
 
+        /// <summary>
+        /// The node tool on the only element of <paramref name="svg"/>, painted once together
+        /// with the editor it opens for paths and points elements.
+        /// </summary>
+        private static Form ShowNodeTool(string svg, out VectorControl canvas)
+        {
+            Form form = Show(svg, out canvas);
+            canvas.SelectAll();
+            canvas.CurrentOperator = Operator.NodeEdit;
+            // A paint of the canvas renders with the document's active index set to 0; the
+            // editors read the element's nodes when they see that index change.
+            Call(canvas.Document, "SetActiveIndex", 0);
+            PaintTool(canvas);
+            object tool = typeof(VectorControl).GetField("ActiveTool", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(canvas);
+            object child = tool.GetType().GetField("childTool", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tool);
+            Assert.NotNull(child);
+            using (Bitmap bitmap = new Bitmap(canvas.Width, canvas.Height))
+            using (Graphics graphics = Graphics.FromImage(bitmap))
+            {
+                Call(child, "OnPaint", canvas, new PaintEventArgs(graphics, new Rectangle(0, 0, canvas.Width, canvas.Height)));
+            }
+            return form;
+        }
+
+        /// <summary>
+        /// The numbers written in an attribute, in order.
+        /// </summary>
+        private static float[] Numbers(XmlElement element, string name)
+        {
+            System.Text.RegularExpressions.MatchCollection matches = System.Text.RegularExpressions.Regex.Matches(element.GetAttribute(name), @"-?\d+(\.\d+)?");
+            float[] values = new float[matches.Count];
+            for (int i = 0; i < values.Length; i++)
+            {
+                values[i] = float.Parse(matches[i].Value, CultureInfo.InvariantCulture);
+            }
+            return values;
+        }
+
+        [Fact]
+        public void PathEditorMovesTheDraggedNodeInOneUndoStep()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = ShowNodeTool(
+                    "<svg xmlns='http://www.w3.org/2000/svg' width='300' height='200'>"
+                    + "<path id='p' d='M 20 20 L 120 20 L 120 80' stroke='black' fill='none'/></svg>", out canvas))
+                {
+                    SVGElement path = ById(canvas, "p");
+                    // The press is near the node (120,20) but off the two lines through it: a
+                    // segment under the pointer takes the press before the nodes of earlier
+                    // segments. The node lands under the pointer.
+                    Point from = ToClient(canvas, 122, 18);
+                    Point to = ToClient(canvas, 150, 40);
+                    PointF view = canvas.PointClientToView((PointF)to);
+                    Drag(canvas, from, to);
+
+                    float[] numbers = Numbers(path, Literal(2912));
+                    Assert.Equal(6, numbers.Length);
+                    Assert.Equal(new float[] { 20, 20 }, new float[] { numbers[0], numbers[1] });
+                    Assert.InRange(numbers[2], view.X - 0.5f, view.X + 0.5f);
+                    Assert.InRange(numbers[3], view.Y - 0.5f, view.Y + 0.5f);
+                    Assert.Equal(new float[] { 120, 80 }, new float[] { numbers[4], numbers[5] });
+
+                    canvas.Undo();
+                    Assert.Equal(string.Empty, path.GetAttribute(Literal(2912)));
+                }
+            });
+        }
+
+        [Fact]
+        public void PointsEditorMovesTheDraggedPointInOneUndoStep()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = ShowNodeTool(
+                    "<svg xmlns='http://www.w3.org/2000/svg' width='300' height='200'>"
+                    + "<polyline id='p' points='20,20 120,20 120,80' stroke='black' fill='none'/></svg>", out canvas))
+                {
+                    SVGElement polyline = ById(canvas, "p");
+                    Point to = ToClient(canvas, 150, 40);
+                    PointF view = canvas.PointClientToView((PointF)to);
+                    Drag(canvas, ToClient(canvas, 120, 20), to);
+
+                    float[] numbers = Numbers(polyline, Literal(2896));
+                    Assert.Equal(6, numbers.Length);
+                    Assert.Equal(new float[] { 20, 20 }, new float[] { numbers[0], numbers[1] });
+                    Assert.InRange(numbers[2], view.X - 0.5f, view.X + 0.5f);
+                    Assert.InRange(numbers[3], view.Y - 0.5f, view.Y + 0.5f);
+                    Assert.Equal(new float[] { 120, 80 }, new float[] { numbers[4], numbers[5] });
+
+                    canvas.Undo();
+                    Assert.Equal(string.Empty, polyline.GetAttribute(Literal(2896)));
+                }
+            });
+        }
+
         [Fact]
         public void ConnectionToolDrawsAConnectorBetweenTheDraggedPoints()
         {
@@ -480,6 +578,107 @@ namespace EldaLix.Tests
 
                     canvas.Undo();
                     Assert.Equal(before, canvas.Document.RootElement.ChildElements.Count);
+                }
+            });
+        }
+
+        [Fact]
+        public void ConnectionToolMovesTheEndOfTheSelectedConnectorInOneUndoStep()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Show(string.Format(
+                    "<svg xmlns='http://www.w3.org/2000/svg' width='300' height='200'>"
+                    + "<connection id='c' {0}='20' {1}='20' {2}='120' {3}='80'/></svg>",
+                    Literal(2298), Literal(2306), Literal(2314), Literal(2322)), out canvas))
+                {
+                    SVGConnectionElement connection = (SVGConnectionElement)ById(canvas, "c");
+                    canvas.SelectAll();
+                    canvas.CurrentOperator = Operator.Connection;
+                    PaintTool(canvas);
+
+                    Point to = ToClient(canvas, 160, 120);
+                    PointF view = canvas.PointClientToView((PointF)to);
+                    Drag(canvas, ToClient(canvas, 120, 80), to);
+
+                    Assert.Equal(view.X, Number(connection, Literal(2314)), 1);
+                    Assert.Equal(view.Y, Number(connection, Literal(2322)), 1);
+                    PointF[] route = connection.GetAnchors();
+                    Assert.Equal(new PointF(20, 20), route[0]);
+                    Assert.Equal(view, route[route.Length - 1]);
+
+                    canvas.Undo();
+                    Assert.Equal(120f, Number(connection, Literal(2314)), 1);
+                    Assert.Equal(80f, Number(connection, Literal(2322)), 1);
+                }
+            });
+        }
+
+        [Fact]
+        public void DroppedConnectorLandsCentredOnTheDropPoint()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Show(Shapes, out canvas))
+                {
+                    EldaLix.SVG.Document.SVGDocument source = new EldaLix.SVG.Document.SVGDocument();
+                    source.LoadXml(string.Format(
+                        "<svg xmlns='http://www.w3.org/2000/svg' width='100' height='100'>"
+                        + "<connection id='d' {0}='0' {1}='0' {2}='40' {3}='30'/></svg>",
+                        Literal(2298), Literal(2306), Literal(2314), Literal(2322)));
+                    SVGConnectionElement dragged = (SVGConnectionElement)source.SelectSingleNode("//*[@id='d']");
+                    DataObject data = new DataObject(DragDropObject.DataFormat, dragged);
+                    Point drop = ToClient(canvas, 150, 120);
+                    PointF view = canvas.PointClientToView((PointF)drop);
+                    Point screen = canvas.PointToScreen(drop);
+                    int before = canvas.Document.RootElement.ChildElements.Count;
+                    SVGElement dropped = null;
+                    canvas.ElementDropped += (sender, e) => dropped = e.DroppedInstance;
+
+                    foreach (string kind in new string[] { "OnDragEnter", "OnDragOver", "OnDragDrop" })
+                    {
+                        DragEventArgs e = new DragEventArgs(data, 0, screen.X, screen.Y, DragDropEffects.Copy, DragDropEffects.None);
+                        typeof(Control).GetMethod(kind, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(canvas, new object[] { e });
+                    }
+
+                    SVGElementCollection children = canvas.Document.RootElement.ChildElements;
+                    Assert.Equal(before + 1, children.Count);
+                    SVGConnectionElement connection = Assert.IsType<SVGConnectionElement>(children[children.Count - 1]);
+                    Assert.NotNull(dropped);
+                    Assert.InRange(Number(connection, Literal(2298)), view.X - 21f, view.X - 19f);
+                    Assert.InRange(Number(connection, Literal(2306)), view.Y - 16f, view.Y - 14f);
+                    Assert.InRange(Number(connection, Literal(2314)), view.X + 19f, view.X + 21f);
+                    Assert.InRange(Number(connection, Literal(2322)), view.Y + 14f, view.Y + 16f);
+                }
+            });
+        }
+
+        [Fact]
+        public void EveryToolTakesTheCanvasToolEvent()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Show(Shapes, out canvas))
+                {
+                    Assembly library = typeof(VectorControl).Assembly;
+                    Type argsType = library.GetType("EventArguments.ElementValueEventArgs", true);
+                    FieldInfo eventField = typeof(VectorControl).GetField("ScaleChanged3", BindingFlags.Instance | BindingFlags.NonPublic);
+                    Operator[] operators = new Operator[]
+                    {
+                        Operator.Transform, Operator.Rectangle, Operator.Path, Operator.Polygon, Operator.NodeEdit,
+                        Operator.ZoomIn, Operator.Connection
+                    };
+                    foreach (Operator value in operators)
+                    {
+                        canvas.CurrentOperator = value;
+                        Delegate handlers = (Delegate)eventField.GetValue(canvas);
+                        Assert.NotNull(handlers);
+                        object args = Activator.CreateInstance(argsType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { "scale", "2", null }, null);
+                        handlers.DynamicInvoke(canvas, args);
+                    }
                 }
             });
         }
