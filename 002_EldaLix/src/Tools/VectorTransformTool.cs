@@ -1672,7 +1672,7 @@ namespace Tools
                     {
                         path.Transform(this.canvas.GetElementMatrix(provider as SVGTransformableElement));
                         Pen pen = this.canvas.CenterPen;
-                        SVGNumber strokeWidth = (provider as SVGStyleable).GetPresentationValues().StrokeWidth;
+                        SVGNumber strokeWidth = (provider as SVGStyleable).GetPresentationValues().Width;
                         pen.Width = strokeWidth.Value + 2F;
                         if (path.IsVisible(clickPoint) || path.IsOutlineVisible(clickPoint, this.canvas.CenterPen))
                         {
