@@ -201,6 +201,7 @@ namespace EldaLix.Tests
                     {
                         form.ClientSize = new Size(300, 200);
                         control.Dock = DockStyle.Fill;
+                        control.CanvasMargin = new Margin(40, 40, 40, 40);
                         form.Controls.Add(control);
                         control.Document.LoadXml("<svg xmlns='http://www.w3.org/2000/svg' width='100' height='60'>"
                             + "<rect x='0' y='0' width='100' height='60' fill='#ff0000' stroke='none'/></svg>");
@@ -209,9 +210,12 @@ namespace EldaLix.Tests
                         using (Bitmap bitmap = new Bitmap(control.Width, control.Height))
                         {
                             control.DrawToBitmap(bitmap, new Rectangle(0, 0, control.Width, control.Height));
-                            // The page starts at the canvas margin; its middle is red.
+                            // The page starts at the canvas margin; its middle is red, and the
+                            // backdrop around it is grey.
                             Point middle = Point.Round(control.PointViewToClient(new PointF(50f, 30f)));
                             Assert.Equal(Red, At(bitmap, middle.X, middle.Y));
+                            Point outside = Point.Round(control.PointViewToClient(new PointF(150f, 100f)));
+                            Assert.Equal(Color.LightGray.ToArgb(), At(bitmap, outside.X, outside.Y));
                         }
                     }
                 }
