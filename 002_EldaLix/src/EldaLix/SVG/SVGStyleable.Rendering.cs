@@ -60,12 +60,25 @@ namespace EldaLix.SVG
 
         /// <summary>
         /// The element's style snapshot as worked out the last time its style was pushed on a
-        /// render context, or set by a renderer; null before the element was first drawn.
+        /// render context, or set by a renderer. An element whose style was not worked out yet
+        /// (one that was never drawn, or lay outside the area drawn) has it worked out on first
+        /// use.
         /// </summary>
         internal SessionState StyleContainer
         {
-            get { return styleContainer; }
+            get { return styleContainer ?? ComputeStyleContainer(); }
             set { styleContainer = value; }
+        }
+
+        /// <summary>
+        /// Works the element's style snapshot out when it has none yet.
+        /// </summary>
+        internal void EnsureStyleContainer()
+        {
+            if (styleContainer == null)
+            {
+                ComputeStyleContainer();
+            }
         }
 
         /// <summary>
@@ -91,7 +104,7 @@ namespace EldaLix.SVG
         /// </summary>
         internal SvgStyling.SvgStyle GetPresentationValues()
         {
-            return (styleContainer ?? ComputeStyleContainer()).GetSvgStyle();
+            return StyleContainer.GetSvgStyle();
         }
 
         /// <summary>

@@ -272,7 +272,7 @@ namespace EldaLix.SVG
         /// </summary>
         internal StyleModel.StyleProperties GetPaintValues()
         {
-            return (StyleContainer ?? ComputeStyleContainer()).GetStyle();
+            return StyleContainer.GetStyle();
         }
 
         /// <summary>
@@ -281,7 +281,7 @@ namespace EldaLix.SVG
         /// </summary>
         internal Counters.CounterInfo GetRenderState()
         {
-            return (StyleContainer ?? ComputeStyleContainer()).GetCounterInfo() ?? Counters.CounterInfo.CreateDefault();
+            return StyleContainer.GetCounterInfo() ?? Counters.CounterInfo.CreateDefault();
         }
 
         /// <summary>
@@ -290,7 +290,7 @@ namespace EldaLix.SVG
         /// </summary>
         public Fill HGsBO4OuBm()
         {
-            App.Session.SessionState state = StyleContainer ?? ComputeStyleContainer();
+            App.Session.SessionState state = StyleContainer;
             StyleModel.StyleProperties fill = state.GetStyle();
             Options.FontAttributes font = state.GetFontAttributes();
             SVGPaint paint = fill.GetFill();
@@ -310,7 +310,7 @@ namespace EldaLix.SVG
         /// </summary>
         public Color GetOutlineColor()
         {
-            App.Session.SessionState state = StyleContainer ?? ComputeStyleContainer();
+            App.Session.SessionState state = StyleContainer;
             SVGPaint stroke = state.GetSvgStyle().Paint;
             if (stroke.PaintType == 1UL)
             {
@@ -353,10 +353,7 @@ namespace EldaLix.SVG
         /// </summary>
         private void EnsureStyleReferences()
         {
-            if (StyleContainer == null)
-            {
-                ComputeStyleContainer();
-            }
+            EnsureStyleContainer();
         }
 
         /// <summary>
