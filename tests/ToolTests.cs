@@ -76,6 +76,8 @@ namespace EldaLix.Tests
             form.Controls.Add(canvas);
             canvas.Document.LoadXml(svg);
             form.Show();
+            // A user sees the canvas drawn before working on it.
+            canvas.Refresh();
             return form;
         }
 
@@ -154,19 +156,6 @@ namespace EldaLix.Tests
             Mouse(canvas, "OnMouseUp", MouseButtons.Left, point);
         }
 
-        /// <summary>
-        /// Lets the active tool paint once, as a repaint of the canvas would.
-        /// </summary>
-        private static void PaintTool(VectorControl canvas)
-        {
-            object tool = typeof(VectorControl).GetField("ActiveTool", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(canvas);
-            using (Bitmap bitmap = new Bitmap(canvas.Width, canvas.Height))
-            using (Graphics graphics = Graphics.FromImage(bitmap))
-            {
-                Call(tool, "OnPaint", canvas, new PaintEventArgs(graphics, new Rectangle(0, 0, canvas.Width, canvas.Height)));
-            }
-        }
-
         private static float Number(XmlElement element, string name)
         {
             return float.Parse(element.GetAttribute(name), NumberStyles.Float, CultureInfo.CurrentCulture);
@@ -233,6 +222,97 @@ namespace EldaLix.Tests
 
                     canvas.Undo();
                     Assert.Equal(string.Empty, rect.GetAttribute(Literal(1522)));
+                }
+            });
+        }
+
+        /// <summary>
+        /// A canvas with the transform tool and rectangle a (20,20 to 80,60) selected by a click,
+        /// repainted so that its grips are shown.
+        /// </summary>
+        private static Form ShowWithRectSelected(out VectorControl canvas, out SVGElement rect)
+        {
+            Form form = Show(Shapes, out canvas);
+            canvas.TransformBehavior = TransformBehavior.All;
+            canvas.CurrentOperator = Operator.Transform;
+            rect = ById(canvas, "a");
+            Click(canvas, ToClient(canvas, 50, 40));
+            Assert.Same(rect, canvas.Selection[0]);
+            canvas.Refresh();
+            return form;
+        }
+
+        [Fact]
+        public void TransformToolScalesAboutTheOppositeCornerWithTheCornerGrip()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                SVGElement rect;
+                using (Form form = ShowWithRectSelected(out canvas, out rect))
+                {
+                    Drag(canvas, ToClient(canvas, 80, 60), ToClient(canvas, 110, 80));
+
+                    float[] matrix = WrittenMatrix(rect);
+                    Assert.InRange(matrix[0], 1.45f, 1.55f);
+                    Assert.InRange(matrix[3], 1.45f, 1.55f);
+                    Assert.Equal(0f, matrix[1], 3);
+                    Assert.Equal(0f, matrix[2], 3);
+                    // The top left corner stays where it was.
+                    Assert.InRange(matrix[0] * 20f + matrix[4], 19f, 21f);
+                    Assert.InRange(matrix[3] * 20f + matrix[5], 19f, 21f);
+                }
+            });
+        }
+
+        [Fact]
+        public void TransformToolSkewsWithTheEdgeGrip()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                SVGElement rect;
+                using (Form form = ShowWithRectSelected(out canvas, out rect))
+                {
+                    Drag(canvas, ToClient(canvas, 35, 20), ToClient(canvas, 55, 20));
+
+                    float[] matrix = WrittenMatrix(rect);
+                    Assert.Equal(1f, matrix[0], 3);
+                    Assert.Equal(0f, matrix[1], 3);
+                    Assert.InRange(matrix[2], -0.55f, -0.45f);
+                    Assert.Equal(1f, matrix[3], 3);
+                }
+            });
+        }
+
+        [Fact]
+        public void TransformToolRotatesAboutTheRotationCentreWhichItsGripMoves()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                SVGElement rect;
+                using (Form form = ShowWithRectSelected(out canvas, out rect))
+                {
+                    // A quarter turn about the centre (50,40), from beside the top right corner.
+                    Drag(canvas, ToClient(canvas, 88, 20), ToClient(canvas, 70, 78));
+
+                    float[] matrix = WrittenMatrix(rect);
+                    Assert.InRange(matrix[0], -0.05f, 0.05f);
+                    Assert.InRange(matrix[1], 0.95f, 1.05f);
+                    Assert.InRange(matrix[2], -1.05f, -0.95f);
+                    Assert.InRange(matrix[3], -0.05f, 0.05f);
+                    Assert.InRange(matrix[0] * 50f + matrix[2] * 40f + matrix[4], 48f, 52f);
+                    Assert.InRange(matrix[1] * 50f + matrix[3] * 40f + matrix[5], 38f, 42f);
+
+                    canvas.Undo();
+                    canvas.ShowCenterPointGrap = true;
+                    canvas.Refresh();
+                    Drag(canvas, ToClient(canvas, 50, 40), ToClient(canvas, 100, 120));
+                    PointF centre = (PointF)typeof(VectorControl).GetField("CenterPoint", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(canvas);
+                    PointF expected = canvas.PointClientToView((PointF)ToClient(canvas, 100, 120));
+                    Assert.InRange(centre.X, expected.X - 1f, expected.X + 1f);
+                    Assert.InRange(centre.Y, expected.Y - 1f, expected.Y + 1f);
                 }
             });
         }
@@ -429,7 +509,7 @@ namespace EldaLix.Tests
                     SVGElement line = ById(canvas, "l");
                     canvas.SelectAll();
                     canvas.CurrentOperator = Operator.NodeEdit;
-                    PaintTool(canvas);
+                    canvas.Refresh();
 
                     Point end = ToClient(canvas, 250, 90);
                     Point target = ToClient(canvas, 200, 150);
@@ -445,7 +525,7 @@ namespace EldaLix.Tests
                     Assert.Equal(90f, Number(line, "y2"), 1);
 
                     canvas.ProtectType = ProtectType.NodeEdit;
-                    PaintTool(canvas);
+                    canvas.Refresh();
                     Drag(canvas, end, target);
                     Assert.Equal(250f, Number(line, "x2"), 1);
                 }
@@ -453,26 +533,15 @@ namespace EldaLix.Tests
         }
 
         /// <summary>
-        /// The node tool on the only element of <paramref name="svg"/>, painted once together
-        /// with the editor it opens for paths and points elements.
+        /// The node tool on the only element of <paramref name="svg"/>, after a repaint has shown
+        /// its handles (and those of the editor it opens for paths and points elements).
         /// </summary>
         private static Form ShowNodeTool(string svg, out VectorControl canvas)
         {
             Form form = Show(svg, out canvas);
             canvas.SelectAll();
             canvas.CurrentOperator = Operator.NodeEdit;
-            // A paint of the canvas renders with the document's active index set to 0; the
-            // editors read the element's nodes when they see that index change.
-            Call(canvas.Document, "SetActiveIndex", 0);
-            PaintTool(canvas);
-            object tool = typeof(VectorControl).GetField("ActiveTool", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(canvas);
-            object child = tool.GetType().GetField("childTool", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tool);
-            Assert.NotNull(child);
-            using (Bitmap bitmap = new Bitmap(canvas.Width, canvas.Height))
-            using (Graphics graphics = Graphics.FromImage(bitmap))
-            {
-                Call(child, "OnPaint", canvas, new PaintEventArgs(graphics, new Rectangle(0, 0, canvas.Width, canvas.Height)));
-            }
+            canvas.Refresh();
             return form;
         }
 
@@ -596,7 +665,7 @@ namespace EldaLix.Tests
                     SVGConnectionElement connection = (SVGConnectionElement)ById(canvas, "c");
                     canvas.SelectAll();
                     canvas.CurrentOperator = Operator.Connection;
-                    PaintTool(canvas);
+                    canvas.Refresh();
 
                     Point to = ToClient(canvas, 160, 120);
                     PointF view = canvas.PointClientToView((PointF)to);
