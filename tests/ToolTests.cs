@@ -73,12 +73,34 @@ namespace EldaLix.Tests
             canvas.Dock = DockStyle.Fill;
             canvas.ShowRule = false;
             canvas.VisualAlignment = 0;
+            // The document starts at the top left of the canvas, where the tests point.
+            canvas.CanvasMargin = new Margin(0, 0, 0, 0);
             form.Controls.Add(canvas);
-            canvas.Document.LoadXml(svg);
+            canvas.Document.LoadXml(Sized(svg));
             form.Show();
             // A user sees the canvas drawn before working on it.
             canvas.Refresh();
             return form;
+        }
+
+        /// <summary>
+        /// The document with its root's width and height written once more under the attribute
+        /// names the root reads them by, when those names are not the plain ones (so that the
+        /// root has a size and its content is drawn).
+        /// </summary>
+        private static string Sized(string svg)
+        {
+            string widthName = Literal(2154);
+            string heightName = Literal(2168);
+            if (widthName == "width" && heightName == "height")
+            {
+                return svg;
+            }
+            int end = svg.IndexOf('>');
+            string root = svg.Substring(0, end);
+            string width = System.Text.RegularExpressions.Regex.Match(root, "width='([^']*)'").Groups[1].Value;
+            string height = System.Text.RegularExpressions.Regex.Match(root, "height='([^']*)'").Groups[1].Value;
+            return root + " " + widthName + "='" + width + "' " + heightName + "='" + height + "'" + svg.Substring(end);
         }
 
         private static string Literal(int id)
