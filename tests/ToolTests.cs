@@ -674,6 +674,34 @@ namespace EldaLix.Tests
         }
 
         [Fact]
+        public void ConnectionToolAttachesTheEndsToTheElementsUnderThem()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Show(
+                    "<svg xmlns='http://www.w3.org/2000/svg' width='300' height='200'>"
+                    + "<rect id='a' x='20' y='20' width='60' height='40' fill='red'/>"
+                    + "<rect id='b' x='160' y='100' width='60' height='40' fill='blue'/></svg>", out canvas))
+                {
+                    canvas.CurrentOperator = Operator.Connection;
+                    SVGElement start = ById(canvas, "a");
+                    SVGElement end = ById(canvas, "b");
+                    Drag(canvas, ToClient(canvas, 50, 40), ToClient(canvas, 190, 120));
+
+                    SVGElementCollection children = canvas.Document.RootElement.ChildElements;
+                    Assert.Equal(3, children.Count);
+                    SVGElement connector = children[2];
+                    // Each end refers to its element by the id the tool gave it.
+                    Assert.NotEqual(string.Empty, start.GetAttribute(Literal(898)));
+                    Assert.NotEqual(string.Empty, end.GetAttribute(Literal(898)));
+                    Assert.Equal(Literal(2548) + start.GetAttribute(Literal(898)), connector.GetAttribute(Literal(1722)));
+                    Assert.Equal(Literal(2548) + end.GetAttribute(Literal(898)), connector.GetAttribute(Literal(1794)));
+                }
+            });
+        }
+
+        [Fact]
         public void ConnectionToolMovesTheEndOfTheSelectedConnectorInOneUndoStep()
         {
             BehindLicence(() =>
