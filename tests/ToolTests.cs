@@ -869,7 +869,7 @@ namespace EldaLix.Tests
         }
 
         [Fact]
-        public void ConnectorDetachesFromARemovedElementAndConvertsToAPath()
+        public void ConnectorDetachesFromAnElementTakenOutOfTheDocumentAndConvertsToAPath()
         {
             BehindLicence(() =>
             {
@@ -878,7 +878,8 @@ namespace EldaLix.Tests
                 {
                     SVGConnectionElement connection = (SVGConnectionElement)ById(canvas, "c");
                     PointF end = connection.GetAnchors()[3];
-                    connection.ResetConnectElement(false);
+                    SVGElement target = ById(canvas, "b");
+                    target.ParentNode.RemoveChild(target);
                     Assert.Equal(string.Empty, connection.GetAttribute(Literal(1794)));
                     Assert.Null(connection.EndElement);
                     Assert.Equal(end, connection.GetAnchors()[connection.GetAnchors().Length - 1]);

@@ -283,7 +283,8 @@ namespace EldaLix.SVG.BasicShapes
                 return null;
             }
 
-            if (cachedElement != null && cachedReference == reference && cachedElement.ParentNode != null && cachedElement.OwnerDocument == OwnerDocument && cachedElement.ID == id)
+            bool cached = cachedElement != null && cachedReference == reference && cachedElement.OwnerDocument == OwnerDocument && cachedElement.ID == id;
+            if (cached && cachedElement.ParentNode != null)
             {
                 return cachedElement;
             }
@@ -292,6 +293,13 @@ namespace EldaLix.SVG.BasicShapes
             if (OwnerDocument != null)
             {
                 element = OwnerDocument.FindElementById(id) as SVGTransformableElement;
+            }
+
+            // An element just taken out of the document stays the end's element until the
+            // document detaches the end from it, unless another element now has its id.
+            if (element == null && cached)
+            {
+                return cachedElement;
             }
 
             // A connector never attaches to another connector, nor to an element it lies inside
