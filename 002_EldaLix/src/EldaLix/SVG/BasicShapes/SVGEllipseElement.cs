@@ -54,14 +54,15 @@ namespace EldaLix.SVG.BasicShapes
         }
 
         /// <summary>
-        /// The handles: the centre, the end of the x radius and the end of the y radius.
+        /// The handles: the centre, the top end of the y radius and the right end of the x
+        /// radius.
         /// </summary>
         public override PointF[] GetAnchors()
         {
             PointF centre = GetCentre();
             float rx = GetLengthAttribute("rx", LengthDirection.Hori, 0f);
             float ry = GetLengthAttribute("ry", LengthDirection.Vect, 0f);
-            return new PointF[] { centre, new PointF(centre.X + rx, centre.Y), new PointF(centre.X, centre.Y + ry) };
+            return new PointF[] { centre, new PointF(centre.X, centre.Y - ry), new PointF(centre.X + rx, centre.Y) };
         }
 
         private PointF GetCentre()

@@ -4,13 +4,14 @@ using System.Globalization;
 using Drawing;
 using EldaLix.SVG.DataType;
 using EldaLix.SVG.Document;
+using EldaLix.SVG.Interface.BasicShapes;
 
 namespace EldaLix.SVG.BasicShapes
 {
     /// <summary>
     /// The rect element: a rectangle, with corners rounded by rx and ry.
     /// </summary>
-    public class SVGRectElement : SVGTransformableElement, IPathProvider
+    public class SVGRectElement : SVGTransformableElement, IPathProvider, RoundedRectEditor
     {
         /// <summary>
         /// The tag of the element.
@@ -67,12 +68,40 @@ namespace EldaLix.SVG.BasicShapes
         }
 
         /// <summary>
-        /// The corner handles: top left and bottom right.
+        /// The handles: the corners clockwise from the top left, then the ends of the corner
+        /// radii on the top and the right side.
         /// </summary>
         public override PointF[] GetAnchors()
         {
             RectangleF bounds = GetBounds();
-            return new PointF[] { bounds.Location, new PointF(bounds.Right, bounds.Bottom) };
+            float rx;
+            float ry;
+            GetRadii(bounds, out rx, out ry);
+            return new PointF[]
+            {
+                bounds.Location, new PointF(bounds.Right, bounds.Top), new PointF(bounds.Right, bounds.Bottom), new PointF(bounds.Left, bounds.Bottom),
+                new PointF(bounds.Right - rx, bounds.Top), new PointF(bounds.Right, bounds.Top + ry)
+            };
+        }
+
+        /// <summary>
+        /// The corner radii: a missing rx or ry takes the other's value, as SVG says, and each is
+        /// at most half the side it rounds.
+        /// </summary>
+        private void GetRadii(RectangleF bounds, out float rx, out float ry)
+        {
+            rx = GetLengthAttribute("rx", LengthDirection.Hori, -1f);
+            ry = GetLengthAttribute("ry", LengthDirection.Vect, -1f);
+            if (rx < 0f)
+            {
+                rx = ry;
+            }
+            if (ry < 0f)
+            {
+                ry = rx;
+            }
+            rx = System.Math.Min(System.Math.Max(rx, 0f), bounds.Width / 2f);
+            ry = System.Math.Min(System.Math.Max(ry, 0f), bounds.Height / 2f);
         }
 
         private RectangleF GetBounds()
@@ -89,20 +118,9 @@ namespace EldaLix.SVG.BasicShapes
             {
                 return result;
             }
-            // A missing rx or ry takes the other's value, as SVG says; each is at most half the
-            // side it rounds.
-            float rx = GetLengthAttribute("rx", LengthDirection.Hori, -1f);
-            float ry = GetLengthAttribute("ry", LengthDirection.Vect, -1f);
-            if (rx < 0f)
-            {
-                rx = ry;
-            }
-            if (ry < 0f)
-            {
-                ry = rx;
-            }
-            rx = System.Math.Min(System.Math.Max(rx, 0f), bounds.Width / 2f);
-            ry = System.Math.Min(System.Math.Max(ry, 0f), bounds.Height / 2f);
+            float rx;
+            float ry;
+            GetRadii(bounds, out rx, out ry);
             if (rx <= 0f || ry <= 0f)
             {
                 result.AddRectangle(bounds);

@@ -6,6 +6,7 @@ using System.Globalization;
 using System.IO;
 using Drawing;
 using EldaLix.SVG.Document;
+using EldaLix.SVG.Interface.BasicShapes;
 using ImageLoading;
 
 namespace EldaLix.SVG.DocumentStructure
@@ -14,7 +15,7 @@ namespace EldaLix.SVG.DocumentStructure
     /// The image element: a bitmap named by its href, drawn into the rectangle of its x, y,
     /// width and height.
     /// </summary>
-    public class SVGImageElement : SVGTransformableElement, IPathProvider
+    public class SVGImageElement : SVGTransformableElement, IPathProvider, RoundedRectEditor
     {
         /// <summary>
         /// The tag of the element.
@@ -107,12 +108,12 @@ namespace EldaLix.SVG.DocumentStructure
         }
 
         /// <summary>
-        /// The corner handles: top left and bottom right.
+        /// The handles: the corners clockwise from the top left.
         /// </summary>
         public override PointF[] GetAnchors()
         {
             RectangleF bounds = Bounds;
-            return new PointF[] { bounds.Location, new PointF(bounds.Right, bounds.Bottom) };
+            return new PointF[] { bounds.Location, new PointF(bounds.Right, bounds.Top), new PointF(bounds.Right, bounds.Bottom), new PointF(bounds.Left, bounds.Bottom) };
         }
 
         /// <summary>

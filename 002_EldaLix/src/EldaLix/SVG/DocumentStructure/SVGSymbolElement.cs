@@ -1,11 +1,15 @@
+using System.Drawing.Drawing2D;
+using Drawing;
+using EldaLix.SVG.BasicShapes;
 using EldaLix.SVG.Document;
 
 namespace EldaLix.SVG.DocumentStructure
 {
     /// <summary>
-    /// The symbol element: a template that is drawn only where a use element names it.
+    /// The symbol element: a template that is drawn only where a use element names it, or
+    /// copied where it is dropped on the canvas.
     /// </summary>
-    public class SVGSymbolElement : SVGElement
+    public class SVGSymbolElement : SVGElement, IPathElement
     {
         /// <summary>
         /// The tag of the element.
@@ -18,6 +22,33 @@ namespace EldaLix.SVG.DocumentStructure
         public SVGSymbolElement(string prefix, string localName, string ns, SVGDocument doc)
             : base(prefix, localName, ns, doc)
         {
+        }
+
+        /// <summary>
+        /// The outlines of the symbol's drawn children, each moved by its own transform.
+        /// </summary>
+        public GraphicsPath GPath
+        {
+            get
+            {
+                GraphicsPath result = new GraphicsPath();
+                for (System.Xml.XmlNode node = FirstChild; node != null; node = node.NextSibling)
+                {
+                    IPathProvider provider = node as IPathProvider;
+                    SVGTransformableElement child = node as SVGTransformableElement;
+                    if (provider == null || child == null || provider.GPath == null || provider.GPath.PointCount == 0)
+                    {
+                        continue;
+                    }
+                    using (GraphicsPath childPath = (GraphicsPath)provider.GPath.Clone())
+                    using (Matrix matrix = child.GetTransformMatrix())
+                    {
+                        childPath.Transform(matrix);
+                        result.AddPath(childPath, false);
+                    }
+                }
+                return result;
+            }
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Drawing.Drawing2D;
 using System.Globalization;
 using System.Text;
 using Drawing;
+using EldaLix.SVG.BasicShapes;
 using EldaLix.SVG.Document;
 using EldaLix.SVG.Interface;
 using EldaLix.SVG.Interface.Paths;
@@ -12,7 +13,7 @@ namespace EldaLix.SVG.Paths
     /// <summary>
     /// The path element: its geometry is the segment list of its d attribute.
     /// </summary>
-    public class SVGPathElement : SVGTransformableElement, ISVGPathSegListElement, IPathProvider
+    public class SVGPathElement : SVGTransformableElement, ISVGPathSegListElement, IPathProvider, IPathElement
     {
         /// <summary>
         /// The tag of the element.
