@@ -164,6 +164,28 @@ namespace EldaLix.SVG
         {
             SetSVGAttribute(attributeName, attributeValue);
             InvalidateOutlines();
+            NotifyChanged();
+        }
+
+        /// <summary>
+        /// Tells the document that the element changed, so the canvas draws it again: at once,
+        /// or at the end of the action in progress. The enclosing group is told as well, since
+        /// its area holds where the element stood before the change.
+        /// </summary>
+        internal void NotifyChanged()
+        {
+            SVGDocument document = OwnerDocument;
+            if (document == null || !IsActive)
+            {
+                return;
+            }
+            bool immediate = !document.IsMuted();
+            document.QueueOrNotify(this, immediate);
+            DocumentStructure.SVGGElement group = ParentNode as DocumentStructure.SVGGElement;
+            if (group != null && group != document.DocumentElement)
+            {
+                document.QueueOrNotify(group, immediate);
+            }
         }
 
         /// <summary>
