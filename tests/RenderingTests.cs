@@ -153,6 +153,50 @@ namespace EldaLix.Tests
             }
         }
 
+        private static int CountPixels(Bitmap bitmap, Rectangle area, int colour)
+        {
+            int count = 0;
+            for (int x = area.Left; x < area.Right; x++)
+            {
+                for (int y = area.Top; y < area.Bottom; y++)
+                {
+                    if (At(bitmap, x, y) == colour)
+                    {
+                        count++;
+                    }
+                }
+            }
+            return count;
+        }
+
+        [Fact]
+        public void TextIsDrawnInItsFillAndASpanInItsOwn()
+        {
+            string content = "<text x='10' y='30' font-size='20' fill='#0000ff' stroke='none'>Text "
+                + "<tspan fill='#ff0000'>span</tspan></text>";
+            using (Bitmap bitmap = Render(content, 200, 50))
+            {
+                Assert.True(CountPixels(bitmap, new Rectangle(10, 10, 40, 25), Blue) > 10);
+                Assert.True(CountPixels(bitmap, new Rectangle(0, 0, 200, 50), Red) > 10);
+                Assert.Equal(0, CountPixels(bitmap, new Rectangle(0, 35, 200, 15), Blue));
+            }
+        }
+
+        [Fact]
+        public void TextBlockDrawsItsTextInItsTextColourInsideItsShape()
+        {
+            // The text colour of a text block is the attribute the canvas writes it under.
+            Type table = typeof(VectorControl).Assembly.GetType("Resources2.StringTable", true);
+            string textColour = (string)table.GetMethod("GetLiteral", BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Public).Invoke(null, new object[] { 2072 });
+            string content = "<rect x='10' y='10' width='120' height='40' fill='#00ff00' stroke='none'>"
+                + "<textblock x='10' y='10' width='120' height='40' fill='none' stroke='none' " + textColour + "='#0000ff'>Block</textblock></rect>";
+            using (Bitmap bitmap = Render(content, 140, 60))
+            {
+                Assert.Equal(Green, At(bitmap, 15, 15));
+                Assert.True(CountPixels(bitmap, new Rectangle(10, 10, 120, 40), Blue) > 10);
+            }
+        }
+
         [Fact]
         public void SecondRenderShowsTheSameAndAChangedFillShowsTheNewColour()
         {

@@ -73,13 +73,16 @@ namespace Options
 
         /// <summary>
         /// The attributes of an element that inherits nothing: shown and visible, with the font
-        /// fields Empty so that the text renderers use their own fallback font.
+        /// fields Empty so that the text renderers use their own fallback font, and with the text
+        /// colour the canvas writes as the default of a text block's text colour (literal 2806,
+        /// the default of the fill as well).
         /// </summary>
         internal static FontAttributes CreateDefault()
         {
             FontAttributes attributes = new FontAttributes();
             attributes.Display = new SVGString("inline");
             attributes.Visibility = new SVGString("visible");
+            attributes.Fill = new SVGString(Resources2.StringTable.GetLiteral(2806));
             return attributes;
         }
 
