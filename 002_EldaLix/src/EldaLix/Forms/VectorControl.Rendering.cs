@@ -54,60 +54,52 @@ namespace EldaLix.Forms
                 return;
             }
 
-            IsRendering = true;
-            try
+            using (Graphics graphics = Graphics.FromImage(BackBuffer))
+            using (Matrix view = GetViewTransform())
             {
-                using (Graphics graphics = Graphics.FromImage(BackBuffer))
-                using (Matrix view = GetViewTransform())
+                graphics.SetClip(clip);
+                using (SolidBrush backdrop = new SolidBrush(BackdropColor))
                 {
-                    graphics.SetClip(clip);
-                    using (SolidBrush backdrop = new SolidBrush(BackdropColor))
-                    {
-                        graphics.FillRectangle(backdrop, clip);
-                    }
-
-                    RectangleF canvas = TransformRectangle(new RectangleF(PointF.Empty, documentSize), view);
-                    CanvasBounds = canvas;
-                    using (SolidBrush canvasBrush = new SolidBrush(CanvasFillColor))
-                    {
-                        graphics.FillRectangle(canvasBrush, canvas);
-                    }
-                    DrawTiledImage(graphics, CanvasImage, Rectangle.Round(canvas));
-                    if (showGrid && gridSettings.Size > 0)
-                    {
-                        float step = gridSettings.Size * zoomFactor;
-                        DrawGridBackground(graphics, canvas, new SizeF(step, step));
-                    }
-
-                    SVGSVGElement root = svgDocument != null ? svgDocument.RootElement : null;
-                    if (root != null && root.SVGRenderer != null)
-                    {
-                        graphics.SmoothingMode = renderSmoothing;
-                        graphics.TextRenderingHint = RenderTextHint;
-                        using (RenderContext context = svgDocument.CreateRenderContext())
-                        {
-                            context.ViewTransform = view;
-                            context.DisplayOptions = DisplayOptions;
-                            context.RenderingArea.MakeInfinite();
-                            context.RenderingArea.Intersect(clip);
-                            ConnectionTargets.Clear();
-                            ConnectionSources.Clear();
-                            context.RenderedElements = ConnectionTargets;
-                            context.ConnectableElements = ConnectionSources;
-                            context.CollectRenderedElements = true;
-                            root.SVGRenderer.Render(graphics, context);
-                        }
-                        ContentBounds2 = GetContentBounds(root, view);
-                    }
-                    else
-                    {
-                        ContentBounds2 = Rectangle.Empty;
-                    }
+                    graphics.FillRectangle(backdrop, clip);
                 }
-            }
-            finally
-            {
-                IsRendering = false;
+
+                RectangleF canvas = TransformRectangle(new RectangleF(PointF.Empty, documentSize), view);
+                CanvasBounds = canvas;
+                using (SolidBrush canvasBrush = new SolidBrush(CanvasFillColor))
+                {
+                    graphics.FillRectangle(canvasBrush, canvas);
+                }
+                DrawTiledImage(graphics, CanvasImage, Rectangle.Round(canvas));
+                if (showGrid && gridSettings.Size > 0)
+                {
+                    float step = gridSettings.Size * zoomFactor;
+                    DrawGridBackground(graphics, canvas, new SizeF(step, step));
+                }
+
+                SVGSVGElement root = svgDocument != null ? svgDocument.RootElement : null;
+                if (root != null && root.SVGRenderer != null)
+                {
+                    graphics.SmoothingMode = renderSmoothing;
+                    graphics.TextRenderingHint = RenderTextHint;
+                    using (RenderContext context = svgDocument.CreateRenderContext())
+                    {
+                        context.ViewTransform = view;
+                        context.DisplayOptions = DisplayOptions;
+                        context.RenderingArea.MakeInfinite();
+                        context.RenderingArea.Intersect(clip);
+                        ConnectionTargets.Clear();
+                        ConnectionSources.Clear();
+                        context.RenderedElements = ConnectionTargets;
+                        context.ConnectableElements = ConnectionSources;
+                        context.CollectRenderedElements = true;
+                        root.SVGRenderer.Render(graphics, context);
+                    }
+                    ContentBounds2 = GetContentBounds(root, view);
+                }
+                else
+                {
+                    ContentBounds2 = Rectangle.Empty;
+                }
             }
         }
 
