@@ -17,6 +17,7 @@ namespace EldaLix.Tests
     /// through the canvas, checked at a few pixels. Every shape names its fill and stroke, since
     /// the default paints are decided by the hidden string table.
     /// </summary>
+    [Collection("Licence")]
     public class RenderingTests
     {
         private static readonly int Red = Color.FromArgb(255, 255, 0, 0).ToArgb();
