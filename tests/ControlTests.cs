@@ -12,6 +12,7 @@ namespace EldaLix.Tests
     /// The control layer: construction behind the licence check, the designer's settings, and
     /// the edit commands on a loaded document.
     /// </summary>
+    [Collection("Licence")]
     public class ControlTests
     {
         private const string TwoRects =
