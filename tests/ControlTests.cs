@@ -188,5 +188,85 @@ namespace EldaLix.Tests
                 }
             });
         }
+
+        [Fact]
+        public void RenderedElementsAreTheClickTargets()
+        {
+            BehindLicence(() =>
+            {
+                using (VectorControl control = CreateLoaded())
+                {
+                    control.Size = new System.Drawing.Size(400, 300);
+                    SVGElement a = control.Document.GetElementById("a");
+                    SVGElement b = control.Document.GetElementById("b");
+
+                    // With the default 400-pixel margin the page lies outside the client area: the
+                    // elements are listed though not drawn, and hit testing still works on them.
+                    control.GetBackBuffer();
+                    Assert.True(control.ConnectionTargets.Contains(a));
+                    Assert.Same(a, control.GetElementAtLocation(System.Drawing.Point.Round(control.PointViewToClient(new System.Drawing.PointF(25, 20)))));
+
+                    control.CanvasMargin = new Margin(10, 10, 10, 10);
+                    control.RenderBackBuffer(true, control.ClientRectangle);
+                    // Elements compare by reference here: xunit would compare them as node lists.
+                    Assert.True(control.ConnectionTargets.Contains(a));
+                    Assert.True(control.ConnectionTargets.Contains(b));
+
+                    System.Drawing.PointF centreOfA = control.PointViewToClient(new System.Drawing.PointF(25, 20));
+                    Assert.Same(a, control.GetElementAtLocation(System.Drawing.Point.Round(centreOfA)));
+                    System.Drawing.PointF outside = control.PointViewToClient(new System.Drawing.PointF(150, 80));
+                    Assert.Null(control.GetElementAtLocation(System.Drawing.Point.Round(outside)));
+
+                    // A removed element stops being a target.
+                    a.ParentNode.RemoveChild(a);
+                    Assert.False(control.ConnectionTargets.Contains(a));
+                    Assert.True(control.ConnectionTargets.Contains(b));
+                }
+            });
+        }
+
+        [Fact]
+        public void ConnectionPointPaintingIsOfferedToTheHandler()
+        {
+            BehindLicence(() =>
+            {
+                using (VectorControl control = CreateLoaded())
+                {
+                    SVGTransformableElement a = (SVGTransformableElement)control.Document.GetElementById("a");
+                    Assert.False(control.PaintCustomConnectionPoint(null, a, new System.Drawing.PointF(1, 2), 3));
+
+                    EldaLix.SVG.Paint.PaintConnectablePointEventArgs seen = null;
+                    control.PaintConnectablePoint += (sender, e) =>
+                    {
+                        seen = (EldaLix.SVG.Paint.PaintConnectablePointEventArgs)e;
+                        seen.Handled = true;
+                    };
+                    Assert.True(control.PaintCustomConnectionPoint(null, a, new System.Drawing.PointF(1, 2), 3));
+                    Assert.Same(a, seen.Element);
+                    Assert.Equal(new System.Drawing.PointF(1, 2), seen.Point);
+                    Assert.Equal(3, seen.Index);
+                }
+            });
+        }
+
+        [Fact]
+        public void EnteredTextReachesTheToolsThroughScaleChanged3()
+        {
+            BehindLicence(() =>
+            {
+                using (VectorControl control = CreateLoaded())
+                {
+                    EventArguments.ElementValueEventArgs seen = null;
+                    control.ScaleChanged3 += (sender, e) => seen = e;
+                    control.CurrentOperator = Operator.TextBlock;
+
+                    control.OnScaleChanged2("ab");
+
+                    Assert.NotNull(seen);
+                    Assert.Equal("ab", seen.Value);
+                    Assert.Equal(ImeMode.On, control.ImeMode);
+                }
+            });
+        }
     }
 }

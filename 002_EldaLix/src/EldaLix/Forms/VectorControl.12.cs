@@ -557,14 +557,14 @@ namespace EldaLix.Forms
                                 }
                                 else
                                 {
-                                    StyleProperties fillStyle = transformalbeElm.StyleContainer.GetStyle();
+                                    StyleProperties fillStyle = transformalbeElm.GetPaintValues();
                                     // A fully transparent element, or one whose fill paint type is
                                     // 101, is not hit by its interior; only its outline or text
                                     // block can match.
                                     if (fillStyle.GetOpacity().Value != 0)
                                     {
 
-                                        SVGPaint paintStyle = transformalbeElm.StyleContainer.GetStyle().GetFill();
+                                        SVGPaint paintStyle = transformalbeElm.GetPaintValues().GetFill();
                                         if (paintStyle.PaintType != 101)
                                         {
                                             isVisible = mtxPath.IsVisible(ptDown);
