@@ -283,7 +283,8 @@ namespace EldaLix.SVG.BasicShapes
                 return null;
             }
 
-            if (cachedElement != null && cachedReference == reference && cachedElement.ParentNode != null && cachedElement.OwnerDocument == OwnerDocument)
+            bool cached = cachedElement != null && cachedReference == reference && cachedElement.OwnerDocument == OwnerDocument && cachedElement.ID == id;
+            if (cached && cachedElement.ParentNode != null)
             {
                 return cachedElement;
             }
@@ -294,10 +295,25 @@ namespace EldaLix.SVG.BasicShapes
                 element = OwnerDocument.FindElementById(id) as SVGTransformableElement;
             }
 
-            // A connector never attaches to itself or to another connector of its own tree.
+            // An element just taken out of the document stays the end's element until the
+            // document detaches the end from it, unless another element now has its id.
+            if (element == null && cached)
+            {
+                return cachedElement;
+            }
+
+            // A connector never attaches to another connector, nor to an element it lies inside
+            // of, whose outline would then depend on the connector's own line.
             if (element is SVGBranchElement)
             {
                 element = null;
+            }
+            for (XmlNode node = ParentNode; node != null && element != null; node = node.ParentNode)
+            {
+                if (node == element)
+                {
+                    element = null;
+                }
             }
 
             cachedReference = reference;
