@@ -145,6 +145,7 @@ namespace EldaLix.Forms
                 options.OutlinePen = new Pen(Color.Black, 1f);
                 options.ConnectionMarkPen = new Pen(SelectionColor, 1f);
                 options.ConnectionMarkSize = ConnectablePointSize;
+                options.ConnectionPointPainter = PaintCustomConnectionPoint;
                 return options;
             }
         }
