@@ -41,12 +41,10 @@ namespace ColorListDrawing
             System.Drawing.Color color = Color.Empty;
             int cX = 4;
 
-            // The background is cleared only for plain Selected or None states. Combined state
-            // flags skip this step.
-            if (e.State == DrawItemState.Selected || e.State == DrawItemState.None)
-            {
-                e.DrawBackground();
-            }
+            // The background is cleared for a selected item and for a plain one alike. The state
+            // is a set of flags (a highlighted row also carries Focus), so it is not compared as
+            // one value: a skipped background left the highlight-colored text on white.
+            e.DrawBackground();
             // Index -1 is the combo box's edit area. With no selection it previews the first item,
             // otherwise the highlight color.
             if (e.Index == -1)
