@@ -566,6 +566,12 @@ namespace EldaLix.Forms
                     CurrentScene = null;
                 }
 
+                // The thumbnail follows the new document's element changes.
+                if (thumbnailCache != null)
+                {
+                    thumbnailCache.BindDocument(svgDocument);
+                }
+
                 // The view state is reset after the swap: size, centre, view matrix and outline.
                 // The scroll bounds are then recomputed from the new size.
                 UpdateDocumentSize();

@@ -17,6 +17,7 @@ namespace EldaLix.Forms {
 
     private System.ComponentModel.Container components = null;
     private VectorControl vectorControl;
+    private SVG.Document.SVGDocument document;
 
     private Matrix imageTransformation = new Matrix();
     private float imageScale = 1.0f;
@@ -37,8 +38,7 @@ namespace EldaLix.Forms {
       InitializeComponent();
 
       this.vectorControl = vectorControl;
-      this.vectorControl.Document.ElementRemoved += new SVGElementChangedEventHandler(vectorControl_ElementRemoved);
-      this.vectorControl.Document.ElementsChanged += new Handlers.ElementEventHandler(vectorControl_ElementModified);
+      this.BindDocument(vectorControl.Document);
       this.vectorControl.ScaleChanged += new EventHandler(vectorControl_ScaleChanged);
       this.vectorControl.SceneChanged += new EventHandler(vectorControl_SceneChanged);
 
@@ -72,6 +72,28 @@ namespace EldaLix.Forms {
     }
 
     #endregion
+
+    /// <summary>
+    /// Follows <paramref name="value"/>, the document the control now holds: the element events
+    /// of the document followed so far are dropped, those of the new one taken, and the image is
+    /// rendered again. A load into the document renders the image again too.
+    /// </summary>
+    internal void BindDocument(SVG.Document.SVGDocument value) {
+      if (this.document == value)
+        return;
+      if (this.document != null) {
+        this.document.ElementRemoved -= new SVGElementChangedEventHandler(vectorControl_ElementRemoved);
+        this.document.ElementsChanged -= new Handlers.ElementEventHandler(vectorControl_ElementModified);
+        this.document.Loaded -= new EventHandler(vectorControl_SceneChanged);
+      }
+      this.document = value;
+      if (this.document != null) {
+        this.document.ElementRemoved += new SVGElementChangedEventHandler(vectorControl_ElementRemoved);
+        this.document.ElementsChanged += new Handlers.ElementEventHandler(vectorControl_ElementModified);
+        this.document.Loaded += new EventHandler(vectorControl_SceneChanged);
+      }
+      vectorControl_SceneChanged(this, EventArgs.Empty);
+    }
 
     internal VectorControl VectorControl {
       get { return this.vectorControl; }
