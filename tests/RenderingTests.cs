@@ -17,6 +17,7 @@ namespace EldaLix.Tests
     /// through the canvas, checked at a few pixels. Every shape names its fill and stroke, since
     /// the default paints are decided by the hidden string table.
     /// </summary>
+    [Collection("Licence")]
     public class RenderingTests
     {
         private static readonly int Red = Color.FromArgb(255, 255, 0, 0).ToArgb();
@@ -153,6 +154,50 @@ namespace EldaLix.Tests
             }
         }
 
+        private static int CountPixels(Bitmap bitmap, Rectangle area, int colour)
+        {
+            int count = 0;
+            for (int x = area.Left; x < area.Right; x++)
+            {
+                for (int y = area.Top; y < area.Bottom; y++)
+                {
+                    if (At(bitmap, x, y) == colour)
+                    {
+                        count++;
+                    }
+                }
+            }
+            return count;
+        }
+
+        [Fact]
+        public void TextIsDrawnInItsFillAndASpanInItsOwn()
+        {
+            string content = "<text x='10' y='30' font-size='20' fill='#0000ff' stroke='none'>Text "
+                + "<tspan fill='#ff0000'>span</tspan></text>";
+            using (Bitmap bitmap = Render(content, 200, 50))
+            {
+                Assert.True(CountPixels(bitmap, new Rectangle(10, 10, 40, 25), Blue) > 10);
+                Assert.True(CountPixels(bitmap, new Rectangle(0, 0, 200, 50), Red) > 10);
+                Assert.Equal(0, CountPixels(bitmap, new Rectangle(0, 35, 200, 15), Blue));
+            }
+        }
+
+        [Fact]
+        public void TextBlockDrawsItsTextInItsTextColourInsideItsShape()
+        {
+            // The text colour of a text block is the attribute the canvas writes it under.
+            Type table = typeof(VectorControl).Assembly.GetType("Resources2.StringTable", true);
+            string textColour = (string)table.GetMethod("GetLiteral", BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Public).Invoke(null, new object[] { 2072 });
+            string content = "<rect x='10' y='10' width='120' height='40' fill='#00ff00' stroke='none'>"
+                + "<textblock x='10' y='10' width='120' height='40' fill='none' stroke='none' " + textColour + "='#0000ff'>Block</textblock></rect>";
+            using (Bitmap bitmap = Render(content, 140, 60))
+            {
+                Assert.Equal(Green, At(bitmap, 15, 15));
+                Assert.True(CountPixels(bitmap, new Rectangle(10, 10, 120, 40), Blue) > 10);
+            }
+        }
+
         [Fact]
         public void SecondRenderShowsTheSameAndAChangedFillShowsTheNewColour()
         {
@@ -201,6 +246,7 @@ namespace EldaLix.Tests
                     {
                         form.ClientSize = new Size(300, 200);
                         control.Dock = DockStyle.Fill;
+                        control.CanvasMargin = new Margin(40, 40, 40, 40);
                         form.Controls.Add(control);
                         control.Document.LoadXml("<svg xmlns='http://www.w3.org/2000/svg' width='100' height='60'>"
                             + "<rect x='0' y='0' width='100' height='60' fill='#ff0000' stroke='none'/></svg>");
@@ -209,9 +255,12 @@ namespace EldaLix.Tests
                         using (Bitmap bitmap = new Bitmap(control.Width, control.Height))
                         {
                             control.DrawToBitmap(bitmap, new Rectangle(0, 0, control.Width, control.Height));
-                            // The page starts at the canvas margin; its middle is red.
+                            // The page starts at the canvas margin; its middle is red, and the
+                            // backdrop around it is grey.
                             Point middle = Point.Round(control.PointViewToClient(new PointF(50f, 30f)));
                             Assert.Equal(Red, At(bitmap, middle.X, middle.Y));
+                            Point outside = Point.Round(control.PointViewToClient(new PointF(150f, 100f)));
+                            Assert.Equal(Color.LightGray.ToArgb(), At(bitmap, outside.X, outside.Y));
                         }
                     }
                 }
