@@ -181,10 +181,8 @@ namespace EldaLix.Tests
                     Assert.Contains("translate(20,20)", text);
 
                     // Paste availability is decided by a clipboard format with a hidden name,
-                    // which copy does not write: Paste then changes nothing.
+                    // which copy does not write (Paste itself is tried in CommandTests).
                     Assert.False(control.ExecuteBehaviorPresent(Behavior.Paste));
-                    control.Paste();
-                    Assert.Equal(2, control.Document.RootElement.ChildElements.Count);
                 }
             });
         }

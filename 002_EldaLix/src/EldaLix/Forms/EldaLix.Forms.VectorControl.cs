@@ -164,7 +164,9 @@ namespace EldaLix.Forms
                 {
                     this.ActiveTool.Reset();
                 }
-                var selectedElements = svgDocument.GetSelection();
+                // A copy of the selection: the document drops each element from its selection
+                // while the element is taken out to be moved.
+                var selectedElements = svgDocument.GetSelection().Clone();
                 var doc = this.svgDocument;
                 bool oldCacheUpdate = doc.IsRecording();
                 doc.SetRecording(true);
@@ -375,7 +377,10 @@ namespace EldaLix.Forms
 
         private void PasteFromClipboard()
         {
-            if (this.ExecuteBehaviorPresent(Behavior.Paste))
+            // ExecuteBehaviorPresent(Behavior.Paste) asks for a clipboard format that Copy does not
+            // write, so only the document and the tool are asked here; the format Copy writes is
+            // checked below, where the clipboard is read.
+            if (this.svgDocument.RootElement != null && (this.ActiveTool == null || this.ActiveTool.SupportsBehavior(Behavior.Paste)))
             {
                 if (this.ActiveTool != null)
                 {

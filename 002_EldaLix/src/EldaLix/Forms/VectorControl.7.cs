@@ -698,9 +698,9 @@ namespace EldaLix.Forms
             doc.DoAction(delegate()
             {
                 // Everything is selected first unless the selection already covers as many
-                // elements as there are child nodes, so Clear removes all elements whatever was
-                // selected.
-                if (doc.GetSelection().Count < doc.ChildNodes.Count)
+                // elements as the current graphic has child nodes, so Clear removes all elements
+                // whatever was selected.
+                if (doc.GetRootElement() != null && doc.GetSelection().Count < doc.GetRootElement().ChildNodes.Count)
                 {
                     doc.SelectAll();
                 }
