@@ -795,6 +795,34 @@ namespace EldaLix.Tests
         }
 
         [Fact]
+        public void SelectAllTakesTheDrawnChildrenOfTheRootSoTheyCanBeMoved()
+        {
+            BehindLicence(() =>
+            {
+                const string withDefs =
+                    "<svg xmlns='http://www.w3.org/2000/svg' width='300' height='200'>"
+                    + "<defs><linearGradient id='used'/></defs><style>rect{}</style>"
+                    + "<rect id='a' x='20' y='20' width='60' height='40' fill='url(#used)'/>"
+                    + "<g id='g'><rect id='b' x='110' y='40' width='40' height='60'/></g>"
+                    + "</svg>";
+                VectorControl canvas;
+                using (Form form = Show(withDefs, out canvas))
+                {
+                    canvas.SelectAll();
+                    Assert.Equal(new[] { "a", "g" }, Ids(canvas.Selection));
+
+                    Assert.True(Key(canvas, Keys.Down));
+                    Assert.Equal(new PointF(0f, 1f), Offset(canvas, "a"));
+                    Assert.Equal(new PointF(0f, 1f), Offset(canvas, "g"));
+                    AssertNoTransformWritten(canvas, "b");
+
+                    canvas.AdjustElementsSize(ElementSizeAdjustment.Width);
+                    Assert.Equal(60f / 40f, WrittenMatrix(ById(canvas, "g"))[0], 3);
+                }
+            });
+        }
+
+        [Fact]
         public void TransformSelectionAppliesTheMatrixToEachSelectedElement()
         {
             BehindLicence(() =>

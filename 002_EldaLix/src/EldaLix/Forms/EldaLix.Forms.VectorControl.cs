@@ -665,8 +665,9 @@ namespace EldaLix.Forms
             if (node is ContainerElement)
             {
                 // Only the root's direct children are selected, not the elements nested inside
-                // groups.
-                GetDocument().SetSelectionFromCollection((node as ContainerElement).ChildElements);
+                // groups, and of them only the drawn ones: definitions and style elements cannot
+                // be moved, sized or grouped.
+                GetDocument().SelectAll();
             }
         }
 
