@@ -54,10 +54,13 @@ namespace EldaLix.Tests
         }
 
         /// <summary>
-        /// Opens an editor on the text of a newly loaded document, as the text tool does.
+        /// Opens an editor on the text of a newly loaded document, as the text tool does. The
+        /// control gets its window first, on this thread, as a control on a form has: the caret's
+        /// blink thread repaints through it.
         /// </summary>
         private static SvgTextEditor OpenEditor(VectorControl control, out SVGTextElement text)
         {
+            control.CreateControl();
             control.Document.LoadXml(OneText);
             text = (SVGTextElement)control.Document.GetElementById("t");
             return new SvgTextEditor(text, control, new Modes.TextEditTool(control));

@@ -101,7 +101,9 @@ namespace SvgTextEditing
             }
             set
             {
-                FontInstance = value;
+                // The layout keeps a font of its own: the text renderer disposes the font and
+                // family it lays a pass out with once the pass is over.
+                FontInstance = value == null ? null : new Font(value.FontFamily.Name, value.Size, value.Style, value.Unit);
             }
         }
 

@@ -417,6 +417,11 @@ namespace EldaLix.SVG.Text
                     }
                 }
             }
+            // Each run keeps a copy of its font.
+            foreach (Font font in fonts.Values)
+            {
+                font.Dispose();
+            }
         }
         #endregion
 
