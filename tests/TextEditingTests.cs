@@ -10,9 +10,20 @@ using Xunit;
 namespace EldaLix.Tests
 {
     /// <summary>
+    /// The text editing tests run on their own, after the other test classes: Mono's WinForms
+    /// serves one window thread at a time, and the editor's caret blinks from a thread of its
+    /// own.
+    /// </summary>
+    [CollectionDefinition("TextEditing", DisableParallelization = true)]
+    public class TextEditingCollection
+    {
+    }
+
+    /// <summary>
     /// The text editor of the text tool on a text element: typing, deleting and moving the caret
     /// change the element's text as a text editor does, and each change can be undone.
     /// </summary>
+    [Collection("TextEditing")]
     public class TextEditingTests
     {
         private const string OneText =
