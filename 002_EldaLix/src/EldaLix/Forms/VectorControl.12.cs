@@ -337,6 +337,7 @@ namespace EldaLix.Forms
             this.NeedsRefresh = true;
 
             this.UpdateDocumentSize();
+            this.UpdateScrollBounds();
         }
 
         /// <summary>

@@ -383,7 +383,7 @@ namespace EldaLix.Forms
                 // transform, leaving the transform at scale 1 with no scroll, so the new scale can
                 // be applied fresh.
                 m.Translate(GetScrollX(), GetScrollY(), MatrixOrder.Append);
-                Margin m2 = this.CanvasMargin;
+                Margin m2 = this.GetCanvasMargin();
                 m.Translate(-m2.Left, -m2.Top, MatrixOrder.Append);
                 m.Scale(1 / oldScale, 1 / oldScale, MatrixOrder.Append);
 
