@@ -411,6 +411,43 @@ namespace EldaLix.Tests
         }
 
         [Fact]
+        public void PastedUseBringsTheElementItUsesAlong()
+        {
+            BehindLicence(() =>
+            {
+                const string withUse =
+                    "<svg xmlns='http://www.w3.org/2000/svg' xmlns:xlink='http://www.w3.org/1999/xlink' width='300' height='200'>"
+                    + "<defs><rect id='src' width='30' height='20' fill='purple'/></defs>"
+                    + "<use id='u' xlink:href='#src' x='50' y='50'/></svg>";
+                VectorControl canvas;
+                using (Form form = Show(withUse, out canvas))
+                {
+                    Select(canvas, "u");
+                    canvas.Copy();
+
+                    // Into the same document: the definition is there already and is not doubled.
+                    canvas.Paste();
+                    Assert.Equal(1, canvas.Document.SelectNodes("//*[@id='src']").Count);
+                    Assert.Equal(1, canvas.Selection.Count);
+                    Assert.Equal("use", canvas.Selection[0].LocalName);
+
+                    // Into a document without it: the definition comes along, into the
+                    // definitions element looked up under the hidden defs name.
+                    canvas.Document.LoadXml(Sized(ThreeRects));
+                    canvas.Paste();
+                    XmlElement definition = (XmlElement)canvas.Document.SelectSingleNode("//*[@id='src']");
+                    Assert.NotNull(definition);
+                    Assert.Equal(Literal(2384), definition.ParentNode.LocalName);
+                    Assert.Equal(1, canvas.Selection.Count);
+                    SVGElement use = canvas.Selection[0];
+                    Assert.Equal("use", use.LocalName);
+                    Assert.Same(canvas.Document.RootElement, use.ParentNode);
+                    Assert.Equal("#src", use.GetAttribute("href", "http://www.w3.org/1999/xlink"));
+                }
+            });
+        }
+
+        [Fact]
         public void CutRemovesTheSelectionAndPasteBringsItBack()
         {
             BehindLicence(() =>

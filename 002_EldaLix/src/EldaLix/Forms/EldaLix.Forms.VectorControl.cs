@@ -570,7 +570,12 @@ namespace EldaLix.Forms
                                     {
                                         this.clipboardElements[index] = el as SVGElement;
                                     }
-                                    newelems.Add(el as SVGElement);
+                                    // A child that draws nothing, such as the defs imported
+                                    // above, is not imported and does not join the selection.
+                                    if (el != null)
+                                    {
+                                        newelems.Add(el as SVGElement);
+                                    }
                                 }
                             }
                             // The commit comes before recording is restored, so the paste is kept
