@@ -221,8 +221,11 @@ namespace SvgRendering
 						graphics.DrawPath(pen, path);
 						graphics.EndContainer(container);
 						// Copies are stored because the originals are disposed by the using
-						// blocks. DrawShadowLayer draws from these copies.
-						this.Style.ShadowPen = (pen.Clone() as Pen);
+						// blocks. DrawShadowLayer draws from these copies. The pen is made anew,
+						// since a clone of it would share the brush that is disposed.
+						Pen shadowPen = new Pen(brush);
+						this.ApplyStrokeStyle(context, shadowPen);
+						this.Style.ShadowPen = shadowPen;
 						this.Style.ShadowBrush = (brush.Clone() as Brush);
 					}
 				}
@@ -415,9 +418,12 @@ namespace SvgRendering
 						if (flag3)
 						{
 							pen.Brush = brush;
-							// A copy is cached because this pen is disposed when the using block
-							// ends.
-							this.Style.StrokePen = (pen.Clone() as Pen);
+							// A pen of its own, made like this one, is cached because this pen and
+							// its brush are disposed when the using blocks end; a clone of the pen
+							// would share the brush.
+							Pen cachedPen = new Pen(brush, width);
+							this.ApplyStrokeStyle(context, cachedPen);
+							this.Style.StrokePen = cachedPen;
 							graphics.DrawPath(pen, path);
 						}
 						else
