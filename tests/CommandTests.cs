@@ -1180,6 +1180,12 @@ namespace EldaLix.Tests
                     Assert.Equal("arrow", ((XmlElement)markers[0]).GetAttribute("id"));
                     Assert.Equal(arrow.Element().InnerXml, markers[0].InnerXml);
                     Assert.Equal(Normalized(before), Normalized(UndoOnce(canvas)));
+
+                    // The copy is looked up by the id read under the hidden name, which is empty,
+                    // so it is never found and each setting copies the marker again.
+                    canvas.StartArrow = arrow;
+                    canvas.StartArrow = arrow;
+                    Assert.Equal(2, canvas.Document.GetElementsByTagName("marker").Count);
                 }
             });
         }
