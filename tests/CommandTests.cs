@@ -341,9 +341,8 @@ namespace EldaLix.Tests
                     canvas.Copy();
                     string before = canvas.Document.DocumentElement.OuterXml;
 
-                    // The availability check asks for a clipboard format with a hidden name, which
-                    // Copy does not write; Paste itself reads the format Copy writes.
-                    Assert.False(canvas.ExecuteBehaviorPresent(Behavior.Paste));
+                    // Paste is offered once Copy has put its format on the clipboard.
+                    Assert.True(canvas.ExecuteBehaviorPresent(Behavior.Paste));
                     canvas.Paste();
 
                     SVGElementCollection children = canvas.Document.RootElement.ChildElements;

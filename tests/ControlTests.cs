@@ -174,15 +174,12 @@ namespace EldaLix.Tests
                     control.Copy();
 
                     IDataObject data = Clipboard.GetDataObject();
-                    Assert.True(data.GetDataPresent(DataFormats.Serializable));
-                    string text = data.GetData(DataFormats.Serializable).ToString();
+                    Assert.True(data.GetDataPresent(Resources2.StringTable.GetLiteral(2428)));
+                    string text = data.GetData(Resources2.StringTable.GetLiteral(2428)).ToString();
                     Assert.Contains("id=\"a\"", text);
                     Assert.DoesNotContain("id=\"b\"", text);
                     Assert.Contains("translate(20,20)", text);
 
-                    // Paste availability is decided by a clipboard format with a hidden name,
-                    // which copy does not write (Paste itself is tried in CommandTests).
-                    Assert.False(control.ExecuteBehaviorPresent(Behavior.Paste));
                 }
             });
         }

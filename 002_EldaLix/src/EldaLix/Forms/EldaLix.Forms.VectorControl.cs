@@ -13,6 +13,7 @@ using EldaLix.SVG.Interface.DataType;
 using ConnectionTools;
 using Modes;
 using Drawing;
+using Resources2;
 
 namespace EldaLix.Forms
 {
@@ -356,7 +357,7 @@ namespace EldaLix.Forms
                         copy.PrependChild(defs);
                     }
                     doc2.SetRecording(oldUpdateCache);
-                    DataObject obj = new DataObject(DataFormats.Serializable, copy.OuterXml);
+                    DataObject obj = new DataObject(StringTable.GetLiteral(2428), copy.OuterXml);
                     Clipboard.SetDataObject(obj);
                     copy = null;
                     doc.isRendering = oldCacheUpdate;
@@ -377,10 +378,7 @@ namespace EldaLix.Forms
 
         private void PasteFromClipboard()
         {
-            // ExecuteBehaviorPresent(Behavior.Paste) asks for a clipboard format that Copy does not
-            // write, so only the document and the tool are asked here; the format Copy writes is
-            // checked below, where the clipboard is read.
-            if (this.svgDocument.RootElement != null && (this.ActiveTool == null || this.ActiveTool.SupportsBehavior(Behavior.Paste)))
+            if (this.ExecuteBehaviorPresent(Behavior.Paste))
             {
                 if (this.ActiveTool != null)
                 {
@@ -399,9 +397,9 @@ namespace EldaLix.Forms
                 IDataObject iData = Clipboard.GetDataObject();
                 try
                 {
-                    if (iData.GetDataPresent(DataFormats.Serializable))
+                    if (iData.GetDataPresent(StringTable.GetLiteral(2428)))
                     {
-                        string clipString = iData.GetData(DataFormats.Serializable).ToString();
+                        string clipString = iData.GetData(StringTable.GetLiteral(2428)).ToString();
                         if (clipString.Length > 0)
                         {
 
