@@ -1360,7 +1360,9 @@ namespace EldaLix.SVG.Document
                 Uri uri = new Uri(AppDomain.CurrentDomain.BaseDirectory);
                 uri = new Uri(uri, filename, true);
                 stream = RemoteResourceLoader.DownloadStream(uri);
-                reader = new XmlTextReader(stream);
+                // The reader is given the address, which becomes the document's BaseURI: linked
+                // style sheets and images resolve their relative hrefs against it.
+                reader = new XmlTextReader(uri.AbsoluteUri, stream);
                 reader.XmlResolver = null;
                 // _TempDir holds the loaded file name from here on, instead of the temporary
                 // directory set in the constructor.
