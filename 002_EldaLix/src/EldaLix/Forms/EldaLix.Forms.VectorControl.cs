@@ -13,6 +13,7 @@ using EldaLix.SVG.Interface.DataType;
 using ConnectionTools;
 using Modes;
 using Drawing;
+using Resources2;
 
 namespace EldaLix.Forms
 {
@@ -164,7 +165,9 @@ namespace EldaLix.Forms
                 {
                     this.ActiveTool.Reset();
                 }
-                var selectedElements = svgDocument.GetSelection();
+                // A copy of the selection: the document drops each element from its selection
+                // while the element is taken out to be moved.
+                var selectedElements = svgDocument.GetSelection().Clone();
                 var doc = this.svgDocument;
                 bool oldCacheUpdate = doc.IsRecording();
                 doc.SetRecording(true);
@@ -354,7 +357,7 @@ namespace EldaLix.Forms
                         copy.PrependChild(defs);
                     }
                     doc2.SetRecording(oldUpdateCache);
-                    DataObject obj = new DataObject(DataFormats.Serializable, copy.OuterXml);
+                    DataObject obj = new DataObject(StringTable.GetLiteral(2428), copy.OuterXml);
                     Clipboard.SetDataObject(obj);
                     copy = null;
                     doc.isRendering = oldCacheUpdate;
@@ -394,9 +397,9 @@ namespace EldaLix.Forms
                 IDataObject iData = Clipboard.GetDataObject();
                 try
                 {
-                    if (iData.GetDataPresent(DataFormats.Serializable))
+                    if (iData.GetDataPresent(StringTable.GetLiteral(2428)))
                     {
-                        string clipString = iData.GetData(DataFormats.Serializable).ToString();
+                        string clipString = iData.GetData(StringTable.GetLiteral(2428)).ToString();
                         if (clipString.Length > 0)
                         {
 
@@ -565,7 +568,12 @@ namespace EldaLix.Forms
                                     {
                                         this.clipboardElements[index] = el as SVGElement;
                                     }
-                                    newelems.Add(el as SVGElement);
+                                    // A child that draws nothing, such as the defs imported
+                                    // above, is not imported and does not join the selection.
+                                    if (el != null)
+                                    {
+                                        newelems.Add(el as SVGElement);
+                                    }
                                 }
                             }
                             // The commit comes before recording is restored, so the paste is kept
@@ -660,8 +668,9 @@ namespace EldaLix.Forms
             if (node is ContainerElement)
             {
                 // Only the root's direct children are selected, not the elements nested inside
-                // groups.
-                GetDocument().SetSelectionFromCollection((node as ContainerElement).ChildElements);
+                // groups, and of them only the drawn ones: definitions and style elements cannot
+                // be moved, sized or grouped.
+                GetDocument().SelectAll();
             }
         }
 
