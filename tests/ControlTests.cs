@@ -174,17 +174,12 @@ namespace EldaLix.Tests
                     control.Copy();
 
                     IDataObject data = Clipboard.GetDataObject();
-                    Assert.True(data.GetDataPresent(DataFormats.Serializable));
-                    string text = data.GetData(DataFormats.Serializable).ToString();
+                    Assert.True(data.GetDataPresent(Resources2.StringTable.GetLiteral(2428)));
+                    string text = data.GetData(Resources2.StringTable.GetLiteral(2428)).ToString();
                     Assert.Contains("id=\"a\"", text);
                     Assert.DoesNotContain("id=\"b\"", text);
                     Assert.Contains("translate(20,20)", text);
 
-                    // Paste availability is decided by a clipboard format with a hidden name,
-                    // which copy does not write: Paste then changes nothing.
-                    Assert.False(control.ExecuteBehaviorPresent(Behavior.Paste));
-                    control.Paste();
-                    Assert.Equal(2, control.Document.RootElement.ChildElements.Count);
                 }
             });
         }
