@@ -14,6 +14,8 @@ using EldaLix.SVG.Document;
 using EldaLix.SVG.DocumentStructure;
 using Xunit;
 
+using static EldaLix.Tests.Licence;
+
 namespace EldaLix.Tests
 {
     /// <summary>
@@ -34,40 +36,6 @@ namespace EldaLix.Tests
             + "<rect id='b' x='110' y='40' width='40' height='60' fill='green'/>"
             + "<rect id='c' x='190' y='90' width='60' height='60' fill='blue'/>"
             + "</svg>";
-
-        /// <summary>
-        /// Runs the body with a trial licence in the provider's cache, on an STA thread as
-        /// WinForms and the clipboard need, and clears the cache afterwards.
-        /// </summary>
-        private static void BehindLicence(Action body)
-        {
-            Type providerType = typeof(VectorControl).Assembly.GetType("Licensing.TrialLicenseProvider", true);
-            FieldInfo field = providerType.GetField("currentLicense", BindingFlags.NonPublic | BindingFlags.Static);
-            Exception failure = null;
-            Thread thread = new Thread(() =>
-            {
-                try
-                {
-                    field.SetValue(null, new TrialLicense(30));
-                    body();
-                }
-                catch (Exception e)
-                {
-                    failure = e;
-                }
-                finally
-                {
-                    field.SetValue(null, null);
-                }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
-            if (failure != null)
-            {
-                throw new Exception(failure.Message, failure);
-            }
-        }
 
         /// <summary>
         /// A shown canvas with the transform tool and the document loaded, drawn once.

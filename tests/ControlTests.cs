@@ -6,6 +6,8 @@ using EldaLix.Forms;
 using EldaLix.SVG;
 using Xunit;
 
+using static EldaLix.Tests.Licence;
+
 namespace EldaLix.Tests
 {
     /// <summary>
@@ -19,40 +21,6 @@ namespace EldaLix.Tests
             "<svg xmlns='http://www.w3.org/2000/svg' width='200' height='100'>"
             + "<rect id='a' x='10' y='10' width='30' height='20'/>"
             + "<rect id='b' x='60' y='10' width='30' height='20'/></svg>";
-
-        /// <summary>
-        /// Runs the body with a trial licence in the provider's cache, on an STA thread as
-        /// WinForms and the clipboard need, and clears the cache afterwards.
-        /// </summary>
-        private static void BehindLicence(Action body)
-        {
-            Type providerType = typeof(VectorControl).Assembly.GetType("Licensing.TrialLicenseProvider", true);
-            FieldInfo field = providerType.GetField("currentLicense", BindingFlags.NonPublic | BindingFlags.Static);
-            Exception failure = null;
-            Thread thread = new Thread(() =>
-            {
-                try
-                {
-                    field.SetValue(null, new TrialLicense(30));
-                    body();
-                }
-                catch (Exception e)
-                {
-                    failure = e;
-                }
-                finally
-                {
-                    field.SetValue(null, null);
-                }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
-            if (failure != null)
-            {
-                throw new Exception(failure.Message, failure);
-            }
-        }
 
         private static VectorControl CreateLoaded()
         {

@@ -8,6 +8,8 @@ using EldaLix.Forms;
 using EldaLix.SVG;
 using Xunit;
 
+using static EldaLix.Tests.Licence;
+
 namespace EldaLix.Tests
 {
     /// <summary>
@@ -16,36 +18,6 @@ namespace EldaLix.Tests
     [Collection("Licence")]
     public class DemoTests
     {
-        private static void BehindLicence(Action body)
-        {
-            Type providerType = typeof(VectorControl).Assembly.GetType("Licensing.TrialLicenseProvider", true);
-            FieldInfo field = providerType.GetField("currentLicense", BindingFlags.NonPublic | BindingFlags.Static);
-            Exception failure = null;
-            Thread thread = new Thread(() =>
-            {
-                try
-                {
-                    field.SetValue(null, new TrialLicense(30));
-                    body();
-                }
-                catch (Exception e)
-                {
-                    failure = e;
-                }
-                finally
-                {
-                    field.SetValue(null, null);
-                }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
-            if (failure != null)
-            {
-                throw new Exception(failure.Message, failure);
-            }
-        }
-
         private static T Get<T>(Form1 form, string name)
         {
             return (T)typeof(Form1).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);

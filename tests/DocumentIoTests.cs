@@ -10,6 +10,8 @@ using EldaLix.SVG;
 using EldaLix.SVG.Document;
 using Xunit;
 
+using static EldaLix.Tests.Licence;
+
 namespace EldaLix.Tests
 {
     /// <summary>
@@ -24,40 +26,6 @@ namespace EldaLix.Tests
         private static readonly int Red = Color.FromArgb(255, 255, 0, 0).ToArgb();
         private static readonly int Green = Color.FromArgb(255, 0, 255, 0).ToArgb();
         private static readonly int Blue = Color.FromArgb(255, 0, 0, 255).ToArgb();
-
-        /// <summary>
-        /// Runs the body with a trial licence in the provider's cache, on an STA thread as
-        /// WinForms needs, and clears the cache afterwards.
-        /// </summary>
-        private static void BehindLicence(Action body)
-        {
-            Type providerType = typeof(VectorControl).Assembly.GetType("Licensing.TrialLicenseProvider", true);
-            FieldInfo field = providerType.GetField("currentLicense", BindingFlags.NonPublic | BindingFlags.Static);
-            Exception failure = null;
-            Thread thread = new Thread(() =>
-            {
-                try
-                {
-                    field.SetValue(null, new TrialLicense(30));
-                    body();
-                }
-                catch (Exception e)
-                {
-                    failure = e;
-                }
-                finally
-                {
-                    field.SetValue(null, null);
-                }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
-            if (failure != null)
-            {
-                throw new Exception(failure.Message, failure);
-            }
-        }
 
         private static string TempPath(string extension)
         {

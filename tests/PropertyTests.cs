@@ -16,6 +16,8 @@ using EldaLix.SVG;
 using EldaLix.Units;
 using Xunit;
 
+using static EldaLix.Tests.Licence;
+
 namespace EldaLix.Tests
 {
     /// <summary>
@@ -32,46 +34,6 @@ namespace EldaLix.Tests
             + "<rect id='b' x='60' y='10' width='30' height='20'/></svg>";
 
         private static readonly BindingFlags AnyInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
-        /// <summary>
-        /// Runs the body on an STA thread, with a trial licence in the provider's cache when a
-        /// control is made, and clears the cache afterwards.
-        /// </summary>
-        private static void OnSta(bool licence, Action body)
-        {
-            Type providerType = typeof(VectorControl).Assembly.GetType("Licensing.TrialLicenseProvider", true);
-            FieldInfo field = providerType.GetField("currentLicense", BindingFlags.NonPublic | BindingFlags.Static);
-            Exception failure = null;
-            Thread thread = new Thread(() =>
-            {
-                try
-                {
-                    if (licence)
-                    {
-                        field.SetValue(null, new TrialLicense(30));
-                    }
-                    body();
-                }
-                catch (Exception e)
-                {
-                    failure = e;
-                }
-                finally
-                {
-                    if (licence)
-                    {
-                        field.SetValue(null, null);
-                    }
-                }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
-            if (failure != null)
-            {
-                throw new Exception(failure.Message, failure);
-            }
-        }
 
         /// <summary>
         /// The grid row with the given label, looked for under every category.
@@ -99,7 +61,7 @@ namespace EldaLix.Tests
         [Fact]
         public void GridShowsTheSelectedElementWithItsCustomPropertiesAndAnEditChangesTheElement()
         {
-            OnSta(true, () =>
+            BehindLicence(() =>
             {
                 using (Form form = new Form())
                 {
@@ -310,7 +272,7 @@ namespace EldaLix.Tests
         [Fact]
         public void DesignListEditorsReturnThePickedHatchDashAndWidth()
         {
-            OnSta(false, () =>
+            BehindLicence(() =>
             {
                 EditorHost host = Picking("ForwardDiagonal", 0);
                 Hatch hatch = (Hatch)host.Edit(new HatchEditor(), new Hatch(Color.White, EldaLix.SVG.HatchStyle.None, Color.Navy));
@@ -334,7 +296,7 @@ namespace EldaLix.Tests
         [Fact]
         public void ArrowEndEditorReturnsThePickedArrowForTheSameEnd()
         {
-            OnSta(false, () =>
+            BehindLicence(() =>
             {
                 EditorHost host = Picking("openarrow", -1);
                 object picked = host.Edit(Editor("ArrowDesign.ArrowEndEditor"), new EldaLix.ArrowHeads.ArrowHead(null, null, true, "none"));
@@ -348,7 +310,7 @@ namespace EldaLix.Tests
         [Fact]
         public void FontSizeAndFontFamilyEditorsReturnThePickedEntry()
         {
-            OnSta(false, () =>
+            BehindLicence(() =>
             {
                 EditorHost host = Picking("24", 4);
                 Assert.Equal(24f, host.Edit(Editor("FontSizeEditors.FontSizeEditor"), 12f));
@@ -364,7 +326,7 @@ namespace EldaLix.Tests
         [Fact]
         public void NumericUpDownEditorReturnsTheValueSetInItsBox()
         {
-            OnSta(false, () =>
+            BehindLicence(() =>
             {
                 EditorHost host = new EditorHost(control =>
                 {
@@ -381,7 +343,7 @@ namespace EldaLix.Tests
         [Fact]
         public void ActionDialogEditorReturnsTheActionSetInTheDialogOnOk()
         {
-            OnSta(false, () =>
+            BehindLicence(() =>
             {
                 SvgParsing.TypedValue message = new SvgParsing.TypedValue(ActionModel.ActionKind.Message, "hello");
                 EditorHost host = new EditorHost(null, dialog =>
@@ -405,7 +367,7 @@ namespace EldaLix.Tests
         [Fact]
         public void ColorListDrawsTheHighlightBehindAHighlightedRow()
         {
-            OnSta(false, () =>
+            BehindLicence(() =>
             {
                 using (ColorListDrawing.OwnerDrawComboBox box = new ColorListDrawing.OwnerDrawComboBox())
                 using (Bitmap bitmap = new Bitmap(200, 18))

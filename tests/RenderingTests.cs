@@ -9,6 +9,8 @@ using EldaLix.Forms;
 using EldaLix.SVG.Document;
 using Xunit;
 
+using static EldaLix.Tests.Licence;
+
 namespace EldaLix.Tests
 {
     /// <summary>
@@ -233,53 +235,31 @@ namespace EldaLix.Tests
         [Fact]
         public void CanvasShowsTheDocument()
         {
-            Type providerType = typeof(VectorControl).Assembly.GetType("Licensing.TrialLicenseProvider", true);
-            FieldInfo field = providerType.GetField("currentLicense", BindingFlags.NonPublic | BindingFlags.Static);
-            Exception failure = null;
-            Thread thread = new Thread(() =>
+            BehindLicence(() =>
             {
-                try
+                using (Form form = new Form())
+                using (VectorControl control = new VectorControl())
                 {
-                    field.SetValue(null, new TrialLicense(30));
-                    using (Form form = new Form())
-                    using (VectorControl control = new VectorControl())
+                    form.ClientSize = new Size(300, 200);
+                    control.Dock = DockStyle.Fill;
+                    control.CanvasMargin = new Margin(40, 40, 40, 40);
+                    form.Controls.Add(control);
+                    control.Document.LoadXml("<svg xmlns='http://www.w3.org/2000/svg' width='100' height='60'>"
+                        + "<rect x='0' y='0' width='100' height='60' fill='#ff0000' stroke='none'/></svg>");
+                    form.Show();
+                    Application.DoEvents();
+                    using (Bitmap bitmap = new Bitmap(control.Width, control.Height))
                     {
-                        form.ClientSize = new Size(300, 200);
-                        control.Dock = DockStyle.Fill;
-                        control.CanvasMargin = new Margin(40, 40, 40, 40);
-                        form.Controls.Add(control);
-                        control.Document.LoadXml("<svg xmlns='http://www.w3.org/2000/svg' width='100' height='60'>"
-                            + "<rect x='0' y='0' width='100' height='60' fill='#ff0000' stroke='none'/></svg>");
-                        form.Show();
-                        Application.DoEvents();
-                        using (Bitmap bitmap = new Bitmap(control.Width, control.Height))
-                        {
-                            control.DrawToBitmap(bitmap, new Rectangle(0, 0, control.Width, control.Height));
-                            // The page starts at the canvas margin; its middle is red, and the
-                            // backdrop around it is grey.
-                            Point middle = Point.Round(control.PointViewToClient(new PointF(50f, 30f)));
-                            Assert.Equal(Red, At(bitmap, middle.X, middle.Y));
-                            Point outside = Point.Round(control.PointViewToClient(new PointF(150f, 100f)));
-                            Assert.Equal(Color.LightGray.ToArgb(), At(bitmap, outside.X, outside.Y));
-                        }
+                        control.DrawToBitmap(bitmap, new Rectangle(0, 0, control.Width, control.Height));
+                        // The page starts at the canvas margin; its middle is red, and the
+                        // backdrop around it is grey.
+                        Point middle = Point.Round(control.PointViewToClient(new PointF(50f, 30f)));
+                        Assert.Equal(Red, At(bitmap, middle.X, middle.Y));
+                        Point outside = Point.Round(control.PointViewToClient(new PointF(150f, 100f)));
+                        Assert.Equal(Color.LightGray.ToArgb(), At(bitmap, outside.X, outside.Y));
                     }
                 }
-                catch (Exception e)
-                {
-                    failure = e;
-                }
-                finally
-                {
-                    field.SetValue(null, null);
-                }
             });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
-            if (failure != null)
-            {
-                throw new Exception(failure.Message, failure);
-            }
         }
     }
 }

@@ -7,6 +7,8 @@ using EldaLix.SVG.Text;
 using TextEditor;
 using Xunit;
 
+using static EldaLix.Tests.Licence;
+
 namespace EldaLix.Tests
 {
     /// <summary>
@@ -29,40 +31,6 @@ namespace EldaLix.Tests
         private const string OneText =
             "<svg xmlns='http://www.w3.org/2000/svg' width='200' height='100'>"
             + "<text id='t' x='10' y='30' font-family='Arial' font-size='12'>Hello</text></svg>";
-
-        /// <summary>
-        /// Runs the body with a trial licence in the provider's cache, on an STA thread as
-        /// WinForms and the clipboard need, and clears the cache afterwards.
-        /// </summary>
-        private static void BehindLicence(Action body)
-        {
-            Type providerType = typeof(VectorControl).Assembly.GetType("Licensing.TrialLicenseProvider", true);
-            FieldInfo field = providerType.GetField("currentLicense", BindingFlags.NonPublic | BindingFlags.Static);
-            Exception failure = null;
-            Thread thread = new Thread(() =>
-            {
-                try
-                {
-                    field.SetValue(null, new TrialLicense(30));
-                    body();
-                }
-                catch (Exception e)
-                {
-                    failure = e;
-                }
-                finally
-                {
-                    field.SetValue(null, null);
-                }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
-            if (failure != null)
-            {
-                throw new Exception(failure.Message, failure);
-            }
-        }
 
         /// <summary>
         /// Opens an editor on the text of a newly loaded document, as the text tool does. The

@@ -10,6 +10,8 @@ using EldaLix.SVG;
 using EldaLix.SVG.BasicShapes;
 using Xunit;
 
+using static EldaLix.Tests.Licence;
+
 namespace EldaLix.Tests
 {
     /// <summary>
@@ -33,42 +35,6 @@ namespace EldaLix.Tests
             + "<g id='g'><ellipse id='e' cx='200' cy='60' rx='40' ry='25' fill='blue'/>"
             + "<line id='l' x1='40' y1='150' x2='260' y2='170' stroke='green' stroke-width='4'/></g>"
             + "</svg>";
-
-        /// <summary>
-        /// Runs the body with a trial licence in the provider's cache, on an STA thread as
-        /// WinForms needs, and clears the cache afterwards.
-        /// </summary>
-        private static void BehindLicence(Action body)
-        {
-            Assembly library = typeof(VectorControl).Assembly;
-            Type providerType = library.GetType("Licensing.TrialLicenseProvider", true);
-            FieldInfo field = providerType.GetField("currentLicense", BindingFlags.NonPublic | BindingFlags.Static);
-            Type licenceType = library.GetType("TrialLicense", true);
-            Exception failure = null;
-            Thread thread = new Thread(() =>
-            {
-                try
-                {
-                    field.SetValue(null, Activator.CreateInstance(licenceType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { 30 }, null));
-                    body();
-                }
-                catch (Exception e)
-                {
-                    failure = e;
-                }
-                finally
-                {
-                    field.SetValue(null, null);
-                }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
-            if (failure != null)
-            {
-                throw new Exception(failure.Message, failure);
-            }
-        }
 
         /// <summary>
         /// A shown canvas of 400 by 300 pixels with the document loaded, no rulers and no
