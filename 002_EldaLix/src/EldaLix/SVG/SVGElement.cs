@@ -276,30 +276,6 @@ namespace EldaLix.SVG
         }
 
         /// <summary>
-        /// Reads one of the application's own attributes.
-        /// </summary>
-        public string GetAttribute(EldaLixAttributes attribute)
-        {
-            return GetAttribute(attribute.ToString());
-        }
-
-        /// <summary>
-        /// Whether one of the application's own attributes is set.
-        /// </summary>
-        public bool HasAttribute(EldaLixAttributes attribute)
-        {
-            return HasAttribute(attribute.ToString());
-        }
-
-        /// <summary>
-        /// Sets one of the application's own attributes.
-        /// </summary>
-        public void SetAttribute(EldaLixAttributes attribute, string value)
-        {
-            SetAttribute(attribute.ToString(), value);
-        }
-
-        /// <summary>
         /// Sets a style attribute on the element, and on the elements of a container, where the
         /// element's tag is one of <paramref name="elementNames"/>. A value equal to
         /// <paramref name="defaultValue"/> removes the attribute, so the default applies again.

@@ -7,7 +7,7 @@ namespace EldaLix.SVG.BasicShapes
     /// attributes are the ones the connection tool writes, so connections made by drag and drop
     /// and connections drawn with the tool read the same.
     /// </summary>
-    public class EldaLixAttributes
+    public static class EldaLixAttributes
     {
         /// <summary>
         /// The id attribute.
