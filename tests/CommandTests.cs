@@ -14,7 +14,9 @@ using EldaLix.SVG.Document;
 using EldaLix.SVG.DocumentStructure;
 using Xunit;
 
+using static EldaLix.Tests.Canvas;
 using static EldaLix.Tests.Licence;
+using static Resources2.StringTable;
 
 namespace EldaLix.Tests
 {
@@ -42,48 +44,10 @@ namespace EldaLix.Tests
         /// </summary>
         private static Form Show(string svg, out VectorControl canvas)
         {
-            Form form = new Form();
-            form.ClientSize = new Size(400, 300);
-            canvas = new VectorControl();
-            canvas.Dock = DockStyle.Fill;
-            canvas.ShowRule = false;
-            canvas.VisualAlignment = 0;
-            canvas.CanvasMargin = new Margin(0, 0, 0, 0);
-            form.Controls.Add(canvas);
-            canvas.Document.LoadXml(Sized(svg));
-            form.Show();
+            Form form = Canvas.Show(svg, c => c.CanvasMargin = new Margin(0, 0, 0, 0), out canvas);
             canvas.CurrentOperator = Operator.Transform;
             canvas.Refresh();
             return form;
-        }
-
-        /// <summary>
-        /// The document with its root's width and height written once more under the names the
-        /// root reads them by, so that its content is drawn.
-        /// </summary>
-        private static string Sized(string svg)
-        {
-            string widthName = Literal(2154);
-            string heightName = Literal(2168);
-            if (widthName == "width" && heightName == "height")
-            {
-                return svg;
-            }
-            int end = svg.IndexOf('>');
-            string root = svg.Substring(0, end);
-            string width = System.Text.RegularExpressions.Regex.Match(root, "width='([^']*)'").Groups[1].Value;
-            string height = System.Text.RegularExpressions.Regex.Match(root, "height='([^']*)'").Groups[1].Value;
-            return root + " " + widthName + "='" + width + "' " + heightName + "='" + height + "'" + svg.Substring(end);
-        }
-
-        private static string Literal(int id)
-        {
-            return Resources2.StringTable.GetLiteral(id);
-        }
-
-        private static SVGElement ById(VectorControl canvas, string id)
-        {
-            return (SVGElement)canvas.Document.SelectSingleNode("//*[@id='" + id + "']");
         }
 
         /// <summary>
@@ -145,15 +109,15 @@ namespace EldaLix.Tests
         /// </summary>
         private static float[] WrittenMatrix(XmlElement element)
         {
-            string text = element.GetAttribute(Literal(1522));
+            string text = element.GetAttribute(GetLiteral(1522));
             if (text.Length == 0)
             {
                 return null;
             }
-            Assert.StartsWith(Literal(834), text);
-            Assert.EndsWith(Literal(762), text);
-            text = text.Substring(Literal(834).Length, text.Length - Literal(834).Length - Literal(762).Length);
-            string[] parts = text.Split(new string[] { Literal(72) }, StringSplitOptions.None);
+            Assert.StartsWith(GetLiteral(834), text);
+            Assert.EndsWith(GetLiteral(762), text);
+            text = text.Substring(GetLiteral(834).Length, text.Length - GetLiteral(834).Length - GetLiteral(762).Length);
+            string[] parts = text.Split(new string[] { GetLiteral(72) }, StringSplitOptions.None);
             Assert.Equal(6, parts.Length);
             float[] values = new float[6];
             for (int i = 0; i < 6; i++)
@@ -182,7 +146,7 @@ namespace EldaLix.Tests
         {
             foreach (string id in ids)
             {
-                Assert.False(ById(canvas, id).HasAttribute(Literal(1522)), id + " was transformed");
+                Assert.False(ById(canvas, id).HasAttribute(GetLiteral(1522)), id + " was transformed");
             }
         }
 
@@ -207,7 +171,7 @@ namespace EldaLix.Tests
         /// </summary>
         private static string Normalized(string xml)
         {
-            return xml.Replace("\n", string.Empty).Replace(Literal(998), string.Empty);
+            return xml.Replace("\n", string.Empty).Replace(GetLiteral(998), string.Empty);
         }
 
         #region Delete and clear
@@ -343,8 +307,8 @@ namespace EldaLix.Tests
                     "<svg xmlns='http://www.w3.org/2000/svg' width='300' height='200'>"
                     + "<rect id='a' x='20' y='20' width='60' height='40'/>"
                     + "<circle id='o' cx='200' cy='100' r='30'/>"
-                    + "<connection id='k' " + Literal(1722) + "='#a' " + Literal(1794) + "='#o' "
-                    + Literal(2298) + "='80' " + Literal(2306) + "='40' " + Literal(2314) + "='170' " + Literal(2322) + "='100' stroke='black'/>"
+                    + "<connection id='k' " + GetLiteral(1722) + "='#a' " + GetLiteral(1794) + "='#o' "
+                    + GetLiteral(2298) + "='80' " + GetLiteral(2306) + "='40' " + GetLiteral(2314) + "='170' " + GetLiteral(2322) + "='100' stroke='black'/>"
                     + "</svg>";
                 VectorControl canvas;
                 using (Form form = Show(connected, out canvas))
@@ -362,13 +326,13 @@ namespace EldaLix.Tests
                     SVGConnectionElement pasted = (SVGConnectionElement)children[5];
                     Assert.Same(children[3], pasted.StartElement);
                     Assert.Same(children[4], pasted.EndElement);
-                    Assert.Equal("#" + children[3].ID, pasted.GetAttribute(Literal(1722)));
-                    Assert.Equal("#" + children[4].ID, pasted.GetAttribute(Literal(1794)));
+                    Assert.Equal("#" + children[3].ID, pasted.GetAttribute(GetLiteral(1722)));
+                    Assert.Equal("#" + children[4].ID, pasted.GetAttribute(GetLiteral(1794)));
                     Assert.DoesNotContain(children[3].ID, new[] { "a", "o", "k" });
                     Assert.DoesNotContain(children[4].ID, new[] { "a", "o", "k" });
                     // A connector is moved by its end coordinates, not by a transform.
-                    Assert.Equal("100", pasted.GetAttribute(Literal(2298)));
-                    Assert.Equal("120", pasted.GetAttribute(Literal(2322)));
+                    Assert.Equal("100", pasted.GetAttribute(GetLiteral(2298)));
+                    Assert.Equal("120", pasted.GetAttribute(GetLiteral(2322)));
                     // The original connector keeps its own ends.
                     Assert.Equal("a", original.StartElement.ID);
                     Assert.Equal("o", original.EndElement.ID);
@@ -404,7 +368,7 @@ namespace EldaLix.Tests
                     canvas.Paste();
                     XmlElement definition = (XmlElement)canvas.Document.SelectSingleNode("//*[@id='src']");
                     Assert.NotNull(definition);
-                    Assert.Equal(Literal(2384), definition.ParentNode.LocalName);
+                    Assert.Equal(GetLiteral(2384), definition.ParentNode.LocalName);
                     Assert.Equal(1, canvas.Selection.Count);
                     SVGElement use = canvas.Selection[0];
                     Assert.Equal("use", use.LocalName);
@@ -958,7 +922,7 @@ namespace EldaLix.Tests
                 + "<g id='g'>";
             foreach (int tag in tags)
             {
-                svg += "<" + Literal(tag) + " id='t" + tag + "'/>";
+                svg += "<" + GetLiteral(tag) + " id='t" + tag + "'/>";
             }
             return svg + "</g></svg>";
         }
@@ -997,10 +961,10 @@ namespace EldaLix.Tests
                     foreach (int tag in new[] { 2682, 906, 2494 })
                     {
                         SVGElement element = ById(canvas, "t" + tag);
-                        Assert.Equal("#123456", element.GetAttribute(Literal(1544)));
-                        Assert.Equal(0.5f.ToString(), element.GetAttribute(Literal(1624)));
-                        Assert.Equal(3f.ToString(), element.GetAttribute(Literal(1596)));
-                        Assert.Equal("4" + Literal(24) + "2" + Literal(24), element.GetAttribute(Literal(1560)));
+                        Assert.Equal("#123456", element.GetAttribute(GetLiteral(1544)));
+                        Assert.Equal(0.5f.ToString(), element.GetAttribute(GetLiteral(1624)));
+                        Assert.Equal(3f.ToString(), element.GetAttribute(GetLiteral(1596)));
+                        Assert.Equal("4" + GetLiteral(24) + "2" + GetLiteral(24), element.GetAttribute(GetLiteral(1560)));
                     }
                     // The rect and the group are not among the tags.
                     Assert.Equal(5, ById(canvas, "r").Attributes.Count);
@@ -1026,8 +990,8 @@ namespace EldaLix.Tests
                     foreach (int tag in new[] { 2704, 2768 })
                     {
                         SVGElement element = ById(canvas, "t" + tag);
-                        Assert.Equal("#abcdef", element.GetAttribute(Literal(1682)));
-                        Assert.Equal(0.25f.ToString(), element.GetAttribute(Literal(1694)));
+                        Assert.Equal("#abcdef", element.GetAttribute(GetLiteral(1682)));
+                        Assert.Equal(0.25f.ToString(), element.GetAttribute(GetLiteral(1694)));
                     }
                     // A connector tag gets a stroke but no fill.
                     Assert.Equal(1, ById(canvas, "t2494").Attributes.Count);
@@ -1052,11 +1016,11 @@ namespace EldaLix.Tests
                     foreach (int tag in new[] { 2738, 2820 })
                     {
                         SVGElement element = ById(canvas, "t" + tag);
-                        Assert.Equal("Arial", element.GetAttribute(Literal(1874)));
-                        Assert.Equal(20f.ToString(), element.GetAttribute(Literal(1900)));
-                        Assert.Equal(Literal(1964), element.GetAttribute(Literal(1922)));
-                        Assert.Equal(Literal(2000), element.GetAttribute(Literal(1976)));
-                        Assert.Equal(Literal(2050), element.GetAttribute(Literal(2016)));
+                        Assert.Equal("Arial", element.GetAttribute(GetLiteral(1874)));
+                        Assert.Equal(20f.ToString(), element.GetAttribute(GetLiteral(1900)));
+                        Assert.Equal(GetLiteral(1964), element.GetAttribute(GetLiteral(1922)));
+                        Assert.Equal(GetLiteral(2000), element.GetAttribute(GetLiteral(1976)));
+                        Assert.Equal(GetLiteral(2050), element.GetAttribute(GetLiteral(2016)));
                     }
                     // The text style list has no tspan tag.
                     Assert.Equal(1, ById(canvas, "t1004").Attributes.Count);
@@ -1064,9 +1028,9 @@ namespace EldaLix.Tests
 
                     // Plain text takes the values off again.
                     canvas.TextStyle = new TextStyle("Arial", 20f, false, false, false);
-                    Assert.False(ById(canvas, "t2738").HasAttribute(Literal(1922)));
-                    Assert.False(ById(canvas, "t2738").HasAttribute(Literal(1976)));
-                    Assert.False(ById(canvas, "t2738").HasAttribute(Literal(2016)));
+                    Assert.False(ById(canvas, "t2738").HasAttribute(GetLiteral(1922)));
+                    Assert.False(ById(canvas, "t2738").HasAttribute(GetLiteral(1976)));
+                    Assert.False(ById(canvas, "t2738").HasAttribute(GetLiteral(2016)));
                 }
             });
         }
@@ -1089,9 +1053,9 @@ namespace EldaLix.Tests
                     canvas.TextBlockStyle = new TextBlockStyle(Color.FromArgb(0x10, 0x20, 0x30), Alignment.Right, VerticalAlignment.Bottom);
 
                     SVGElement block = ById(canvas, "t2820");
-                    Assert.Equal("#102030", block.GetAttribute(Literal(2072)));
-                    Assert.Equal(Literal(1794), block.GetAttribute(Literal(2096)));
-                    Assert.Equal(Literal(5594), block.GetAttribute(Literal(2122)));
+                    Assert.Equal("#102030", block.GetAttribute(GetLiteral(2072)));
+                    Assert.Equal(GetLiteral(1794), block.GetAttribute(GetLiteral(2096)));
+                    Assert.Equal(GetLiteral(5594), block.GetAttribute(GetLiteral(2122)));
                     // Plain text is not among the text block style's tags.
                     Assert.Equal(1, ById(canvas, "t2738").Attributes.Count);
                     AssertOneUndoStep(canvas, before);
@@ -1134,16 +1098,16 @@ namespace EldaLix.Tests
                     Assert.Same(arrow, canvas.StartArrow);
                     // The marker's id is read under the hidden id name, so the reference holds
                     // the reference pieces around an empty id.
-                    string reference = Literal(1780) + arrow.Element().GetAttribute(Literal(898)) + Literal(762);
-                    Assert.Equal(reference, ById(canvas, "t1670").GetAttribute(Literal(1752)));
-                    Assert.Equal(reference, ById(canvas, "t2768").GetAttribute(Literal(1752)));
-                    Assert.False(ById(canvas, "t2682").HasAttribute(Literal(1752)));
-                    Assert.False(ById(canvas, "r").HasAttribute(Literal(1752)));
+                    string reference = GetLiteral(1780) + arrow.Element().GetAttribute(GetLiteral(898)) + GetLiteral(762);
+                    Assert.Equal(reference, ById(canvas, "t1670").GetAttribute(GetLiteral(1752)));
+                    Assert.Equal(reference, ById(canvas, "t2768").GetAttribute(GetLiteral(1752)));
+                    Assert.False(ById(canvas, "t2682").HasAttribute(GetLiteral(1752)));
+                    Assert.False(ById(canvas, "r").HasAttribute(GetLiteral(1752)));
                     // The copy lands in the definitions element, looked up and made under the
                     // hidden defs name.
                     XmlNodeList markers = canvas.Document.GetElementsByTagName("marker");
                     Assert.Equal(1, markers.Count);
-                    Assert.Equal(Literal(2384), markers[0].ParentNode.LocalName);
+                    Assert.Equal(GetLiteral(2384), markers[0].ParentNode.LocalName);
                     Assert.Equal("arrow", ((XmlElement)markers[0]).GetAttribute("id"));
                     Assert.Equal(arrow.Element().InnerXml, markers[0].InnerXml);
                     Assert.Equal(Normalized(before), Normalized(UndoOnce(canvas)));
@@ -1172,22 +1136,22 @@ namespace EldaLix.Tests
                     canvas.EndArrow = arrow;
 
                     Assert.Same(arrow, canvas.EndArrow);
-                    string markerId = Literal(1794) + arrow.Element().GetAttribute(Literal(898));
-                    string reference = Literal(1780) + markerId + Literal(762);
-                    Assert.Equal(reference, ById(canvas, "t906").GetAttribute(Literal(1850)));
-                    Assert.Equal(reference, ById(canvas, "t2494").GetAttribute(Literal(1850)));
+                    string markerId = GetLiteral(1794) + arrow.Element().GetAttribute(GetLiteral(898));
+                    string reference = GetLiteral(1780) + markerId + GetLiteral(762);
+                    Assert.Equal(reference, ById(canvas, "t906").GetAttribute(GetLiteral(1850)));
+                    Assert.Equal(reference, ById(canvas, "t2494").GetAttribute(GetLiteral(1850)));
                     XmlNodeList markers = canvas.Document.GetElementsByTagName("marker");
                     Assert.Equal(1, markers.Count);
                     XmlElement marker = (XmlElement)markers[0];
-                    Assert.Equal(markerId, marker.GetAttribute(Literal(898)));
-                    Assert.Equal(Literal(2850), ((XmlElement)marker.SelectSingleNode("*")).GetAttribute(Literal(1522)));
+                    Assert.Equal(markerId, marker.GetAttribute(GetLiteral(898)));
+                    Assert.Equal(GetLiteral(2850), ((XmlElement)marker.SelectSingleNode("*")).GetAttribute(GetLiteral(1522)));
                     Assert.Equal(Normalized(before), Normalized(UndoOnce(canvas)));
 
                     // No arrow writes the empty reference.
                     canvas.Redo();
                     canvas.EndArrow = null;
                     Assert.Null(canvas.EndArrow);
-                    Assert.False(ById(canvas, "t906").HasAttribute(Literal(1850)));
+                    Assert.False(ById(canvas, "t906").HasAttribute(GetLiteral(1850)));
                 }
             });
         }

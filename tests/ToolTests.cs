@@ -11,7 +11,9 @@ using EldaLix.SVG;
 using EldaLix.SVG.BasicShapes;
 using Xunit;
 
+using static EldaLix.Tests.Canvas;
 using static EldaLix.Tests.Licence;
+using static Resources2.StringTable;
 
 namespace EldaLix.Tests
 {
@@ -29,50 +31,11 @@ namespace EldaLix.Tests
             + "</svg>";
 
         /// <summary>
-        /// A shown canvas of 400 by 300 pixels with the document loaded, no rulers, no snapping.
+        /// A shown canvas whose document starts at its top left corner, where the tests point.
         /// </summary>
         private static Form Show(string svg, out VectorControl canvas)
         {
-            Form form = new Form();
-            form.ClientSize = new Size(400, 300);
-            canvas = new VectorControl();
-            canvas.Dock = DockStyle.Fill;
-            canvas.ShowRule = false;
-            canvas.VisualAlignment = 0;
-            // The document starts at the top left of the canvas, where the tests point.
-            canvas.CanvasMargin = new Margin(0, 0, 0, 0);
-            form.Controls.Add(canvas);
-            canvas.Document.LoadXml(Sized(svg));
-            form.Show();
-            // A user sees the canvas drawn before working on it.
-            canvas.Refresh();
-            return form;
-        }
-
-        /// <summary>
-        /// The document with its root's width and height written once more under the attribute
-        /// names the root reads them by, when those names are not the plain ones (so that the
-        /// root has a size and its content is drawn).
-        /// </summary>
-        private static string Sized(string svg)
-        {
-            string widthName = Literal(2154);
-            string heightName = Literal(2168);
-            if (widthName == "width" && heightName == "height")
-            {
-                return svg;
-            }
-            int end = svg.IndexOf('>');
-            string root = svg.Substring(0, end);
-            string width = System.Text.RegularExpressions.Regex.Match(root, "width='([^']*)'").Groups[1].Value;
-            string height = System.Text.RegularExpressions.Regex.Match(root, "height='([^']*)'").Groups[1].Value;
-            return root + " " + widthName + "='" + width + "' " + heightName + "='" + height + "'" + svg.Substring(end);
-        }
-
-        private static string Literal(int id)
-        {
-            Type table = typeof(VectorControl).Assembly.GetType("Resources2.StringTable", true);
-            return (string)table.GetMethod("GetLiteral", BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Public).Invoke(null, new object[] { id });
+            return Canvas.Show(svg, c => c.CanvasMargin = new Margin(0, 0, 0, 0), out canvas);
         }
 
         private static object Call(object target, string name, params object[] args)
@@ -100,19 +63,6 @@ namespace EldaLix.Tests
                 }
             }
             throw new MissingMethodException(target.GetType().Name, name);
-        }
-
-        /// <summary>
-        /// The client position of a point of the document.
-        /// </summary>
-        private static Point ToClient(VectorControl canvas, float x, float y)
-        {
-            using (Matrix view = (Matrix)Call(canvas, "GetViewTransform"))
-            {
-                PointF[] points = new PointF[] { new PointF(x, y) };
-                view.TransformPoints(points);
-                return Point.Round(points[0]);
-            }
         }
 
         private static void Mouse(VectorControl canvas, string kind, MouseButtons button, Point point)
@@ -149,20 +99,15 @@ namespace EldaLix.Tests
             return float.Parse(element.GetAttribute(name), NumberStyles.Float, CultureInfo.CurrentCulture);
         }
 
-        private static SVGElement ById(VectorControl canvas, string id)
-        {
-            return (SVGElement)canvas.Document.SelectSingleNode("//*[@id='" + id + "']");
-        }
-
         /// <summary>
         /// The six numbers of the matrix the transform tool writes into the transform attribute.
         /// </summary>
         private static float[] WrittenMatrix(XmlElement element)
         {
-            string text = element.GetAttribute(Literal(1522)).Trim();
+            string text = element.GetAttribute(GetLiteral(1522)).Trim();
             Assert.False(text.Length == 0, "no transform was written");
-            string prefix = Literal(19516);
-            string suffix = Literal(762);
+            string prefix = GetLiteral(19516);
+            string suffix = GetLiteral(762);
             if (text.StartsWith(prefix, StringComparison.Ordinal))
             {
                 text = text.Substring(prefix.Length);
@@ -171,7 +116,7 @@ namespace EldaLix.Tests
             {
                 text = text.Substring(0, text.Length - suffix.Length);
             }
-            string[] parts = text.Split(new string[] { Literal(72) }, StringSplitOptions.None);
+            string[] parts = text.Split(new string[] { GetLiteral(72) }, StringSplitOptions.None);
             Assert.Equal(6, parts.Length);
             float[] values = new float[6];
             for (int i = 0; i < 6; i++)
@@ -209,7 +154,7 @@ namespace EldaLix.Tests
                     Assert.Equal(viewTo.Y - viewFrom.Y, matrix[5], 1);
 
                     canvas.Undo();
-                    Assert.Equal(string.Empty, rect.GetAttribute(Literal(1522)));
+                    Assert.Equal(string.Empty, rect.GetAttribute(GetLiteral(1522)));
                 }
             });
         }
@@ -566,7 +511,7 @@ namespace EldaLix.Tests
                     PointF view = canvas.PointClientToView((PointF)to);
                     Drag(canvas, from, to);
 
-                    float[] numbers = Numbers(path, Literal(2912));
+                    float[] numbers = Numbers(path, GetLiteral(2912));
                     Assert.Equal(6, numbers.Length);
                     Assert.Equal(new float[] { 20, 20 }, new float[] { numbers[0], numbers[1] });
                     Assert.InRange(numbers[2], view.X - 0.5f, view.X + 0.5f);
@@ -574,7 +519,7 @@ namespace EldaLix.Tests
                     Assert.Equal(new float[] { 120, 80 }, new float[] { numbers[4], numbers[5] });
 
                     canvas.Undo();
-                    Assert.Equal(string.Empty, path.GetAttribute(Literal(2912)));
+                    Assert.Equal(string.Empty, path.GetAttribute(GetLiteral(2912)));
                 }
             });
         }
@@ -594,7 +539,7 @@ namespace EldaLix.Tests
                     PointF view = canvas.PointClientToView((PointF)to);
                     Drag(canvas, ToClient(canvas, 120, 20), to);
 
-                    float[] numbers = Numbers(polyline, Literal(2896));
+                    float[] numbers = Numbers(polyline, GetLiteral(2896));
                     Assert.Equal(6, numbers.Length);
                     Assert.Equal(new float[] { 20, 20 }, new float[] { numbers[0], numbers[1] });
                     Assert.InRange(numbers[2], view.X - 0.5f, view.X + 0.5f);
@@ -602,7 +547,7 @@ namespace EldaLix.Tests
                     Assert.Equal(new float[] { 120, 80 }, new float[] { numbers[4], numbers[5] });
 
                     canvas.Undo();
-                    Assert.Equal(string.Empty, polyline.GetAttribute(Literal(2896)));
+                    Assert.Equal(string.Empty, polyline.GetAttribute(GetLiteral(2896)));
                 }
             });
         }
@@ -627,11 +572,11 @@ namespace EldaLix.Tests
                     SVGElementCollection children = canvas.Document.RootElement.ChildElements;
                     Assert.Equal(before + 1, children.Count);
                     SVGElement connector = children[children.Count - 1];
-                    Assert.Equal(viewFrom.X, Number(connector, Literal(2298)), 1);
-                    Assert.Equal(viewFrom.Y, Number(connector, Literal(2306)), 1);
-                    Assert.Equal(viewTo.X, Number(connector, Literal(2314)), 1);
-                    Assert.Equal(viewTo.Y, Number(connector, Literal(2322)), 1);
-                    Assert.Equal(canvas.ConnectionType.ToString(), connector.GetAttribute(Literal(9150)));
+                    Assert.Equal(viewFrom.X, Number(connector, GetLiteral(2298)), 1);
+                    Assert.Equal(viewFrom.Y, Number(connector, GetLiteral(2306)), 1);
+                    Assert.Equal(viewTo.X, Number(connector, GetLiteral(2314)), 1);
+                    Assert.Equal(viewTo.Y, Number(connector, GetLiteral(2322)), 1);
+                    Assert.Equal(canvas.ConnectionType.ToString(), connector.GetAttribute(GetLiteral(9150)));
 
                     canvas.Undo();
                     Assert.Equal(before, canvas.Document.RootElement.ChildElements.Count);
@@ -659,10 +604,10 @@ namespace EldaLix.Tests
                     Assert.Equal(3, children.Count);
                     SVGElement connector = children[2];
                     // Each end refers to its element by the id the tool gave it.
-                    Assert.NotEqual(string.Empty, start.GetAttribute(Literal(898)));
-                    Assert.NotEqual(string.Empty, end.GetAttribute(Literal(898)));
-                    Assert.Equal(Literal(2548) + start.GetAttribute(Literal(898)), connector.GetAttribute(Literal(1722)));
-                    Assert.Equal(Literal(2548) + end.GetAttribute(Literal(898)), connector.GetAttribute(Literal(1794)));
+                    Assert.NotEqual(string.Empty, start.GetAttribute(GetLiteral(898)));
+                    Assert.NotEqual(string.Empty, end.GetAttribute(GetLiteral(898)));
+                    Assert.Equal(GetLiteral(2548) + start.GetAttribute(GetLiteral(898)), connector.GetAttribute(GetLiteral(1722)));
+                    Assert.Equal(GetLiteral(2548) + end.GetAttribute(GetLiteral(898)), connector.GetAttribute(GetLiteral(1794)));
                 }
             });
         }
@@ -676,7 +621,7 @@ namespace EldaLix.Tests
                 using (Form form = Show(string.Format(
                     "<svg xmlns='http://www.w3.org/2000/svg' width='300' height='200'>"
                     + "<connection id='c' {0}='20' {1}='20' {2}='120' {3}='80'/></svg>",
-                    Literal(2298), Literal(2306), Literal(2314), Literal(2322)), out canvas))
+                    GetLiteral(2298), GetLiteral(2306), GetLiteral(2314), GetLiteral(2322)), out canvas))
                 {
                     SVGConnectionElement connection = (SVGConnectionElement)ById(canvas, "c");
                     canvas.SelectAll();
@@ -687,15 +632,15 @@ namespace EldaLix.Tests
                     PointF view = canvas.PointClientToView((PointF)to);
                     Drag(canvas, ToClient(canvas, 120, 80), to);
 
-                    Assert.Equal(view.X, Number(connection, Literal(2314)), 1);
-                    Assert.Equal(view.Y, Number(connection, Literal(2322)), 1);
+                    Assert.Equal(view.X, Number(connection, GetLiteral(2314)), 1);
+                    Assert.Equal(view.Y, Number(connection, GetLiteral(2322)), 1);
                     PointF[] route = connection.GetAnchors();
                     Assert.Equal(new PointF(20, 20), route[0]);
                     Assert.Equal(view, route[route.Length - 1]);
 
                     canvas.Undo();
-                    Assert.Equal(120f, Number(connection, Literal(2314)), 1);
-                    Assert.Equal(80f, Number(connection, Literal(2322)), 1);
+                    Assert.Equal(120f, Number(connection, GetLiteral(2314)), 1);
+                    Assert.Equal(80f, Number(connection, GetLiteral(2322)), 1);
                 }
             });
         }
@@ -712,7 +657,7 @@ namespace EldaLix.Tests
                     source.LoadXml(string.Format(
                         "<svg xmlns='http://www.w3.org/2000/svg' width='100' height='100'>"
                         + "<connection id='d' {0}='0' {1}='0' {2}='40' {3}='30'/></svg>",
-                        Literal(2298), Literal(2306), Literal(2314), Literal(2322)));
+                        GetLiteral(2298), GetLiteral(2306), GetLiteral(2314), GetLiteral(2322)));
                     SVGConnectionElement dragged = (SVGConnectionElement)source.SelectSingleNode("//*[@id='d']");
                     DataObject data = new DataObject(DragDropObject.DataFormat, dragged);
                     Point drop = ToClient(canvas, 150, 120);
@@ -732,10 +677,10 @@ namespace EldaLix.Tests
                     Assert.Equal(before + 1, children.Count);
                     SVGConnectionElement connection = Assert.IsType<SVGConnectionElement>(children[children.Count - 1]);
                     Assert.NotNull(dropped);
-                    Assert.InRange(Number(connection, Literal(2298)), view.X - 21f, view.X - 19f);
-                    Assert.InRange(Number(connection, Literal(2306)), view.Y - 16f, view.Y - 14f);
-                    Assert.InRange(Number(connection, Literal(2314)), view.X + 19f, view.X + 21f);
-                    Assert.InRange(Number(connection, Literal(2322)), view.Y + 14f, view.Y + 16f);
+                    Assert.InRange(Number(connection, GetLiteral(2298)), view.X - 21f, view.X - 19f);
+                    Assert.InRange(Number(connection, GetLiteral(2306)), view.Y - 16f, view.Y - 14f);
+                    Assert.InRange(Number(connection, GetLiteral(2314)), view.X + 19f, view.X + 21f);
+                    Assert.InRange(Number(connection, GetLiteral(2322)), view.Y + 14f, view.Y + 16f);
                 }
             });
         }
@@ -776,7 +721,7 @@ namespace EldaLix.Tests
 
         private static string ConnectedDocument()
         {
-            return string.Format(Connected, Literal(1722), Literal(1794), Literal(2298), Literal(2306), Literal(2314), Literal(2322));
+            return string.Format(Connected, GetLiteral(1722), GetLiteral(1794), GetLiteral(2298), GetLiteral(2306), GetLiteral(2314), GetLiteral(2322));
         }
 
         [Fact]
@@ -825,10 +770,10 @@ namespace EldaLix.Tests
 
                     Call(connection, "UpdateConnect", count + 1, new PointF(95, 50), null, -1);
                     Assert.Equal(new PointF[] { new PointF(50, 20), new PointF(95, 20), new PointF(95, 80), new PointF(110, 80) }, connection.GetAnchors());
-                    Assert.NotEqual(string.Empty, connection.GetAttribute(Literal(2912)));
+                    Assert.NotEqual(string.Empty, connection.GetAttribute(GetLiteral(2912)));
 
                     canvas.Undo();
-                    Assert.Equal(string.Empty, connection.GetAttribute(Literal(2912)));
+                    Assert.Equal(string.Empty, connection.GetAttribute(GetLiteral(2912)));
                     Assert.Equal(new PointF(80, 20), connection.GetAnchors()[1]);
                 }
             });
@@ -846,7 +791,7 @@ namespace EldaLix.Tests
                     PointF end = connection.GetAnchors()[3];
                     SVGElement target = ById(canvas, "b");
                     target.ParentNode.RemoveChild(target);
-                    Assert.Equal(string.Empty, connection.GetAttribute(Literal(1794)));
+                    Assert.Equal(string.Empty, connection.GetAttribute(GetLiteral(1794)));
                     Assert.Null(connection.EndElement);
                     Assert.Equal(end, connection.GetAnchors()[connection.GetAnchors().Length - 1]);
 

@@ -10,7 +10,9 @@ using EldaLix.SVG;
 using EldaLix.SVG.BasicShapes;
 using Xunit;
 
+using static EldaLix.Tests.Canvas;
 using static EldaLix.Tests.Licence;
+using static Resources2.StringTable;
 
 namespace EldaLix.Tests
 {
@@ -37,68 +39,11 @@ namespace EldaLix.Tests
             + "</svg>";
 
         /// <summary>
-        /// A shown canvas of 400 by 300 pixels with the document loaded, no rulers and no
-        /// snapping. <paramref name="setup"/> runs on the canvas before the document is loaded.
-        /// </summary>
-        private static Form Show(string svg, Action<VectorControl> setup, out VectorControl canvas)
-        {
-            Form form = new Form();
-            form.ClientSize = new Size(400, 300);
-            canvas = new VectorControl();
-            canvas.Dock = DockStyle.Fill;
-            canvas.ShowRule = false;
-            canvas.VisualAlignment = 0;
-            if (setup != null)
-            {
-                setup(canvas);
-            }
-            form.Controls.Add(canvas);
-            canvas.Document.LoadXml(Sized(svg));
-            form.Show();
-            canvas.Refresh();
-            return form;
-        }
-
-        /// <summary>
         /// A canvas whose page starts 40 pixels in from the top left corner.
         /// </summary>
         private static Form ShowWithMargin(string svg, out VectorControl canvas)
         {
             return Show(svg, c => c.CanvasMargin = new Margin(40, 40, 40, 40), out canvas);
-        }
-
-        /// <summary>
-        /// The document with its root's width and height written once more under the attribute
-        /// names the root reads them by, when those names are not the plain ones (so that the
-        /// root has the size written).
-        /// </summary>
-        private static string Sized(string svg)
-        {
-            string widthName = Literal(2154);
-            string heightName = Literal(2168);
-            if (widthName == "width" && heightName == "height")
-            {
-                return svg;
-            }
-            int end = svg.IndexOf('>');
-            string root = svg.Substring(0, end);
-            string width = System.Text.RegularExpressions.Regex.Match(root, "width='([^']*)'").Groups[1].Value;
-            string height = System.Text.RegularExpressions.Regex.Match(root, "height='([^']*)'").Groups[1].Value;
-            return root + " " + widthName + "='" + width + "' " + heightName + "='" + height + "'" + svg.Substring(end);
-        }
-
-        private static string Literal(int id)
-        {
-            Type table = typeof(VectorControl).Assembly.GetType("Resources2.StringTable", true);
-            return (string)table.GetMethod("GetLiteral", BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Public).Invoke(null, new object[] { id });
-        }
-
-        /// <summary>
-        /// The client position of a point of the document, rounded to the pixel.
-        /// </summary>
-        private static Point ToClient(VectorControl canvas, float x, float y)
-        {
-            return Point.Round(canvas.PointViewToClient(new PointF(x, y)));
         }
 
         private static Point Scroll(VectorControl canvas)
@@ -184,11 +129,6 @@ namespace EldaLix.Tests
         private static bool IsDark(Color color)
         {
             return color.R < 100 && color.G < 100 && color.B < 100;
-        }
-
-        private static SVGElement ById(VectorControl canvas, string id)
-        {
-            return (SVGElement)canvas.Document.SelectSingleNode("//*[@id='" + id + "']");
         }
 
         private static SVGElement LastChild(VectorControl canvas)

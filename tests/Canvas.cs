@@ -1,0 +1,73 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using EldaLix.Forms;
+using EldaLix.SVG;
+using Resources2;
+
+namespace EldaLix.Tests
+{
+    /// <summary>
+    /// A canvas shown on a form as a user sees it, for the tests that drive it.
+    /// </summary>
+    internal static class Canvas
+    {
+        /// <summary>
+        /// A shown canvas of 400 by 300 pixels with the document loaded and drawn once, no rulers
+        /// and no snapping. <paramref name="setup"/> runs on the canvas before the document is
+        /// loaded.
+        /// </summary>
+        internal static Form Show(string svg, Action<VectorControl> setup, out VectorControl canvas)
+        {
+            Form form = new Form();
+            form.ClientSize = new Size(400, 300);
+            canvas = new VectorControl();
+            canvas.Dock = DockStyle.Fill;
+            canvas.ShowRule = false;
+            canvas.VisualAlignment = 0;
+            if (setup != null)
+            {
+                setup(canvas);
+            }
+            form.Controls.Add(canvas);
+            canvas.Document.LoadXml(Sized(svg));
+            form.Show();
+            // A user sees the canvas drawn before working on it.
+            canvas.Refresh();
+            return form;
+        }
+
+        /// <summary>
+        /// The document with its root's width and height written once more under the attribute
+        /// names the root reads them by, when those names are not the plain ones (so that the
+        /// root has a size and its content is drawn).
+        /// </summary>
+        internal static string Sized(string svg)
+        {
+            string widthName = StringTable.GetLiteral(2154);
+            string heightName = StringTable.GetLiteral(2168);
+            if (widthName == "width" && heightName == "height")
+            {
+                return svg;
+            }
+            int end = svg.IndexOf('>');
+            string root = svg.Substring(0, end);
+            string width = System.Text.RegularExpressions.Regex.Match(root, "width='([^']*)'").Groups[1].Value;
+            string height = System.Text.RegularExpressions.Regex.Match(root, "height='([^']*)'").Groups[1].Value;
+            return root + " " + widthName + "='" + width + "' " + heightName + "='" + height + "'" + svg.Substring(end);
+        }
+
+        /// <summary>
+        /// The client position of a point of the document, rounded to the pixel.
+        /// </summary>
+        internal static Point ToClient(VectorControl canvas, float x, float y)
+        {
+            return Point.Round(canvas.PointViewToClient(new PointF(x, y)));
+        }
+
+        internal static SVGElement ById(VectorControl canvas, string id)
+        {
+            return canvas.Document.GetElementById(id);
+        }
+    }
+}
