@@ -1,6 +1,8 @@
 using System.Collections;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Xml;
+using Drawing;
 using EldaLix.SVG.BasicShapes;
 using EldaLix.SVG.Document;
 using EldaLix.SVG.Interface;
@@ -156,6 +158,22 @@ namespace EldaLix.SVG
         #endregion
 
         #region Attributes
+        /// <summary>
+        /// The element's reference: its xlink:href, or a plain href.
+        /// </summary>
+        internal string Href
+        {
+            get
+            {
+                string href = GetAttribute("href", SVGDocument.XlinkNamespaceUri);
+                if (href.Length == 0)
+                {
+                    href = GetAttribute("href");
+                }
+                return href;
+            }
+        }
+
         /// <summary>
         /// Called by the document when an attribute of this element is set, changed or removed
         /// (removal passes an empty value).
@@ -317,6 +335,31 @@ namespace EldaLix.SVG
         #endregion
 
         #region Children
+        /// <summary>
+        /// The outlines of the drawn children, each moved by its own transform, in this
+        /// element's coordinates.
+        /// </summary>
+        internal GraphicsPath GetChildOutlines()
+        {
+            GraphicsPath result = new GraphicsPath();
+            for (XmlNode node = FirstChild; node != null; node = node.NextSibling)
+            {
+                IPathProvider provider = node as IPathProvider;
+                SVGTransformableElement child = node as SVGTransformableElement;
+                if (provider == null || child == null || provider.GPath == null || provider.GPath.PointCount == 0)
+                {
+                    continue;
+                }
+                using (GraphicsPath childPath = (GraphicsPath)provider.GPath.Clone())
+                using (Matrix matrix = child.GetTransformMatrix())
+                {
+                    childPath.Transform(matrix);
+                    result.AddPath(childPath, false);
+                }
+            }
+            return result;
+        }
+
         public override XmlNode AppendChild(XmlNode newChild)
         {
             XmlNode result = base.AppendChild(newChild);

@@ -53,23 +53,7 @@ namespace EldaLix.SVG.DocumentStructure
             {
                 return outline;
             }
-            GraphicsPath result = new GraphicsPath();
-            foreach (SVGElement child in ChildElements)
-            {
-                IPathProvider provider = child as IPathProvider;
-                SVGTransformableElement transformable = child as SVGTransformableElement;
-                if (provider == null || transformable == null || provider.GPath == null || provider.GPath.PointCount == 0)
-                {
-                    continue;
-                }
-                using (GraphicsPath childPath = (GraphicsPath)provider.GPath.Clone())
-                using (Matrix matrix = transformable.GetTransformMatrix())
-                {
-                    childPath.Transform(matrix);
-                    result.AddPath(childPath, false);
-                }
-            }
-            outline = result;
+            outline = GetChildOutlines();
             m_rebuildaltGraphicspath = false;
             return outline;
         }

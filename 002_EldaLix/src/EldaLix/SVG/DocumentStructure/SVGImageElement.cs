@@ -46,22 +46,6 @@ namespace EldaLix.SVG.DocumentStructure
         }
 
         /// <summary>
-        /// The href of the image: xlink:href, or a plain href.
-        /// </summary>
-        internal string Href
-        {
-            get
-            {
-                string href = GetAttribute("href", SVGDocument.XlinkNamespaceUri);
-                if (href.Length == 0)
-                {
-                    href = GetAttribute("href");
-                }
-                return href;
-            }
-        }
-
-        /// <summary>
         /// The rectangle the image is drawn into.
         /// </summary>
         internal RectangleF Bounds

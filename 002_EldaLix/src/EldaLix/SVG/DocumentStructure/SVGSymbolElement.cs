@@ -1,5 +1,4 @@
 using System.Drawing.Drawing2D;
-using Drawing;
 using EldaLix.SVG.BasicShapes;
 using EldaLix.SVG.Document;
 
@@ -29,26 +28,7 @@ namespace EldaLix.SVG.DocumentStructure
         /// </summary>
         public GraphicsPath GPath
         {
-            get
-            {
-                GraphicsPath result = new GraphicsPath();
-                for (System.Xml.XmlNode node = FirstChild; node != null; node = node.NextSibling)
-                {
-                    IPathProvider provider = node as IPathProvider;
-                    SVGTransformableElement child = node as SVGTransformableElement;
-                    if (provider == null || child == null || provider.GPath == null || provider.GPath.PointCount == 0)
-                    {
-                        continue;
-                    }
-                    using (GraphicsPath childPath = (GraphicsPath)provider.GPath.Clone())
-                    using (Matrix matrix = child.GetTransformMatrix())
-                    {
-                        childPath.Transform(matrix);
-                        result.AddPath(childPath, false);
-                    }
-                }
-                return result;
-            }
+            get { return GetChildOutlines(); }
         }
     }
 }

@@ -31,11 +31,7 @@ namespace EldaLix.SVG.DocumentStructure
         {
             get
             {
-                string href = GetAttribute("href", SVGDocument.XlinkNamespaceUri);
-                if (href.Length == 0)
-                {
-                    href = GetAttribute("href");
-                }
+                string href = Href;
                 if (href.Length == 0 || OwnerDocument == null)
                 {
                     return null;

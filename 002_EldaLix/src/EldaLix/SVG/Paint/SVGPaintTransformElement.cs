@@ -53,11 +53,7 @@ namespace EldaLix.SVG.Paint
         {
             get
             {
-                string href = GetAttribute("href", SVGDocument.XlinkNamespaceUri);
-                if (href.Length == 0)
-                {
-                    href = GetAttribute("href");
-                }
+                string href = Href;
                 href = href.Trim();
                 if (href.Length == 0 || OwnerDocument == null)
                 {
