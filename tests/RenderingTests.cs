@@ -130,6 +130,26 @@ namespace EldaLix.Tests
         }
 
         [Fact]
+        public void CanvasDrawsASymbolWhereAUseNamesItFittedToTheUseSize()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Canvas.Show("<svg xmlns='http://www.w3.org/2000/svg' xmlns:xlink='http://www.w3.org/1999/xlink' width='200' height='100'>"
+                    + "<defs><symbol id='s' viewBox='0 0 10 10'><rect width='10' height='10' fill='#00ff00' stroke='none'/></symbol></defs>"
+                    + "<use xlink:href='#s' x='50' y='20' width='40' height='40'/></svg>", c => c.CanvasMargin = new Margin(0, 0, 0, 0), out canvas))
+                using (Bitmap bitmap = new Bitmap(canvas.Width, canvas.Height))
+                {
+                    canvas.DrawToBitmap(bitmap, new Rectangle(0, 0, canvas.Width, canvas.Height));
+                    Point inside = Canvas.ToClient(canvas, 85, 55);
+                    Point outside = Canvas.ToClient(canvas, 45, 55);
+                    Assert.Equal(Green, At(bitmap, inside.X, inside.Y));
+                    Assert.NotEqual(Green, At(bitmap, outside.X, outside.Y));
+                }
+            });
+        }
+
+        [Fact]
         public void ImageIsDrawnIntoItsRectangle()
         {
             string path = Path.Combine(Path.GetTempPath(), "eldalix-rendering-" + Guid.NewGuid().ToString("N") + ".png");
@@ -192,7 +212,7 @@ namespace EldaLix.Tests
             Type table = typeof(VectorControl).Assembly.GetType("Resources2.StringTable", true);
             string textColour = (string)table.GetMethod("GetLiteral", BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Public).Invoke(null, new object[] { 2072 });
             string content = "<rect x='10' y='10' width='120' height='40' fill='#00ff00' stroke='none'>"
-                + "<textblock x='10' y='10' width='120' height='40' fill='none' stroke='none' " + textColour + "='#0000ff'>Block</textblock></rect>";
+                + "<textblock x='0' y='0' width='120' height='40' fill='none' stroke='none' " + textColour + "='#0000ff'>Block</textblock></rect>";
             using (Bitmap bitmap = Render(content, 140, 60))
             {
                 Assert.Equal(Green, At(bitmap, 15, 15));

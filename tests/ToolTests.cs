@@ -9,6 +9,7 @@ using System.Xml;
 using EldaLix.Forms;
 using EldaLix.SVG;
 using EldaLix.SVG.BasicShapes;
+using EldaLix.SVG.Text;
 using Xunit;
 
 using static EldaLix.Tests.Canvas;
@@ -384,8 +385,9 @@ namespace EldaLix.Tests
                     Drag(canvas, ToClient(canvas, 100, 100), ToClient(canvas, 180, 180));
                     Assert.Equal(before, canvas.Document.RootElement.ChildElements.Count);
 
-                    Mouse(canvas, "OnMouseMove", MouseButtons.None, ToClient(canvas, 140, 190));
-                    Click(canvas, ToClient(canvas, 190, 140));
+                    // The click turns the ray from 45 to about 143 degrees: a sweep of 98.
+                    Mouse(canvas, "OnMouseMove", MouseButtons.None, ToClient(canvas, 120, 180));
+                    Click(canvas, ToClient(canvas, 100, 170));
 
                     SVGElementCollection children = canvas.Document.RootElement.ChildElements;
                     Assert.Equal(before + 1, children.Count);
@@ -395,6 +397,102 @@ namespace EldaLix.Tests
                     string[] centre = data.Substring(1, data.IndexOf('L') - 1).Trim().Split(',');
                     Assert.InRange(float.Parse(centre[0], NumberStyles.Float, CultureInfo.CurrentCulture), 139f, 141f);
                     Assert.InRange(float.Parse(centre[1], NumberStyles.Float, CultureInfo.CurrentCulture), 139f, 141f);
+                    // Radii, rotation, then the large-arc flag, clear for a sweep under 180.
+                    string[] arc = data.Substring(data.IndexOf('A') + 1).Split(' ');
+                    Assert.Equal("0", arc[2]);
+                }
+            });
+        }
+
+        /// <summary>
+        /// A double-click where the pointer stands, as the canvas reads it.
+        /// </summary>
+        private static void DoubleClick(VectorControl canvas, Point point)
+        {
+            Click(canvas, point);
+            Cursor.Position = canvas.PointToScreen(point);
+            typeof(Control).GetMethod("OnDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(canvas, new object[] { EventArgs.Empty });
+        }
+
+        private static void Type(VectorControl canvas, char character)
+        {
+            typeof(Control).GetMethod("OnKeyPress", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(canvas, new object[] { new KeyPressEventArgs(character) });
+        }
+
+        [Fact]
+        public void DoubleClickOnAShapeAddsATextBlockInsideItAndTypesIntoIt()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Show(Shapes, out canvas))
+                {
+                    canvas.CurrentOperator = Operator.Transform;
+                    DoubleClick(canvas, ToClient(canvas, 50, 40));
+
+                    SVGElement rect = ById(canvas, "a");
+                    SVGTextBlockElement block = Assert.IsType<SVGTextBlockElement>(rect.FirstChild);
+                    Assert.Equal(Operator.TextBlock, canvas.CurrentOperator);
+                    Type(canvas, 'H');
+                    Type(canvas, 'i');
+                    Assert.Equal("Hi", block.InnerText);
+                    // The block is laid out in the shape's box.
+                    RectangleF bounds = block.GPath.GetBounds();
+                    Assert.InRange(bounds.X, 19f, 81f);
+                    Assert.InRange(bounds.Y, 19f, 61f);
+
+                    // Back on the shape, a double-click edits the block it holds.
+                    canvas.CurrentOperator = Operator.Transform;
+                    DoubleClick(canvas, ToClient(canvas, 50, 40));
+                    Assert.Equal(Operator.TextBlock, canvas.CurrentOperator);
+                    Type(canvas, '!');
+                    Assert.Equal(1, rect.ChildNodes.Count);
+                    Assert.Equal("Hi", block.InnerText.Replace("!", string.Empty));
+                }
+            });
+        }
+
+        [Fact]
+        public void TypingOverSelectedTextInABlockIsUndoneInOneStep()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Show(
+                    "<svg xmlns='http://www.w3.org/2000/svg' width='300' height='200'>"
+                    + "<rect id='a' x='20' y='20' width='120' height='40' fill='red'><textblock x='0' y='0' width='120' height='40'>r-eel</textblock></rect></svg>", out canvas))
+                {
+                    canvas.CurrentOperator = Operator.Transform;
+                    DoubleClick(canvas, ToClient(canvas, 50, 40));
+                    SVGTextBlockElement block = Assert.IsType<SVGTextBlockElement>(ById(canvas, "a").FirstChild);
+
+                    Assert.True((bool)Call(canvas, "ProcessDialogKey", Keys.A | Keys.Control));
+                    Type(canvas, 'Q');
+                    Assert.Equal("Q", block.InnerText);
+                    canvas.Undo();
+                    Assert.Equal("r-eel", block.InnerText);
+                    canvas.Redo();
+                    Assert.Equal("Q", block.InnerText);
+                }
+            });
+        }
+
+        [Fact]
+        public void TextBlockToolMakesABlockOfTheDraggedSize()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Show(Shapes, out canvas))
+                {
+                    canvas.CurrentOperator = Operator.TextBlock;
+                    int before = canvas.Document.RootElement.ChildElements.Count;
+                    Drag(canvas, ToClient(canvas, 60, 100), ToClient(canvas, 260, 180));
+
+                    SVGElementCollection children = canvas.Document.RootElement.ChildElements;
+                    Assert.Equal(before + 1, children.Count);
+                    Assert.Equal(200f, Number(children[children.Count - 1], GetLiteral(2154)), 0);
+                    Assert.Equal(80f, Number(children[children.Count - 1], GetLiteral(2168)), 0);
                 }
             });
         }

@@ -547,6 +547,8 @@ namespace SvgTextEditing2
                     primaryPath.AddRectangle(new RectangleF(left, top, right - left, bottom - top));
                     RectangleF bounds = primaryPath.GetBounds();
                     SnapResult[] snaps = ComputeSnapsWithElements(dashedPath, primaryPath, SnapSides.All, null, true, true);
+                    // With no snap the drag ends at the pointer.
+                    dragEndPoint = new PointF(e.X, e.Y);
 
                     if (snaps != null)
                     //吸着先がある場合は矩形の大きさを合わせる

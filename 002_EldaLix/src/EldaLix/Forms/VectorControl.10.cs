@@ -259,7 +259,7 @@ namespace EldaLix.Forms
 			}
 
 			// now if this is a container, look for a text block child
-			if ( ( element is EldaLix.SVG.Interface.IViewportElement || element is SVGTextBlockElement ) )
+			if ( ( element is d4XwJqy9CnIC1fGd4Nj.IViewportElement || element is SVGTextBlockElement ) )
 			{
 				SVGTextBlockElement textBlock = ( element as SVGTextBlockElement );
 				if ( textBlock == null )

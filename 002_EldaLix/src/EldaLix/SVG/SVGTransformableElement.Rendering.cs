@@ -152,38 +152,70 @@ namespace EldaLix.SVG
 
         /// <summary>
         /// Draws the element a use element names, moved by the use element's offset and total
-        /// matrix. An element that contains the use element is not drawn, as it would draw
-        /// itself without end.
+        /// matrix. A symbol draws its content, fitted from its viewBox onto the use element's
+        /// width and height when both are given. An element that contains the use element is not
+        /// drawn, as it would draw itself without end.
         /// </summary>
         private static void RenderInstance(SVGUseElement use, Graphics graphics, RenderContext context)
         {
             EldaLix.SVG.Interface.DataType.SVGElementInstance instance = use.InstanceRoot;
-            SVGTransformableElement referenced = instance != null ? instance.CorrespondingElement as SVGTransformableElement : null;
-            if (referenced == null || referenced.SVGRenderer == null)
+            SVGElement target = instance != null ? instance.CorrespondingElement as SVGElement : null;
+            SVGTransformableElement referenced = target as SVGTransformableElement;
+            SVGSymbolElement symbol = target as SVGSymbolElement;
+            if (symbol == null && (referenced == null || referenced.SVGRenderer == null))
             {
                 return;
             }
             for (XmlNode node = use; node != null; node = node.ParentNode)
             {
-                if (node == referenced)
+                if (node == target)
                 {
                     return;
                 }
             }
-            Matrix local = referenced.GetLocalTransform();
+            PointF offset = use.Offset;
+            using (Matrix placement = new Matrix())
+            using (Matrix useMatrix = use.GetDeviceMatrix(null))
+            {
+                placement.Translate(offset.X, offset.Y);
+                placement.Multiply(useMatrix, MatrixOrder.Append);
+                if (symbol == null)
+                {
+                    RenderPlaced(referenced, placement, graphics, context);
+                    return;
+                }
+                SVGRect viewBox = new SVGRect(symbol.GetAttribute("viewBox"));
+                float width = use.GetLengthAttribute("width", LengthDirection.Hori, 0f);
+                float height = use.GetLengthAttribute("height", LengthDirection.Vect, 0f);
+                if (viewBox.Width > 0f && viewBox.Height > 0f && width > 0f && height > 0f)
+                {
+                    placement.Scale(width / viewBox.Width, height / viewBox.Height, MatrixOrder.Prepend);
+                    placement.Translate(-viewBox.X, -viewBox.Y, MatrixOrder.Prepend);
+                }
+                for (XmlNode child = symbol.FirstChild; child != null; child = child.NextSibling)
+                {
+                    SVGTransformableElement drawn = child as SVGTransformableElement;
+                    if (drawn != null && drawn.SVGRenderer != null)
+                    {
+                        RenderPlaced(drawn, placement, graphics, context);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Draws an element with its extra matrix set to <paramref name="placement"/> for the
+        /// time of the drawing.
+        /// </summary>
+        private static void RenderPlaced(SVGTransformableElement element, Matrix placement, Graphics graphics, RenderContext context)
+        {
+            Matrix local = element.GetLocalTransform();
             float[] saved = local.Elements;
             try
             {
-                PointF offset = use.Offset;
-                using (Matrix placement = new Matrix())
-                using (Matrix useMatrix = use.GetDeviceMatrix(null))
-                {
-                    placement.Translate(offset.X, offset.Y);
-                    placement.Multiply(useMatrix, MatrixOrder.Append);
-                    local.Reset();
-                    local.Multiply(placement);
-                }
-                referenced.SVGRenderer.Render(graphics, context);
+                local.Reset();
+                local.Multiply(placement);
+                element.SVGRenderer.Render(graphics, context);
             }
             finally
             {

@@ -77,14 +77,14 @@ namespace EldaLix.SVG
 
         /// <summary>
         /// Creates a text block that covers the element's bounding box, ready to be appended to
-        /// the element.
+        /// the element: its x and y are measured from the element's viewport, the bounding box.
         /// </summary>
         public SVGTextBlockElement MhrBrbn9vA()
         {
             SVGTextBlockElement textBlock = OwnerDocument.CreateElement(Prefix, SVGTextBlockElement.DefaultName, NamespaceURI) as SVGTextBlockElement;
             RectangleF bounds = GetBBox().GDIRect;
-            textBlock.SetAttribute("x", bounds.X.ToString(CultureInfo.InvariantCulture));
-            textBlock.SetAttribute("y", bounds.Y.ToString(CultureInfo.InvariantCulture));
+            textBlock.SetAttribute("x", "0");
+            textBlock.SetAttribute("y", "0");
             textBlock.SetAttribute("width", bounds.Width.ToString(CultureInfo.InvariantCulture));
             textBlock.SetAttribute("height", bounds.Height.ToString(CultureInfo.InvariantCulture));
             return textBlock;

@@ -36,11 +36,11 @@ namespace EldaLix.Forms.Geometry
         }
 
         /// <summary>
-        /// The distance between two points.
+        /// The direction from <paramref name="first"/> to <paramref name="second"/> in degrees.
         /// </summary>
         public static float YylS0v84F3(PointF first, PointF second)
         {
-            return GetDistance(first, second);
+            return GetAngle(first, second);
         }
 
         /// <summary>

@@ -8,7 +8,7 @@ namespace EldaLix.SVG.BasicShapes
     /// <summary>
     /// The circle element.
     /// </summary>
-    public class SVGCircleElement : SVGTransformableElement, IPathProvider
+    public class SVGCircleElement : SVGTransformableElement, IPathProvider, d4XwJqy9CnIC1fGd4Nj.IViewportElement
     {
         /// <summary>
         /// The tag of the element.
@@ -65,6 +65,14 @@ namespace EldaLix.SVG.BasicShapes
         private PointF GetCentre()
         {
             return new PointF(GetLengthAttribute("cx", LengthDirection.Hori, 0f), GetLengthAttribute("cy", LengthDirection.Vect, 0f));
+        }
+
+        /// <summary>
+        /// The viewport of a text block the shape holds: the shape's bounding box.
+        /// </summary>
+        EldaLix.SVG.Interface.DataType.ScaledViewport d4XwJqy9CnIC1fGd4Nj.IViewportElement.Viewport
+        {
+            get { return new EldaLix.SVG.Interface.DataType.ScaledViewport(GetBBox(), 0f); }
         }
     }
 }

@@ -8,7 +8,7 @@ namespace EldaLix.SVG.BasicShapes
     /// <summary>
     /// The ellipse element.
     /// </summary>
-    public class SVGEllipseElement : SVGTransformableElement, IPathProvider
+    public class SVGEllipseElement : SVGTransformableElement, IPathProvider, d4XwJqy9CnIC1fGd4Nj.IViewportElement
     {
         /// <summary>
         /// The tag of the element.
@@ -68,6 +68,14 @@ namespace EldaLix.SVG.BasicShapes
         private PointF GetCentre()
         {
             return new PointF(GetLengthAttribute("cx", LengthDirection.Hori, 0f), GetLengthAttribute("cy", LengthDirection.Vect, 0f));
+        }
+
+        /// <summary>
+        /// The viewport of a text block the shape holds: the shape's bounding box.
+        /// </summary>
+        EldaLix.SVG.Interface.DataType.ScaledViewport d4XwJqy9CnIC1fGd4Nj.IViewportElement.Viewport
+        {
+            get { return new EldaLix.SVG.Interface.DataType.ScaledViewport(GetBBox(), 0f); }
         }
     }
 }

@@ -10,7 +10,7 @@ namespace EldaLix.SVG.BasicShapes
     /// An element drawn through the list of points in its points attribute: the base of the
     /// polyline and polygon elements.
     /// </summary>
-    public abstract class SVGPointsElement : SVGTransformableElement, IPathProvider
+    public abstract class SVGPointsElement : SVGTransformableElement, IPathProvider, d4XwJqy9CnIC1fGd4Nj.IViewportElement
     {
         private SVGPointList points;
         private GraphicsPath path;
@@ -83,6 +83,14 @@ namespace EldaLix.SVG.BasicShapes
         public override PointF[] GetAnchors()
         {
             return Points.GetGDIPoints();
+        }
+
+        /// <summary>
+        /// The viewport of a text block the shape holds: the shape's bounding box.
+        /// </summary>
+        EldaLix.SVG.Interface.DataType.ScaledViewport d4XwJqy9CnIC1fGd4Nj.IViewportElement.Viewport
+        {
+            get { return new EldaLix.SVG.Interface.DataType.ScaledViewport(GetBBox(), 0f); }
         }
     }
 }

@@ -11,7 +11,7 @@ namespace EldaLix.SVG.BasicShapes
     /// <summary>
     /// The rect element: a rectangle, with corners rounded by rx and ry.
     /// </summary>
-    public class SVGRectElement : SVGTransformableElement, IPathProvider, RoundedRectEditor
+    public class SVGRectElement : SVGTransformableElement, IPathProvider, RoundedRectEditor, d4XwJqy9CnIC1fGd4Nj.IViewportElement
     {
         /// <summary>
         /// The tag of the element.
@@ -134,6 +134,14 @@ namespace EldaLix.SVG.BasicShapes
             result.AddArc(bounds.Left, bounds.Bottom - h, w, h, 90f, 90f);
             result.CloseFigure();
             return result;
+        }
+
+        /// <summary>
+        /// The viewport of a text block the shape holds: the shape's bounding box.
+        /// </summary>
+        EldaLix.SVG.Interface.DataType.ScaledViewport d4XwJqy9CnIC1fGd4Nj.IViewportElement.Viewport
+        {
+            get { return new EldaLix.SVG.Interface.DataType.ScaledViewport(GetBBox(), 0f); }
         }
     }
 }

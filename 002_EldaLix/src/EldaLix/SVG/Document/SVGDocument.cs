@@ -551,9 +551,12 @@ namespace EldaLix.SVG.Document
         {
             if (_UndoEnabled && _IsLoaded && _History.IsTracking)
             {
-                // InsertRange keeps the given batch in its own order, placed ahead of the records
-                // already waiting.
-                undoRecords.InsertRange(0, records);
+                // The batch comes oldest first; each record goes to the front as PushUndoRecord
+                // puts it, so the list stays newest first.
+                foreach (EditBase record in records)
+                {
+                    undoRecords.Insert(0, record);
+                }
             }
         }
         #endregion
