@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 using EldaLix.Forms;
 using EldaLix.SVG;
@@ -63,6 +64,40 @@ namespace EldaLix.Tests
         internal static Point ToClient(VectorControl canvas, float x, float y)
         {
             return Point.Round(canvas.PointViewToClient(new PointF(x, y)));
+        }
+
+        /// <summary>
+        /// Sends a mouse event (<paramref name="kind"/> names the handler, such as OnMouseDown)
+        /// to the canvas at a client point.
+        /// </summary>
+        internal static void Mouse(VectorControl canvas, string kind, MouseButtons button, Point point)
+        {
+            MouseEventArgs e = new MouseEventArgs(button, kind == "OnMouseMove" ? 0 : 1, point.X, point.Y, 0);
+            typeof(Control).GetMethod(kind, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(canvas, new object[] { e });
+        }
+
+        /// <summary>
+        /// Hovers over <paramref name="from"/>, presses the left button, moves in steps to
+        /// <paramref name="to"/> and releases there.
+        /// </summary>
+        internal static void Drag(VectorControl canvas, Point from, Point to)
+        {
+            Mouse(canvas, "OnMouseMove", MouseButtons.None, from);
+            Mouse(canvas, "OnMouseDown", MouseButtons.Left, from);
+            for (int step = 1; step <= 4; step++)
+            {
+                Point point = new Point(from.X + (to.X - from.X) * step / 4, from.Y + (to.Y - from.Y) * step / 4);
+                Mouse(canvas, "OnMouseMove", MouseButtons.Left, point);
+            }
+            Mouse(canvas, "OnMouseUp", MouseButtons.Left, to);
+        }
+
+        /// <summary>
+        /// Types a character into the canvas, as a key press does.
+        /// </summary>
+        internal static void Type(VectorControl canvas, char character)
+        {
+            typeof(Control).GetMethod("OnKeyPress", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(canvas, new object[] { new KeyPressEventArgs(character) });
         }
 
         internal static SVGElement ById(VectorControl canvas, string id)

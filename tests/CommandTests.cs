@@ -88,12 +88,6 @@ namespace EldaLix.Tests
             return (bool)method.Invoke(canvas, new object[] { key });
         }
 
-        private static void Mouse(VectorControl canvas, string kind, MouseButtons button, Point point)
-        {
-            MouseEventArgs e = new MouseEventArgs(button, kind == "OnMouseMove" ? 0 : 1, point.X, point.Y, 0);
-            typeof(Control).GetMethod(kind, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(canvas, new object[] { e });
-        }
-
         private static void Click(VectorControl canvas, float x, float y)
         {
             Point point = Point.Round(canvas.PointViewToClient(new PointF(x, y)));

@@ -7,6 +7,7 @@ using EldaLix.SVG.Text;
 using TextEditor;
 using Xunit;
 
+using static EldaLix.Tests.Canvas;
 using static EldaLix.Tests.Licence;
 
 namespace EldaLix.Tests
@@ -43,15 +44,6 @@ namespace EldaLix.Tests
             control.Document.LoadXml(OneText);
             text = (SVGTextElement)control.Document.GetElementById("t");
             return new SvgTextEditor(text, control, new Modes.TextEditTool(control));
-        }
-
-        /// <summary>
-        /// Types a character into the control, as a key press does.
-        /// </summary>
-        private static void Type(VectorControl control, char character)
-        {
-            MethodInfo onKeyPress = typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance);
-            onKeyPress.Invoke(control, new object[] { new KeyPressEventArgs(character) });
         }
 
         [Fact]

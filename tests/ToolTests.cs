@@ -66,28 +66,6 @@ namespace EldaLix.Tests
             throw new MissingMethodException(target.GetType().Name, name);
         }
 
-        private static void Mouse(VectorControl canvas, string kind, MouseButtons button, Point point)
-        {
-            MouseEventArgs e = new MouseEventArgs(button, kind == "OnMouseMove" ? 0 : 1, point.X, point.Y, 0);
-            typeof(Control).GetMethod(kind, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(canvas, new object[] { e });
-        }
-
-        /// <summary>
-        /// Hovers over <paramref name="from"/>, presses the left button, moves in steps to
-        /// <paramref name="to"/> and releases there.
-        /// </summary>
-        private static void Drag(VectorControl canvas, Point from, Point to)
-        {
-            Mouse(canvas, "OnMouseMove", MouseButtons.None, from);
-            Mouse(canvas, "OnMouseDown", MouseButtons.Left, from);
-            for (int step = 1; step <= 4; step++)
-            {
-                Point point = new Point(from.X + (to.X - from.X) * step / 4, from.Y + (to.Y - from.Y) * step / 4);
-                Mouse(canvas, "OnMouseMove", MouseButtons.Left, point);
-            }
-            Mouse(canvas, "OnMouseUp", MouseButtons.Left, to);
-        }
-
         private static void Click(VectorControl canvas, Point point)
         {
             Mouse(canvas, "OnMouseMove", MouseButtons.None, point);
@@ -412,11 +390,6 @@ namespace EldaLix.Tests
             Click(canvas, point);
             Cursor.Position = canvas.PointToScreen(point);
             typeof(Control).GetMethod("OnDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(canvas, new object[] { EventArgs.Empty });
-        }
-
-        private static void Type(VectorControl canvas, char character)
-        {
-            typeof(Control).GetMethod("OnKeyPress", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(canvas, new object[] { new KeyPressEventArgs(character) });
         }
 
         [Fact]

@@ -62,27 +62,6 @@ namespace EldaLix.Tests
             typeof(Control).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(canvas, new object[] { e });
         }
 
-        private static void Mouse(VectorControl canvas, string kind, MouseButtons button, Point point)
-        {
-            Raise(canvas, kind, new MouseEventArgs(button, kind == "OnMouseMove" ? 0 : 1, point.X, point.Y, 0));
-        }
-
-        /// <summary>
-        /// Hovers over <paramref name="from"/>, presses the left button, moves in steps to
-        /// <paramref name="to"/> and releases there.
-        /// </summary>
-        private static void Drag(VectorControl canvas, Point from, Point to)
-        {
-            Mouse(canvas, "OnMouseMove", MouseButtons.None, from);
-            Mouse(canvas, "OnMouseDown", MouseButtons.Left, from);
-            for (int step = 1; step <= 4; step++)
-            {
-                Point point = new Point(from.X + (to.X - from.X) * step / 4, from.Y + (to.Y - from.Y) * step / 4);
-                Mouse(canvas, "OnMouseMove", MouseButtons.Left, point);
-            }
-            Mouse(canvas, "OnMouseUp", MouseButtons.Left, to);
-        }
-
         /// <summary>
         /// A press and release of the left button at one place with the pointer there, followed
         /// by the Click the window raises for it.
