@@ -745,5 +745,127 @@ namespace EldaLix.Tests
                 }
             });
         }
+
+        [Fact]
+        public void GridSnapsShapesLeftOfAndAboveThePageToTheNearestLine()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = ShowWithMargin(Shapes, out canvas))
+                {
+                    canvas.Grid = new Grid(false, 10, Color.LightGray, true);
+                    canvas.CurrentOperator = Operator.Rectangle;
+                    canvas.VisualAlignment = VisualAlignment.Grid;
+                    Drag(canvas, ToClient(canvas, -7, -33), ToClient(canvas, 48, 88));
+                    SVGElement rect = LastChild(canvas);
+                    Assert.Equal(new float[] { -10, -30, 60, 120 }, new float[] { Number(rect, "x"), Number(rect, "y"), Number(rect, "width"), Number(rect, "height") });
+                }
+            });
+        }
+
+        [Fact]
+        public void GridSnapsTheAxisAGuideDidNotTake()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = ShowWithMargin(Shapes, out canvas))
+                {
+                    canvas.Grid = new Grid(false, 10, Color.LightGray, true);
+                    canvas.AddGuide(103, true);
+                    canvas.CurrentOperator = Operator.Rectangle;
+                    canvas.VisualAlignment = VisualAlignment.Grid | VisualAlignment.Guide;
+                    Drag(canvas, ToClient(canvas, 101, 57), ToClient(canvas, 148, 88));
+                    SVGElement rect = LastChild(canvas);
+                    Assert.Equal(new float[] { 103, 60 }, new float[] { Number(rect, "x"), Number(rect, "y") });
+                }
+            });
+        }
+
+        [Fact]
+        public void AStrokeWidthOfOneOrLessIsWrittenOnNewShapes()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = ShowWithMargin(Shapes, out canvas))
+                {
+                    canvas.Stroke.Width = 0.5f;
+                    canvas.CurrentOperator = Operator.Rectangle;
+                    Drag(canvas, ToClient(canvas, 100, 80), ToClient(canvas, 140, 120));
+                    Assert.Equal(0.5f, Number(LastChild(canvas), GetLiteral(1596)));
+                }
+            });
+        }
+
+        [Fact]
+        public void APressWithAFewPixelsOfJitterMakesNoConnector()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = ShowWithMargin(Shapes, out canvas))
+                {
+                    canvas.CurrentOperator = Operator.Connection;
+                    int before = canvas.Document.RootElement.ChildElements.Count;
+                    Point from = ToClient(canvas, 120, 100);
+                    Drag(canvas, from, new Point(from.X + 3, from.Y));
+                    Assert.Equal(before, canvas.Document.RootElement.ChildElements.Count);
+                }
+            });
+        }
+
+        [Fact]
+        public void ElementAlignmentSnapsFromBothSides()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = ShowWithMargin(Shapes.Replace("<ellipse", "<rect id='b' x='120' y='60' width='30' height='60'/><ellipse"), out canvas))
+                {
+                    canvas.CurrentOperator = Operator.Transform;
+                    canvas.VisualAlignment = VisualAlignment.Element;
+                    // b's left edge 3 units right of a's, its centre 3 units below a's: both
+                    // snap onto a's.
+                    Drag(canvas, ToClient(canvas, 135, 90), ToClient(canvas, 38, 43));
+                    string[] matrix = ById(canvas, "b").GetAttribute(GetLiteral(1522)).Replace(GetLiteral(762), "").Split(new string[] { GetLiteral(72) }, StringSplitOptions.None);
+                    Assert.Equal(new string[] { "-100", "-50" }, new string[] { matrix[4], matrix[5] });
+                }
+            });
+        }
+
+        [Fact]
+        public void ADroppedSymbolLandsWhereItsPreviewStood()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = ShowWithMargin(Shapes, out canvas))
+                {
+                    canvas.VisualAlignment = VisualAlignment.Element;
+                    EldaLix.SVG.Document.SVGDocument source = new EldaLix.SVG.Document.SVGDocument();
+                    source.LoadXml("<svg xmlns='http://www.w3.org/2000/svg'><symbol id='s'><rect width='40' height='40'/></symbol></svg>");
+                    DataObject data = new DataObject(DragDropObject.DataFormat, source.SelectSingleNode("//*[@id='s']"));
+                    Func<float, float, DragEventArgs> at = (x, y) =>
+                    {
+                        Point screen = canvas.PointToScreen(ToClient(canvas, x, y));
+                        return new DragEventArgs(data, 0, screen.X, screen.Y, DragDropEffects.Copy, DragDropEffects.None);
+                    };
+                    Raise(canvas, "OnDragEnter", at(120, 120));
+                    // The preview of the entering drag stands centred on the pointer.
+                    using (Bitmap picture = Picture(canvas))
+                    {
+                        Assert.True(Count(picture, new Rectangle(ToClient(canvas, 95, 95), new Size(50, 50)), c => c.B > 200 && c.G > 100 && c.R < 100) > 100, "no preview at the pointer");
+                    }
+                    // A drag-over that snaps the symbol's left edge 3 units onto a's, then one
+                    // with no snap: the drop lands centred on the pointer.
+                    Raise(canvas, "OnDragOver", at(37, 120));
+                    Raise(canvas, "OnDragOver", at(120, 120));
+                    Raise(canvas, "OnDragDrop", at(120, 120));
+                    Assert.Equal("translate(100 100)", LastChild(canvas).GetAttribute("transform"));
+                }
+            });
+        }
     }
 }

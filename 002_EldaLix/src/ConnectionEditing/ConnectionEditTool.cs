@@ -251,10 +251,10 @@ using System.Linq;
                             this.secondaryPath.Reset();
                             System.Drawing.RectangleF shapeBound = System.Drawing.RectangleF.Empty;
                             Drawing.IPathProvider pinnedPar = null;
-                            // Once the pointer has gone more than 5 units from the start point,
-                            // the flag stays set for the rest of the gesture. Mouse up uses it to
-                            // treat a simple click as no edit.
-                            this.isMouseMoved = this.isMouseMoved || EldaLix.Forms.Geometry.GeometryUtil.GetDistance(new System.Drawing.PointF(e.X, e.Y), this.startPoint) > 5f;
+                            // Once the pointer has gone more than 5 view units from the start
+                            // point, the flag stays set for the rest of the gesture. Mouse up uses
+                            // it to treat a simple click as no edit.
+                            this.isMouseMoved = this.isMouseMoved || EldaLix.Forms.Geometry.GeometryUtil.GetDistance(viewCurrentMousePoint, this.startPoint) > 5f;
                             bool tryAddBranch = false;
                             if (this.isDragging)
                             {

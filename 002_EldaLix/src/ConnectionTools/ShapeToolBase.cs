@@ -681,7 +681,7 @@ namespace ConnectionTools
 
                         // Presetting the best distance to zero, instead of leaving it null, fixes
                         // the comparison at 1030 against zero for an axis with no centre or edge
-                        // request. Candidates that pass the "at least 1" filters then never
+                        // request. Candidates with a positive offset then never
                         // replace that axis's guide, though the snap result itself may still be
                         // set.
                         if ((sides & SnapSides.VisualCenterYWithAnchorTarget) != SnapSides.VisualCenterYWithAnchorTarget && (sides & SnapSides.LeftAlignment) != SnapSides.LeftAlignment && (sides & SnapSides.RightAlignment) != SnapSides.RightAlignment)
@@ -756,15 +756,6 @@ namespace ConnectionTools
                                             }
 
                                             float distanceDiff = y - (dirtyArea0.Bottom + dirtyArea0.Top) / 2.0f;
-
-                                            // Only positive offsets of at least 1 unit pass. A
-                                            // target centre above the focus centre, or within 1
-                                            // unit below it, gives no guide here, even though it
-                                            // passed the distance test above.
-                                            if (distanceDiff < 1.0f)
-                                            {
-                                                continue;
-                                            }
 
                                             float newX = (dirtyArea0X.Left < dirtyArea0.Left) ? dirtyArea0X.Left : dirtyArea0.Left;
                                             float newX2 = (dirtyArea0X.Right < dirtyArea0.Right) ? dirtyArea0.Right : dirtyArea0X.Right;
@@ -853,13 +844,6 @@ namespace ConnectionTools
 
                                             float distanceDiff = x - (dirtyArea0.Left + dirtyArea0.Right) / 2.0f;
 
-                                            // As for the vertical centre, only offsets of at least
-                                            // 1 unit to the right are kept.
-                                            if (distanceDiff < 1.0f)
-                                            {
-                                                continue;
-                                            }
-
                                             float newY = (dirtyArea0X.Top < dirtyArea0.Top) ? dirtyArea0X.Top : dirtyArea0.Top;
                                             float newY2 = (dirtyArea0X.Bottom < dirtyArea0.Bottom) ? dirtyArea0.Bottom : dirtyArea0X.Bottom;
 
@@ -939,11 +923,6 @@ namespace ConnectionTools
                                                 // onto the target's left edge.
                                                 float distanceDiff = x - dirtyArea0.Left;
 
-                                                if (distanceDiff < 1.0f)
-                                                {
-                                                    continue;
-                                                }
-
                                                 float newY = (dirtyArea0X.Top < dirtyArea0.Top) ? dirtyArea0X.Top : dirtyArea0.Top;
                                                 float newY2 = (dirtyArea0X.Bottom < dirtyArea0.Bottom) ? dirtyArea0.Bottom : dirtyArea0X.Bottom;
 
@@ -994,11 +973,6 @@ namespace ConnectionTools
                                                 }
 
                                                 float distanceDiff = x - dirtyArea0.Right;
-
-                                                if (distanceDiff < 1.0f)
-                                                {
-                                                    continue;
-                                                }
 
                                                 float newY = (dirtyArea0X.Top < dirtyArea0.Top) ? dirtyArea0X.Top : dirtyArea0.Top;
                                                 float newY2 = (dirtyArea0X.Bottom < dirtyArea0.Bottom) ? dirtyArea0.Bottom : dirtyArea0X.Bottom;
@@ -1052,9 +1026,6 @@ namespace ConnectionTools
                                                     continue;
                                                 }
 
-                                                // Unlike the centre, left and right checks, top and
-                                                // bottom keep negative and sub-unit offsets, because
-                                                // there is no "< 1" filter here.
                                                 float distanceDiff = y - dirtyArea0.Top;
 
                                                 float newX = (dirtyArea0X.Left < dirtyArea0.Left) ? dirtyArea0X.Left : dirtyArea0.Left;

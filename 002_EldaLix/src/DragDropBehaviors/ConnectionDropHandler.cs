@@ -170,10 +170,11 @@ namespace DragDropBehaviors
 
 								var bnds = this.primaryPath.GetBounds();
 
-								// Snap results are applied by appending translations to m, then
-								// applying m to the path again, so the preview moves by the summed
-								// snap distances.
+								// Snap results are applied by resetting m, appending translations to
+								// it, then applying m to the path again, so the preview moves by the
+								// summed snap distances only.
 								var symbolOffsets = ComputeSnaps(this.dashedPath, this.primaryPath, SnapSides.Ignore);
+								m.Reset();
 								if (symbolOffsets != null)
 								{
 									foreach (var offset in symbolOffsets)
@@ -282,10 +283,9 @@ namespace DragDropBehaviors
 								var bnds = this.primaryPath.GetBounds();
 
 								var symbolOffsets = ComputeSnapsWithElements(this.dashedPath, this.primaryPath, SnapSides.Ignore, null, true, true);
+								this.symbolOffset = PointF.Empty;
 								if (symbolOffsets != null)
 								{
-									this.symbolOffset = PointF.Empty;
-
 									// Reset before snapping so only the snap shift is applied to
 									// the path, which is already positioned; the centring
 									// translate was applied earlier and must not be applied twice.

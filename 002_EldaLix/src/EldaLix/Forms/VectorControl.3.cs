@@ -202,11 +202,10 @@ namespace EldaLix.Forms
             float height = s;
             float width = s;
 
-            // Adding half a cell before truncating rounds to the nearest grid line; e.g. size 10,
-            // view x 14 gives 1 and x 16 gives 2. Negative coordinates truncate toward zero
-            // instead.
-            var rx = (int)((n.X + width / 2) / width);
-            var ry = (int)((n.Y + height / 2) / height);
+            // Adding half a cell before flooring rounds to the nearest grid line on both sides of
+            // zero; e.g. size 10, view x 14 gives 1, x 16 gives 2 and x -7 gives -1.
+            var rx = (int)Math.Floor((n.X + width / 2) / width);
+            var ry = (int)Math.Floor((n.Y + height / 2) / height);
             // Only the requested axes are replaced, so a caller can snap one axis and keep the
             // other free.
             n = new PointF(xAlign ? (int)(rx * width) : n.X, yAlign ? (int)(ry * height) : n.Y);
@@ -331,13 +330,9 @@ namespace EldaLix.Forms
 
             if (e == MouseButtons.Left && this.ActiveTool != null && this.ActiveTool.IsSnapSuppressed())
             {
-                // Grid snapping is applied only when no guide matched; because eFlag is then zero,
-                // both axes go to the grid.
+                // The grid snaps each axis that no guide matched.
                 HitFlags eFlag = this.SnapToGuides(ref d);
-                if (eFlag == 0)
-                {
-                    d = this.SnapToGrid(d, (eFlag & HitFlags.X) != HitFlags.X, (eFlag & HitFlags.Y) != HitFlags.Y);
-                }
+                d = this.SnapToGrid(d, (eFlag & HitFlags.X) != HitFlags.X, (eFlag & HitFlags.Y) != HitFlags.Y);
             }
 
             return d;

@@ -221,8 +221,8 @@ namespace EldaLix.Forms
 				stringBuilder = null;
 			}
 
-			// A width attribute is written only when the width is above 1.
-			if (!element.HasAttribute(StringTable.GetLiteral(1596)) && strokeStyle.Width > 1f)
+			// A width attribute is written only when the width differs from 1.
+			if (!element.HasAttribute(StringTable.GetLiteral(1596)) && strokeStyle.Width != 1f)
 			{
 				element.kp2Eb0VO4P(StringTable.GetLiteral(1596), strokeStyle.Width.ToString());
 			}
