@@ -1158,5 +1158,27 @@ namespace EldaLix.Tests
         }
 
         #endregion
+
+        [Theory]
+        [InlineData(1.5f, "11")]
+        [InlineData(0.7f, "11")]
+        [InlineData(1f, "10.5")]
+        public void AlignMovesByTheExactDistanceAtAnyZoom(float zoom, string top)
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Show("<svg xmlns='http://www.w3.org/2000/svg' width='300' height='200'>"
+                    + "<rect id='a' x='30' y='" + top + "' width='40' height='30'/><rect id='b' x='201' y='20' width='40' height='30'/></svg>", out canvas))
+                {
+                    canvas.ScaleRatio = zoom;
+                    Select(canvas, "a", "b");
+
+                    canvas.Align(AlignElementsType.Top);
+
+                    Assert.Equal(float.Parse(top, CultureInfo.InvariantCulture) - 20f, Offset(canvas, "b").Y, 3);
+                }
+            });
+        }
     }
 }

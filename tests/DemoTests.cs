@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -99,6 +100,34 @@ namespace EldaLix.Tests
                     Call(form, "toolStripButton1_Click", Get<ToolStripButton>(form, "toolStripButton2"), EventArgs.Empty);
                     VectorControl canvas = Get<VectorControl>(form, "vectorControl1");
                     Assert.Equal(5 * 4, canvas.Document.SelectNodes("//*[starts-with(@id,'id')]").Count);
+                }
+            });
+        }
+
+        [Fact]
+        public void WithBothTogglesOffEveryIdleNeedleOfTheBlockJumpsToItsTargetEachTick()
+        {
+            BehindLicence(() =>
+            {
+                using (Form1 form = new Form1())
+                {
+                    Call(form, "vectorControl1_Loaded", form, EventArgs.Empty);
+                    Get<ToolStripButton>(form, "btnRandom").Checked = false;
+                    Get<ToolStripButton>(form, "btnAnimation").Checked = false;
+
+                    Call(form, "timer_Tick", form, EventArgs.Empty);
+
+                    int needles = 0;
+                    foreach (SVGElement element in Get<List<SVGElement>>(form, "animations"))
+                    {
+                        XmlElement dir = element.SelectSingleNode("*[@id='dir']") as XmlElement;
+                        if (dir != null)
+                        {
+                            needles++;
+                            Assert.Equal("translate(50,50) rotate(" + element.GetAttribute("end") + ") translate(-50,-50)", dir.GetAttribute("transform"));
+                        }
+                    }
+                    Assert.Equal(18, needles);
                 }
             });
         }

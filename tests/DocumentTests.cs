@@ -1,14 +1,21 @@
 using System;
 using System.Collections;
+using System.Drawing;
 using System.IO;
 using System.Reflection;
+using System.Windows.Forms;
 using System.Xml;
+using EldaLix.Forms;
 using EldaLix.SVG;
 using EldaLix.SVG.Document;
 using Xunit;
 
+using static EldaLix.Tests.Canvas;
+using static EldaLix.Tests.Licence;
+
 namespace EldaLix.Tests
 {
+    [Collection("Licence")]
     public class DocumentTests
     {
         private const string Drawing =
@@ -178,6 +185,33 @@ namespace EldaLix.Tests
             Assert.False(document.IsValid());
 
             Assert.Throws<XmlException>(() => DocumentFactory.CreateFromString("<svg><g></svg>"));
+        }
+
+        [Fact]
+        public void ElementDeletedWithItsGroupIsNoLongerFoundByIdNorDrawnThroughUse()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Show("<svg xmlns='http://www.w3.org/2000/svg' xmlns:xlink='http://www.w3.org/1999/xlink' width='400' height='300'>"
+                    + "<g id='g'><rect id='r' x='20' y='20' width='60' height='40' fill='red'/></g><use xlink:href='#r' x='150'/></svg>",
+                    c => c.CanvasMargin = new Margin(0, 0, 0, 0), out canvas))
+                {
+                    canvas.CurrentOperator = Operator.Transform;
+                    Point point = ToClient(canvas, 50, 40);
+                    Drag(canvas, point, point);
+                    Assert.Same(ById(canvas, "g"), canvas.Selection[0]);
+                    typeof(VectorControl).GetMethod("ProcessDialogKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(canvas, new object[] { Keys.Delete });
+
+                    Assert.Null(ById(canvas, "r"));
+                    using (Bitmap bitmap = new Bitmap(canvas.Width, canvas.Height))
+                    {
+                        canvas.DrawToBitmap(bitmap, new Rectangle(0, 0, canvas.Width, canvas.Height));
+                        Point used = ToClient(canvas, 200, 40);
+                        Assert.NotEqual(Color.Red.ToArgb(), bitmap.GetPixel(used.X, used.Y).ToArgb());
+                    }
+                }
+            });
         }
     }
 }

@@ -533,10 +533,9 @@ namespace EldaLix.Demo.Dashboard
                     XmlElement dir = element.SelectSingleNode("*[@id='dir']") as XmlElement;
                     if (dir == null)
                     {
-                        return;
+                        continue;
                     }
                     dir.SetAttribute("transform", "translate(" + this.r + "," + this.r + ")" + " rotate(" + endAngle + ") translate(" + (-this.r) + "," + (-this.r) + ")");
-                    return;
                 }
             }
         }

@@ -72,32 +72,27 @@ namespace EldaLix.Forms
                         elementPath.Transform(this.GetElementMatrix(element));
                         elementPath.Flatten();
                         RectangleF elementBounds = elementPath.GetBounds();
-                        int offsetX = 0;
-                        int offsetY = 0;
+                        float offsetX = 0f;
+                        float offsetY = 0f;
                         switch (d)
                         {
                             case AlignElementsType.Top:
-                                // Each edge is cut to an int before subtracting, so moves are
-                                // whole units. Example: outline Top 10.7 and element Top 12.2 give
-                                // 10 - 12 = -2, a move of two units up.
-                                offsetY = (int)bounds.Top - (int)elementBounds.Top;
+                                offsetY = bounds.Top - elementBounds.Top;
                                 break;
                             case AlignElementsType.Bottom:
-                                offsetY = (int)bounds.Bottom - (int)elementBounds.Bottom;
+                                offsetY = bounds.Bottom - elementBounds.Bottom;
                                 break;
                             case AlignElementsType.Left:
-                                offsetX = (int)bounds.Left - (int)elementBounds.Left;
+                                offsetX = bounds.Left - elementBounds.Left;
                                 break;
                             case AlignElementsType.Right:
-                                offsetX = (int)bounds.Right - (int)elementBounds.Right;
+                                offsetX = bounds.Right - elementBounds.Right;
                                 break;
                             case AlignElementsType.VerticalCenter:
-                                // The centre is found in float first and then cut to int. Example:
-                                // Top 0 and Height 25 give a centre of 12.5, which becomes 12.
-                                offsetY = (int)(bounds.Top + bounds.Height / 2f) - (int)(elementBounds.Top + elementBounds.Height / 2f);
+                                offsetY = (bounds.Top + bounds.Height / 2f) - (elementBounds.Top + elementBounds.Height / 2f);
                                 break;
                             case AlignElementsType.HorizontalCenter:
-                                offsetX = (int)(bounds.Left + bounds.Width / 2f) - (int)(elementBounds.Left + elementBounds.Width / 2f);
+                                offsetX = (bounds.Left + bounds.Width / 2f) - (elementBounds.Left + elementBounds.Width / 2f);
                                 break;
                         }
                         // Elements already in line get no transform, so they add no undo record.

@@ -904,11 +904,11 @@ namespace EldaLix.SVG.Document
             }
 
             // Cached hits are trusted only if the element still carries the same id and is still
-            // attached. Otherwise the entry is dropped and the tree is searched again.
+            // in the document. Otherwise the entry is dropped and the tree is searched again.
             if (_MonitorIdChange.ContainsKey(s))
             {
                 SVGElement tempe = _MonitorIdChange[s] as SVGElement;
-                if (tempe != null && tempe.ID == s && tempe.ParentNode != null)
+                if (tempe != null && tempe.ID == s && IsInDocument(tempe))
                 {
                     return tempe;
                 }
