@@ -281,5 +281,125 @@ namespace EldaLix.Tests
                 }
             });
         }
+
+        /// <summary>
+        /// A canvas of 400 by 300 showing the content from its top left corner.
+        /// </summary>
+        private static Form Shown(string content, out VectorControl canvas)
+        {
+            return Canvas.Show("<svg xmlns='http://www.w3.org/2000/svg' width='400' height='300'>" + content + "</svg>",
+                c => c.CanvasMargin = new Margin(0, 0, 0, 0), out canvas);
+        }
+
+        private static Bitmap Paint(VectorControl canvas)
+        {
+            Bitmap bitmap = new Bitmap(canvas.Width, canvas.Height);
+            canvas.DrawToBitmap(bitmap, new Rectangle(0, 0, canvas.Width, canvas.Height));
+            return bitmap;
+        }
+
+        [Fact]
+        public void OpacityMakesTheFillTranslucentAsFillOpacityDoes()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Shown("<rect x='10' y='10' width='100' height='100' fill='red' opacity='0.4' stroke='blue'/>", out canvas))
+                using (Bitmap bitmap = Paint(canvas))
+                {
+                    Point inside = Canvas.ToClient(canvas, 65, 65);
+                    Color fill = bitmap.GetPixel(inside.X, inside.Y);
+                    Assert.Equal(255, fill.R);
+                    Assert.InRange(fill.G, 150, 156);
+                    Assert.InRange(fill.B, 150, 156);
+                }
+            });
+        }
+
+        [Fact]
+        public void TextLooksTheSameOnTheFirstPaintAfterAnEditAndOnRepaints()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Shown("<text id='t' x='10' y='100' font-size='60' fill='#ff0000' stroke='#0000ff' stroke-width='8'>HHH</text>", out canvas))
+                using (Bitmap repaint = Paint(canvas))
+                {
+                    ((System.Xml.XmlElement)Canvas.ById(canvas, "t")).SetAttribute("fill", "red");
+                    using (Bitmap afterEdit = Paint(canvas))
+                    {
+                        Rectangle area = new Rectangle(0, 0, repaint.Width, repaint.Height);
+                        Assert.True(CountPixels(repaint, area, Blue) > 100);
+                        Assert.Equal(CountPixels(afterEdit, area, Red), CountPixels(repaint, area, Red));
+                    }
+                }
+            });
+        }
+
+        [Fact]
+        public void ClippedTextStaysClippedOnRepaints()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Shown("<defs><clipPath id='c'><rect x='0' y='0' width='200' height='300'/></clipPath></defs>"
+                    + "<text x='10' y='100' font-size='40' fill='#0000ff' stroke='none' clip-path='url(#c)'>AAA<tspan>BBBBBBB</tspan></text>", out canvas))
+                using (Bitmap bitmap = Paint(canvas))
+                {
+                    Point edge = Canvas.ToClient(canvas, 205, 0);
+                    Assert.True(CountPixels(bitmap, new Rectangle(0, 0, edge.X, bitmap.Height), Blue) > 100);
+                    Assert.Equal(0, CountPixels(bitmap, new Rectangle(edge.X, 0, bitmap.Width - edge.X, bitmap.Height), Blue));
+                }
+            });
+        }
+
+        /// <summary>
+        /// The width of what is drawn in blue in a band of rows.
+        /// </summary>
+        private static int InkWidth(Bitmap bitmap, int top, int bottom)
+        {
+            int left = bitmap.Width, right = 0;
+            for (int x = 0; x < bitmap.Width; x++)
+            {
+                if (CountPixels(bitmap, new Rectangle(x, top, 1, bottom - top), Blue) > 0)
+                {
+                    left = Math.Min(left, x);
+                    right = x;
+                }
+            }
+            return right - left;
+        }
+
+        [Fact]
+        public void WordSpacingIsAddedOnlyAfterASpace()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Shown("<text x='10' y='50' font-size='30' fill='#0000ff' stroke='none'>ab cd</text>"
+                    + "<text x='10' y='150' font-size='30' fill='#0000ff' stroke='none' word-spacing='30'>ab cd</text>", out canvas))
+                using (Bitmap bitmap = Paint(canvas))
+                {
+                    int plain = InkWidth(bitmap, Canvas.ToClient(canvas, 0, 20).Y, Canvas.ToClient(canvas, 0, 60).Y);
+                    int spaced = InkWidth(bitmap, Canvas.ToClient(canvas, 0, 120).Y, Canvas.ToClient(canvas, 0, 160).Y);
+                    Assert.InRange(spaced - plain, 28, 32);
+                }
+            });
+        }
+
+        [Fact]
+        public void RgbWithDecimalPercentagesGivesTheColour()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Shown("<rect x='10' y='10' width='100' height='100' fill='rgb(0%, 37.5%, 100%)' stroke='none'/>", out canvas))
+                using (Bitmap bitmap = Paint(canvas))
+                {
+                    Point inside = Canvas.ToClient(canvas, 60, 60);
+                    Assert.Equal(Color.FromArgb(0, 96, 255).ToArgb(), At(bitmap, inside.X, inside.Y));
+                }
+            });
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -143,6 +144,37 @@ namespace EldaLix.Tests
                     finally
                     {
                         editor.Dispose();
+                    }
+                }
+            });
+        }
+
+        [Fact]
+        public void DeletingToTheEndOfATextKeepsTheTextAndOneUndoGivesItBack()
+        {
+            BehindLicence(() =>
+            {
+                foreach (string content in new[] { "<tspan>Hello</tspan> World", "Hello <tspan>World</tspan>" })
+                {
+                    VectorControl canvas;
+                    using (Form form = Show("<svg xmlns='http://www.w3.org/2000/svg' width='400' height='300'>"
+                        + "<text id='t' x='10' y='50' font-family='Arial' font-size='20'>" + content + "</text></svg>", null, out canvas))
+                    {
+                        string before = ById(canvas, "t").InnerXml;
+                        canvas.CurrentOperator = Operator.Text;
+                        Point point = ToClient(canvas, 20, 45);
+                        Mouse(canvas, "OnMouseMove", MouseButtons.None, point);
+                        Mouse(canvas, "OnMouseDown", MouseButtons.Left, point);
+                        Mouse(canvas, "OnMouseUp", MouseButtons.Left, point);
+                        foreach (Keys key in new[] { Keys.Home, Keys.Right, Keys.Right, Keys.End | Keys.Shift, Keys.Delete })
+                        {
+                            typeof(VectorControl).GetMethod("ProcessDialogKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(canvas, new object[] { key });
+                        }
+                        Assert.Equal("He", ById(canvas, "t").InnerText);
+                        canvas.Undo();
+                        Assert.Equal(before, ById(canvas, "t").InnerXml);
+                        canvas.Redo();
+                        Assert.Equal("He", ById(canvas, "t").InnerText);
                     }
                 }
             });

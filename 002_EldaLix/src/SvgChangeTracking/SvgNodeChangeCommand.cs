@@ -7,7 +7,7 @@ namespace SvgChangeTracking
 	
 	/// <summary>
 	/// Undo or redo record for one XML node change: insert, change or remove, for elements,
-	/// attributes, or text inside attributes.
+	/// attributes, or text inside attributes; a removed text node of an element is put back too.
 	/// </summary>
 	internal class SvgNodeChangeCommand : SvgUndoRedo.EditBase
 	{
@@ -112,9 +112,9 @@ namespace SvgChangeTracking
 					}
 					break;
 				case XmlNodeChangedAction.Remove:
-					if (node is SVGElement)
+					if (node is SVGElement || node is XmlText && oldParent is SVGElement)
 					{
-						// The element is removed only when it is still under its recorded old
+						// The node is removed only when it is still under its recorded old
 						// parent, so a repeat Redo does nothing.
 						if (node.ParentNode == oldParent)
 							(oldParent as SVGElement).YcGEi78MEo(node);
@@ -178,9 +178,9 @@ namespace SvgChangeTracking
 					}
 					break;
 				case XmlNodeChangedAction.Remove:
-					// Undo of a removal reinserts the element using the same anchor rules as Redo
-					// of an insert, applied to the old parent.
-					if (node is SVGElement)
+					// Undo of a removal reinserts the element, or the text node of an element, using
+					// the same anchor rules as Redo of an insert, applied to the old parent.
+					if (node is SVGElement || node is XmlText && oldParent is SVGElement)
 					{
 						bool isAfterNextSibling = (nextSibling != null);
 						if (nextSibling != null)

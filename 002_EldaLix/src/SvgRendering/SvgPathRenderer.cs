@@ -240,13 +240,9 @@ namespace SvgRendering
 			num = styleProperties.GetOpacity().Value;
 			SVGNumber groupOpacity = context.GetGroupProperties().Opacity;
 			float value = groupOpacity.Value;
-			// A group opacity other than 1 replaces the element opacity rather than multiplying
-			// it. With element 0.5 and group 0.8, 0.8 is used.
-			bool flag = value != 1f;
-			if (flag)
-			{
-				num = value;
-			}
+			// The group opacity multiplies the fill opacity. With fill 0.5 and group 0.8, 0.4 is
+			// used.
+			num *= value;
 			IPathProvider pathProvider = element as IPathProvider;
 			bool flag2 = pathProvider == null;
 			if (flag2)
@@ -341,7 +337,7 @@ namespace SvgRendering
 			else
 			{
 				num = (float)Math.Max(0.0, Math.Min((double)(num * 255f), 255.0));
-				this.Style.FillBrush = this.CreateHatchBrush(context, pathProvider.GPath.GetBounds());
+				this.Style.FillBrush = this.CreateHatchBrush(context, pathProvider.GPath.GetBounds(), num);
 				bool flag7 = this.Style.FillBrush != null;
 				if (flag7)
 				{
@@ -603,7 +599,7 @@ namespace SvgRendering
 		}
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private Brush CreateHatchBrush(RenderContext context, RectangleF bounds)
+		private Brush CreateHatchBrush(RenderContext context, RectangleF bounds, float value2)
 		{
 			StyleProperties filterProperties = context.GetStyleProperties();
 			string value = filterProperties.GetFilter().Value;
@@ -625,9 +621,6 @@ namespace SvgRendering
 				StyleProperties colorProperties = context.GetStyleProperties();
 				white = (colorProperties.GetFill().RgbColor as RGBColor).GDIColor;
 			}
-			StyleProperties opacityProperties = context.GetStyleProperties();
-			float value2 = opacityProperties.GetOpacity().Value;
-			value2 = (float)Math.Max(0.0, Math.Min((double)(value2 * 255f), 255.0));
 			white = Color.FromArgb((int)value2, white);
 			bool flag3 = hatchStyle == EldaLix.SVG.HatchStyle.None;
 			Brush result;

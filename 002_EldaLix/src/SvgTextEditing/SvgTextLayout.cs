@@ -173,10 +173,12 @@ namespace SvgTextEditing
             
             spacing = 0;
             firstSpacing = 0;
+            secondSpacing = 0;
             
-            // The two spacing values are summed, and each one is skipped when it is blank or one
-            // of the two excluded keywords. Any parse exception is swallowed: spacing keeps
-            // whatever was parsed before the failure, or zero.
+            // The letter spacing is added after each character and the word spacing after each
+            // space; each one is skipped when it is blank or one of the two excluded keywords. Any
+            // parse exception is swallowed: spacing keeps whatever was parsed before the failure,
+            // or zero.
             try
             {
                 SVGString firstString = context.TextProperties().VUBOX7b5gK;
@@ -195,8 +197,6 @@ namespace SvgTextEditing
                 if (secondValue.Length > 0 && secondValue != Resources2.StringTable.GetLiteral(5372) && secondValue != Resources2.StringTable.GetLiteral(3988))
                 {
                     secondSpacing = new SVGLength(secondValue, contentElement, LengthDirection.Viewport).Value;
-
-                    spacing += secondSpacing;
                 }
             }
             catch { ; }
@@ -272,7 +272,7 @@ namespace SvgTextEditing
                         charSize = graphics.MeasureString(curChar, FontInstance, 280000, layout);
                         // The measured width is scaled by 0.75 and the extra spacing is added. A
                         // width of 20 with spacing 2 moves the pen 17 units.
-                        position.X -= charSize.Width * 0.75f + spacing;
+                        position.X -= charSize.Width * 0.75f + spacing + (text[index] == ' ' ? secondSpacing : 0);
                         
                         // The end point keeps the glyph's top Y, so it lines up with the start
                         // point stored for the same character.
@@ -338,7 +338,7 @@ namespace SvgTextEditing
                         {
                             SizeF verticalSize;
                             verticalSize = graphics.MeasureString(curChar, FontInstance, 280000, layout);
-                            verticalAdvance = verticalSize.Height * 0.75f + spacing;
+                            verticalAdvance = verticalSize.Height * 0.75f + spacing + (text[j] == ' ' ? secondSpacing : 0);
                             position.Y = position.Y + verticalAdvance;
                             location.Y = location.Y + verticalAdvance;
                             // The descent stored here is the ascent plus the baseline offset, so
@@ -350,7 +350,7 @@ namespace SvgTextEditing
                         {
                             SizeF horizontalSize;
                             horizontalSize = graphics.MeasureString(curChar, FontInstance, 280000, layout);
-                            horizontalAdvance = horizontalSize.Width * 0.75f + spacing;
+                            horizontalAdvance = horizontalSize.Width * 0.75f + spacing + (text[j] == ' ' ? secondSpacing : 0);
                             position.X += horizontalAdvance;
                             location.X = location.X + horizontalAdvance;
                             charDescents.Add(j, ascent + baselineOffset);

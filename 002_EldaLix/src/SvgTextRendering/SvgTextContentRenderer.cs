@@ -326,19 +326,18 @@ namespace SvgTextRendering
 
                             if (!context.IsOutlineMode())
                             {
-                                // The shadow is drawn first so that stroke and fill paint over it.
-                                // Here the stroke is drawn before the fill.
+                                // The shadow is drawn first so that fill and stroke paint over it.
                                 DrawShadow(context, graphics, graphicsPath);
-                                SVGPaint strokePaint = context.GetStrokeProperties().Paint;
-                                if (!strokePaint.IsEmpty)
-                                {
-                                    StrokeWithPaint(graphics, (ISVGColor)strokePaint, graphicsPath, textElement, context);
-                                }
-
                                 SVGPaint fillPaint = context.GetStyleProperties().GetFill();
                                 if (!fillPaint.IsEmpty)
                                 {
                                     FillWithPaint(graphics, (ISVGColor)fillPaint, graphicsPath, textElement, context);
+                                }
+
+                                SVGPaint strokePaint = context.GetStrokeProperties().Paint;
+                                if (!strokePaint.IsEmpty)
+                                {
+                                    StrokeWithPaint(graphics, (ISVGColor)strokePaint, graphicsPath, textElement, context);
                                 }
                             }
                             else
@@ -454,10 +453,6 @@ namespace SvgTextRendering
                                             pen.Dispose();
                                         }
                                     }
-
-                                    // The clip is reset after each path. Later entries are then
-                                    // drawn without the clip applied before the loop.
-                                    ResetClip(context);
                                 }
                                 finally
                                 {
@@ -465,6 +460,8 @@ namespace SvgTextRendering
                                 }
                             }
                         }
+
+                        ResetClip(context);
                     }
                 }
             }

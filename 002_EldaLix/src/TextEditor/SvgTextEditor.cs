@@ -924,7 +924,7 @@ namespace TextEditor
 							{
 								((EldaLix.SVG.SVGElement)layout.TextNode.ParentNode).RemoveChildNode(layout.TextNode);
 							}
-							if (layout.ContentElement.ParentNode != null)
+							if (layout.ContentElement is EldaLix.SVG.Text.SVGTSpanElement && layout.ContentElement.ParentNode != null)
 							{
 								((EldaLix.SVG.SVGElement)layout.ContentElement.ParentNode).RemoveChildNode(layout.ContentElement);
 							}
@@ -937,7 +937,8 @@ namespace TextEditor
 					}
 				}
 				// If the range crossed runs, the end run's text after endOffset moves onto the
-				// start run, and the end run's nodes and layout are dropped.
+				// start run, and the end run's text node, its span if it has one, and its layout
+				// are dropped.
 				if (last > first)
 				{
 					string tail = endLayout.Text.Substring(endOffset);
@@ -949,7 +950,7 @@ namespace TextEditor
 					{
 						((EldaLix.SVG.SVGElement)endLayout.TextNode.ParentNode).RemoveChildNode(endLayout.TextNode);
 					}
-					if (endLayout.ContentElement != null && endLayout.ContentElement.ParentNode != null)
+					if (endLayout.ContentElement is EldaLix.SVG.Text.SVGTSpanElement && endLayout.ContentElement.ParentNode != null)
 					{
 						((EldaLix.SVG.SVGElement)endLayout.ContentElement.ParentNode).RemoveChildNode(endLayout.ContentElement);
 					}

@@ -70,10 +70,10 @@ namespace EldaLix.SVG.DataType
                 }
                 else if (s.StartsWith("rgb"))
                 {
-                    // Only runs of digits are matched, each with an optional trailing percent
-                    // sign. The first three matches are taken as red, green and blue in that
-                    // order.
-                    System.Text.RegularExpressions.Regex r = new System.Text.RegularExpressions.Regex(@"\d+%?");
+                    // Numbers with an optional decimal part are matched, each with an optional
+                    // trailing percent sign. The first three matches are taken as red, green and
+                    // blue in that order.
+                    System.Text.RegularExpressions.Regex r = new System.Text.RegularExpressions.Regex(@"\d+(\.\d+)?%?");
                     // A fixed "." decimal separator keeps parsing independent of the current
                     // culture.
                     System.Globalization.NumberFormatInfo provider = new System.Globalization.NumberFormatInfo();
