@@ -220,6 +220,8 @@ namespace EldaLix.Tests
                     canvas.Undo();
                     canvas.ShowCenterPointGrap = true;
                     canvas.Refresh();
+                    // The tool ignores hovers in the 2 ms after a transform; a person's come later.
+                    Thread.Sleep(5);
                     Drag(canvas, ToClient(canvas, 50, 40), ToClient(canvas, 100, 120));
                     PointF centre = (PointF)typeof(VectorControl).GetField("CenterPoint", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(canvas);
                     PointF expected = canvas.PointClientToView((PointF)ToClient(canvas, 100, 120));
@@ -869,6 +871,150 @@ namespace EldaLix.Tests
                     SVGElement path = ((EldaLix.SVG.Interface.IPathConvertible)connection).ConvertToPath();
                     Assert.IsType<EldaLix.SVG.Paths.SVGPathElement>(path);
                     Assert.StartsWith("M", path.GetAttribute("d").Trim());
+                }
+            });
+        }
+
+        [Fact]
+        public void TransformToolGoesOnAfterADoubleClickOnALine()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Show(Shapes, out canvas))
+                {
+                    canvas.CurrentOperator = Operator.Transform;
+                    DoubleClick(canvas, ToClient(canvas, 200, 60));
+                    Assert.Same(ById(canvas, "l"), canvas.Selection[0]);
+
+                    Click(canvas, ToClient(canvas, 50, 40));
+                    Drag(canvas, ToClient(canvas, 50, 40), ToClient(canvas, 80, 60));
+                    Assert.Same(ById(canvas, "a"), canvas.Selection[0]);
+                    Assert.Equal(30f, WrittenMatrix(ById(canvas, "a"))[4], 0);
+                }
+            });
+        }
+
+        [Fact]
+        public void TransformToolRotatesThroughTheCentresPixelColumn()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                SVGElement rect;
+                using (Form form = ShowWithRectSelected(out canvas, out rect))
+                {
+                    // From beside the top right corner to straight above the centre (50,40): -62°.
+                    Drag(canvas, ToClient(canvas, 88, 20), ToClient(canvas, 50, 5));
+                    float[] matrix = WrittenMatrix(rect);
+                    Assert.InRange(matrix[0], 0.44f, 0.49f);
+                    Assert.InRange(matrix[1], -0.9f, -0.87f);
+
+                    // From straight above the top middle grip 20 pixels right: 35.5°.
+                    canvas.Undo();
+                    canvas.Refresh();
+                    Thread.Sleep(5);
+                    Drag(canvas, ToClient(canvas, 50, 12), ToClient(canvas, 70, 12));
+                    matrix = WrittenMatrix(rect);
+                    Assert.InRange(matrix[0], 0.8f, 0.83f);
+                    Assert.InRange(matrix[1], 0.57f, 0.6f);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Runs <paramref name="body"/> with modifier keys held, as Control.ModifierKeys reads them.
+        /// </summary>
+        private static void Holding(Keys keys, Action body)
+        {
+            object keyboard = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("Keyboard", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            byte[] table = (byte[])keyboard.GetType().GetField("key_state_table", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(keyboard);
+            table[16] = (byte)((keys & Keys.Shift) != 0 ? 0x80 : 0);
+            table[17] = (byte)((keys & Keys.Control) != 0 ? 0x80 : 0);
+            try
+            {
+                body();
+            }
+            finally
+            {
+                table[16] = table[17] = 0;
+            }
+        }
+
+        private static SVGElement DrawnLast(VectorControl canvas, Operator tool, Point from, Point to)
+        {
+            canvas.CurrentOperator = tool;
+            Drag(canvas, from, to);
+            SVGElementCollection children = canvas.Document.RootElement.ChildElements;
+            return children[children.Count - 1];
+        }
+
+        [Fact]
+        public void EllipseToolWithControlDrawnUpAndLeftFromItsCentre()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Show(Shapes, out canvas))
+                {
+                    Holding(Keys.Control, () =>
+                    {
+                        SVGElement ellipse = DrawnLast(canvas, Operator.Ellipse, ToClient(canvas, 200, 150), ToClient(canvas, 160, 120));
+                        Assert.Equal("40", ellipse.GetAttribute("rx"));
+                        Assert.Equal("30", ellipse.GetAttribute("ry"));
+                    });
+                }
+            });
+        }
+
+        [Fact]
+        public void RectangleToolClampsTheRadiusToHalfTheSides()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Show(Shapes, out canvas))
+                {
+                    canvas.RadiusOfRectangle = 40;
+                    SVGElement rect = DrawnLast(canvas, Operator.Rectangle, ToClient(canvas, 100, 100), ToClient(canvas, 160, 140));
+                    Assert.Equal(30f, Number(rect, "rx"), 1);
+                    Assert.Equal(20f, Number(rect, "ry"), 1);
+                }
+            });
+        }
+
+        [Fact]
+        public void PieEndsOnTheCircleStraightAboveItsCentre()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Show(Shapes, out canvas))
+                {
+                    canvas.CurrentOperator = Operator.Pie;
+                    Drag(canvas, ToClient(canvas, 100, 100), ToClient(canvas, 180, 180));
+                    Click(canvas, ToClient(canvas, 140, 90));
+
+                    SVGElementCollection children = canvas.Document.RootElement.ChildElements;
+                    Assert.Contains("140,100" + GetLiteral(2984), children[children.Count - 1].GetAttribute("d"));
+                }
+            });
+        }
+
+        [Fact]
+        public void LineToolWithShiftDrawnStraightUpKeepsItsColumn()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Show(Shapes, out canvas))
+                {
+                    Holding(Keys.Shift, () =>
+                    {
+                        SVGElement line = DrawnLast(canvas, Operator.Line, ToClient(canvas, 100, 180), ToClient(canvas, 100, 20));
+                        Assert.Equal(100f, Number(line, "x2"), 1);
+                        Assert.Equal(20f, Number(line, "y2"), 1);
+                    });
                 }
             });
         }

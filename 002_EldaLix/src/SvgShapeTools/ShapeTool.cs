@@ -790,10 +790,8 @@ namespace SvgShapeTools
 						{
 							ellipse.SetAttribute( "cx", sStart.X.ToString() );
 							ellipse.SetAttribute( "cy", sStart.Y.ToString() );
-							// rx and ry can be negative when the drag goes left or up, because no
-							// Abs is applied here, unlike in the preview.
-							ellipse.SetAttribute( "rx", Math.Round(sEnd.X - sStart.X,0).ToString() );
-							ellipse.SetAttribute( "ry", Math.Round(sEnd.Y - sStart.Y,0).ToString() );
+							ellipse.SetAttribute( "rx", Math.Round(Math.Abs(sEnd.X - sStart.X),0).ToString() );
+							ellipse.SetAttribute( "ry", Math.Round(Math.Abs(sEnd.Y - sStart.Y),0).ToString() );
 						}
 						else
 						{
@@ -832,13 +830,11 @@ namespace SvgShapeTools
 						rectLeft = ( sStart.Y - sEnd.Y ) < 0 ? sStart.Y : sStart.Y - height;
 					}
 
-					// The clamp here limits the radius to the full side rather than half of it, so
-					// it differs from the preview.
 					if( radiusX > width / 2 )
-						radiusX = width;
+						radiusX = width / 2;
 
 					if( radiusY > height / 2 )
-						radiusY = height;
+						radiusY = height / 2;
 						
 
 					// draw a rectangle
@@ -1215,8 +1211,7 @@ namespace SvgShapeTools
 
 			if( userDefPoint.X != center.X )
 			{
-				// This is the slope of the ray from the centre. The caller handles a vertical ray
-				// by returning Empty.
+				// This is the slope of the ray from the centre.
 				float m = ( userDefPoint.Y - center.Y ) / ( userDefPoint.X - center.X );
 				float b = center.Y - m * center.X;
 
@@ -1250,8 +1245,8 @@ namespace SvgShapeTools
 				return new PointF( correctPt, y );
 			}
 
-			// cant do anything, so pass it back
-			return PointF.Empty;
+			// a vertical ray meets the ellipse at its top or bottom
+			return new PointF( center.X, userDefPoint.Y < center.Y ? rect.Top : rect.Bottom );
 		}
 	}
 }

@@ -852,37 +852,9 @@ namespace Tools
                                     case HitArea.Rotate:
                                     {
                                         float angle = 0F;
-                                        float startAngle = 0F;
-                                        // A vertical start ray would divide by zero in Atan, so it
-                                        // is given π/2 directly.
-                                        if (startPoint.X == anchor.X)
-                                        {
-                                            startAngle = 1.5707964F;
-                                        }
-                                        else
-                                        {
-                                            startAngle = (float)Math.Atan((double)((startPoint.Y - anchor.Y) / (startPoint.X - anchor.X)));
-                                        }
-
-                                        float currentAngle = 0F;
-                                        if (currentPoint.X == anchor.X)
-                                        {
-                                            currentAngle = 1.5707964F;
-                                        }
-                                        else
-                                        {
-                                            currentAngle = (float)Math.Atan((double)((currentPoint.Y - anchor.Y) / (currentPoint.X - anchor.X)));
-                                        }
-
-                                        // Atan only covers half a turn. When the start and current
-                                        // rays lie on opposite sides of the anchor (their x
-                                        // offsets differ in sign), 180° is added to recover the
-                                        // full angle.
+                                        float startAngle = (float)Math.Atan2(startPoint.Y - anchor.Y, startPoint.X - anchor.X);
+                                        float currentAngle = (float)Math.Atan2(currentPoint.Y - anchor.Y, currentPoint.X - anchor.X);
                                         angle = ((float)((currentAngle - startAngle) / Math.PI)) * 180F;
-                                        if (((currentPoint.X - anchor.X) * (startPoint.X - anchor.X)) < 0F)
-                                        {
-                                            angle += 180F;
-                                        }
 
                                         if (((Control.ModifierKeys & Keys.Shift) == Keys.Shift) && (angle != 0F))
                                         {

@@ -245,7 +245,7 @@ namespace EldaLix.Forms
 		internal ConnectionTools.ShapeToolBase CreateOperatorForElement ( SVGTransformableElement element, PointF? viewPoint )
 		{
 			// dispose any outstanding editing involved
-			if ( ActiveTool != null )
+			if ( ActiveTool != null && ( element is SVGTextElement || element is d4XwJqy9CnIC1fGd4Nj.IViewportElement || element is SVGTextBlockElement ) )
 			{
 				ActiveTool.Dispose();
 			}
@@ -307,8 +307,7 @@ namespace EldaLix.Forms
 
 				return ActiveTool;
 			}
-			// Elements that are neither text, text block nor viewport get no editor, yet any
-			// previous tool has already been disposed.
+			// Elements that are neither text, text block nor viewport get no editor.
 			return null;
 		}
 		
