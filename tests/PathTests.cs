@@ -1,18 +1,26 @@
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Reflection;
+using System.Windows.Forms;
+using EldaLix.Forms;
 using EldaLix.SVG;
 using EldaLix.SVG.Document;
 using EldaLix.SVG.Interface.Paths;
 using EldaLix.SVG.Paths;
 using Xunit;
 
+using static EldaLix.Tests.Canvas;
+using static EldaLix.Tests.Licence;
+using static Resources2.StringTable;
+
 namespace EldaLix.Tests
 {
     /// <summary>
     /// Path data: the d parser, the segments writing it back, the outline drawn from it and the
-    /// path element that holds it.
+    /// path element that holds it; and the node, path and polygon tools that edit them.
     /// </summary>
+    [Collection("Licence")]
     public class PathTests
     {
         private static SVGDocument Load(string content)
@@ -114,6 +122,143 @@ namespace EldaLix.Tests
             path.SetAttribute("d", "M0 0 L50 20 L0 20");
             Assert.Equal(3, path.PathSegList.NumberOfItems);
             Near(new RectangleF(0, 0, 50, 20), path.GetBBox().GDIRect);
+        }
+
+        /// <summary>
+        /// A shown canvas with its only element selected under <paramref name="tool"/>, after a
+        /// repaint has shown the element's handles.
+        /// </summary>
+        private static Form ShowTool(string content, Operator tool, out VectorControl canvas)
+        {
+            Form form = Canvas.Show("<svg xmlns='http://www.w3.org/2000/svg' width='400' height='400'>" + content + "</svg>", c => c.CanvasMargin = new Margin(0, 0, 0, 0), out canvas);
+            canvas.SelectAll();
+            canvas.CurrentOperator = tool;
+            canvas.Refresh();
+            return form;
+        }
+
+        [Fact]
+        public void NodeToolDragsTheSideOfAPolygonPointAtTheOrigin()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = ShowTool("<polygon id='p' points='0,0 160,80 80,160'/>", Operator.NodeEdit, out canvas))
+                {
+                    Drag(canvas, ToClient(canvas, 80, 40), ToClient(canvas, 80, 60));
+                    Assert.Equal("0,20 160,100 80,160", ById(canvas, "p").GetAttribute(GetLiteral(2896)));
+                }
+            });
+        }
+
+        [Fact]
+        public void NodeToolMovesOnlyTheDraggedPointNotOneHoveredBefore()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = ShowTool("<polygon id='p' points='60,220 200,220 130,330'/>", Operator.NodeEdit, out canvas))
+                {
+                    Mouse(canvas, "OnMouseMove", MouseButtons.None, ToClient(canvas, 60, 220));
+                    canvas.Refresh();
+                    Mouse(canvas, "OnMouseMove", MouseButtons.None, ToClient(canvas, 200, 220));
+                    canvas.Refresh();
+                    Drag(canvas, ToClient(canvas, 200, 220), ToClient(canvas, 220, 240));
+                    Assert.Equal("60,220 220,240 130,330", ById(canvas, "p").GetAttribute(GetLiteral(2896)));
+                }
+            });
+        }
+
+        [Fact]
+        public void NodeToolDrawsTheHandlesOfACircleAtTheDraggedCentre()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = ShowTool("<circle cx='100' cy='100' r='40' fill='none' stroke='black'/>", Operator.NodeEdit, out canvas))
+                using (Bitmap bitmap = new Bitmap(canvas.Width, canvas.Height))
+                {
+                    Mouse(canvas, "OnMouseMove", MouseButtons.None, ToClient(canvas, 100, 100));
+                    Mouse(canvas, "OnMouseDown", MouseButtons.Left, ToClient(canvas, 100, 100));
+                    Mouse(canvas, "OnMouseMove", MouseButtons.Left, ToClient(canvas, 160, 100));
+                    canvas.DrawToBitmap(bitmap, new Rectangle(Point.Empty, bitmap.Size));
+                    // A corner of the radius handle above the centre: gone from the old centre,
+                    // drawn above the new one.
+                    Point old = ToClient(canvas, 98, 58);
+                    Point moved = ToClient(canvas, 158, 58);
+                    Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(old.X, old.Y).ToArgb());
+                    Assert.NotEqual(Color.White.ToArgb(), bitmap.GetPixel(moved.X, moved.Y).ToArgb());
+                }
+            });
+        }
+
+        [Fact]
+        public void PathToolDeletesTheStartNodeOfAClosedPath()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = ShowTool("<path id='p' d='M 60 60 L 160 60 L 160 140 Z'/>", Operator.Path, out canvas))
+                {
+                    Drag(canvas, ToClient(canvas, 60, 60), ToClient(canvas, 60, 60));
+                    Assert.Equal("M160 60 L160 140 z", ById(canvas, "p").GetAttribute(GetLiteral(2912)));
+                }
+            });
+        }
+
+        [Fact]
+        public void DeleteKeyRemovesTheStartNodeOfAnOpenPath()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = ShowTool("<path id='p' d='M 260 220 L 360 220 L 360 300'/>", Operator.NodeEdit, out canvas))
+                {
+                    // The click is on the start node but off the line through it.
+                    Drag(canvas, ToClient(canvas, 258, 218), ToClient(canvas, 258, 218));
+                    typeof(VectorControl).GetMethod("ProcessDialogKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(canvas, new object[] { Keys.Delete });
+                    Assert.Equal("M360 220 L360 300", ById(canvas, "p").GetAttribute(GetLiteral(2912)));
+                }
+            });
+        }
+
+        [Fact]
+        public void NodesWinOverTheSegmentsThroughThem()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                const string Path = "<path id='p' d='M 260 320 L 360 320 L 360 370'/>";
+                using (Form form = ShowTool(Path, Operator.Path, out canvas))
+                {
+                    Drag(canvas, ToClient(canvas, 360, 320), ToClient(canvas, 360, 320));
+                    Assert.Equal("M260 320 L360 370", ById(canvas, "p").GetAttribute(GetLiteral(2912)));
+                }
+                using (Form form = ShowTool(Path, Operator.NodeEdit, out canvas))
+                {
+                    Drag(canvas, ToClient(canvas, 260, 320), ToClient(canvas, 240, 300));
+                    Assert.Equal("M240 300 L360 320 L360 370", ById(canvas, "p").GetAttribute(GetLiteral(2912)));
+                }
+            });
+        }
+
+        [Fact]
+        public void NodeToolTakesAReleaseOnePixelAwayDiagonallyAsAClick()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = ShowTool("<path id='p' d='M 40 40 L 140 40 L 90 120'/>", Operator.NodeEdit, out canvas))
+                {
+                    // The press is near the node (140,40), off the lines through it, so the drag
+                    // starts at the node itself.
+                    Point press = ToClient(canvas, 142, 38);
+                    Mouse(canvas, "OnMouseMove", MouseButtons.None, press);
+                    Mouse(canvas, "OnMouseDown", MouseButtons.Left, press);
+                    Mouse(canvas, "OnMouseUp", MouseButtons.Left, ToClient(canvas, 141, 41));
+                    Assert.Equal("M40 40 L140 40 L90 120", ById(canvas, "p").GetAttribute(GetLiteral(2912)));
+                }
+            });
         }
     }
 }

@@ -501,7 +501,8 @@ namespace PathEditing
                         Matrix matrix = canvas.GetElementMatrix(EditedElement as SVGTransformableElement);
                         try
                         {
-                            // Walks from last to first so later segments win on overlap. The walk
+                            // Walks from last to first so later segments win on overlap; nodes win
+                            // over segments, as an outline near a node is passed over. The walk
                             // also lets each node know what follows it in its subpath.
                             // preSelectItem is the item after the current one. endPoint is
                             // non-null when a close path was seen later in the same subpath.
@@ -576,7 +577,7 @@ namespace PathEditing
                                     gp.Transform(matrix);
                                     // The stroke test uses the canvas centre pen width as the
                                     // tolerance for hitting a segment.
-                                    if (gp.IsOutlineVisible(p, canvas.CenterPen))
+                                    if (gp.IsOutlineVisible(p, canvas.CenterPen) && !Array.Exists(ctrlAnchors, a => IsNear(a, p)))
                                     {
                                         if (i < PathSegList.NumberOfItems)
                                             CurrentPathSeg = (SVGPathSeg)(PathSegList.GetItem(i));
@@ -2488,9 +2489,9 @@ namespace PathEditing
         /// <param name="point">mouse point on the control surface</param>
         private void NewPoint(PointF point)
         {
-            // 1.414 is about √2, so a release one pixel away diagonally still counts as a click
+            // 1.5 is above √2, so a release one pixel away diagonally still counts as a click
             // and changes nothing. CloseSubpath is exempt so that a click closes the subpath.
-            if (IsNear(MouseDownPoint, point, 1.414f) && CurrentState != EditMode.CloseSubpath)
+            if (IsNear(MouseDownPoint, point, 1.5f) && CurrentState != EditMode.CloseSubpath)
                 return;
 
             switch (CurrentState)
@@ -3826,6 +3827,14 @@ namespace PathEditing
                 }
                 nextSeg = (SVGPathSeg)PathSegList.NextSibling(removeSeg);
                 int index = PathSegList.IndexOf(removeSeg);
+                // Without its start node, the subpath begins at the next node (unless that node
+                // is selected to go as well).
+                if (removeSeg is SVGPathSegMove && nextSeg != null && !SelectedItems.Contains(nextSeg))
+                {
+                    PointF newStart = nextSeg.GetLastPoint(PathSegList);
+                    nextSeg = new SVGPathSegMovetoAbs(newStart.X, newStart.Y);
+                    PathSegList.ReplaceItem(nextSeg, index + 1);
+                }
                 PathSegList.RemoveItem(index);
                 if (nextSeg is SVGPathSegCurve && preSeg != null)
                 {
@@ -3856,7 +3865,7 @@ namespace PathEditing
             }
             else
             {
-                // The node of a close path is the end of the segment before it.
+                // The node of a close path is the start of its subpath.
                 SVGPathSeg closeSeg = removeSeg;
                 SVGPathSegMove startSeg = PathSegList.GetRelativeStartPathSeg(removeSeg);
                 preSeg = (SVGPathSeg)PathSegList.PreviousSibling(removeSeg);
@@ -3870,8 +3879,8 @@ namespace PathEditing
                     nextSeg = startSeg;
                     PointF startPoint = nextSeg.GetLastPoint(PathSegList);
                     PointF endPoint = removeSeg.GetLastPoint(PathSegList);
-                    // The last drawn node coincides with the start, so removing it also removes
-                    // the start. The subpath then begins at the next node.
+                    // When the last drawn node coincides with the start, it goes with the start;
+                    // otherwise the start alone goes. The subpath then begins at the next node.
                     if (Math.Abs(startPoint.X - endPoint.X) < 1 && Math.Abs(startPoint.Y - endPoint.Y) < 1)
                     {
                         nextSeg = (SVGPathSeg)PathSegList.NextSibling(startSeg);
@@ -3911,6 +3920,8 @@ namespace PathEditing
                         newMove.SetRelativeNextControl(nextCtrl);
                         newMove.SetRelativePreControl(newPreCtrl);
                     }
+                    else
+                        result = RemovePathSeg(startSeg);
                 }
             }
             return result;

@@ -355,8 +355,6 @@ namespace App.PointEditing
 								return;
 							}
 
-							// A point at exactly (0,0) equals PointF.Empty, so the segment leading
-							// into a point after an origin point is never hit-tested.
 							PointF prevPoint = PointF.Empty;
 
 							if ((i - 1) >= 0)
@@ -364,7 +362,7 @@ namespace App.PointEditing
 								prevPoint = pList[(i - 1)];
 							}
 
-							if (!prevPoint.IsEmpty)
+							if (i > 0)
 							{
 								if (prevPoint != pe)
 								{
@@ -405,7 +403,7 @@ namespace App.PointEditing
 									prevPoint = pList[0];
 								}
 
-								if (!prevPoint.IsEmpty)
+								if (i > 0)
 								{
 									if (prevPoint != pe)
 									{
@@ -534,7 +532,7 @@ namespace App.PointEditing
 										this.fillPath.AddRectangle(new RectangleF(point.X - selectionSize, point.Y - selectionSize, 2 * selectionSize, 2 * selectionSize));
 
 										this.primaryPath.StartFigure();
-										if (!prevPoint.IsEmpty)
+										if (prevPointIndex >= 0)
 										{
 											// A neighbour that is also selected moves by the same
 											// offset, so the preview segment between two selected
@@ -549,7 +547,7 @@ namespace App.PointEditing
 											this.primaryPath.AddLine(prevPoint, point);
 										}
 
-										if (!nextPoint.IsEmpty)
+										if (nextPointIndex < points.Length)
 										{
 											if (this.selectedPoints.Contains(nextPointIndex))
 											{
@@ -872,12 +870,6 @@ namespace App.PointEditing
 						}
 					}
 
-					// The hovered point is added to the selection, so it is drawn filled.
-					if (this.selectedPointIndex >= 0 && !this.selectedPoints.Contains(this.selectedPointIndex))
-					{
-						this.selectedPoints.Add(this.selectedPointIndex);
-					}
-
 					int ptRectSize = this.canvas.HandleSize * 2 / 3;
 					using (Brush pointRect = new SolidBrush(this.canvas.SnapColor))
 					{
@@ -886,7 +878,8 @@ namespace App.PointEditing
 							for (int i = 0; i < pList.Length; i++)
 							{
 								PointF p = pList[i];
-								Boolean isSelected = this.selectedPoints.Contains(i);
+								// The hovered point is drawn filled too, without joining the selection.
+								Boolean isSelected = this.selectedPoints.Contains(i) || i == this.selectedPointIndex;
 
 								e.Graphics.DrawRectangle(pointRegionOutline, p.X - ptRectSize, p.Y - ptRectSize, 2 * ptRectSize, 2 * ptRectSize);
 								e.Graphics.FillRectangle((isSelected ? pointRect : this.canvas.BackgroundBrush), p.X - ptRectSize, p.Y - ptRectSize, 2 * ptRectSize, 2 * ptRectSize);

@@ -321,8 +321,8 @@ namespace SvgEditing.Tools
 
 							PointF _LocationMove = this.ToDocumentPoint(new PointF(e.X, e.Y));
 							
-							// C is the unchanged centre, so handle 0 moves the circle while the
-							// preview anchors stay at the old centre.
+							// C is the centre of the preview anchors, which handle 0 moves with
+							// the pointer.
 							PointF C = this.anchors[0];
 							float _Radius = 0;
 							switch (this.activeHandle)
@@ -337,6 +337,7 @@ namespace SvgEditing.Tools
 
 									this.primaryPath.Transform(viewMatrix);
                                     this.primaryPath.AddEllipse(e.X - 2.5f, e.Y - 2.5f, 5f, 5f);
+                                    C = _LocationMove;
                                     break;
 								}
 								case 1:
@@ -399,7 +400,7 @@ namespace SvgEditing.Tools
 									this.primaryPath.Transform(viewMatrix);
 
                                     // Handle 0 moves the ellipse, so the preview handles follow
-                                    // the pointer, unlike the circle case.
+                                    // the pointer, as in the circle case.
                                     C = _LocationMove;
                                     break;
 								}
