@@ -576,9 +576,8 @@ namespace EldaLix.Tests
                     + "<path id='p' d='M 20 20 L 120 20 L 120 80' stroke='black' fill='none'/></svg>", out canvas))
                 {
                     SVGElement path = ById(canvas, "p");
-                    // The press is near the node (120,20) but off the two lines through it: a
-                    // segment under the pointer takes the press before the nodes of earlier
-                    // segments. The node lands under the pointer.
+                    // The press is near the node (120,20) but off the two lines through it. The
+                    // node lands under the pointer.
                     Point from = ToClient(canvas, 122, 18);
                     Point to = ToClient(canvas, 150, 40);
                     PointF view = canvas.PointClientToView((PointF)to);
