@@ -1,7 +1,5 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using System.Xml;
-using Drawing;
 using EldaLix.SVG.DataType;
 using EldaLix.SVG.Document;
 
@@ -34,22 +32,8 @@ namespace EldaLix.SVG.ClipAndMask
         /// </summary>
         internal GraphicsPath GetClipPath(RectangleF elementBox)
         {
-            GraphicsPath result = new GraphicsPath(FillMode.Winding);
-            for (XmlNode node = FirstChild; node != null; node = node.NextSibling)
-            {
-                IPathProvider provider = node as IPathProvider;
-                SVGTransformableElement child = node as SVGTransformableElement;
-                if (provider == null || child == null || provider.GPath == null || provider.GPath.PointCount == 0)
-                {
-                    continue;
-                }
-                using (GraphicsPath childPath = (GraphicsPath)provider.GPath.Clone())
-                using (Matrix matrix = child.GetTransformMatrix())
-                {
-                    childPath.Transform(matrix);
-                    result.AddPath(childPath, false);
-                }
-            }
+            GraphicsPath result = GetChildOutlines();
+            result.FillMode = FillMode.Winding;
             using (Matrix own = new SVGTransformList(GetAttribute("transform")).FinalMatrix.GetGDIMatrix())
             {
                 if (GetAttribute("clipPathUnits").Trim() == "objectBoundingBox")

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Globalization;
 using System.Xml;
-using Drawing;
 using EldaLix.SVG.DataType;
 using EldaLix.SVG.Document;
 using EldaLix.SVG.Paint;
@@ -78,23 +77,7 @@ namespace EldaLix.SVG.ClipAndMask
         {
             get
             {
-                GraphicsPath result = new GraphicsPath();
-                for (XmlNode node = FirstChild; node != null; node = node.NextSibling)
-                {
-                    IPathProvider provider = node as IPathProvider;
-                    SVGTransformableElement child = node as SVGTransformableElement;
-                    if (provider == null || child == null || provider.GPath == null || provider.GPath.PointCount == 0)
-                    {
-                        continue;
-                    }
-                    using (GraphicsPath childPath = (GraphicsPath)provider.GPath.Clone())
-                    using (Matrix matrix = child.GetTransformMatrix())
-                    {
-                        childPath.Transform(matrix);
-                        result.AddPath(childPath, false);
-                    }
-                }
-                return result;
+                return GetChildOutlines();
             }
         }
 
