@@ -93,6 +93,38 @@ namespace EldaLix.Tests
         }
 
         /// <summary>
+        /// A press and release of the left button at one place, with the pointer moved there first.
+        /// </summary>
+        internal static void Click(VectorControl canvas, Point point)
+        {
+            Mouse(canvas, "OnMouseMove", MouseButtons.None, point);
+            Mouse(canvas, "OnMouseDown", MouseButtons.Left, point);
+            Mouse(canvas, "OnMouseUp", MouseButtons.Left, point);
+        }
+
+        /// <summary>
+        /// A key as the canvas receives it from the form.
+        /// </summary>
+        internal static bool Key(VectorControl canvas, Keys key)
+        {
+            MethodInfo method = typeof(VectorControl).GetMethod("ProcessDialogKey", BindingFlags.Instance | BindingFlags.NonPublic);
+            return (bool)method.Invoke(canvas, new object[] { key });
+        }
+
+        /// <summary>
+        /// A shown canvas whose document starts at its top left corner, with all its elements
+        /// selected under <paramref name="tool"/> and repainted so that their handles show.
+        /// </summary>
+        internal static Form ShowWithTool(string svg, Operator tool, out VectorControl canvas)
+        {
+            Form form = Show(svg, c => c.CanvasMargin = new Margin(0, 0, 0, 0), out canvas);
+            canvas.SelectAll();
+            canvas.CurrentOperator = tool;
+            canvas.Refresh();
+            return form;
+        }
+
+        /// <summary>
         /// Types a character into the canvas, as a key press does.
         /// </summary>
         internal static void Type(VectorControl canvas, char character)
@@ -103,6 +135,12 @@ namespace EldaLix.Tests
         internal static SVGElement ById(VectorControl canvas, string id)
         {
             return canvas.Document.GetElementById(id);
+        }
+
+        internal static SVGElement LastChild(VectorControl canvas)
+        {
+            SVGElementCollection children = canvas.Document.RootElement.ChildElements;
+            return children[children.Count - 1];
         }
     }
 }

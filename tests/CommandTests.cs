@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Globalization;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
@@ -77,23 +76,6 @@ namespace EldaLix.Tests
         private static string[] ChildIds(SVGElement parent)
         {
             return Ids(((ContainerElement)parent).ChildElements);
-        }
-
-        /// <summary>
-        /// A key as the canvas receives it from the form.
-        /// </summary>
-        private static bool Key(VectorControl canvas, Keys key)
-        {
-            MethodInfo method = typeof(VectorControl).GetMethod("ProcessDialogKey", BindingFlags.Instance | BindingFlags.NonPublic);
-            return (bool)method.Invoke(canvas, new object[] { key });
-        }
-
-        private static void Click(VectorControl canvas, float x, float y)
-        {
-            Point point = Point.Round(canvas.PointViewToClient(new PointF(x, y)));
-            Mouse(canvas, "OnMouseMove", MouseButtons.None, point);
-            Mouse(canvas, "OnMouseDown", MouseButtons.Left, point);
-            Mouse(canvas, "OnMouseUp", MouseButtons.Left, point);
         }
 
         /// <summary>
@@ -846,13 +828,13 @@ namespace EldaLix.Tests
                 {
                     string before = canvas.Document.DocumentElement.OuterXml;
 
-                    Click(canvas, 50, 40);
+                    Click(canvas, ToClient(canvas, 50, 40));
                     Assert.Equal(0, canvas.Selection.Count);
                     canvas.Delete();
                     Key(canvas, Keys.Right);
                     Assert.Equal(before, canvas.Document.DocumentElement.OuterXml);
 
-                    Click(canvas, 130, 70);
+                    Click(canvas, ToClient(canvas, 130, 70));
                     Assert.Equal(new[] { "b" }, Ids(canvas.Selection));
                     canvas.Delete();
                     Assert.Equal(new[] { "a" }, ChildIds(canvas.Document.RootElement));

@@ -199,9 +199,9 @@ namespace EldaLix.Tests
                 {
                     canvas.CurrentOperator = Operator.Transform;
                     Point point = ToClient(canvas, 50, 40);
-                    Drag(canvas, point, point);
+                    Click(canvas, point);
                     Assert.Same(ById(canvas, "g"), canvas.Selection[0]);
-                    typeof(VectorControl).GetMethod("ProcessDialogKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(canvas, new object[] { Keys.Delete });
+                    Key(canvas, Keys.Delete);
 
                     Assert.Null(ById(canvas, "r"));
                     using (Bitmap bitmap = new Bitmap(canvas.Width, canvas.Height))

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using System.Reflection;
 using System.Windows.Forms;
 using EldaLix.Forms;
 using EldaLix.SVG;
@@ -130,11 +129,7 @@ namespace EldaLix.Tests
         /// </summary>
         private static Form ShowTool(string content, Operator tool, out VectorControl canvas)
         {
-            Form form = Canvas.Show("<svg xmlns='http://www.w3.org/2000/svg' width='400' height='400'>" + content + "</svg>", c => c.CanvasMargin = new Margin(0, 0, 0, 0), out canvas);
-            canvas.SelectAll();
-            canvas.CurrentOperator = tool;
-            canvas.Refresh();
-            return form;
+            return ShowWithTool("<svg xmlns='http://www.w3.org/2000/svg' width='400' height='400'>" + content + "</svg>", tool, out canvas);
         }
 
         [Fact]
@@ -200,7 +195,7 @@ namespace EldaLix.Tests
                 VectorControl canvas;
                 using (Form form = ShowTool("<path id='p' d='M 60 60 L 160 60 L 160 140 Z'/>", Operator.Path, out canvas))
                 {
-                    Drag(canvas, ToClient(canvas, 60, 60), ToClient(canvas, 60, 60));
+                    Click(canvas, ToClient(canvas, 60, 60));
                     Assert.Equal("M160 60 L160 140 z", ById(canvas, "p").GetAttribute(GetLiteral(2912)));
                 }
             });
@@ -215,8 +210,8 @@ namespace EldaLix.Tests
                 using (Form form = ShowTool("<path id='p' d='M 260 220 L 360 220 L 360 300'/>", Operator.NodeEdit, out canvas))
                 {
                     // The click is on the start node but off the line through it.
-                    Drag(canvas, ToClient(canvas, 258, 218), ToClient(canvas, 258, 218));
-                    typeof(VectorControl).GetMethod("ProcessDialogKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(canvas, new object[] { Keys.Delete });
+                    Click(canvas, ToClient(canvas, 258, 218));
+                    Key(canvas, Keys.Delete);
                     Assert.Equal("M360 220 L360 300", ById(canvas, "p").GetAttribute(GetLiteral(2912)));
                 }
             });
@@ -231,7 +226,7 @@ namespace EldaLix.Tests
                 const string Path = "<path id='p' d='M 260 320 L 360 320 L 360 370'/>";
                 using (Form form = ShowTool(Path, Operator.Path, out canvas))
                 {
-                    Drag(canvas, ToClient(canvas, 360, 320), ToClient(canvas, 360, 320));
+                    Click(canvas, ToClient(canvas, 360, 320));
                     Assert.Equal("M260 320 L360 370", ById(canvas, "p").GetAttribute(GetLiteral(2912)));
                 }
                 using (Form form = ShowTool(Path, Operator.NodeEdit, out canvas))

@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using EldaLix.Forms;
@@ -162,13 +161,10 @@ namespace EldaLix.Tests
                     {
                         string before = ById(canvas, "t").InnerXml;
                         canvas.CurrentOperator = Operator.Text;
-                        Point point = ToClient(canvas, 20, 45);
-                        Mouse(canvas, "OnMouseMove", MouseButtons.None, point);
-                        Mouse(canvas, "OnMouseDown", MouseButtons.Left, point);
-                        Mouse(canvas, "OnMouseUp", MouseButtons.Left, point);
+                        Click(canvas, ToClient(canvas, 20, 45));
                         foreach (Keys key in new[] { Keys.Home, Keys.Right, Keys.Right, Keys.End | Keys.Shift, Keys.Delete })
                         {
-                            typeof(VectorControl).GetMethod("ProcessDialogKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(canvas, new object[] { key });
+                            Key(canvas, key);
                         }
                         Assert.Equal("He", ById(canvas, "t").InnerText);
                         canvas.Undo();

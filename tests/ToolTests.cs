@@ -66,13 +66,6 @@ namespace EldaLix.Tests
             throw new MissingMethodException(target.GetType().Name, name);
         }
 
-        private static void Click(VectorControl canvas, Point point)
-        {
-            Mouse(canvas, "OnMouseMove", MouseButtons.None, point);
-            Mouse(canvas, "OnMouseDown", MouseButtons.Left, point);
-            Mouse(canvas, "OnMouseUp", MouseButtons.Left, point);
-        }
-
         private static float Number(XmlElement element, string name)
         {
             return float.Parse(element.GetAttribute(name), NumberStyles.Float, CultureInfo.CurrentCulture);
@@ -441,7 +434,7 @@ namespace EldaLix.Tests
                     DoubleClick(canvas, ToClient(canvas, 50, 40));
                     SVGTextBlockElement block = Assert.IsType<SVGTextBlockElement>(ById(canvas, "a").FirstChild);
 
-                    Assert.True((bool)Call(canvas, "ProcessDialogKey", Keys.A | Keys.Control));
+                    Assert.True(Key(canvas, Keys.A | Keys.Control));
                     Type(canvas, 'Q');
                     Assert.Equal("Q", block.InnerText);
                     canvas.Undo();
@@ -539,19 +532,6 @@ namespace EldaLix.Tests
         }
 
         /// <summary>
-        /// The node tool on the only element of <paramref name="svg"/>, after a repaint has shown
-        /// its handles (and those of the editor it opens for paths and points elements).
-        /// </summary>
-        private static Form ShowNodeTool(string svg, out VectorControl canvas)
-        {
-            Form form = Show(svg, out canvas);
-            canvas.SelectAll();
-            canvas.CurrentOperator = Operator.NodeEdit;
-            canvas.Refresh();
-            return form;
-        }
-
-        /// <summary>
         /// The numbers written in an attribute, in order.
         /// </summary>
         private static float[] Numbers(XmlElement element, string name)
@@ -571,9 +551,9 @@ namespace EldaLix.Tests
             BehindLicence(() =>
             {
                 VectorControl canvas;
-                using (Form form = ShowNodeTool(
+                using (Form form = ShowWithTool(
                     "<svg xmlns='http://www.w3.org/2000/svg' width='300' height='200'>"
-                    + "<path id='p' d='M 20 20 L 120 20 L 120 80' stroke='black' fill='none'/></svg>", out canvas))
+                    + "<path id='p' d='M 20 20 L 120 20 L 120 80' stroke='black' fill='none'/></svg>", Operator.NodeEdit, out canvas))
                 {
                     SVGElement path = ById(canvas, "p");
                     // The press is near the node (120,20) but off the two lines through it. The
@@ -602,9 +582,9 @@ namespace EldaLix.Tests
             BehindLicence(() =>
             {
                 VectorControl canvas;
-                using (Form form = ShowNodeTool(
+                using (Form form = ShowWithTool(
                     "<svg xmlns='http://www.w3.org/2000/svg' width='300' height='200'>"
-                    + "<polyline id='p' points='20,20 120,20 120,80' stroke='black' fill='none'/></svg>", out canvas))
+                    + "<polyline id='p' points='20,20 120,20 120,80' stroke='black' fill='none'/></svg>", Operator.NodeEdit, out canvas))
                 {
                     SVGElement polyline = ById(canvas, "p");
                     Point to = ToClient(canvas, 150, 40);
@@ -944,8 +924,7 @@ namespace EldaLix.Tests
         {
             canvas.CurrentOperator = tool;
             Drag(canvas, from, to);
-            SVGElementCollection children = canvas.Document.RootElement.ChildElements;
-            return children[children.Count - 1];
+            return LastChild(canvas);
         }
 
         [Fact]

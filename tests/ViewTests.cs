@@ -69,9 +69,7 @@ namespace EldaLix.Tests
         private static void Click(VectorControl canvas, Point point)
         {
             Cursor.Position = canvas.PointToScreen(point);
-            Mouse(canvas, "OnMouseMove", MouseButtons.None, point);
-            Mouse(canvas, "OnMouseDown", MouseButtons.Left, point);
-            Mouse(canvas, "OnMouseUp", MouseButtons.Left, point);
+            Canvas.Click(canvas, point);
             Raise(canvas, "OnClick", EventArgs.Empty);
         }
 
@@ -108,12 +106,6 @@ namespace EldaLix.Tests
         private static bool IsDark(Color color)
         {
             return color.R < 100 && color.G < 100 && color.B < 100;
-        }
-
-        private static SVGElement LastChild(VectorControl canvas)
-        {
-            SVGElementCollection children = canvas.Document.RootElement.ChildElements;
-            return children[children.Count - 1];
         }
 
         private static float Number(SVGElement element, string name)
