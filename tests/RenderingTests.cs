@@ -317,6 +317,30 @@ namespace EldaLix.Tests
         }
 
         [Fact]
+        public void StrokeOpacityOwnOrInheritedMakesTheStrokeTranslucentTimesOpacity()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Shown("<rect x='20' y='20' width='100' height='60' fill='none' stroke='blue' stroke-width='16' stroke-opacity='0.4'/>"
+                    + "<rect x='180' y='20' width='100' height='60' fill='none' stroke='blue' stroke-width='16' opacity='0.5' stroke-opacity='0.5'/>"
+                    + "<g stroke-opacity='0.4'><rect x='180' y='140' width='100' height='60' fill='none' stroke='blue' stroke-width='16'/></g>", out canvas))
+                using (Bitmap bitmap = Paint(canvas))
+                {
+                    int[] expected = { 153, 191, 153 };
+                    Point[] onStroke = { Canvas.ToClient(canvas, 16, 45), Canvas.ToClient(canvas, 184, 45), Canvas.ToClient(canvas, 184, 165) };
+                    for (int i = 0; i < 3; i++)
+                    {
+                        Color stroke = bitmap.GetPixel(onStroke[i].X, onStroke[i].Y);
+                        Assert.Equal(255, stroke.B);
+                        Assert.InRange(stroke.R, expected[i] - 3, expected[i] + 3);
+                        Assert.InRange(stroke.G, expected[i] - 3, expected[i] + 3);
+                    }
+                }
+            });
+        }
+
+        [Fact]
         public void TextLooksTheSameOnTheFirstPaintAfterAnEditAndOnRepaints()
         {
             BehindLicence(() =>

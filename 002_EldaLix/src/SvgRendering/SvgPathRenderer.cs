@@ -399,7 +399,7 @@ namespace SvgRendering
 			if (!flag)
 			{
 				SVGNumber groupOpacity = context.GetGroupProperties().Opacity;
-				float opacity = groupOpacity.Value;
+				float opacity = groupOpacity.Value * context.GetStrokeProperties().Opacity.Value;
 				SVGNumber strokeWidth = context.GetStrokeProperties().Width;
 				float width = strokeWidth.Value;
 				// The pen starts with no colour. Its brush is assigned below only when a paint
