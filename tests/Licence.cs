@@ -11,7 +11,7 @@ namespace EldaLix.Tests
     /// </summary>
     internal static class Licence
     {
-        private static readonly FieldInfo CachedLicence = typeof(VectorControl).Assembly
+        internal static readonly FieldInfo CachedLicence = typeof(VectorControl).Assembly
             .GetType("Licensing.TrialLicenseProvider", true)
             .GetField("currentLicense", BindingFlags.NonPublic | BindingFlags.Static);
 

@@ -1,7 +1,4 @@
-using System;
 using System.ComponentModel;
-using System.Reflection;
-using System.Threading;
 using EldaLix.Forms;
 using Licensing;
 using Xunit;
@@ -14,13 +11,10 @@ namespace EldaLix.Tests
     [Collection("Licence")]
     public class LicenceTests
     {
-        private static readonly FieldInfo CachedLicence =
-            typeof(TrialLicenseProvider).GetField("currentLicense", BindingFlags.NonPublic | BindingFlags.Static);
-
         [Fact]
         public void ProviderRefusesWithoutALicence()
         {
-            CachedLicence.SetValue(null, null);
+            Licence.CachedLicence.SetValue(null, null);
             TrialLicenseProvider provider = new TrialLicenseProvider();
             Assert.Throws<LicenseException>(() => provider.GetLicense(LicenseManager.CurrentContext, typeof(VectorControl), null, true));
         }
@@ -28,31 +22,14 @@ namespace EldaLix.Tests
         [Fact]
         public void ControlMadeWithTheCachedLicenceReportsItsId()
         {
-            TrialLicense licence = new TrialLicense(12);
-            Exception failure = null;
-            Thread thread = new Thread(() =>
+            Licence.BehindLicence(() =>
             {
-                try
+                TrialLicense licence = (TrialLicense)Licence.CachedLicence.GetValue(null);
+                using (VectorControl control = new VectorControl())
                 {
-                    CachedLicence.SetValue(null, licence);
-                    using (VectorControl control = new VectorControl())
-                    {
-                        Assert.Equal(licence.GetInternalId(), control.GetLicenseMessage());
-                    }
-                }
-                catch (Exception e)
-                {
-                    failure = e;
-                }
-                finally
-                {
-                    CachedLicence.SetValue(null, null);
+                    Assert.Equal(licence.GetInternalId(), control.GetLicenseMessage());
                 }
             });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
-            Assert.Null(failure);
         }
     }
 }
