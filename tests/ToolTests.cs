@@ -545,6 +545,19 @@ namespace EldaLix.Tests
             return values;
         }
 
+        /// <summary>
+        /// Of the three points 20,20 120,20 120,80 only the middle one moved, to
+        /// <paramref name="view"/>.
+        /// </summary>
+        private static void AssertMiddlePointMovedTo(float[] numbers, PointF view)
+        {
+            Assert.Equal(6, numbers.Length);
+            Assert.Equal(new float[] { 20, 20 }, new float[] { numbers[0], numbers[1] });
+            Assert.InRange(numbers[2], view.X - 0.5f, view.X + 0.5f);
+            Assert.InRange(numbers[3], view.Y - 0.5f, view.Y + 0.5f);
+            Assert.Equal(new float[] { 120, 80 }, new float[] { numbers[4], numbers[5] });
+        }
+
         [Fact]
         public void PathEditorMovesTheDraggedNodeInOneUndoStep()
         {
@@ -563,12 +576,7 @@ namespace EldaLix.Tests
                     PointF view = canvas.PointClientToView((PointF)to);
                     Drag(canvas, from, to);
 
-                    float[] numbers = Numbers(path, GetLiteral(2912));
-                    Assert.Equal(6, numbers.Length);
-                    Assert.Equal(new float[] { 20, 20 }, new float[] { numbers[0], numbers[1] });
-                    Assert.InRange(numbers[2], view.X - 0.5f, view.X + 0.5f);
-                    Assert.InRange(numbers[3], view.Y - 0.5f, view.Y + 0.5f);
-                    Assert.Equal(new float[] { 120, 80 }, new float[] { numbers[4], numbers[5] });
+                    AssertMiddlePointMovedTo(Numbers(path, GetLiteral(2912)), view);
 
                     canvas.Undo();
                     Assert.Equal(string.Empty, path.GetAttribute(GetLiteral(2912)));
@@ -591,12 +599,7 @@ namespace EldaLix.Tests
                     PointF view = canvas.PointClientToView((PointF)to);
                     Drag(canvas, ToClient(canvas, 120, 20), to);
 
-                    float[] numbers = Numbers(polyline, GetLiteral(2896));
-                    Assert.Equal(6, numbers.Length);
-                    Assert.Equal(new float[] { 20, 20 }, new float[] { numbers[0], numbers[1] });
-                    Assert.InRange(numbers[2], view.X - 0.5f, view.X + 0.5f);
-                    Assert.InRange(numbers[3], view.Y - 0.5f, view.Y + 0.5f);
-                    Assert.Equal(new float[] { 120, 80 }, new float[] { numbers[4], numbers[5] });
+                    AssertMiddlePointMovedTo(Numbers(polyline, GetLiteral(2896)), view);
 
                     canvas.Undo();
                     Assert.Equal(string.Empty, polyline.GetAttribute(GetLiteral(2896)));
