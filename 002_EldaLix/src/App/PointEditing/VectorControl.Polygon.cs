@@ -736,9 +736,13 @@ namespace App.PointEditing
 								this.InvalidatePath(this.primaryPath);
 								foreach (int index in this.selectedPoints)
 								{
-									// Each index comes either from a selection made on this list
-									// or from Ctrl+A over the current count, so it is expected to
-									// index pOrigPoints.
+									// Each index comes from a selection made on this list or from
+									// Ctrl+A; a point removed since then can leave an index past
+									// pOrigPoints, which is skipped as the drag preview skips it.
+									if (index < 0 || index >= pOrigPoints.Length)
+									{
+										continue;
+									}
 									points = new PointF[] { pOrigPoints[index] };
 									mouseTranslate.TransformPoints(points);
 									this.polyPoints.ReplaceItem(new SVGPoint(points[0].X, points[0].Y), index);
