@@ -179,6 +179,9 @@ namespace App.Session
 			copy.presentationAttributes = presentationAttributes;
 			copy.cursorInfo = cursorInfo;
 			copy.labelInfo = labelInfo;
+			copy.counterInfo = counterInfo;
+			copy.isSpecified = isSpecified;
+			copy.isEnabled = isEnabled;
 			return copy;
 		}
 	}
