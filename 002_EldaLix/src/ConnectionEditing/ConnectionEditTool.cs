@@ -474,6 +474,10 @@ using System.Linq;
                                         this.SetDragMode(DragMode.MoveConnection);
                                         this.hoverConnection = hoveredConnection;
                                     }
+                                    else
+                                    {
+                                        this.SetDragMode(DragMode.None);
+                                    }
 
                                     return;
                                 }
@@ -958,7 +962,7 @@ using System.Linq;
                         // keeps points index+1 .. PointCount-2. For example, with 6 points and
                         // index 2, the head gets points 1, 2 and the projected point, and the tail
                         // gets points 3 and 4. Point 5 is carried by the copied end attributes.
-                        if (index > 0)
+                        if (index >= 0)
                         {
                             System.Drawing.Drawing2D.GraphicsPath path = branch.X6H1wM0MmI();
                             System.Drawing.PointF[] input = path.PathPoints;
