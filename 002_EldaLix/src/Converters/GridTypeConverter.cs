@@ -139,7 +139,7 @@ internal class GridTypeConverter : TypeConverter
             fields[i2++] = Convert.ToString(t.Size);
             
             var converter = new System.Drawing.ColorConverter();
-            fields[i2++] = converter.ConvertToString(d, e, t.Color);
+            fields[i2++] = t.Color.IsNamedColor || t.Color.IsEmpty ? converter.ConvertToString(d, e, t.Color) : "0x" + t.Color.ToArgb().ToString("X8", System.Globalization.CultureInfo.InvariantCulture);
             
             fields[i2++] = Convert.ToString(t.DrawBorder);
             fields[i2++] = Convert.ToString(t.GridType);
