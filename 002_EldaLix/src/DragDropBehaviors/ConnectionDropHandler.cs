@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Globalization;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using System.Xml;
@@ -394,9 +395,9 @@ namespace DragDropBehaviors
 										// shifted.
 										ptForm = new PointF(ptForm.X + this.symbolOffset.X, ptForm.Y + this.symbolOffset.Y);
 										var ptView = this.canvas.PointClientToView(ptForm);
-										// The transform text uses the current culture's float
+										// The transform text uses invariant culture float
 										// formatting.
-										string svgTransform = "translate(" + ((float)ptView.X - bounds.X - bounds.Width / 2f).ToString() + " " + ((float)ptView.Y - bounds.Y - bounds.Height / 2f).ToString() + ")";
+										string svgTransform = "translate(" + ((float)ptView.X - bounds.X - bounds.Width / 2f).ToString(CultureInfo.InvariantCulture) + " " + ((float)ptView.Y - bounds.Y - bounds.Height / 2f).ToString(CultureInfo.InvariantCulture) + ")";
 										use.SetAttribute("transform", svgTransform);
 										svgTransform = null;
 									}
@@ -534,10 +535,10 @@ namespace DragDropBehaviors
 							ptStartView = this.canvas.PointClientToView(ptStartView);
 							ptEndView = this.canvas.PointClientToView(ptEndView);
 
-							connection.SetAttribute(EldaLixAttributes.x1Attribute, ptStartView.X.ToString());
-							connection.SetAttribute(EldaLixAttributes.y1Attribute, ptStartView.Y.ToString());
-							connection.SetAttribute(EldaLixAttributes.x2Attribute, ptEndView.X.ToString());
-							connection.SetAttribute(EldaLixAttributes.y2Attribute, ptEndView.Y.ToString());
+							connection.SetAttribute(EldaLixAttributes.x1Attribute, ptStartView.X.ToString(CultureInfo.InvariantCulture));
+							connection.SetAttribute(EldaLixAttributes.y1Attribute, ptStartView.Y.ToString(CultureInfo.InvariantCulture));
+							connection.SetAttribute(EldaLixAttributes.x2Attribute, ptEndView.X.ToString(CultureInfo.InvariantCulture));
+							connection.SetAttribute(EldaLixAttributes.y2Attribute, ptEndView.Y.ToString(CultureInfo.InvariantCulture));
 
 							if (this.startConnection != null)
 							{
