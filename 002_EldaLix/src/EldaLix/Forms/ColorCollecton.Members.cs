@@ -95,10 +95,11 @@ namespace EldaLix.Forms
 
         internal void AddUniqueString(string s)
         {
-            // This check is by string equality against the same list that holds Color values.
-            if (!this.List.Contains(s))
+            // The string is stored as a named Color so the list holds only Color values.
+            System.Drawing.Color color = System.Drawing.Color.FromName(s);
+            if (!this.List.Contains(color))
             {
-                this.List.Add(s);
+                this.List.Add(color);
             }
         }
 
