@@ -37,12 +37,12 @@ namespace EldaLix.Forms.Design
 
 					// The value is normalised the same way as in PaintValue so that FindString can
 					// match it against the list entries.
-					string svalue = value.ToString().Replace(StringTable.GetLiteral(72), StringTable.GetLiteral(24));
+					string svalue = Convert.ToString(value).Replace(StringTable.GetLiteral(72), StringTable.GetLiteral(24));
 
 					svalue = cleanupPattern.Replace(svalue, StringTable.GetLiteral(24));
 					// FindString returns -1 when nothing matches, which leaves the list with no
 					// selection.
-					int index = listStyle.FindString(svalue);
+					int index = (value != null) ? listStyle.FindString(svalue) : -1;
 					svalue = null;
 					listStyle.SelectedIndex = index;
 					// The handler is attached after the initial selection is set, so the
