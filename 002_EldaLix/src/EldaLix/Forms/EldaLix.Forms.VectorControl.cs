@@ -360,8 +360,8 @@ namespace EldaLix.Forms
                     DataObject obj = new DataObject(StringTable.GetLiteral(2428), copy.OuterXml);
                     Clipboard.SetDataObject(obj);
                     copy = null;
-                    doc.isRendering = oldCacheUpdate;
                 }
+                doc.isRendering = oldCacheUpdate;
             }
         }
 
