@@ -280,7 +280,7 @@ namespace EldaLix.Forms
 					// The helper document is the edited document itself; recording is off while
 					// the new text block is built and styled so those steps leave no undo entries.
 					SVGDocument helperDocument = svgDocument;
-					helperDocument.IsRecording();
+					bool lastTracked = helperDocument.IsRecording();
 					helperDocument.SetRecording(false);
 
 					textBlock = element.MhrBrbn9vA();
@@ -289,11 +289,12 @@ namespace EldaLix.Forms
 					ApplyTextStyle( elements, false );
 
 					// Recording is switched on only for attaching the text block, so undoing
-					// removes it as one step; the earlier recording state is not restored
+					// removes it as one step; the earlier recording state is restored
 					// afterwards.
 					helperDocument.SetRecording(true);
 					element.vCtEoRoYhf(textBlock);
 					helperDocument.CommitUndoRecords();
+					helperDocument.SetRecording(lastTracked);
 				}
 				// The operator in effect before text editing is kept so the edit behavior can
 				// return to it.
@@ -438,7 +439,7 @@ namespace EldaLix.Forms
 						}
 					}
 					svgMarker.kp2Eb0VO4P( StringTable.GetLiteral(898), markerId );
-					svgDocument.SetRecording(lastTracked);
+					svgDocument.SetRecording(true);
 				}
 			}
 
