@@ -126,11 +126,11 @@ namespace EldaLix.Forms
 
                                 lineMatrix.TransformPoints(linePoints);
 
-                                line.SetSvgAttribute(Resources2.StringTable.GetLiteral(2298), linePoints[0].X.ToString());
-                                line.SetSvgAttribute(Resources2.StringTable.GetLiteral(2306), linePoints[0].Y.ToString());
+                                line.SetSvgAttribute(Resources2.StringTable.GetLiteral(2298), linePoints[0].X.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                                line.SetSvgAttribute(Resources2.StringTable.GetLiteral(2306), linePoints[0].Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
-                                line.SetSvgAttribute(Resources2.StringTable.GetLiteral(2314), linePoints[1].X.ToString());
-                                line.SetSvgAttribute(Resources2.StringTable.GetLiteral(2322), linePoints[1].Y.ToString());
+                                line.SetSvgAttribute(Resources2.StringTable.GetLiteral(2314), linePoints[1].X.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                                line.SetSvgAttribute(Resources2.StringTable.GetLiteral(2322), linePoints[1].Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
                                 linePoints = null;
                                 lineTransformed = true;
@@ -151,7 +151,7 @@ namespace EldaLix.Forms
                 EldaLix.SVG.BasicShapes.SVGConnectionElement connection = element as EldaLix.SVG.BasicShapes.SVGConnectionElement;
                 // A connection is always turned into a path and swapped into its parent's place,
                 // when it has a parent, before the attribute below is set on the new path. The
-                // recursion's tail then checks this original connection, not the new path, when it
+                // recursion's tail then checks the new path, not this original connection, when it
                 // appends to target.
                 EldaLix.SVG.SVGElement path = ((EldaLix.SVG.Interface.IPathConvertible)connection).ConvertToPath() as EldaLix.SVG.SVGElement;
 
@@ -161,6 +161,7 @@ namespace EldaLix.Forms
                 }
 
                 path.SetSvgAttribute(Resources2.StringTable.GetLiteral(1682), Resources2.StringTable.GetLiteral(2788));
+                element = path;
             }
             else if (element is EldaLix.SVG.Paths.SVGPathElement)
             {
@@ -430,17 +431,17 @@ namespace EldaLix.Forms
 
                 // An empty point list adds nothing. Otherwise the first point starts a subpath and
                 // each later point adds a segment; a polygon also gets a closing command. Numbers
-                // use the current culture's ToString.
+                // use invariant-culture formatting.
                 if (points.Length > 0)
                 {
-                    builder.Append(Resources2.StringTable.GetLiteral(2972) + points[0].X.ToString() +
-                        Resources2.StringTable.GetLiteral(24) + points[0].Y.ToString());
+                    builder.Append(Resources2.StringTable.GetLiteral(2972) + points[0].X.ToString(System.Globalization.CultureInfo.InvariantCulture) +
+                        Resources2.StringTable.GetLiteral(24) + points[0].Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 }
 
                 for (int index = 1; index < points.Length; index++)
                 {
-                    builder.Append(Resources2.StringTable.GetLiteral(2978) + points[index].X.ToString() +
-                       Resources2.StringTable.GetLiteral(24) + points[index].Y.ToString());
+                    builder.Append(Resources2.StringTable.GetLiteral(2978) + points[index].X.ToString(System.Globalization.CultureInfo.InvariantCulture) +
+                       Resources2.StringTable.GetLiteral(24) + points[index].Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 }
 
                 if (element is EldaLix.SVG.BasicShapes.SVGPolygonElement)
