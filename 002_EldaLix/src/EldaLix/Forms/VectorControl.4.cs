@@ -597,7 +597,7 @@ namespace EldaLix.Forms
 		{
 			// A single text element with no layout yet has no outline, so its raw path bounds plus
 			// a margin are repainted instead.
-			if (svgDocument.GetSelection().Count == 1 && svgDocument.GetSelection()[0] is SVGTextContentElement)
+			if (svgDocument.GetSelection().Count == 1 && svgDocument.GetSelection()[0] is SVGTextElement)
 			{
 				if (!((SVGTextContentElement)svgDocument.GetSelection()[0]).IsLayoutReady)
 				{
