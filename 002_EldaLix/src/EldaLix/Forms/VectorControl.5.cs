@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Globalization;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Drawing.Drawing2D;
@@ -154,7 +155,7 @@ namespace EldaLix.Forms
 						matrix.Invert();
 						if (!matrix.IsIdentity)
 						{
-							string text = StringTable.GetLiteral(834) + Math.Round(matrix.Elements[0], 2).ToString() + StringTable.GetLiteral(24) + Math.Round(matrix.Elements[1], 2).ToString() + StringTable.GetLiteral(24) + Math.Round(matrix.Elements[2], 2).ToString() + StringTable.GetLiteral(24) + Math.Round(matrix.Elements[3], 2).ToString() + StringTable.GetLiteral(24) + Math.Round(matrix.Elements[4], 2).ToString() + StringTable.GetLiteral(24) + Math.Round(matrix.Elements[5], 2).ToString() + StringTable.GetLiteral(762);
+							string text = StringTable.GetLiteral(834) + Math.Round(matrix.Elements[0], 2).ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(24) + Math.Round(matrix.Elements[1], 2).ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(24) + Math.Round(matrix.Elements[2], 2).ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(24) + Math.Round(matrix.Elements[3], 2).ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(24) + Math.Round(matrix.Elements[4], 2).ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(24) + Math.Round(matrix.Elements[5], 2).ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(762);
 							imported.kp2Eb0VO4P(StringTable.GetLiteral(1522), text);
 						}
 					}
@@ -235,7 +236,7 @@ namespace EldaLix.Forms
 				opacity = (float)Math.Round((double)Math.Max(0f, Math.Min(1f, strokeStyle.Opacity)), 2);
 				if (opacity != 1f)
 				{
-					element.kp2Eb0VO4P(StringTable.GetLiteral(1624), opacity.ToString());
+					element.kp2Eb0VO4P(StringTable.GetLiteral(1624), opacity.ToString(CultureInfo.InvariantCulture));
 				}
 			}
 
