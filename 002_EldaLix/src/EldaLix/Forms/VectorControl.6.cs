@@ -133,10 +133,9 @@ namespace EldaLix.Forms
             {
                 step = 10f;
             }
-            // The step is scaled by powers of maxZoomPercent / 10, not by powers of 10. The two
-            // agree only when maxZoomPercent is 100. With maxZoomPercent 1000 and exponent 2, a
-            // step of 2 becomes 2 * 100^2 = 20000.
-            float baseValue = this.maxZoomPercent / 10f;
+            // The step is scaled by powers of 10. With exponent 2, a step of 2 becomes
+            // 2 * 10^2 = 200.
+            float baseValue = 10f;
             step = (float)(step * Math.Pow((double)baseValue, (double)(int)exponent));
             // Sets a floor of one ruler unit in pixels, so ticks never come closer together than
             // one unit.
