@@ -620,6 +620,10 @@ namespace EldaLix.Forms
             // The first selected item is the size reference. Its path is cloned, so the transform
             // below does not change the element itself.
             IPathProvider sVGPath = this.svgDocument.GetSelection()[0] as IPathProvider;
+            if (sVGPath == null || sVGPath.GPath == null)
+            {
+                return;
+            }
             RectangleF empty = RectangleF.Empty;
             bool autoUpdate = this.svgDocument.IsRecording();
             this.svgDocument.SetRecording(true);
@@ -636,7 +640,7 @@ namespace EldaLix.Forms
                     // The same cloned path is reused for each element and cleared by Reset first.
                     sVGPath = (this.svgDocument.GetSelection()[i] as IPathProvider);
                     graphicsPath.Reset();
-                    if (sVGPath.GPath != null && sVGPath.GPath.PointCount > 1)
+                    if (sVGPath != null && sVGPath.GPath != null && sVGPath.GPath.PointCount > 1)
                     {
                         graphicsPath.AddPath(sVGPath.GPath, false);
                         graphicsPath.Transform(this.GetElementMatrix((SVGTransformableElement)sVGPath));
