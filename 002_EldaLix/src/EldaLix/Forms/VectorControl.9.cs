@@ -817,7 +817,7 @@ namespace EldaLix.Forms
 
             // Color is written as lowercase HTML hex so attributes compare consistently.
             string color = ColorFormatter.ToHtml(fillStyle.Color).ToLower();
-            string opacity = fillStyle.Opacity.ToString();
+            string opacity = fillStyle.Opacity.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
             // This list is passed to each ApplyElementStyle call alongside the fill attribute and
             // style names.
