@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using EldaLix.SVG.Interface;
 using EldaLix.SVG.Interface.Paths;
 using EldaLix.SVG.Document;
@@ -58,8 +59,8 @@ namespace EldaLix.SVG.Paths
             get
             {
                 // order follows path syntax: first control, second control, then end point;
-                // numbers use the current culture's format.
-                return "c" + X1.ToString() + "," + Y1.ToString() + "," + X2.ToString() + "," + Y2.ToString() + "," + X.ToString() + "," + Y.ToString();
+                // numbers use the invariant culture's format.
+                return "c" + X1.ToString(CultureInfo.InvariantCulture) + "," + Y1.ToString(CultureInfo.InvariantCulture) + "," + X2.ToString(CultureInfo.InvariantCulture) + "," + Y2.ToString(CultureInfo.InvariantCulture) + "," + X.ToString(CultureInfo.InvariantCulture) + "," + Y.ToString(CultureInfo.InvariantCulture);
             }
         }
         #endregion
