@@ -537,9 +537,9 @@ namespace EldaLix.SVG.Paths {
         public override string PathString {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get {
-                // X is formatted with the current culture, so a comma decimal separator can appear
-                // in the path text.
-                return Resources2.StringTable.GetLiteral(13604) + this.X.ToString();
+                // X is formatted with the invariant culture, so the decimal separator in the path
+                // text is always a period.
+                return Resources2.StringTable.GetLiteral(13604) + this.X.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
         }
     }
