@@ -13,6 +13,7 @@ using System.Management;
 using System.Security;
 using System.Security.AccessControl;
 using System.Resources;
+using System.Globalization;
 
 namespace Elements
 {
@@ -883,12 +884,12 @@ namespace Elements
 					string text = GetLineText(line).Replace("\n", newlineReplacement);
 					float width = graphics.MeasureString(text, font, 2000000, stringFormat).Width;
 					float left = x - width / 2f;
-					textElement.kp2Eb0VO4P("x", left.ToString());
-					textElement.kp2Eb0VO4P("y", (y + lineHeight / 2f).ToString());
+					textElement.kp2Eb0VO4P("x", left.ToString(CultureInfo.InvariantCulture));
+					textElement.kp2Eb0VO4P("y", (y + lineHeight / 2f).ToString(CultureInfo.InvariantCulture));
 					textElement.vCtEoRoYhf(OwnerDocument.CreateTextNode(text));
 					if (rotation != 0f)
 					{
-						textElement.kp2Eb0VO4P("transform", "rotate(" + rotation.ToString() + " " + x.ToString() + " " + y.ToString() + ")");
+						textElement.kp2Eb0VO4P("transform", "rotate(" + rotation.ToString(CultureInfo.InvariantCulture) + " " + x.ToString(CultureInfo.InvariantCulture) + " " + y.ToString(CultureInfo.InvariantCulture) + ")");
 					}
 					for (int i = 1; i < lines.Count; i++)
 					{
@@ -897,8 +898,8 @@ namespace Elements
 						text = GetLineText(line).Replace("\n", newlineReplacement);
 						width = graphics.MeasureString(text, font, 2000000, stringFormat).Width;
 						left = x - width / 2f;
-						span.kp2Eb0VO4P("x", left.ToString());
-						span.kp2Eb0VO4P("dy", lineHeight.ToString());
+						span.kp2Eb0VO4P("x", left.ToString(CultureInfo.InvariantCulture));
+						span.kp2Eb0VO4P("dy", lineHeight.ToString(CultureInfo.InvariantCulture));
 						if (text.Length > 0)
 						{
 							span.InnerText = text;
@@ -913,12 +914,12 @@ namespace Elements
 					string columnText = GetLineText(column).Replace("\n", newlineReplacement);
 					lineHeight = graphics.MeasureString(columnText, font, 2000000, stringFormat).Height;
 					float top = y - lineHeight / 2f;
-					textElement.kp2Eb0VO4P("x", (x + columnWidth / 2f).ToString());
-					textElement.kp2Eb0VO4P("y", top.ToString());
+					textElement.kp2Eb0VO4P("x", (x + columnWidth / 2f).ToString(CultureInfo.InvariantCulture));
+					textElement.kp2Eb0VO4P("y", top.ToString(CultureInfo.InvariantCulture));
 					textElement.vCtEoRoYhf(OwnerDocument.CreateTextNode(columnText));
 					if (rotation != 0f)
 					{
-						textElement.kp2Eb0VO4P("transform", "rotate(" + rotation.ToString() + " " + x.ToString() + " " + y.ToString() + ")");
+						textElement.kp2Eb0VO4P("transform", "rotate(" + rotation.ToString(CultureInfo.InvariantCulture) + " " + x.ToString(CultureInfo.InvariantCulture) + " " + y.ToString(CultureInfo.InvariantCulture) + ")");
 					}
 					for (int j = 1; j < lines.Count; j++)
 					{
@@ -927,8 +928,8 @@ namespace Elements
 						columnText = GetLineText(column).Replace("\n", newlineReplacement);
 						lineHeight = graphics.MeasureString(columnText, font, 2000000, stringFormat).Height;
 						top = y - lineHeight / 2f;
-						span.kp2Eb0VO4P("dx", columnWidth.ToString());
-						span.kp2Eb0VO4P("y", top.ToString());
+						span.kp2Eb0VO4P("dx", columnWidth.ToString(CultureInfo.InvariantCulture));
+						span.kp2Eb0VO4P("y", top.ToString(CultureInfo.InvariantCulture));
 						if (columnText.Length > 0)
 						{
 							span.InnerText = columnText;
