@@ -55,8 +55,7 @@ namespace LinkParsing
         public override String Text()
         {
             String text = "@import ";
-            // fileName is set to String.Empty and never assigned in this class, so Text() always
-            // includes an empty quoted name.
+            // fileName holds the location parsed by TryCreate, quoted in the rule text.
             if (fileName != null)
             {
                 text += "\"" + fileName + "\"";
@@ -87,6 +86,7 @@ namespace LinkParsing
                 if (location.Length > 0)
                 {
                     link = new UriLink(parseContext);
+                    link.fileName = location;
 
                     // tokens are replaced before the Uri is built, so a relative location is
                     // resolved after substitution.
