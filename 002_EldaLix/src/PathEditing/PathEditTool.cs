@@ -3856,6 +3856,8 @@ namespace PathEditing
                     }
                     else
                     {
+                        if (preNextCtrl.IsEmpty)
+                            preNextCtrl = preSeg.GetLastPoint(PathSegList);
                         SVGPathSegCurve newCurve = new SVGPathSegCurvetoCubicAbs(lastPoint.X, lastPoint.Y,
                             preNextCtrl.X, preNextCtrl.Y, secondCtrl.X, secondCtrl.Y);
                         PathSegList.ReplaceItem(newCurve, PathSegList.IndexOf(nextCurve));
@@ -3951,7 +3953,7 @@ namespace PathEditing
                     SVGPathSeg seg = segs[i];
                     if (i == 0 && !(seg is SVGPathSegMove))
                     {
-                        PointF start = seg.GetRelativePreControl(PathSegList);
+                        PointF start = PathSegList.PreviousSibling(seg).GetLastPoint(PathSegList);
                         pathString += String.Format(StringTable.GetLiteral(23780), start.X, start.Y);
                     }
                     pathString += seg.ToString();
