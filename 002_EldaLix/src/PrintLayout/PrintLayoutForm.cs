@@ -354,6 +354,7 @@ namespace PrintLayout
 			dlg.PageSettings = pageSettings;
 			if(dlg.ShowDialog(this) == DialogResult.OK) {
 				pageSettings = dlg.PageSettings;
+				UpdateScale();
 				previewLabel.Invalidate();
 			}
 		}
