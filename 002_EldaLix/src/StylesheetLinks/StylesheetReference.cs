@@ -44,8 +44,9 @@ namespace StylesheetLinks
 				title = linkElement.GetAttribute(Resources2.StringTable.GetLiteral(3082)).Trim();
 				mediaType = linkElement.GetAttribute(Resources2.StringTable.GetLiteral(9150)).Trim();
 			}
-			// This line runs outside the null check, so a null element throws here.
-			content = element.InnerText;
+			// A null element leaves content empty.
+			if (element != null)
+				content = element.InnerText;
 		}
 
 
