@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Globalization;
 using System.Windows.Forms;
 using EldaLix.Forms;
 using EldaLix.SVG;
@@ -1136,15 +1137,15 @@ namespace SvgEditing.Tools
 				{
 					case 0:
 					{
-						_Parameters.Add("cx", P.X.ToString());
-						_Parameters.Add("cy", P.Y.ToString());
+						_Parameters.Add("cx", P.X.ToString(CultureInfo.InvariantCulture));
+						_Parameters.Add("cy", P.Y.ToString(CultureInfo.InvariantCulture));
 
 						break;
 					}
 					case 1:
 					{
 						float _Radius = (float)Math.Sqrt(Math.Pow((P.X - anchors[0].X), 2) + Math.Pow((P.Y - anchors[0].Y), 2));
-						_Parameters.Add("r", _Radius.ToString());
+						_Parameters.Add("r", _Radius.ToString(CultureInfo.InvariantCulture));
 
 						break;
 					}
@@ -1169,8 +1170,8 @@ namespace SvgEditing.Tools
 				{
 					case 0:
 					{
-						_Parameters.Add("cx", P.X.ToString());
-						_Parameters.Add("cy", P.Y.ToString());
+						_Parameters.Add("cx", P.X.ToString(CultureInfo.InvariantCulture));
+						_Parameters.Add("cy", P.Y.ToString(CultureInfo.InvariantCulture));
 
 						break;
 					}
@@ -1191,7 +1192,7 @@ namespace SvgEditing.Tools
 						{
 								this.radiusY = _RadiusY;
 						}
-						_Parameters.Add("ry", this.radiusY.ToString());
+						_Parameters.Add("ry", this.radiusY.ToString(CultureInfo.InvariantCulture));
 
 						break;
 					}
@@ -1211,7 +1212,7 @@ namespace SvgEditing.Tools
 						{
 							this.radiusX = _RadiusX;
 						}
-						_Parameters.Add("rx", this.radiusX.ToString());
+						_Parameters.Add("rx", this.radiusX.ToString(CultureInfo.InvariantCulture));
 
 						break;
 					}
@@ -1228,13 +1229,13 @@ namespace SvgEditing.Tools
 				PointF P = this.ToDocumentPoint(d);
 				if (_HandleIndex == 0)
 				{
-					_Parameters.Add("x1", P.X.ToString());
-					_Parameters.Add("y1", P.Y.ToString());
+					_Parameters.Add("x1", P.X.ToString(CultureInfo.InvariantCulture));
+					_Parameters.Add("y1", P.Y.ToString(CultureInfo.InvariantCulture));
 				}
 				else if (_HandleIndex == 1)
 				{
-					_Parameters.Add("x2", P.X.ToString());
-					_Parameters.Add("y2", P.Y.ToString());
+					_Parameters.Add("x2", P.X.ToString(CultureInfo.InvariantCulture));
+					_Parameters.Add("y2", P.Y.ToString(CultureInfo.InvariantCulture));
 				}
 				else if (this.CurrentState == EditModes.EditMode.MOVE)
 				{
@@ -1246,10 +1247,10 @@ namespace SvgEditing.Tools
                     float x2 = anchors[1].X + P.X - _LocationStart.X;
                     float y2 = anchors[1].Y + P.Y - _LocationStart.Y;
 					
-					_Parameters.Add("x1", x1.ToString());
-					_Parameters.Add("y1", y1.ToString());
-					_Parameters.Add("x2", x2.ToString());
-					_Parameters.Add("y2", y2.ToString());
+					_Parameters.Add("x1", x1.ToString(CultureInfo.InvariantCulture));
+					_Parameters.Add("y1", y1.ToString(CultureInfo.InvariantCulture));
+					_Parameters.Add("x2", x2.ToString(CultureInfo.InvariantCulture));
+					_Parameters.Add("y2", y2.ToString(CultureInfo.InvariantCulture));
 				}
 			}
 			#endregion
@@ -1287,19 +1288,19 @@ namespace SvgEditing.Tools
 						// unchanged attributes do not produce undo records.
 						if (_X != _StartX)
 						{
-							_Parameters.Add("x", _X.ToString());
+							_Parameters.Add("x", _X.ToString(CultureInfo.InvariantCulture));
 						}
 						if (_Y != _StartY)
 						{
-							_Parameters.Add("y", _Y.ToString());
+							_Parameters.Add("y", _Y.ToString(CultureInfo.InvariantCulture));
 						}
 						if (_X2 - _X != _StartWidth)
 						{
-							_Parameters.Add("width", (_X2 - _X).ToString());
+							_Parameters.Add("width", (_X2 - _X).ToString(CultureInfo.InvariantCulture));
 						}
 						if (_Y2 - _Y != _StartHeight)
 						{
-							_Parameters.Add("height", (_Y2 - _Y).ToString());
+							_Parameters.Add("height", (_Y2 - _Y).ToString(CultureInfo.InvariantCulture));
 						}
 
 						break;
@@ -1313,19 +1314,19 @@ namespace SvgEditing.Tools
 
 						if (_X != _StartX)
 						{
-							_Parameters.Add("x", _X.ToString());
+							_Parameters.Add("x", _X.ToString(CultureInfo.InvariantCulture));
 						}
 						if (_Y != _StartY)
 						{
-							_Parameters.Add("y", _Y.ToString());
+							_Parameters.Add("y", _Y.ToString(CultureInfo.InvariantCulture));
 						}
 						if (_X2 - _X != _StartWidth)
 						{
-							_Parameters.Add("width", (_X2 - _X).ToString());
+							_Parameters.Add("width", (_X2 - _X).ToString(CultureInfo.InvariantCulture));
 						}
 						if (_Y2 - _Y != _StartHeight)
 						{
-							_Parameters.Add("height", (_Y2 - _Y).ToString());
+							_Parameters.Add("height", (_Y2 - _Y).ToString(CultureInfo.InvariantCulture));
 						}
 
 						break;
@@ -1339,19 +1340,19 @@ namespace SvgEditing.Tools
 
 						if (_X != _StartX)
 						{
-							_Parameters.Add("x", _X.ToString());
+							_Parameters.Add("x", _X.ToString(CultureInfo.InvariantCulture));
 						}
 						if (_Y != _StartY)
 						{
-							_Parameters.Add("y", _Y.ToString());
+							_Parameters.Add("y", _Y.ToString(CultureInfo.InvariantCulture));
 						}
 						if (_X2 - _X != _StartWidth)
 						{
-							_Parameters.Add("width", (_X2 - _X).ToString());
+							_Parameters.Add("width", (_X2 - _X).ToString(CultureInfo.InvariantCulture));
 						}
 						if (_Y2 - _Y != _StartHeight)
 						{
-							_Parameters.Add("height", (_Y2 - _Y).ToString());
+							_Parameters.Add("height", (_Y2 - _Y).ToString(CultureInfo.InvariantCulture));
 						}
 
 						break;
@@ -1365,19 +1366,19 @@ namespace SvgEditing.Tools
 
 						if (_X != _StartX)
 						{
-							_Parameters.Add("x", _X.ToString());
+							_Parameters.Add("x", _X.ToString(CultureInfo.InvariantCulture));
 						}
 						if (_Y != _StartY)
 						{
-							_Parameters.Add("y", _Y.ToString());
+							_Parameters.Add("y", _Y.ToString(CultureInfo.InvariantCulture));
 						}
 						if (_X2 - _X != _StartWidth)
 						{
-							_Parameters.Add("width", (_X2 - _X).ToString());
+							_Parameters.Add("width", (_X2 - _X).ToString(CultureInfo.InvariantCulture));
 						}
 						if (_Y2 - _Y != _StartHeight)
 						{
-							_Parameters.Add("height", (_Y2 - _Y).ToString());
+							_Parameters.Add("height", (_Y2 - _Y).ToString(CultureInfo.InvariantCulture));
 						}
 
 						break;
@@ -1389,8 +1390,8 @@ namespace SvgEditing.Tools
 						// and rx and ry get the same value.
 						this.radiusX = (int)Math.Max(0, this.anchors[1].X - _Location.X);
 
-						_Parameters.Add("rx", this.radiusX.ToString());
-						_Parameters.Add("ry", this.radiusX.ToString());
+						_Parameters.Add("rx", this.radiusX.ToString(CultureInfo.InvariantCulture));
+						_Parameters.Add("ry", this.radiusX.ToString(CultureInfo.InvariantCulture));
 						break;
 					}
 					case 5:
@@ -1399,8 +1400,8 @@ namespace SvgEditing.Tools
 						// handle 4, rx and ry are kept equal.
 						this.radiusX = (int)Math.Max(0, _Location.Y - this.anchors[1].Y);
 
-						_Parameters.Add("rx", this.radiusX.ToString());
-						_Parameters.Add("ry", this.radiusX.ToString());
+						_Parameters.Add("rx", this.radiusX.ToString(CultureInfo.InvariantCulture));
+						_Parameters.Add("ry", this.radiusX.ToString(CultureInfo.InvariantCulture));
 						break;
 					}
 				}
@@ -1419,11 +1420,11 @@ namespace SvgEditing.Tools
 
 					if (_X != _StartX)
 					{
-						_Parameters["x"] = _X.ToString();
+						_Parameters["x"] = _X.ToString(CultureInfo.InvariantCulture);
 					}
 					if (_Y != _StartY)
 					{
-						_Parameters["y"] = _Y.ToString();
+						_Parameters["y"] = _Y.ToString(CultureInfo.InvariantCulture);
 					}
 				}
 			}
