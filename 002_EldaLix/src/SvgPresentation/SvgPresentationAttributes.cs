@@ -25,7 +25,7 @@ namespace SvgPresentation
         {
             // defaults use concrete values, as opposed to emptyAttributes where every field
             // reports IsEmpty.
-            defaultAttributes = new SvgPresentationAttributes(new SVGString(""), new SVGString(""), new SVGLength("", null, LengthDirection.Viewport), new SVGNumber(0f), new SVGString(""), new SVGString(""), new SVGString(""), new SVGString(""));
+            defaultAttributes = new SvgPresentationAttributes(new SVGString(""), new SVGString(""), new SVGLength("", null, LengthDirection.Viewport), new SVGNumber(1f), new SVGString(""), new SVGString(""), new SVGString(""), new SVGString(""));
             emptyAttributes = new SvgPresentationAttributes(SVGString.Empty, SVGString.Empty, SVGLength.Empty, SVGNumber.Empty, SVGString.Empty, SVGString.Empty, SVGString.Empty, SVGString.Empty);
         }
 
