@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Text;
+using System.Globalization;
 using System.Xml;
 using Rendering;
 using Editing.Undo;
@@ -277,7 +278,7 @@ namespace SvgTextEditing
                         // The end point keeps the glyph's top Y, so it lines up with the start
                         // point stored for the same character.
                         charEndLocations.Add(index, new PointF(position.X, location.Y));
-                        charDescents.Add(index, charSize.Height);
+                        charDescents.Add(index, ascent + baselineOffset);
                         curChar = null;
                     }
                 }
@@ -743,10 +744,10 @@ namespace SvgTextEditing
                             {
                                 descent = (float)charDescents[charIndex];
                             }
-                            charElement.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(1018), location.X.ToString());
+                            charElement.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(1018), location.X.ToString(CultureInfo.InvariantCulture));
                             // The stored location is a glyph top. Adding the stored descent moves
                             // y back to the baseline.
-                            charElement.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(1038), (location.Y + descent).ToString());
+                            charElement.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(1038), (location.Y + descent).ToString(CultureInfo.InvariantCulture));
                         }
 
                         elements.Add(charElement);
