@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Globalization;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
@@ -684,10 +685,10 @@ namespace SvgTextEditing2
                             height = font.GetHeight();
                     }
 
-                    element.SetSvgAttribute(StringTable.GetLiteral(1018), left.ToString());
-                    element.SetSvgAttribute(StringTable.GetLiteral(1038), top.ToString());
-                    element.SetSvgAttribute(StringTable.GetLiteral(2154), width.ToString());
-                    element.SetSvgAttribute(StringTable.GetLiteral(2168), height.ToString());
+                    element.SetSvgAttribute(StringTable.GetLiteral(1018), left.ToString(CultureInfo.InvariantCulture));
+                    element.SetSvgAttribute(StringTable.GetLiteral(1038), top.ToString(CultureInfo.InvariantCulture));
+                    element.SetSvgAttribute(StringTable.GetLiteral(2154), width.ToString(CultureInfo.InvariantCulture));
+                    element.SetSvgAttribute(StringTable.GetLiteral(2168), height.ToString(CultureInfo.InvariantCulture));
 
                     owner.SetRecording(true);
                     this.SetTextBlock(canvas.ImportElement(element) as SVGTextBlockElement);
@@ -907,7 +908,8 @@ namespace SvgTextEditing2
             // effect.
             while (true)
             {
-                if (IsSelectionOnly())
+                SVGTextBlockElement block = textBlock;
+                if (block != null && block.ParentNode != null)
                 {
                     if (!hideCursor)
                     {
