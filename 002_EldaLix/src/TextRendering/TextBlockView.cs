@@ -89,6 +89,7 @@ namespace TextRendering
 						if (savedStyleContainer != null)
 						{
 							Element.StyleContainer = savedStyleContainer;
+							savedStyleContainer = null;
 							Element.UpdatePath(false);
 							OwnerDocument.QueueOrNotify(Element, true);
 						}
@@ -254,7 +255,11 @@ namespace TextRendering
 					else 
 					{
 						// The editing path reuses the brush built by the last non-editing draw; it
-						// does not create one.
+						// creates one only when no normal draw has built one yet.
+						if (textBrush == null)
+						{
+							textBrush = CreatePaintBrush(new SVGPaint(StyleSheet.GetFontAttributes().Fill.Value, Element, string.Empty) as ISVGColor, Bounds, context, Element, 1f);
+						}
 						graphics.DrawString(Element.InnerText, font, textBrush, Bounds, stringFormat);
 					}
 				}
