@@ -198,6 +198,11 @@ namespace Tools
                     case HitArea.ScaleTopMiddle:
                         this.canvas.Cursor = CursorCatalog.SizeNSCursor;
                         anchorIndex = 1;
+                        if (!canScale)
+                        {
+                            value = HitArea.None;
+                        }
+
                         break;
 
                     case HitArea.ScaleBottomMiddle:
