@@ -765,8 +765,8 @@ using System.Linq;
                                                 int targetIndex = -1;
                                                 Drawing.IPathProvider target = this.FindConnectionTarget(mouseClientPos, ref mousePointView, ref targetIndex, EldaLix.Forms.ConnectionTargetType.EndElement);
                                                 me = document.CreateElement(Resources2.StringTable.GetLiteral(2494)) as EldaLix.SVG.SVGElement;
-                                                me.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2298), sourcePoint.X.ToString());
-                                                me.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2306), sourcePoint.Y.ToString());
+                                                me.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2298), sourcePoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                                                me.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2306), sourcePoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
                                                 if (target != null)
                                                 {
                                                     EldaLix.SVG.SVGTransformableElement targetElement = target as EldaLix.SVG.SVGTransformableElement;
@@ -793,8 +793,8 @@ using System.Linq;
                                                 }
 
                                                 me.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(9150), this.canvas.ConnectionType.ToString());
-                                                me.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2314), targetPoint.X.ToString());
-                                                me.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2322), targetPoint.Y.ToString());
+                                                me.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2314), targetPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                                                me.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2322), targetPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
                                             }
 
                                             if (this.startElement != null)
@@ -934,19 +934,19 @@ using System.Linq;
                             sourceElement.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2322), branch.GetAttribute(Resources2.StringTable.GetLiteral(2322)));
                         }
 
-                        sourceElement.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2298), minputPoint.X.ToString());
-                        sourceElement.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2306), minputPoint.Y.ToString());
+                        sourceElement.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2298), minputPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                        sourceElement.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2306), minputPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
                         if (endPoint.HasValue)
                         {
-                            element.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2314), endPoint.Value.X.ToString());
-                            element.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2322), endPoint.Value.Y.ToString());
+                            element.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2314), endPoint.Value.X.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                            element.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2322), endPoint.Value.Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
                         }
 
                         // The new branch starts at the projected point. Its end is set only when
                         // endPoint has a value; otherwise the caller supplies the end attributes.
-                        element.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2298), minputPoint.X.ToString());
-                        element.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2306), minputPoint.Y.ToString());
+                        element.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2298), minputPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                        element.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2306), minputPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
                         // Recording is switched on here, so the edits to the existing branch below
                         // become undo records. The caller restores its own recording state
@@ -977,8 +977,8 @@ using System.Linq;
 
                         gPath += gPoint;
                         branch.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2912), gPath);
-                        branch.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2314), minputPoint.X.ToString());
-                        branch.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2322), minputPoint.Y.ToString());
+                        branch.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2314), minputPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                        branch.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2322), minputPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
                         branch.mFs3v4Rhce(Resources2.StringTable.GetLiteral(1794));
 
                         if (sourceElement != null)
