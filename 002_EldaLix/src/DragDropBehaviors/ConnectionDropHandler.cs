@@ -474,7 +474,7 @@ namespace DragDropBehaviors
 										// The new translate is put in front of any existing
 										// transform, so it is applied last in SVG order and moves
 										// the already-transformed content.
-										string svgTransform = string.Format("{0}{1}", "translate(" + ((float)ptView.X - bounds.X - bounds.Width / 2f).ToString() + " " + ((float)ptView.Y - bounds.Y - bounds.Height / 2f).ToString() + ")", element.GetAttribute("transform"));
+										string svgTransform = string.Format("{0}{1}", "translate(" + ((float)ptView.X - bounds.X - bounds.Width / 2f).ToString(CultureInfo.InvariantCulture) + " " + ((float)ptView.Y - bounds.Y - bounds.Height / 2f).ToString(CultureInfo.InvariantCulture) + ")", element.GetAttribute("transform"));
 										element.SetAttribute("transform", svgTransform);
 										svgTransform = null;
 									}
