@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.ComponentModel;
+using System.Globalization;
 using System.Xml;
 using EldaLix.SVG;
 using EldaLix.SVG.DocumentStructure;
@@ -292,13 +293,13 @@ namespace EldaLix.Forms
                         {
                             var cel = cEl as SVGConnectionElement;
                             float val = cel.X1.Value;
-                            cel.SetAttribute(SVGConstants.AttX1, (val + 20).ToString());
+                            cel.SetAttribute(SVGConstants.AttX1, (val + 20).ToString(CultureInfo.InvariantCulture));
                             val = cel.Y1.Value;
-                            cel.SetAttribute(SVGConstants.AttY1, (val + 20).ToString());
+                            cel.SetAttribute(SVGConstants.AttY1, (val + 20).ToString(CultureInfo.InvariantCulture));
                             val = cel.X2.Value;
-                            cel.SetAttribute(SVGConstants.AttX2, (val + 20).ToString());
+                            cel.SetAttribute(SVGConstants.AttX2, (val + 20).ToString(CultureInfo.InvariantCulture));
                             val = cel.Y2.Value;
-                            cel.SetAttribute(SVGConstants.AttY2, (val + 20).ToString());
+                            cel.SetAttribute(SVGConstants.AttY2, (val + 20).ToString(CultureInfo.InvariantCulture));
                         }
                         else if (cEl is SVGTransformableElement)
                         {
