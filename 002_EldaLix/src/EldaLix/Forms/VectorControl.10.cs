@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Globalization;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Windows.Forms;
@@ -73,8 +74,8 @@ namespace EldaLix.Forms
 			svgDocument.SetRecording(true);
 			
 			string colorString = ilw19VIryIF3EQ2gqgV.ColorFormatter.B54ygAhKB6(strokeStyle.Color).ToLower();
-			string opacityString = strokeStyle.Opacity.ToString();
-			string widthString = strokeStyle.Width.ToString();
+			string opacityString = strokeStyle.Opacity.ToString(CultureInfo.InvariantCulture);
+			string widthString = strokeStyle.Width.ToString(CultureInfo.InvariantCulture);
 
 			StringBuilder sb = new StringBuilder();
 			// Dash lengths are joined with a separator after each one; an empty or null pattern
@@ -83,7 +84,7 @@ namespace EldaLix.Forms
 			{
 				for ( int i = 0; i < strokeStyle.DashPattern.Length; ++i )
 				{
-					sb.Append(strokeStyle.DashPattern[i].ToString() + StringTable.GetLiteral(24));
+					sb.Append(strokeStyle.DashPattern[i].ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(24));
 				}
 			}
 			ArrayList ownerGraphicProperties = new ArrayList(new string[]{StringTable.GetLiteral(2682),
@@ -149,7 +150,7 @@ namespace EldaLix.Forms
 			svgDocument.SetRecording(trackDocument);
 			
 			string fontFamilyName = fontStyle.FontName;
-			string fontSizeValue = fontStyle.Size.ToString();
+			string fontSizeValue = fontStyle.Size.ToString(CultureInfo.InvariantCulture);
 			string fontWeightValue = fontStyle.Bold ? StringTable.GetLiteral(1964) : StringTable.GetLiteral(1948);
 			string fontFontStyleValue = fontStyle.Italic ? StringTable.GetLiteral(2000) : StringTable.GetLiteral(1948);
 			string fontTextDecorationValue = fontStyle.Underline ? StringTable.GetLiteral(2050) : StringTable.GetLiteral(1948);
@@ -473,10 +474,10 @@ namespace EldaLix.Forms
 				PointF[] ps = new PointF[]{new PointF(x1,y1), new PointF(x2,y2)};
 				matrix.TransformPoints(ps);
 
-				line.kp2Eb0VO4P( StringTable.GetLiteral(2298), ps[0].X.ToString() );
-				line.kp2Eb0VO4P( StringTable.GetLiteral(2306), ps[0].Y.ToString() );
-				line.kp2Eb0VO4P( StringTable.GetLiteral(2314), ps[1].X.ToString() );
-				line.kp2Eb0VO4P( StringTable.GetLiteral(2322), ps[1].Y.ToString() );
+				line.kp2Eb0VO4P( StringTable.GetLiteral(2298), ps[0].X.ToString(CultureInfo.InvariantCulture) );
+				line.kp2Eb0VO4P( StringTable.GetLiteral(2306), ps[0].Y.ToString(CultureInfo.InvariantCulture) );
+				line.kp2Eb0VO4P( StringTable.GetLiteral(2314), ps[1].X.ToString(CultureInfo.InvariantCulture) );
+				line.kp2Eb0VO4P( StringTable.GetLiteral(2322), ps[1].Y.ToString(CultureInfo.InvariantCulture) );
 				line.kp2Eb0VO4P( StringTable.GetLiteral(1522), String.Empty );
 				ps = null;
 				return false;
@@ -493,7 +494,7 @@ namespace EldaLix.Forms
 					StringBuilder sb = new StringBuilder(100);
 					for ( int i = 0; i < ps.Length; ++i )
 					{
-						sb.Append( ps[i].X.ToString() + StringTable.GetLiteral(24) + ps[i].Y.ToString() + StringTable.GetLiteral(24) );
+						sb.Append( ps[i].X.ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(24) + ps[i].Y.ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(24) );
 					}
 		
 					styleable.kp2Eb0VO4P( StringTable.GetLiteral(2896), sb.ToString() );
@@ -512,12 +513,12 @@ namespace EldaLix.Forms
 				// between the opening and closing literals.
 				StringBuilder sb = new StringBuilder();
 				sb.Append(StringTable.GetLiteral(834));
-				sb.Append(matrix.Elements[0].ToString() + StringTable.GetLiteral(72));
-				sb.Append(matrix.Elements[1].ToString() + StringTable.GetLiteral(72));
-				sb.Append(matrix.Elements[2].ToString() + StringTable.GetLiteral(72));
-				sb.Append(matrix.Elements[3].ToString() + StringTable.GetLiteral(72));
-				sb.Append(matrix.Elements[4].ToString() + StringTable.GetLiteral(72));
-				sb.Append(matrix.Elements[5].ToString() + StringTable.GetLiteral(762));
+				sb.Append(matrix.Elements[0].ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(72));
+				sb.Append(matrix.Elements[1].ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(72));
+				sb.Append(matrix.Elements[2].ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(72));
+				sb.Append(matrix.Elements[3].ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(72));
+				sb.Append(matrix.Elements[4].ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(72));
+				sb.Append(matrix.Elements[5].ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(762));
 
 				styleable.kp2Eb0VO4P( StringTable.GetLiteral(1522), sb.ToString() );	
 				sb.Remove(0, sb.Length);
@@ -594,7 +595,7 @@ namespace EldaLix.Forms
 			for ( int i = 0; i < points.Length; ++i )
 			{
 				// Every coordinate, including the first, is preceded by the separator literal.
-				sb.Append( StringTable.GetLiteral(24) + points[i].X.ToString() + StringTable.GetLiteral(24) + points[i].Y.ToString() );
+				sb.Append( StringTable.GetLiteral(24) + points[i].X.ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(24) + points[i].Y.ToString(CultureInfo.InvariantCulture) );
 			}
 			return sb.ToString();
 		}
