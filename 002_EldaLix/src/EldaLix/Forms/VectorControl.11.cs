@@ -228,7 +228,7 @@ namespace EldaLix.Forms
                             float scale = (float)Math.Max(elementMatrix.Elements[0], elementMatrix.Elements[3]);
                             strokeWidth = strokeWidth / scale;
 
-                            element.SetSvgAttribute(Resources2.StringTable.GetLiteral(1596), strokeWidth.ToString());
+                            element.SetSvgAttribute(Resources2.StringTable.GetLiteral(1596), strokeWidth.ToString(System.Globalization.CultureInfo.InvariantCulture));
                         }
                     }
                 }
