@@ -210,7 +210,7 @@ namespace EldaLix.Forms
 				StringBuilder stringBuilder = new StringBuilder(100);
 				for (int i = 0; i < strokeStyle.DashPattern.Length; i++)
 				{
-					stringBuilder.Append(strokeStyle.DashPattern[i].ToString());
+					stringBuilder.Append(strokeStyle.DashPattern[i].ToString(CultureInfo.InvariantCulture));
 					stringBuilder.Append(' ');
 				}
 
@@ -225,7 +225,7 @@ namespace EldaLix.Forms
 			// A width attribute is written only when the width differs from 1.
 			if (!element.HasAttribute(StringTable.GetLiteral(1596)) && strokeStyle.Width != 1f)
 			{
-				element.kp2Eb0VO4P(StringTable.GetLiteral(1596), strokeStyle.Width.ToString());
+				element.kp2Eb0VO4P(StringTable.GetLiteral(1596), strokeStyle.Width.ToString(CultureInfo.InvariantCulture));
 			}
 
 			float opacity = 1f;
@@ -257,7 +257,7 @@ namespace EldaLix.Forms
 					opacity = (float)Math.Round((double)Math.Max(0f, Math.Min(1f, fillStyle.Opacity)), 2);
 					if (opacity != 1f)
 					{
-						element.kp2Eb0VO4P(StringTable.GetLiteral(1694), opacity.ToString());
+						element.kp2Eb0VO4P(StringTable.GetLiteral(1694), opacity.ToString(CultureInfo.InvariantCulture));
 					}
 				}
 			}
@@ -321,7 +321,7 @@ namespace EldaLix.Forms
 
 				if (!element.HasAttribute(StringTable.GetLiteral(1900)))
 				{
-					element.kp2Eb0VO4P(StringTable.GetLiteral(1900), fontStyle.Size.ToString());
+					element.kp2Eb0VO4P(StringTable.GetLiteral(1900), fontStyle.Size.ToString(CultureInfo.InvariantCulture));
 				}
 
 				if (!element.HasAttribute(StringTable.GetLiteral(1922)))
