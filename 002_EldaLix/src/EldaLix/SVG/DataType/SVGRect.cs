@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using EldaLix.SVG.Interface;
 using EldaLix.SVG.Interface.DataType;
@@ -138,7 +139,7 @@ namespace EldaLix.SVG.DataType
 		/// </summary>
 		public override string ToString()
 		{
-			return X.ToString() + " " + Y.ToString() + " " + Width.ToString() + " " + Height.ToString();
+			return X.ToString(CultureInfo.InvariantCulture) + " " + Y.ToString(CultureInfo.InvariantCulture) + " " + Width.ToString(CultureInfo.InvariantCulture) + " " + Height.ToString(CultureInfo.InvariantCulture);
 		}
 		#endregion
 	}
