@@ -8,6 +8,7 @@ using System.Drawing;
 using System.Drawing.Text;
 using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using EldaLix.SVG.Interface;
 using EldaLix.SVG.Text;
@@ -2441,10 +2442,10 @@ namespace EldaLix.SVG.Document
                                     new PointF(line.X2.Value, line.Y2.Value)
                                 };
                                 matrix.TransformPoints(points);
-                                line.InternalSetAttribute(StringTable.GetLiteral(2298), points[0].X.ToString());
-                                line.InternalSetAttribute(StringTable.GetLiteral(2306), points[0].Y.ToString());
-                                line.InternalSetAttribute(StringTable.GetLiteral(2314), points[1].X.ToString());
-                                line.InternalSetAttribute(StringTable.GetLiteral(2322), points[1].Y.ToString());
+                                line.InternalSetAttribute(StringTable.GetLiteral(2298), points[0].X.ToString(CultureInfo.InvariantCulture));
+                                line.InternalSetAttribute(StringTable.GetLiteral(2306), points[0].Y.ToString(CultureInfo.InvariantCulture));
+                                line.InternalSetAttribute(StringTable.GetLiteral(2314), points[1].X.ToString(CultureInfo.InvariantCulture));
+                                line.InternalSetAttribute(StringTable.GetLiteral(2322), points[1].Y.ToString(CultureInfo.InvariantCulture));
                                 changed = true;
                             }
                         }
@@ -2530,7 +2531,7 @@ namespace EldaLix.SVG.Document
                                 float scale = Math.Max(matrix.Elements[0], matrix.Elements[3]);
                                 strokeWidth /= scale;
                                 strokeWidth = Math.Max(0.03f, strokeWidth);
-                                element.InternalSetAttribute(StringTable.GetLiteral(1596), strokeWidth.ToString());
+                                element.InternalSetAttribute(StringTable.GetLiteral(1596), strokeWidth.ToString(CultureInfo.InvariantCulture));
                             }
                             // Only this branch adds to the accumulated matrix. The pattern export
                             // below uses it to undo the shape's scaling.
@@ -2602,10 +2603,10 @@ namespace EldaLix.SVG.Document
             if (accumulated.IsInvertible && !accumulated.IsIdentity)
             {
                 accumulated.Invert();
-                patternTransform = StringTable.GetLiteral(834) + accumulated.Elements[0].ToString()
-                    + StringTable.GetLiteral(72) + accumulated.Elements[1].ToString()
-                    + StringTable.GetLiteral(72) + accumulated.Elements[2].ToString()
-                    + StringTable.GetLiteral(72) + accumulated.Elements[3].ToString()
+                patternTransform = StringTable.GetLiteral(834) + accumulated.Elements[0].ToString(CultureInfo.InvariantCulture)
+                    + StringTable.GetLiteral(72) + accumulated.Elements[1].ToString(CultureInfo.InvariantCulture)
+                    + StringTable.GetLiteral(72) + accumulated.Elements[2].ToString(CultureInfo.InvariantCulture)
+                    + StringTable.GetLiteral(72) + accumulated.Elements[3].ToString(CultureInfo.InvariantCulture)
                     + StringTable.GetLiteral(21746);
             }
 
@@ -2635,8 +2636,8 @@ namespace EldaLix.SVG.Document
                 bool recording = element.OwnerDocument.IsRecording();
                 element.OwnerDocument.SetRecording(false);
 
-                image.InternalSetAttribute(StringTable.GetLiteral(2154), width.ToString());
-                image.InternalSetAttribute(StringTable.GetLiteral(2168), height.ToString());
+                image.InternalSetAttribute(StringTable.GetLiteral(2154), width.ToString(CultureInfo.InvariantCulture));
+                image.InternalSetAttribute(StringTable.GetLiteral(2168), height.ToString(CultureInfo.InvariantCulture));
                 image.InternalSetAttributeNS(StringTable.GetLiteral(3070), XlinkNamespaceUri, href);
                 pattern.InternalAppendChild(image);
 
@@ -2645,9 +2646,9 @@ namespace EldaLix.SVG.Document
                 int number = random.Next(1000, 9999);
                 string patternId = StringTable.GetLiteral(21760) + hatch.ToString() + StringTable.GetLiteral(11566) + number.ToString();
                 pattern.InternalSetAttribute(StringTable.GetLiteral(898), patternId);
-                pattern.InternalSetAttribute(StringTable.GetLiteral(2154), width.ToString());
-                pattern.InternalSetAttribute(StringTable.GetLiteral(2168), height.ToString());
-                pattern.InternalSetAttribute(StringTable.GetLiteral(8958), StringTable.GetLiteral(21780) + width.ToString() + StringTable.GetLiteral(24) + height.ToString());
+                pattern.InternalSetAttribute(StringTable.GetLiteral(2154), width.ToString(CultureInfo.InvariantCulture));
+                pattern.InternalSetAttribute(StringTable.GetLiteral(2168), height.ToString(CultureInfo.InvariantCulture));
+                pattern.InternalSetAttribute(StringTable.GetLiteral(8958), StringTable.GetLiteral(21780) + width.ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(24) + height.ToString(CultureInfo.InvariantCulture));
                 pattern.InternalSetAttribute(StringTable.GetLiteral(9012), StringTable.GetLiteral(9082));
                 if (patternTransform.Length > 0)
                 {
@@ -2828,11 +2829,11 @@ namespace EldaLix.SVG.Document
             string transform = element.GetAttribute(StringTable.GetLiteral(1522));
             // The shadow offset is put in front of any existing transform, so it applies in the
             // shadow's outer coordinate space.
-            transform = StringTable.GetLiteral(738) + shadow.OffsetX.ToString() + StringTable.GetLiteral(24) + shadow.OffsetY.ToString() + StringTable.GetLiteral(21946) + transform;
+            transform = StringTable.GetLiteral(738) + shadow.OffsetX.ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(24) + shadow.OffsetY.ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(21946) + transform;
             element.InternalSetAttribute(StringTable.GetLiteral(1522), transform);
 
             string style = element.GetAttribute(StringTable.GetLiteral(5194));
-            style = style + StringTable.GetLiteral(21954) + ColorFormatter.ToHexString(shadow.Color) + StringTable.GetLiteral(21974) + shadow.Opacity.ToString();
+            style = style + StringTable.GetLiteral(21954) + ColorFormatter.ToHexString(shadow.Color) + StringTable.GetLiteral(21974) + shadow.Opacity.ToString(CultureInfo.InvariantCulture);
             // A shape without fillShadow gets only a shadow stroke, and its fill is set to the
             // literal used for none.
             style = style + StringTable.GetLiteral(21996) + (fillShadow ? ColorFormatter.ToHexString(shadow.Color) : StringTable.GetLiteral(2788));
@@ -2848,7 +2849,7 @@ namespace EldaLix.SVG.Document
             for (int i = 0; i < points.Length; i++)
             {
                 // A separator comes before every coordinate, including the first.
-                builder.Append(StringTable.GetLiteral(24) + points[i].X.ToString() + StringTable.GetLiteral(24) + points[i].Y.ToString());
+                builder.Append(StringTable.GetLiteral(24) + points[i].X.ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(24) + points[i].Y.ToString(CultureInfo.InvariantCulture));
             }
             return builder.ToString();
         }
