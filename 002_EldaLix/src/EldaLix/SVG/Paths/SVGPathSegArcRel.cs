@@ -23,8 +23,8 @@ namespace EldaLix.SVG.Paths
 
                 // Flags are written as 1 or 0 because path text takes numeric flags, not true or
                 // false.
-                return "a" + this.R1.ToString() + " " + this.R2.ToString() + " " + this.Angle + " " +
-                    (this.LargeArcFlag ? "1" : "0") + " " + (this.SweepFlag ? "1" : "0") + " " + this.X.ToString() + " " + this.Y.ToString();
+                return "a" + FormatNumber(this.R1) + " " + FormatNumber(this.R2) + " " + FormatNumber(this.Angle) + " " +
+                    (this.LargeArcFlag ? "1" : "0") + " " + (this.SweepFlag ? "1" : "0") + " " + FormatNumber(this.X) + " " + FormatNumber(this.Y);
 
 
             }
