@@ -35,7 +35,7 @@ namespace EldaLix.SVG.Paths
             {
                 // Order is first control, second control, then end point, matching the six-number
                 // layout of the letter.
-                return "C" + this.X1.ToString() + " " + this.Y1.ToString() + " " + this.X2.ToString() + " " + this.Y2.ToString() + " " + this.X.ToString() + " " + this.Y.ToString();
+                return "C" + FormatNumber(this.X1) + " " + FormatNumber(this.Y1) + " " + FormatNumber(this.X2) + " " + FormatNumber(this.Y2) + " " + FormatNumber(this.X) + " " + FormatNumber(this.Y);
             }
         }
     }
