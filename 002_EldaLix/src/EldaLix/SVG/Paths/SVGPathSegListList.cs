@@ -135,16 +135,16 @@ namespace EldaLix.SVG.Paths
         {
             get
             {
-                // ToString uses the current culture, so the decimal mark can change with locale.
+                // FormatNumber uses the invariant culture, so the decimal mark never changes.
                 return 
                     Resources2.StringTable.GetLiteral(14494) + 
-                    X1.ToString() +
+                    FormatNumber(X1) +
                     Resources2.StringTable.GetLiteral(24) + 
-                    Y1.ToString() +
+                    FormatNumber(Y1) +
                     Resources2.StringTable.GetLiteral(24) + 
-                    X.ToString() +
+                    FormatNumber(X) +
                     Resources2.StringTable.GetLiteral(24) + 
-                    Y.ToString();
+                    FormatNumber(Y);
             }
         }
     }
