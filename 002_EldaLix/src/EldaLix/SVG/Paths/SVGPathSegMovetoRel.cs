@@ -10,9 +10,9 @@ namespace EldaLix.SVG.Paths {
 		}
 		public override string PathString {
 			get {
-				// Coordinates use the current culture's formatting, so a comma decimal separator
+				// Coordinates use the invariant culture's formatting, so no comma decimal separator
 				// can appear in the output.
-				return "m" + X.ToString() + ' ' + Y.ToString();
+				return "m" + FormatNumber(X) + ' ' + FormatNumber(Y);
 			}
 		}
 	}
