@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
@@ -95,8 +96,8 @@ namespace Modes {
 						// recorded, then the caller's recording state is restored.
 						document.SetRecording(false);
 						PointF location = canvas.PointClientToView(new PointF(e.X, e.Y));
-						newText.SetAttributeValue(Resources2.StringTable.GetLiteral(1018), location.X.ToString());
-						newText.SetAttributeValue(Resources2.StringTable.GetLiteral(1038), location.Y.ToString());
+						newText.SetAttributeValue(Resources2.StringTable.GetLiteral(1018), location.X.ToString(CultureInfo.InvariantCulture));
+						newText.SetAttributeValue(Resources2.StringTable.GetLiteral(1038), location.Y.ToString(CultureInfo.InvariantCulture));
 						newText.SetAttributeValue(Resources2.StringTable.GetLiteral(3804), Resources2.StringTable.GetLiteral(7294));
 						ApplyTextStyle(newText);
 						newText.ShowSelection = false;
@@ -238,7 +239,7 @@ namespace Modes {
 			value = fontStyle.FontName;
 			textElement.SetAttributeValue(Resources2.StringTable.GetLiteral(1874), value);
 			TextStyle sizeStyle = canvas.TextStyle;
-			value = sizeStyle.Size.ToString();
+			value = sizeStyle.Size.ToString(CultureInfo.InvariantCulture);
 			textElement.SetAttributeValue(Resources2.StringTable.GetLiteral(1900), value);
 			{
 				TextStyle italicStyle = canvas.TextStyle;
