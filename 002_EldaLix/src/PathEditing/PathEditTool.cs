@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Globalization;
 using System.Windows.Forms;
 using EditModes;
 using EventArguments;
@@ -3954,7 +3955,7 @@ namespace PathEditing
                     if (i == 0 && !(seg is SVGPathSegMove))
                     {
                         PointF start = PathSegList.PreviousSibling(seg).GetLastPoint(PathSegList);
-                        pathString += String.Format(StringTable.GetLiteral(23780), start.X, start.Y);
+                        pathString += String.Format(CultureInfo.InvariantCulture, StringTable.GetLiteral(23780), start.X, start.Y);
                     }
                     pathString += seg.ToString();
                 }
