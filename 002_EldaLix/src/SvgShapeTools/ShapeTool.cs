@@ -3,6 +3,7 @@ using System.IO;
 using System.Collections;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Globalization;
 using EldaLix.Forms;
 using EldaLix.SVG;
 using EldaLix.SVG.Document;
@@ -760,9 +761,9 @@ namespace SvgShapeTools
 						// setup the circle element
 						retVal = doc.CreateElement( "svg:circle" ) as SVGElement;
 						SVGCircleElement circle = ( SVGCircleElement )retVal;
-						circle.SetAttribute("cx", rectRight.ToString() );
-						circle.SetAttribute("cy", rectBottom.ToString() );
-						circle.SetAttribute("r", mRadius.ToString() );
+						circle.SetAttribute("cx", rectRight.ToString(CultureInfo.InvariantCulture) );
+						circle.SetAttribute("cy", rectBottom.ToString(CultureInfo.InvariantCulture) );
+						circle.SetAttribute("r", mRadius.ToString(CultureInfo.InvariantCulture) );
 
 					}//if shift
 					// if the control key and the shift key are no then create the circle from the
@@ -775,9 +776,9 @@ namespace SvgShapeTools
 						mRadius = ( float )Math.Max((float)Math.Abs(sStart.Y - sEnd.Y),(float)Math.Abs(sStart.X - sEnd.X));
 						if (mRadius == 0) return null;
 
-						circle.SetAttribute("cx", sStart.X.ToString());
-						circle.SetAttribute("cy", sStart.Y.ToString());
-						circle.SetAttribute("r", mRadius.ToString() );
+						circle.SetAttribute("cx", sStart.X.ToString(CultureInfo.InvariantCulture));
+						circle.SetAttribute("cy", sStart.Y.ToString(CultureInfo.InvariantCulture));
+						circle.SetAttribute("r", mRadius.ToString(CultureInfo.InvariantCulture) );
 					}//if shift and control
 					else//If not the shift and not the control
 					{
@@ -788,10 +789,10 @@ namespace SvgShapeTools
 						// create an ellipse that ctrl is being pressed
 						if( Control.ModifierKeys == Keys.Control )
 						{
-							ellipse.SetAttribute( "cx", sStart.X.ToString() );
-							ellipse.SetAttribute( "cy", sStart.Y.ToString() );
-							ellipse.SetAttribute( "rx", Math.Round(Math.Abs(sEnd.X - sStart.X),0).ToString() );
-							ellipse.SetAttribute( "ry", Math.Round(Math.Abs(sEnd.Y - sStart.Y),0).ToString() );
+							ellipse.SetAttribute( "cx", sStart.X.ToString(CultureInfo.InvariantCulture) );
+							ellipse.SetAttribute( "cy", sStart.Y.ToString(CultureInfo.InvariantCulture) );
+							ellipse.SetAttribute( "rx", Math.Round(Math.Abs(sEnd.X - sStart.X),0).ToString(CultureInfo.InvariantCulture) );
+							ellipse.SetAttribute( "ry", Math.Round(Math.Abs(sEnd.Y - sStart.Y),0).ToString(CultureInfo.InvariantCulture) );
 						}
 						else
 						{
@@ -803,10 +804,10 @@ namespace SvgShapeTools
 							radiusX = width/2;
 							radiusY = height/2;
 							
-							ellipse.SetAttribute( "cx", cx.ToString() );
-							ellipse.SetAttribute( "cy", cy.ToString() );
-							ellipse.SetAttribute( "rx", radiusX.ToString()   );
-							ellipse.SetAttribute( "ry", radiusY.ToString()  );
+							ellipse.SetAttribute( "cx", cx.ToString(CultureInfo.InvariantCulture) );
+							ellipse.SetAttribute( "cy", cy.ToString(CultureInfo.InvariantCulture) );
+							ellipse.SetAttribute( "rx", radiusX.ToString(CultureInfo.InvariantCulture)   );
+							ellipse.SetAttribute( "ry", radiusY.ToString(CultureInfo.InvariantCulture)  );
 						}
 					}
 					
@@ -842,16 +843,16 @@ namespace SvgShapeTools
 					SVGRectElement rect = ( SVGRectElement )retVal;
 					// Only x is given a namespace argument; the other attributes use the plain
 					// overload.
-					rect.SetAttribute( "x", rect.NamespaceURI, rectTop.ToString() );
-					rect.SetAttribute( "y", rectLeft.ToString() );
-					rect.SetAttribute( "width", width.ToString() );
-					rect.SetAttribute( "height", height.ToString() );
+					rect.SetAttribute( "x", rect.NamespaceURI, rectTop.ToString(CultureInfo.InvariantCulture) );
+					rect.SetAttribute( "y", rectLeft.ToString(CultureInfo.InvariantCulture) );
+					rect.SetAttribute( "width", width.ToString(CultureInfo.InvariantCulture) );
+					rect.SetAttribute( "height", height.ToString(CultureInfo.InvariantCulture) );
 					
 					// set the attribute only if the radius greater than 0
 					if( radiusX > 0 || radiusY > 0 )
 					{
-						rect.SetAttribute( "rx", radiusX.ToString() );
-						rect.SetAttribute( "ry", radiusY.ToString() );
+						rect.SetAttribute( "rx", radiusX.ToString(CultureInfo.InvariantCulture) );
+						rect.SetAttribute( "ry", radiusY.ToString(CultureInfo.InvariantCulture) );
 					}
 					
 					break;
@@ -920,8 +921,8 @@ namespace SvgShapeTools
 						{
 							PointF pCurr = pP[index];
 							// Points are joined as "x,y" pairs separated by spaces. The numbers
-							// come from ToString with the current culture.
-							pointsAttribute = pointsAttribute + pCurr.X.ToString() + "," + pCurr.Y.ToString();
+							// come from ToString with the invariant culture.
+							pointsAttribute = pointsAttribute + pCurr.X.ToString(CultureInfo.InvariantCulture) + "," + pCurr.Y.ToString(CultureInfo.InvariantCulture);
 							if (index < (pP.Length - 1))
 							{
 								pointsAttribute = pointsAttribute + " ";
@@ -946,10 +947,10 @@ namespace SvgShapeTools
 				{
 					retVal = doc.CreateElement("svg:line") as SVGElement;
 					SVGLineElement lineElem = ( SVGLineElement )retVal;
-					lineElem.SetAttribute( "x1", sStart.X.ToString() );
-					lineElem.SetAttribute( "y1", sStart.Y.ToString() );
-					lineElem.SetAttribute( "x2", sEnd.X.ToString() );
-					lineElem.SetAttribute( "y2", sEnd.Y.ToString() );
+					lineElem.SetAttribute( "x1", sStart.X.ToString(CultureInfo.InvariantCulture) );
+					lineElem.SetAttribute( "y1", sStart.Y.ToString(CultureInfo.InvariantCulture) );
+					lineElem.SetAttribute( "x2", sEnd.X.ToString(CultureInfo.InvariantCulture) );
+					lineElem.SetAttribute( "y2", sEnd.Y.ToString(CultureInfo.InvariantCulture) );
 					break;
 				}
 				// insert an image
@@ -966,10 +967,10 @@ namespace SvgShapeTools
 						{
 							retVal = ( SVGImageElement )doc.CreateElement( "svg:image" );
 							SVGImageElement img = ( SVGImageElement )retVal;
-							img.SetAttribute( "x", rectTop.ToString() );
-							img.SetAttribute( "y", rectLeft.ToString() );
-							img.SetAttribute( "width", width.ToString() );
-							img.SetAttribute( "height", height.ToString() );
+							img.SetAttribute( "x", rectTop.ToString(CultureInfo.InvariantCulture) );
+							img.SetAttribute( "y", rectLeft.ToString(CultureInfo.InvariantCulture) );
+							img.SetAttribute( "width", width.ToString(CultureInfo.InvariantCulture) );
+							img.SetAttribute( "height", height.ToString(CultureInfo.InvariantCulture) );
 							img.SetAttribute( "href", SVGDocument.XlinkNamespaceUri, fName.ToString() ); 
 						}//yep, it is a valid file
 					}
@@ -1067,17 +1068,17 @@ namespace SvgShapeTools
 						float ex = pEnd.X;
 						float ey = pEnd.Y;
 
-						string message = "M" + xS.ToString() + "," + yS.ToString() + 
-										" L" + sx.ToString() + "," + sy.ToString() + 
-										" A" + rX.ToString() + "," + rY.ToString() + " 0 " + 
+						string message = "M" + xS.ToString(CultureInfo.InvariantCulture) + "," + yS.ToString(CultureInfo.InvariantCulture) + 
+										" L" + sx.ToString(CultureInfo.InvariantCulture) + "," + sy.ToString(CultureInfo.InvariantCulture) + 
+										" A" + rX.ToString(CultureInfo.InvariantCulture) + "," + rY.ToString(CultureInfo.InvariantCulture) + " 0 " + 
 										largeArc + StringTable.GetLiteral(13942) + 
-										ex.ToString() + "," + ey.ToString() + StringTable.GetLiteral(2984); 
+										ex.ToString(CultureInfo.InvariantCulture) + "," + ey.ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(2984); 
 						if ( op == Operator.Arc )
 						{
-							message = "M" + sx.ToString() + "," + sy.ToString() + 
-										" A" + rX.ToString() + "," + rY.ToString() + " 0 " + 
+							message = "M" + sx.ToString(CultureInfo.InvariantCulture) + "," + sy.ToString(CultureInfo.InvariantCulture) + 
+										" A" + rX.ToString(CultureInfo.InvariantCulture) + "," + rY.ToString(CultureInfo.InvariantCulture) + " 0 " + 
 										largeArc + StringTable.GetLiteral(13942) + 
-										ex.ToString() + "," + ey.ToString(); 
+										ex.ToString(CultureInfo.InvariantCulture) + "," + ey.ToString(CultureInfo.InvariantCulture); 
 						}
 						el.SetAttribute( "d", message ); 
 
@@ -1124,8 +1125,8 @@ namespace SvgShapeTools
 					{
 						// a move point
 						retVal += StringTable.GetLiteral(7708);
-						retVal += pt.X.ToString() + 
-								  "," +pt.Y.ToString()+",";
+						retVal += pt.X.ToString(CultureInfo.InvariantCulture) + 
+								  "," +pt.Y.ToString(CultureInfo.InvariantCulture)+",";
 						break;
 					}
 					
@@ -1133,8 +1134,8 @@ namespace SvgShapeTools
 					{
 						// a line point
 						retVal += StringTable.GetLiteral(7716);
-						retVal += pt.X.ToString() + 
-									"," +pt.Y.ToString()+",";
+						retVal += pt.X.ToString(CultureInfo.InvariantCulture) + 
+									"," +pt.Y.ToString(CultureInfo.InvariantCulture)+",";
 						break;
 					}
 
@@ -1147,7 +1148,7 @@ namespace SvgShapeTools
 						for (int index=i;index<=System.Math.Min(i+2, gp.PathPoints.Length-1);index += 1)
 						{
 							p = gp.PathPoints[index];
-							retVal += p.X.ToString() + "," + p.Y.ToString()+",";
+							retVal += p.X.ToString(CultureInfo.InvariantCulture) + "," + p.Y.ToString(CultureInfo.InvariantCulture)+",";
 							if (gp.PathTypes[index] == 131) {
 								retVal += StringTable.GetLiteral(2984);
 							}
@@ -1166,8 +1167,8 @@ namespace SvgShapeTools
 					{
 						// a line point
 						retVal += StringTable.GetLiteral(7716);
-						retVal += pt.X + 
-									"," + pt.Y + ",";
+						retVal += pt.X.ToString(CultureInfo.InvariantCulture) + 
+									"," + pt.Y.ToString(CultureInfo.InvariantCulture) + ",";
 						retVal += StringTable.GetLiteral(2984);
 						break;
 					}
@@ -1178,7 +1179,7 @@ namespace SvgShapeTools
 						for (int index=i;index<=System.Math.Min(i+2, gp.PathPoints.Length-1);index += 1)
 						{
 							PointF pt2 = gp.PathPoints[index];
-							retVal += pt2.X + "," + pt2.Y + ",";
+							retVal += pt2.X.ToString(CultureInfo.InvariantCulture) + "," + pt2.Y.ToString(CultureInfo.InvariantCulture) + ",";
 						}
 						retVal += StringTable.GetLiteral(2984);
 						i = System.Math.Min(i+2, gp.PathPoints.Length-1);
