@@ -828,8 +828,8 @@ namespace SvgTextEditing2
                     float y = points[1].Y - points[0].Y;
                     x += selectionElement.GetLocation().X;
                     y += selectionElement.GetLocation().Y;
-                    selectionElement.SetSvgAttribute(StringTable.GetLiteral(13078), x.ToString());
-                    selectionElement.SetSvgAttribute(StringTable.GetLiteral(13094), y.ToString());
+                    selectionElement.SetSvgAttribute(StringTable.GetLiteral(13078), x.ToString(CultureInfo.InvariantCulture));
+                    selectionElement.SetSvgAttribute(StringTable.GetLiteral(13094), y.ToString(CultureInfo.InvariantCulture));
                     canvas.GetDocument().SetRecording(recording);
                     canvas.GetDocument().CommitUndoRecords();
                 }
