@@ -1166,7 +1166,7 @@ namespace TextEditor
 					headSpan.AppendChildNode(headNode);
 					EldaLix.SVG.Text.SVGTSpanElement tailSpan = (EldaLix.SVG.Text.SVGTSpanElement)template.CloneNode(false);
 					float lineHeight = (float)layout.DisplayFont.FontFamily.GetLineSpacing(System.Drawing.FontStyle.Regular) / (float)layout.DisplayFont.FontFamily.GetEmHeight(System.Drawing.FontStyle.Regular) * layout.DisplayFont.Size;
-					string lineHeightText = lineHeight.ToString();
+					string lineHeightText = lineHeight.ToString(System.Globalization.CultureInfo.InvariantCulture);
 					if (this.isVertical == false)
 					{
 						// The tail starts a new line at the element's x attribute when it has one,
@@ -1177,7 +1177,7 @@ namespace TextEditor
 					else
 					{
 						tailSpan.SetAttributeValue(Resources2.StringTable.GetLiteral(1038), this.textElement.HasAttribute(Resources2.StringTable.GetLiteral(1038)) ? this.textElement.GetAttribute(Resources2.StringTable.GetLiteral(1038)) : Resources2.StringTable.GetLiteral(1024));
-						tailSpan.SetAttributeValue(Resources2.StringTable.GetLiteral(1044), (-lineHeight).ToString());
+						tailSpan.SetAttributeValue(Resources2.StringTable.GetLiteral(1044), (-lineHeight).ToString(System.Globalization.CultureInfo.InvariantCulture));
 					}
 					tailSpan.AppendChildNode(tailNode);
 					document.SetRecording(wasRecording);
@@ -1457,7 +1457,7 @@ namespace TextEditor
 								layoutIndex = layoutIndex + 1;
 								string lineX = this.textElement.GetAttribute(Resources2.StringTable.GetLiteral(1018));
 								float lineHeight = (float)layout.FontInstance.FontFamily.GetLineSpacing(System.Drawing.FontStyle.Regular) / (float)layout.FontInstance.FontFamily.GetEmHeight(System.Drawing.FontStyle.Regular) * layout.FontInstance.Size;
-								string lineHeightText = lineHeight.ToString();
+								string lineHeightText = lineHeight.ToString(System.Globalization.CultureInfo.InvariantCulture);
 								for (int index = 1; index < lines.Length; index++)
 								{
 									System.Xml.XmlText lineNode = this.control.GetDocument().CreateTextNode(lines[index]);
