@@ -4,6 +4,7 @@ namespace Tools
     using System.Diagnostics;
     using System.Drawing;
     using System.Drawing.Drawing2D;
+    using System.Globalization;
     using System.Runtime.CompilerServices;
     using System.Windows.Forms;
     using System.Xml;
@@ -607,8 +608,8 @@ namespace Tools
                             PointF startPoint = this.canvas.PointClientToView(this.mouseDownPoint);
                             Point currentPoint = this.canvas.PointClientToView(new Point(e.X, e.Y));
                             SVGTransformableElement labelElement = this.canvas.GetDocument().GetSelection()[0] as SVGTransformableElement;
-                            labelElement.SetAttributeValue(StringTable.GetLiteral(13078), (this.labelOrigin.X + currentPoint.X - startPoint.X).ToString());
-                            labelElement.SetAttributeValue(StringTable.GetLiteral(13094), (this.labelOrigin.Y + currentPoint.Y - startPoint.Y).ToString());
+                            labelElement.SetAttributeValue(StringTable.GetLiteral(13078), (this.labelOrigin.X + currentPoint.X - startPoint.X).ToString(CultureInfo.InvariantCulture));
+                            labelElement.SetAttributeValue(StringTable.GetLiteral(13094), (this.labelOrigin.Y + currentPoint.Y - startPoint.Y).ToString(CultureInfo.InvariantCulture));
                             this.canvas.GetDocument().SetRecording(recording);
                             this.canvas.GetDocument().CommitUndoRecords();
                             return;
@@ -1572,7 +1573,7 @@ namespace Tools
             {
                 // The matrix is written as six elements into the element's attribute. Connections
                 // are transformed through their own call instead.
-                string value = StringTable.GetLiteral(19516) + matrix.Elements[0].ToString() + StringTable.GetLiteral(72) + matrix.Elements[1].ToString() + StringTable.GetLiteral(72) + matrix.Elements[2].ToString() + StringTable.GetLiteral(72) + matrix.Elements[3].ToString() + StringTable.GetLiteral(72) + matrix.Elements[4].ToString() + StringTable.GetLiteral(72) + matrix.Elements[5].ToString() + StringTable.GetLiteral(762);
+                string value = StringTable.GetLiteral(19516) + matrix.Elements[0].ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(72) + matrix.Elements[1].ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(72) + matrix.Elements[2].ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(72) + matrix.Elements[3].ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(72) + matrix.Elements[4].ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(72) + matrix.Elements[5].ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(762);
                 element.SetAttributeValue(StringTable.GetLiteral(1522), value.Trim());
             }
             else
