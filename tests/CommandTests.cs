@@ -926,8 +926,10 @@ namespace EldaLix.Tests
                 {
                     string before = canvas.Document.DocumentElement.OuterXml;
                     Select(canvas, "r", "g");
+                    // Numbers are written with a dot under a culture with a decimal comma too.
+                    Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
                     Stroke stroke = new Stroke(Color.FromArgb(0x12, 0x34, 0x56));
-                    stroke.Width = 3f;
+                    stroke.Width = 1.5f;
                     stroke.Opacity = 0.5f;
                     stroke.DashPattern = new float[] { 4f, 2f };
 
@@ -938,8 +940,8 @@ namespace EldaLix.Tests
                     {
                         SVGElement element = ById(canvas, "t" + tag);
                         Assert.Equal("#123456", element.GetAttribute(GetLiteral(1544)));
-                        Assert.Equal(0.5f.ToString(), element.GetAttribute(GetLiteral(1624)));
-                        Assert.Equal(3f.ToString(), element.GetAttribute(GetLiteral(1596)));
+                        Assert.Equal("0.5", element.GetAttribute(GetLiteral(1624)));
+                        Assert.Equal("1.5", element.GetAttribute(GetLiteral(1596)));
                         Assert.Equal("4" + GetLiteral(24) + "2" + GetLiteral(24), element.GetAttribute(GetLiteral(1560)));
                     }
                     // The rect and the group are not among the tags.
@@ -960,6 +962,7 @@ namespace EldaLix.Tests
                 {
                     string before = canvas.Document.DocumentElement.OuterXml;
                     Select(canvas, "g");
+                    Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
 
                     canvas.Fill = new Fill(Color.FromArgb(0xAB, 0xCD, 0xEF), 0.25f);
 
@@ -967,7 +970,7 @@ namespace EldaLix.Tests
                     {
                         SVGElement element = ById(canvas, "t" + tag);
                         Assert.Equal("#abcdef", element.GetAttribute(GetLiteral(1682)));
-                        Assert.Equal(0.25f.ToString(), element.GetAttribute(GetLiteral(1694)));
+                        Assert.Equal("0.25", element.GetAttribute(GetLiteral(1694)));
                     }
                     // A connector tag gets a stroke but no fill.
                     Assert.Equal(1, ById(canvas, "t2494").Attributes.Count);
@@ -993,7 +996,7 @@ namespace EldaLix.Tests
                     {
                         SVGElement element = ById(canvas, "t" + tag);
                         Assert.Equal("Arial", element.GetAttribute(GetLiteral(1874)));
-                        Assert.Equal(20f.ToString(), element.GetAttribute(GetLiteral(1900)));
+                        Assert.Equal("20", element.GetAttribute(GetLiteral(1900)));
                         Assert.Equal(GetLiteral(1964), element.GetAttribute(GetLiteral(1922)));
                         Assert.Equal(GetLiteral(2000), element.GetAttribute(GetLiteral(1976)));
                         Assert.Equal(GetLiteral(2050), element.GetAttribute(GetLiteral(2016)));
