@@ -291,7 +291,7 @@ namespace EldaLix.Forms
                 // Shift-drag constrains the point to the nearest 45-degree direction from the drag
                 // origin while keeping the original distance; e.g. origin (0,0), cursor (10,9)
                 // rounds to 45 degrees and lands near (13.5,13.5).
-                float fRadian = Geometry.GeometryUtil.RadFromPoints(PointF起点, PointFクリック);
+                float fRadian = Geometry.GeometryUtil.DegreesFromPoints(PointF起点, PointFクリック);
                 float fDegree = fRadian / 45;
                 fDegree = (int)Math.Round(fDegree, 0);
                 fDegree *= 45;

@@ -12,7 +12,7 @@ namespace EldaLix.Forms.Geometry
         /// The direction from <paramref name="start"/> to <paramref name="end"/> in degrees,
         /// measured from the positive x axis towards the positive y axis, from 0 to 360.
         /// </summary>
-        public static float RadFromPoints(PointF start, PointF end)
+        public static float DegreesFromPoints(PointF start, PointF end)
         {
             return (GetAngle(start, end) + 360) % 360;
         }
