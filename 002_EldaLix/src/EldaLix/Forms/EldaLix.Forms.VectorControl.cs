@@ -249,7 +249,7 @@ namespace EldaLix.Forms
         {
             this.svgDocument.DoAction(() =>
             {
-                RefreshScene();
+                CopyCommand();
             }, false);
         }
 

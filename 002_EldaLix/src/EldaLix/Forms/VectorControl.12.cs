@@ -631,17 +631,17 @@ namespace EldaLix.Forms
             this.DeleteSelection();
         }
 
-        private void ClearSelection()
+        private void GroupCommand()
         {
             this.GroupSelected();
         }
 
-        private void UpdateScrollBars()
+        private void UngroupCommand()
         {
             this.UngroupSelected();
         }
 
-        private void RefreshScene()
+        private void CopyCommand()
         {
             this.CopySelected();
         }

@@ -727,7 +727,7 @@ namespace EldaLix.Forms
         public void Group()
         {
             SVGDocument doc = this.svgDocument;
-            doc.DoAction(this.ClearSelection, true);
+            doc.DoAction(this.GroupCommand, true);
         }
 
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -835,7 +835,7 @@ namespace EldaLix.Forms
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void UnGroup()
         {
-            this.svgDocument.DoAction(this.UpdateScrollBars, true);
+            this.svgDocument.DoAction(this.UngroupCommand, true);
         }
 
         #endregion
