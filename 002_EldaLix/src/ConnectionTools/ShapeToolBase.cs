@@ -139,10 +139,10 @@ namespace ConnectionTools
 
         #region Status
 
-        #region IsSnapSuppressed
+        #region IsSnapEnabled
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal virtual bool IsSnapSuppressed()
+        internal virtual bool IsSnapEnabled()
         {
             return false;
         }

@@ -85,7 +85,7 @@ namespace SvgShapeTools
 		}
 
 
-		internal override bool IsSnapSuppressed()
+		internal override bool IsSnapEnabled()
 		{
 			return true;
 		}

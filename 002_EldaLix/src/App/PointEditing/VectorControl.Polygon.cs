@@ -71,7 +71,7 @@ namespace App.PointEditing
 			base.Dispose();
 		}
 
-		internal override Boolean IsSnapSuppressed()
+		internal override Boolean IsSnapEnabled()
 		{
 			return true;
 		}

@@ -328,7 +328,7 @@ namespace EldaLix.Forms
                 return d;
             }
 
-            if (e == MouseButtons.Left && this.ActiveTool != null && this.ActiveTool.IsSnapSuppressed())
+            if (e == MouseButtons.Left && this.ActiveTool != null && this.ActiveTool.IsSnapEnabled())
             {
                 // The grid snaps each axis that no guide matched.
                 HitFlags eFlag = this.SnapToGuides(ref d);

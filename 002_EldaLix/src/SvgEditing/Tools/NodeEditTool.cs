@@ -77,10 +77,10 @@ namespace SvgEditing.Tools
 			}
 		}
 
-		internal override bool IsSnapSuppressed()
+		internal override bool IsSnapEnabled()
 		{
-			// Snapping is suppressed for every state except COPY and SELECT, so handle drags and
-			// moves follow the raw pointer.
+			// Points snap to the guides and the grid in every state except COPY and SELECT, so
+			// handle drags land on the grid.
 			return this.CurrentState != EditModes.EditMode.COPY && this.CurrentState != EditModes.EditMode.SELECT;
 		}
 
