@@ -615,7 +615,7 @@ namespace SvgRendering
 			StyleProperties fillProperties = context.GetStyleProperties();
 			SVGPaint svgPaint = fillProperties.GetFill();
 			// The background colour stays white unless the fill is a plain colour (type 1).
-			bool flag2 = svgPaint.PaintType == 1uL;
+			bool flag2 = svgPaint.PaintType == SVGPaint.PaintTypeRgbColor;
 			if (flag2)
 			{
 				StyleProperties colorProperties = context.GetStyleProperties();

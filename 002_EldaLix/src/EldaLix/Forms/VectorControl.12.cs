@@ -566,7 +566,7 @@ namespace EldaLix.Forms
                                     {
 
                                         SVGPaint paintStyle = transformalbeElm.GetPaintValues().GetFill();
-                                        if (paintStyle.PaintType != 101)
+                                        if (paintStyle.PaintType != SVGPaint.PaintTypeNone)
                                         {
                                             isVisible = mtxPath.IsVisible(ptDown);
                                         }
@@ -602,7 +602,7 @@ namespace EldaLix.Forms
                                 {
                                     SVGPaint paintStyle = transformalbeElm.StyleContainer.GetSvgStyle().Paint;
 
-                                    if (paintStyle.PaintType != 101)
+                                    if (paintStyle.PaintType != SVGPaint.PaintTypeNone)
                                     {
                                         isVisible = mtxPath.IsOutlineVisible(ptDown, outlinePen);
                                     }

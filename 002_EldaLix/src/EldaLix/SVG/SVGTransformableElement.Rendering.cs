@@ -344,12 +344,12 @@ namespace EldaLix.SVG
         {
             App.Session.SessionState state = StyleContainer;
             SVGPaint stroke = state.GetSvgStyle().Paint;
-            if (stroke.PaintType == 1UL)
+            if (stroke.PaintType == SVGPaint.PaintTypeRgbColor)
             {
                 return stroke.RgbColor.GDIColor;
             }
             SVGPaint fill = state.GetStyle().GetFill();
-            if (fill.PaintType == 1UL)
+            if (fill.PaintType == SVGPaint.PaintTypeRgbColor)
             {
                 return fill.RgbColor.GDIColor;
             }
@@ -365,7 +365,7 @@ namespace EldaLix.SVG
             get
             {
                 SVGPaint fill = GetPaintValues().GetFill();
-                return !fill.IsEmpty && fill.PaintType != 101UL && fill.PaintType != 0UL;
+                return !fill.IsEmpty && fill.PaintType != SVGPaint.PaintTypeNone && fill.PaintType != SVGPaint.PaintTypeUnknown;
             }
         }
 

@@ -2559,7 +2559,7 @@ namespace EldaLix.SVG.Document
                         Color backColor = Color.White;
                         // The back colour comes from the fill's RGB only when its paint type
                         // equals 1. Otherwise it stays white.
-                        if (shape.GetPaintValues().GetFill().PaintType == 1ul)
+                        if (shape.GetPaintValues().GetFill().PaintType == Paint.SVGPaint.PaintTypeRgbColor)
                         {
                             backColor = ((RGBColor)shape.StyleContainer.GetStyle().GetFill().RgbColor).GDIColor;
                         }

@@ -17,17 +17,17 @@ namespace EldaLix.SVG.Paint
         /// <summary>
         /// The text is not a paint.
         /// </summary>
-        private const ulong PaintTypeUnknown = 0UL;
+        internal const ulong PaintTypeUnknown = 0UL;
 
         /// <summary>
         /// A plain colour.
         /// </summary>
-        private const ulong PaintTypeRgbColor = 1UL;
+        internal const ulong PaintTypeRgbColor = 1UL;
 
         /// <summary>
         /// "none": nothing is painted.
         /// </summary>
-        private const ulong PaintTypeNone = 101UL;
+        internal const ulong PaintTypeNone = 101UL;
 
         /// <summary>
         /// "currentColor": the value of the color property.
