@@ -12,8 +12,8 @@ namespace EldaLix.SVG
     {
         /// <summary>
         /// The property holding the colour a text block draws its text in: the attribute the
-        /// canvas writes the text colour of its text block style under (VectorControl.5.cs and
-        /// VectorControl.12.cs).
+        /// canvas writes the text colour of its text block style under (VectorControl.ElementImport.cs and
+        /// VectorControl.HitTesting.cs).
         /// </summary>
         private static readonly string TextColorProperty = Resources2.StringTable.GetLiteral(2072);
 
