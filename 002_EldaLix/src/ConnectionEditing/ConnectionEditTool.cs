@@ -622,22 +622,22 @@ using System.Linq;
 
                                             if (this.activeConnection.HasAttribute(Resources2.StringTable.GetLiteral(1794)))
                                             {
-                                                newBranch.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(1794), this.activeConnection.GetAttribute(Resources2.StringTable.GetLiteral(1794)));
+                                                newBranch.WriteAttribute(Resources2.StringTable.GetLiteral(1794), this.activeConnection.GetAttribute(Resources2.StringTable.GetLiteral(1794)));
                                             }
 
                                             if (this.activeConnection.HasAttribute(Resources2.StringTable.GetLiteral(2314)))
                                             {
-                                                newBranch.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2314), this.activeConnection.GetAttribute(Resources2.StringTable.GetLiteral(2314)));
+                                                newBranch.WriteAttribute(Resources2.StringTable.GetLiteral(2314), this.activeConnection.GetAttribute(Resources2.StringTable.GetLiteral(2314)));
                                             }
 
                                             if (this.activeConnection.HasAttribute(Resources2.StringTable.GetLiteral(2322)))
                                             {
-                                                newBranch.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2322), this.activeConnection.GetAttribute(Resources2.StringTable.GetLiteral(2322)));
+                                                newBranch.WriteAttribute(Resources2.StringTable.GetLiteral(2322), this.activeConnection.GetAttribute(Resources2.StringTable.GetLiteral(2322)));
                                             }
 
                                             if (this.activeConnection.HasAttribute(Resources2.StringTable.GetLiteral(2912)))
                                             {
-                                                newBranch.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2912), this.activeConnection.GetAttribute(Resources2.StringTable.GetLiteral(2912)));
+                                                newBranch.WriteAttribute(Resources2.StringTable.GetLiteral(2912), this.activeConnection.GetAttribute(Resources2.StringTable.GetLiteral(2912)));
                                             }
 
                                             this.canvas.InvalidateSelection();
@@ -765,8 +765,8 @@ using System.Linq;
                                                 int targetIndex = -1;
                                                 Drawing.IPathProvider target = this.FindConnectionTarget(mouseClientPos, ref mousePointView, ref targetIndex, EldaLix.Forms.ConnectionTargetType.EndElement);
                                                 me = document.CreateElement(Resources2.StringTable.GetLiteral(2494)) as EldaLix.SVG.SVGElement;
-                                                me.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2298), sourcePoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture));
-                                                me.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2306), sourcePoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                                                me.WriteAttribute(Resources2.StringTable.GetLiteral(2298), sourcePoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                                                me.WriteAttribute(Resources2.StringTable.GetLiteral(2306), sourcePoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
                                                 if (target != null)
                                                 {
                                                     EldaLix.SVG.SVGTransformableElement targetElement = target as EldaLix.SVG.SVGTransformableElement;
@@ -779,7 +779,7 @@ using System.Linq;
                                                     if (markerEndXPath == null || markerEndXPath.Trim().Length == 0)
                                                     {
                                                         markerEndXPath = this.canvas.GetDocument().GenerateUniqueId(targetElement, this.canvas.GetDocument().RootElement);
-                                                        targetElement.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(898), markerEndXPath);
+                                                        targetElement.WriteAttribute(Resources2.StringTable.GetLiteral(898), markerEndXPath);
                                                     }
 
                                                     markerEndXPath = Resources2.StringTable.GetLiteral(2548) + markerEndXPath;
@@ -789,12 +789,12 @@ using System.Linq;
                                                         markerEndXPath += Resources2.StringTable.GetLiteral(2512) + targetIndex.ToString();
                                                     }
 
-                                                    me.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(1794), markerEndXPath);
+                                                    me.WriteAttribute(Resources2.StringTable.GetLiteral(1794), markerEndXPath);
                                                 }
 
-                                                me.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(9150), this.canvas.ConnectionType.ToString());
-                                                me.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2314), targetPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture));
-                                                me.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2322), targetPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                                                me.WriteAttribute(Resources2.StringTable.GetLiteral(9150), this.canvas.ConnectionType.ToString());
+                                                me.WriteAttribute(Resources2.StringTable.GetLiteral(2314), targetPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                                                me.WriteAttribute(Resources2.StringTable.GetLiteral(2322), targetPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
                                             }
 
                                             if (this.startElement != null)
@@ -805,7 +805,7 @@ using System.Linq;
                                                 if (startXPath == null || startXPath.Trim().Length == 0)
                                                 {
                                                     startXPath = this.canvas.GetDocument().GenerateUniqueId(startTransformable, this.canvas.GetDocument().RootElement);
-                                                    startTransformable.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(898), startXPath);
+                                                    startTransformable.WriteAttribute(Resources2.StringTable.GetLiteral(898), startXPath);
                                                 }
 
                                                 startXPath = Resources2.StringTable.GetLiteral(2548) + startXPath;
@@ -839,11 +839,11 @@ using System.Linq;
                                                 // connections.
                                                 if (this.branchForSnap != null)
                                                 {
-                                                    me.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(1794), startXPath);
+                                                    me.WriteAttribute(Resources2.StringTable.GetLiteral(1794), startXPath);
                                                 }
                                                 else
                                                 {
-                                                    me.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(1722), startXPath);
+                                                    me.WriteAttribute(Resources2.StringTable.GetLiteral(1722), startXPath);
                                                 }
                                             }
 
@@ -921,32 +921,32 @@ using System.Linq;
                         sourceElement = document.CreateElement(Resources2.StringTable.GetLiteral(12628)) as EldaLix.SVG.SVGElement;
                         if (branch.GetAttribute(Resources2.StringTable.GetLiteral(1794)).Length > 0)
                         {
-                            sourceElement.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(1794), branch.GetAttribute(Resources2.StringTable.GetLiteral(1794)));
+                            sourceElement.WriteAttribute(Resources2.StringTable.GetLiteral(1794), branch.GetAttribute(Resources2.StringTable.GetLiteral(1794)));
                         }
 
                         if (branch.GetAttribute(Resources2.StringTable.GetLiteral(2314)).Length > 0)
                         {
-                            sourceElement.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2314), branch.GetAttribute(Resources2.StringTable.GetLiteral(2314)));
+                            sourceElement.WriteAttribute(Resources2.StringTable.GetLiteral(2314), branch.GetAttribute(Resources2.StringTable.GetLiteral(2314)));
                         }
 
                         if (branch.GetAttribute(Resources2.StringTable.GetLiteral(2322)).Length > 0)
                         {
-                            sourceElement.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2322), branch.GetAttribute(Resources2.StringTable.GetLiteral(2322)));
+                            sourceElement.WriteAttribute(Resources2.StringTable.GetLiteral(2322), branch.GetAttribute(Resources2.StringTable.GetLiteral(2322)));
                         }
 
-                        sourceElement.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2298), minputPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture));
-                        sourceElement.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2306), minputPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                        sourceElement.WriteAttribute(Resources2.StringTable.GetLiteral(2298), minputPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                        sourceElement.WriteAttribute(Resources2.StringTable.GetLiteral(2306), minputPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
                         if (endPoint.HasValue)
                         {
-                            element.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2314), endPoint.Value.X.ToString(System.Globalization.CultureInfo.InvariantCulture));
-                            element.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2322), endPoint.Value.Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                            element.WriteAttribute(Resources2.StringTable.GetLiteral(2314), endPoint.Value.X.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                            element.WriteAttribute(Resources2.StringTable.GetLiteral(2322), endPoint.Value.Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
                         }
 
                         // The new branch starts at the projected point. Its end is set only when
                         // endPoint has a value; otherwise the caller supplies the end attributes.
-                        element.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2298), minputPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture));
-                        element.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2306), minputPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                        element.WriteAttribute(Resources2.StringTable.GetLiteral(2298), minputPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                        element.WriteAttribute(Resources2.StringTable.GetLiteral(2306), minputPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
                         // Recording is switched on here, so the edits to the existing branch below
                         // become undo records. The caller restores its own recording state
@@ -976,9 +976,9 @@ using System.Linq;
                         }
 
                         gPath += gPoint;
-                        branch.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2912), gPath);
-                        branch.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2314), minputPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture));
-                        branch.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2322), minputPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                        branch.WriteAttribute(Resources2.StringTable.GetLiteral(2912), gPath);
+                        branch.WriteAttribute(Resources2.StringTable.GetLiteral(2314), minputPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                        branch.WriteAttribute(Resources2.StringTable.GetLiteral(2322), minputPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
                         branch.mFs3v4Rhce(Resources2.StringTable.GetLiteral(1794));
 
                         if (sourceElement != null)
@@ -995,7 +995,7 @@ using System.Linq;
                                 }
                             }
 
-                            sourceElement.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(2912), gPathEndSuffix);
+                            sourceElement.WriteAttribute(Resources2.StringTable.GetLiteral(2912), gPathEndSuffix);
 
                             branch.vCtEoRoYhf(sourceElement);
                         }

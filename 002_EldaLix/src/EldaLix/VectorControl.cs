@@ -330,7 +330,7 @@ namespace SvgExport {
 				// alone.
 				for(int i = 0; i<element.ChildNodes.Count; i++) {
 					if(element.ChildNodes[i] is SVGElement) {
-						(element.ChildNodes[i] as SVGElement).kp2Eb0VO4P(Resources2.StringTable.GetLiteral(898),nameTextBox.Text.Trim());
+						(element.ChildNodes[i] as SVGElement).WriteAttribute(Resources2.StringTable.GetLiteral(898),nameTextBox.Text.Trim());
 						if(documentCheckBox.Checked) break;
 						element = (element.ChildNodes[i] as SVGElement);
 						break;

@@ -510,7 +510,7 @@ namespace Elements
 			// Clamped so String.Insert cannot throw on an index past the end.
 			index = Math.Max(0, Math.Min(index, updated.Length));
 			updated = updated.Insert(index, value);
-			element.kp2Eb0VO4P("id", updated);
+			element.WriteAttribute("id", updated);
 			currentText = updated;
 			splitOnChange = previousSplit;
 		}
@@ -824,35 +824,35 @@ namespace Elements
 				EldaLix.SVG.Text.SVGTextElement textElement = OwnerDocument.CreateElement(element.Prefix, "text", element.NamespaceURI) as EldaLix.SVG.Text.SVGTextElement;
 				if (element.HasAttribute("font-family"))
 				{
-					textElement.kp2Eb0VO4P("font-family", element.GetAttribute("font-family"));
+					textElement.WriteAttribute("font-family", element.GetAttribute("font-family"));
 				}
 				else
 				{
-					textElement.kp2Eb0VO4P("font-family", "Arial");
+					textElement.WriteAttribute("font-family", "Arial");
 				}
 				if (element.HasAttribute("font-weight"))
 				{
-					textElement.kp2Eb0VO4P("font-weight", element.GetAttribute("font-weight"));
+					textElement.WriteAttribute("font-weight", element.GetAttribute("font-weight"));
 				}
 				else
 				{
-					textElement.kp2Eb0VO4P("font-weight", "normal");
+					textElement.WriteAttribute("font-weight", "normal");
 				}
 				if (element.HasAttribute("font-style"))
 				{
-					textElement.kp2Eb0VO4P("font-style", element.GetAttribute("font-style"));
+					textElement.WriteAttribute("font-style", element.GetAttribute("font-style"));
 				}
 				if (element.HasAttribute("font-variant"))
 				{
-					textElement.kp2Eb0VO4P("font-variant", element.GetAttribute("font-variant"));
+					textElement.WriteAttribute("font-variant", element.GetAttribute("font-variant"));
 				}
 				if (element.HasAttribute("font-stretch"))
 				{
-					textElement.kp2Eb0VO4P("font-stretch", element.GetAttribute("font-stretch"));
+					textElement.WriteAttribute("font-stretch", element.GetAttribute("font-stretch"));
 				}
 				if (element.HasAttribute("font-size"))
 				{
-					textElement.kp2Eb0VO4P("font-size", element.GetAttribute("font-size"));
+					textElement.WriteAttribute("font-size", element.GetAttribute("font-size"));
 				}
 				float x = bounds.X;
 				float y = bounds.Y;
@@ -877,19 +877,19 @@ namespace Elements
 				// Lines share the bounds height equally. For 3 lines in 60 units each dy is 20,
 				// and the first baseline sits at y+10.
 				float lineHeight = bounds.Height / (float)lines.Count;
-				textElement.kp2Eb0VO4P("fill", ilw19VIryIF3EQ2gqgV.ColorFormatter.B54ygAhKB6(element.HGsBO4OuBm().Color));
+				textElement.WriteAttribute("fill", ilw19VIryIF3EQ2gqgV.ColorFormatter.B54ygAhKB6(element.HGsBO4OuBm().Color));
 				if (!isVertical)
 				{
 					LineSegment line = lines[0];
 					string text = GetLineText(line).Replace("\n", newlineReplacement);
 					float width = graphics.MeasureString(text, font, 2000000, stringFormat).Width;
 					float left = x - width / 2f;
-					textElement.kp2Eb0VO4P("x", left.ToString(CultureInfo.InvariantCulture));
-					textElement.kp2Eb0VO4P("y", (y + lineHeight / 2f).ToString(CultureInfo.InvariantCulture));
+					textElement.WriteAttribute("x", left.ToString(CultureInfo.InvariantCulture));
+					textElement.WriteAttribute("y", (y + lineHeight / 2f).ToString(CultureInfo.InvariantCulture));
 					textElement.vCtEoRoYhf(OwnerDocument.CreateTextNode(text));
 					if (rotation != 0f)
 					{
-						textElement.kp2Eb0VO4P("transform", "rotate(" + rotation.ToString(CultureInfo.InvariantCulture) + " " + x.ToString(CultureInfo.InvariantCulture) + " " + y.ToString(CultureInfo.InvariantCulture) + ")");
+						textElement.WriteAttribute("transform", "rotate(" + rotation.ToString(CultureInfo.InvariantCulture) + " " + x.ToString(CultureInfo.InvariantCulture) + " " + y.ToString(CultureInfo.InvariantCulture) + ")");
 					}
 					for (int i = 1; i < lines.Count; i++)
 					{
@@ -898,8 +898,8 @@ namespace Elements
 						text = GetLineText(line).Replace("\n", newlineReplacement);
 						width = graphics.MeasureString(text, font, 2000000, stringFormat).Width;
 						left = x - width / 2f;
-						span.kp2Eb0VO4P("x", left.ToString(CultureInfo.InvariantCulture));
-						span.kp2Eb0VO4P("dy", lineHeight.ToString(CultureInfo.InvariantCulture));
+						span.WriteAttribute("x", left.ToString(CultureInfo.InvariantCulture));
+						span.WriteAttribute("dy", lineHeight.ToString(CultureInfo.InvariantCulture));
 						if (text.Length > 0)
 						{
 							span.InnerText = text;
@@ -914,12 +914,12 @@ namespace Elements
 					string columnText = GetLineText(column).Replace("\n", newlineReplacement);
 					lineHeight = graphics.MeasureString(columnText, font, 2000000, stringFormat).Height;
 					float top = y - lineHeight / 2f;
-					textElement.kp2Eb0VO4P("x", (x + columnWidth / 2f).ToString(CultureInfo.InvariantCulture));
-					textElement.kp2Eb0VO4P("y", top.ToString(CultureInfo.InvariantCulture));
+					textElement.WriteAttribute("x", (x + columnWidth / 2f).ToString(CultureInfo.InvariantCulture));
+					textElement.WriteAttribute("y", top.ToString(CultureInfo.InvariantCulture));
 					textElement.vCtEoRoYhf(OwnerDocument.CreateTextNode(columnText));
 					if (rotation != 0f)
 					{
-						textElement.kp2Eb0VO4P("transform", "rotate(" + rotation.ToString(CultureInfo.InvariantCulture) + " " + x.ToString(CultureInfo.InvariantCulture) + " " + y.ToString(CultureInfo.InvariantCulture) + ")");
+						textElement.WriteAttribute("transform", "rotate(" + rotation.ToString(CultureInfo.InvariantCulture) + " " + x.ToString(CultureInfo.InvariantCulture) + " " + y.ToString(CultureInfo.InvariantCulture) + ")");
 					}
 					for (int j = 1; j < lines.Count; j++)
 					{
@@ -928,8 +928,8 @@ namespace Elements
 						columnText = GetLineText(column).Replace("\n", newlineReplacement);
 						lineHeight = graphics.MeasureString(columnText, font, 2000000, stringFormat).Height;
 						top = y - lineHeight / 2f;
-						span.kp2Eb0VO4P("dx", columnWidth.ToString(CultureInfo.InvariantCulture));
-						span.kp2Eb0VO4P("y", top.ToString(CultureInfo.InvariantCulture));
+						span.WriteAttribute("dx", columnWidth.ToString(CultureInfo.InvariantCulture));
+						span.WriteAttribute("y", top.ToString(CultureInfo.InvariantCulture));
 						if (columnText.Length > 0)
 						{
 							span.InnerText = columnText;
@@ -939,7 +939,7 @@ namespace Elements
 				}
 				// Keeps the leading, trailing and repeated spaces that the x offsets were measured
 				// with.
-				textElement.kp2Eb0VO4P("xml:space", "preserve");
+				textElement.WriteAttribute("xml:space", "preserve");
 				element.mFs3v4Rhce(Resources2.StringTable.GetLiteral(7440));
 				element.mFs3v4Rhce("id");
 				element.mFs3v4Rhce(Resources2.StringTable.GetLiteral(7036));

@@ -88,11 +88,11 @@ namespace SvgChangeTracking
 							// name.
 							if (newParent is XmlAttribute)
 							{
-								ownerElement.kp2Eb0VO4P(newParent.Name, node.Value);
+								ownerElement.WriteAttribute(newParent.Name, node.Value);
 							}
 							else if (node is XmlAttribute)
 							{
-								ownerElement.kp2Eb0VO4P(node.Name, node.Value);
+								ownerElement.WriteAttribute(node.Name, node.Value);
 							}
 						}
 					}
@@ -102,12 +102,12 @@ namespace SvgChangeTracking
 					{
 						if (node is XmlAttribute)
 						{
-							ownerElement.kp2Eb0VO4P(node.Name, capturedValue);
+							ownerElement.WriteAttribute(node.Name, capturedValue);
 						}
 						else
 							if (node is XmlText && newParent is XmlAttribute)
 						{
-							ownerElement.kp2Eb0VO4P(newParent.Name, capturedValue);
+							ownerElement.WriteAttribute(newParent.Name, capturedValue);
 						}
 					}
 					break;
@@ -168,12 +168,12 @@ namespace SvgChangeTracking
 					{
 						if (node is XmlAttribute)
 						{
-							ownerElement.kp2Eb0VO4P(node.Name, newValue);
+							ownerElement.WriteAttribute(node.Name, newValue);
 						}
 						else
 							if (node is XmlText && oldParent is XmlAttribute)
 						{
-							ownerElement.kp2Eb0VO4P(oldParent.Name, newValue);
+							ownerElement.WriteAttribute(oldParent.Name, newValue);
 						}
 					}
 					break;
@@ -202,11 +202,11 @@ namespace SvgChangeTracking
 						{
 							if (oldParent is XmlAttribute)
 							{
-								ownerElement.kp2Eb0VO4P(oldParent.Name, node.Value);
+								ownerElement.WriteAttribute(oldParent.Name, node.Value);
 							}
 							else if (node is XmlAttribute)
 							{
-								ownerElement.kp2Eb0VO4P(node.Name, node.Value);
+								ownerElement.WriteAttribute(node.Name, node.Value);
 							}
 						}
 					}

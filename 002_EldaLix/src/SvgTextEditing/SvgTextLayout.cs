@@ -744,10 +744,10 @@ namespace SvgTextEditing
                             {
                                 descent = (float)charDescents[charIndex];
                             }
-                            charElement.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(1018), location.X.ToString(CultureInfo.InvariantCulture));
+                            charElement.WriteAttribute(Resources2.StringTable.GetLiteral(1018), location.X.ToString(CultureInfo.InvariantCulture));
                             // The stored location is a glyph top. Adding the stored descent moves
                             // y back to the baseline.
-                            charElement.kp2Eb0VO4P(Resources2.StringTable.GetLiteral(1038), (location.Y + descent).ToString(CultureInfo.InvariantCulture));
+                            charElement.WriteAttribute(Resources2.StringTable.GetLiteral(1038), (location.Y + descent).ToString(CultureInfo.InvariantCulture));
                         }
 
                         elements.Add(charElement);

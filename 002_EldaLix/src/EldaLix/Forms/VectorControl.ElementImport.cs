@@ -156,7 +156,7 @@ namespace EldaLix.Forms
 						if (!matrix.IsIdentity)
 						{
 							string text = StringTable.GetLiteral(834) + Math.Round(matrix.Elements[0], 2).ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(24) + Math.Round(matrix.Elements[1], 2).ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(24) + Math.Round(matrix.Elements[2], 2).ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(24) + Math.Round(matrix.Elements[3], 2).ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(24) + Math.Round(matrix.Elements[4], 2).ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(24) + Math.Round(matrix.Elements[5], 2).ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(762);
-							imported.kp2Eb0VO4P(StringTable.GetLiteral(1522), text);
+							imported.WriteAttribute(StringTable.GetLiteral(1522), text);
 						}
 					}
 				}
@@ -203,7 +203,7 @@ namespace EldaLix.Forms
 			string color = ColorFormatter.B54ygAhKB6(strokeStyle.Color);
 			if (!element.HasAttribute(StringTable.GetLiteral(1544)))
 			{
-				element.kp2Eb0VO4P(StringTable.GetLiteral(1544), color);
+				element.WriteAttribute(StringTable.GetLiteral(1544), color);
 			}
 			if (strokeStyle.DashPattern != null)
 			{
@@ -216,7 +216,7 @@ namespace EldaLix.Forms
 
 				if (!element.HasAttribute(StringTable.GetLiteral(1560)))
 				{
-					element.kp2Eb0VO4P(StringTable.GetLiteral(1560), stringBuilder.ToString());
+					element.WriteAttribute(StringTable.GetLiteral(1560), stringBuilder.ToString());
 				}
 
 				stringBuilder = null;
@@ -225,7 +225,7 @@ namespace EldaLix.Forms
 			// A width attribute is written only when the width differs from 1.
 			if (!element.HasAttribute(StringTable.GetLiteral(1596)) && strokeStyle.Width != 1f)
 			{
-				element.kp2Eb0VO4P(StringTable.GetLiteral(1596), strokeStyle.Width.ToString(CultureInfo.InvariantCulture));
+				element.WriteAttribute(StringTable.GetLiteral(1596), strokeStyle.Width.ToString(CultureInfo.InvariantCulture));
 			}
 
 			float opacity = 1f;
@@ -236,7 +236,7 @@ namespace EldaLix.Forms
 				opacity = (float)Math.Round((double)Math.Max(0f, Math.Min(1f, strokeStyle.Opacity)), 2);
 				if (opacity != 1f)
 				{
-					element.kp2Eb0VO4P(StringTable.GetLiteral(1624), opacity.ToString(CultureInfo.InvariantCulture));
+					element.WriteAttribute(StringTable.GetLiteral(1624), opacity.ToString(CultureInfo.InvariantCulture));
 				}
 			}
 
@@ -247,7 +247,7 @@ namespace EldaLix.Forms
 			{
 				if (!element.HasAttribute(StringTable.GetLiteral(1682)))
 				{
-					element.kp2Eb0VO4P(StringTable.GetLiteral(1682), color);
+					element.WriteAttribute(StringTable.GetLiteral(1682), color);
 				}
 
 				color = null;
@@ -257,7 +257,7 @@ namespace EldaLix.Forms
 					opacity = (float)Math.Round((double)Math.Max(0f, Math.Min(1f, fillStyle.Opacity)), 2);
 					if (opacity != 1f)
 					{
-						element.kp2Eb0VO4P(StringTable.GetLiteral(1694), opacity.ToString(CultureInfo.InvariantCulture));
+						element.WriteAttribute(StringTable.GetLiteral(1694), opacity.ToString(CultureInfo.InvariantCulture));
 					}
 				}
 			}
@@ -277,9 +277,9 @@ namespace EldaLix.Forms
 					if (startMarker == null && startArrow.Element() is SVGElement)
 					{
 						startMarker = (svgDocument.AppendToDefs(startArrow.Element() as SVGElement) as SVGMarkerElement);
-						startMarker.kp2Eb0VO4P(StringTable.GetLiteral(898), startMarkerId);
+						startMarker.WriteAttribute(StringTable.GetLiteral(898), startMarkerId);
 					}
-					element.kp2Eb0VO4P(StringTable.GetLiteral(1752), StringTable.GetLiteral(1780) + startMarkerId + StringTable.GetLiteral(762));
+					element.WriteAttribute(StringTable.GetLiteral(1752), StringTable.GetLiteral(1780) + startMarkerId + StringTable.GetLiteral(762));
 				}
 
 				if (endArrow != null)
@@ -302,13 +302,13 @@ namespace EldaLix.Forms
 							{
 								string transform = child.GetAttribute(StringTable.GetLiteral(1522));
 								transform += StringTable.GetLiteral(1804);
-								child.kp2Eb0VO4P(StringTable.GetLiteral(1522), transform);
+								child.WriteAttribute(StringTable.GetLiteral(1522), transform);
 								transform = null;
 							}
 						}
-						endMarker.kp2Eb0VO4P(StringTable.GetLiteral(898), endMarkerId);
+						endMarker.WriteAttribute(StringTable.GetLiteral(898), endMarkerId);
 					}
-					element.kp2Eb0VO4P(StringTable.GetLiteral(1850), StringTable.GetLiteral(1780) + endMarkerId + StringTable.GetLiteral(762));
+					element.WriteAttribute(StringTable.GetLiteral(1850), StringTable.GetLiteral(1780) + endMarkerId + StringTable.GetLiteral(762));
 				}
 			}
 
@@ -316,27 +316,27 @@ namespace EldaLix.Forms
 			{
 				if (!element.HasAttribute(StringTable.GetLiteral(1874)))
 				{
-					element.kp2Eb0VO4P(StringTable.GetLiteral(1874), fontStyle.FontName);
+					element.WriteAttribute(StringTable.GetLiteral(1874), fontStyle.FontName);
 				}
 
 				if (!element.HasAttribute(StringTable.GetLiteral(1900)))
 				{
-					element.kp2Eb0VO4P(StringTable.GetLiteral(1900), fontStyle.Size.ToString(CultureInfo.InvariantCulture));
+					element.WriteAttribute(StringTable.GetLiteral(1900), fontStyle.Size.ToString(CultureInfo.InvariantCulture));
 				}
 
 				if (!element.HasAttribute(StringTable.GetLiteral(1922)))
 				{
-					element.kp2Eb0VO4P(StringTable.GetLiteral(1922), fontStyle.Bold ? StringTable.GetLiteral(1964) : StringTable.GetLiteral(1948));
+					element.WriteAttribute(StringTable.GetLiteral(1922), fontStyle.Bold ? StringTable.GetLiteral(1964) : StringTable.GetLiteral(1948));
 				}
 
 				if (!element.HasAttribute(StringTable.GetLiteral(1976)))
 				{
-					element.kp2Eb0VO4P(StringTable.GetLiteral(1976), fontStyle.Italic ? StringTable.GetLiteral(2000) : StringTable.GetLiteral(1948));
+					element.WriteAttribute(StringTable.GetLiteral(1976), fontStyle.Italic ? StringTable.GetLiteral(2000) : StringTable.GetLiteral(1948));
 				}
 
 				if (!element.HasAttribute(StringTable.GetLiteral(2016)))
 				{
-					element.kp2Eb0VO4P(StringTable.GetLiteral(2016), fontStyle.Underline ? StringTable.GetLiteral(2050) : StringTable.GetLiteral(1948));
+					element.WriteAttribute(StringTable.GetLiteral(2016), fontStyle.Underline ? StringTable.GetLiteral(2050) : StringTable.GetLiteral(1948));
 				}
 			}
 
@@ -344,17 +344,17 @@ namespace EldaLix.Forms
 			{
 				if (!element.HasAttribute(StringTable.GetLiteral(2072)))
 				{
-					element.kp2Eb0VO4P(StringTable.GetLiteral(2072), ColorFormatter.B54ygAhKB6(TextStyle2.TextColor));
+					element.WriteAttribute(StringTable.GetLiteral(2072), ColorFormatter.B54ygAhKB6(TextStyle2.TextColor));
 				}
 
 				if (!element.HasAttribute(StringTable.GetLiteral(2096)))
 				{
-					element.kp2Eb0VO4P(StringTable.GetLiteral(2096), EnumHelper.AlignmentText(TextStyle2.Alignment));
+					element.WriteAttribute(StringTable.GetLiteral(2096), EnumHelper.AlignmentText(TextStyle2.Alignment));
 				}
 
 				if (!element.HasAttribute(StringTable.GetLiteral(2122)))
 				{
-					element.kp2Eb0VO4P(StringTable.GetLiteral(2122), EnumHelper.VerticalAlignmentText(TextStyle2.VerticalAlignment));
+					element.WriteAttribute(StringTable.GetLiteral(2122), EnumHelper.VerticalAlignmentText(TextStyle2.VerticalAlignment));
 				}
 			}
 		}

@@ -367,7 +367,7 @@ namespace EldaLix.Forms
 				if ( svgMarker == null && !( startArrow == null ) && startArrow.Element() is SVGMarkerElement )
 				{
 					svgMarker = svgDocument.AppendToDefs( startArrow.Element() as SVGElement ) as SVGMarkerElement;
-					svgMarker.kp2Eb0VO4P( StringTable.GetLiteral(898), markerId );
+					svgMarker.WriteAttribute( StringTable.GetLiteral(898), markerId );
 				}
 			}
 
@@ -435,11 +435,11 @@ namespace EldaLix.Forms
 							// its current value.
 							string correctedMarkerId = child.GetAttribute(StringTable.GetLiteral(1522));
 							correctedMarkerId = StringTable.GetLiteral(2850) + correctedMarkerId;
-							child.kp2Eb0VO4P( StringTable.GetLiteral(1522), correctedMarkerId );
+							child.WriteAttribute( StringTable.GetLiteral(1522), correctedMarkerId );
 							correctedMarkerId = null;
 						}
 					}
-					svgMarker.kp2Eb0VO4P( StringTable.GetLiteral(898), markerId );
+					svgMarker.WriteAttribute( StringTable.GetLiteral(898), markerId );
 					svgDocument.SetRecording(true);
 				}
 			}
@@ -474,11 +474,11 @@ namespace EldaLix.Forms
 				PointF[] ps = new PointF[]{new PointF(x1,y1), new PointF(x2,y2)};
 				matrix.TransformPoints(ps);
 
-				line.kp2Eb0VO4P( StringTable.GetLiteral(2298), ps[0].X.ToString(CultureInfo.InvariantCulture) );
-				line.kp2Eb0VO4P( StringTable.GetLiteral(2306), ps[0].Y.ToString(CultureInfo.InvariantCulture) );
-				line.kp2Eb0VO4P( StringTable.GetLiteral(2314), ps[1].X.ToString(CultureInfo.InvariantCulture) );
-				line.kp2Eb0VO4P( StringTable.GetLiteral(2322), ps[1].Y.ToString(CultureInfo.InvariantCulture) );
-				line.kp2Eb0VO4P( StringTable.GetLiteral(1522), String.Empty );
+				line.WriteAttribute( StringTable.GetLiteral(2298), ps[0].X.ToString(CultureInfo.InvariantCulture) );
+				line.WriteAttribute( StringTable.GetLiteral(2306), ps[0].Y.ToString(CultureInfo.InvariantCulture) );
+				line.WriteAttribute( StringTable.GetLiteral(2314), ps[1].X.ToString(CultureInfo.InvariantCulture) );
+				line.WriteAttribute( StringTable.GetLiteral(2322), ps[1].Y.ToString(CultureInfo.InvariantCulture) );
+				line.WriteAttribute( StringTable.GetLiteral(1522), String.Empty );
 				ps = null;
 				return false;
 			}
@@ -497,8 +497,8 @@ namespace EldaLix.Forms
 						sb.Append( ps[i].X.ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(24) + ps[i].Y.ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(24) );
 					}
 		
-					styleable.kp2Eb0VO4P( StringTable.GetLiteral(2896), sb.ToString() );
-					styleable.kp2Eb0VO4P( StringTable.GetLiteral(1522), String.Empty );
+					styleable.WriteAttribute( StringTable.GetLiteral(2896), sb.ToString() );
+					styleable.WriteAttribute( StringTable.GetLiteral(1522), String.Empty );
 					
 					sb.Remove(0, sb.Length);
 					sb = null;
@@ -520,7 +520,7 @@ namespace EldaLix.Forms
 				sb.Append(matrix.Elements[4].ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(72));
 				sb.Append(matrix.Elements[5].ToString(CultureInfo.InvariantCulture) + StringTable.GetLiteral(762));
 
-				styleable.kp2Eb0VO4P( StringTable.GetLiteral(1522), sb.ToString() );	
+				styleable.WriteAttribute( StringTable.GetLiteral(1522), sb.ToString() );	
 				sb.Remove(0, sb.Length);
 				sb = null;
 				return true;

@@ -280,7 +280,7 @@ namespace EldaLix.SVG
         /// <summary>
         /// Sets an attribute; the undo history replays changes through it.
         /// </summary>
-        public void kp2Eb0VO4P(string name, string value)
+        public void WriteAttribute(string name, string value)
         {
             SetAttribute(name, value);
         }

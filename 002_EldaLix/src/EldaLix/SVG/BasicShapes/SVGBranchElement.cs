@@ -812,7 +812,7 @@ namespace EldaLix.SVG.BasicShapes
                 {
                     if (element != null)
                     {
-                        kp2Eb0VO4P(AttributeStartReference, BuildReference(element, targetIndex));
+                        WriteAttribute(AttributeStartReference, BuildReference(element, targetIndex));
                     }
                     else
                     {
@@ -826,7 +826,7 @@ namespace EldaLix.SVG.BasicShapes
                 WritePoint(AttributeX2, AttributeY2, points[points.Length - 1]);
                 if (element != null)
                 {
-                    kp2Eb0VO4P(AttributeEndReference, BuildReference(element, targetIndex));
+                    WriteAttribute(AttributeEndReference, BuildReference(element, targetIndex));
                 }
                 else
                 {
@@ -1037,7 +1037,7 @@ namespace EldaLix.SVG.BasicShapes
             }
             PointF[] bends = new PointF[route.Length - 2];
             Array.Copy(route, 1, bends, 0, bends.Length);
-            kp2Eb0VO4P(AttributePoints, SVGPointList.GetPointsString(bends).Trim());
+            WriteAttribute(AttributePoints, SVGPointList.GetPointsString(bends).Trim());
         }
 
         /// <summary>
@@ -1045,8 +1045,8 @@ namespace EldaLix.SVG.BasicShapes
         /// </summary>
         internal void WritePoint(string xName, string yName, PointF point)
         {
-            kp2Eb0VO4P(xName, SVGNumber.FormatNumber(point.X));
-            kp2Eb0VO4P(yName, SVGNumber.FormatNumber(point.Y));
+            WriteAttribute(xName, SVGNumber.FormatNumber(point.X));
+            WriteAttribute(yName, SVGNumber.FormatNumber(point.Y));
         }
 
         /// <summary>
@@ -1064,7 +1064,7 @@ namespace EldaLix.SVG.BasicShapes
             if (bends.Length > 0)
             {
                 matrix.TransformPoints(bends);
-                kp2Eb0VO4P(AttributePoints, SVGPointList.GetPointsString(bends).Trim());
+                WriteAttribute(AttributePoints, SVGPointList.GetPointsString(bends).Trim());
             }
 
             foreach (SVGElement child in ChildElements)

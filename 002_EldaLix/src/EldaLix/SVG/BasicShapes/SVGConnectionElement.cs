@@ -168,7 +168,7 @@ namespace EldaLix.SVG.BasicShapes
             SVGTransformableElement start = startTarget as SVGTransformableElement;
             if (start != null && !(start is SVGBranchElement))
             {
-                kp2Eb0VO4P(AttributeStartReference, BuildReference(start, startIndex));
+                WriteAttribute(AttributeStartReference, BuildReference(start, startIndex));
             }
             else if (HasAttribute(AttributeStartReference))
             {
@@ -178,7 +178,7 @@ namespace EldaLix.SVG.BasicShapes
             SVGTransformableElement end = endTarget as SVGTransformableElement;
             if (end != null && !(end is SVGBranchElement))
             {
-                kp2Eb0VO4P(AttributeEndReference, BuildReference(end, endIndex));
+                WriteAttribute(AttributeEndReference, BuildReference(end, endIndex));
             }
             else if (HasAttribute(AttributeEndReference))
             {
