@@ -685,7 +685,7 @@ using System.Linq;
                                         // not to a child branch.
                                         if (!this.needUpdateGeometry && this.activeBranch == this.activeConnection)
                                         {
-                                            this.activeConnection.mFs3v4Rhce(Resources2.StringTable.GetLiteral(2912));
+                                            this.activeConnection.DeleteAttribute(Resources2.StringTable.GetLiteral(2912));
                                         }
 
                                         mousePointView = this.SnapNodePosition(
@@ -979,7 +979,7 @@ using System.Linq;
                         branch.WriteAttribute(Resources2.StringTable.GetLiteral(2912), gPath);
                         branch.WriteAttribute(Resources2.StringTable.GetLiteral(2314), minputPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture));
                         branch.WriteAttribute(Resources2.StringTable.GetLiteral(2322), minputPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
-                        branch.mFs3v4Rhce(Resources2.StringTable.GetLiteral(1794));
+                        branch.DeleteAttribute(Resources2.StringTable.GetLiteral(1794));
 
                         if (sourceElement != null)
                         {

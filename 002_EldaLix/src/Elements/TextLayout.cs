@@ -940,9 +940,9 @@ namespace Elements
 				// Keeps the leading, trailing and repeated spaces that the x offsets were measured
 				// with.
 				textElement.WriteAttribute("xml:space", "preserve");
-				element.mFs3v4Rhce(Resources2.StringTable.GetLiteral(7440));
-				element.mFs3v4Rhce("id");
-				element.mFs3v4Rhce(Resources2.StringTable.GetLiteral(7036));
+				element.DeleteAttribute(Resources2.StringTable.GetLiteral(7440));
+				element.DeleteAttribute("id");
+				element.DeleteAttribute(Resources2.StringTable.GetLiteral(7036));
 				OwnerDocument.SetRecording(wasRecording);
 				return textElement;
 			}

@@ -124,11 +124,11 @@ namespace SvgChangeTracking
 					{
 						if (oldParent is XmlAttribute)
 						{
-							ownerElement.mFs3v4Rhce(oldParent.Name);
+							ownerElement.DeleteAttribute(oldParent.Name);
 						}
 						else if (node is XmlAttribute)
 						{
-							ownerElement.mFs3v4Rhce(node.Name);
+							ownerElement.DeleteAttribute(node.Name);
 						}
 					}
 					break;
@@ -151,11 +151,11 @@ namespace SvgChangeTracking
 					{
 						if (newParent is XmlAttribute)
 						{
-							ownerElement.mFs3v4Rhce(newParent.Name);
+							ownerElement.DeleteAttribute(newParent.Name);
 						}
 						else if (node is XmlAttribute)
 						{
-							ownerElement.mFs3v4Rhce(node.Name);
+							ownerElement.DeleteAttribute(node.Name);
 						}
 					}
 					else

@@ -288,7 +288,7 @@ namespace EldaLix.SVG
         /// <summary>
         /// Removes an attribute; the undo history replays changes through it.
         /// </summary>
-        public void mFs3v4Rhce(string name)
+        public void DeleteAttribute(string name)
         {
             RemoveAttribute(name);
         }

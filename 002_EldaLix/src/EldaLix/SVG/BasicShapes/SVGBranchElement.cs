@@ -402,12 +402,12 @@ namespace EldaLix.SVG.BasicShapes
             if (isStart)
             {
                 WritePoint(AttributeX1, AttributeY1, points[0]);
-                mFs3v4Rhce(AttributeStartReference);
+                DeleteAttribute(AttributeStartReference);
             }
             else
             {
                 WritePoint(AttributeX2, AttributeY2, points[points.Length - 1]);
-                mFs3v4Rhce(AttributeEndReference);
+                DeleteAttribute(AttributeEndReference);
             }
         }
         #endregion
@@ -816,7 +816,7 @@ namespace EldaLix.SVG.BasicShapes
                     }
                     else
                     {
-                        mFs3v4Rhce(AttributeStartReference);
+                        DeleteAttribute(AttributeStartReference);
                     }
                 }
             }
@@ -830,7 +830,7 @@ namespace EldaLix.SVG.BasicShapes
                 }
                 else
                 {
-                    mFs3v4Rhce(AttributeEndReference);
+                    DeleteAttribute(AttributeEndReference);
                 }
             }
 
@@ -1031,7 +1031,7 @@ namespace EldaLix.SVG.BasicShapes
             {
                 if (HasAttribute(AttributePoints))
                 {
-                    mFs3v4Rhce(AttributePoints);
+                    DeleteAttribute(AttributePoints);
                 }
                 return;
             }

@@ -172,7 +172,7 @@ namespace EldaLix.SVG.BasicShapes
             }
             else if (HasAttribute(AttributeStartReference))
             {
-                mFs3v4Rhce(AttributeStartReference);
+                DeleteAttribute(AttributeStartReference);
             }
 
             SVGTransformableElement end = endTarget as SVGTransformableElement;
@@ -182,7 +182,7 @@ namespace EldaLix.SVG.BasicShapes
             }
             else if (HasAttribute(AttributeEndReference))
             {
-                mFs3v4Rhce(AttributeEndReference);
+                DeleteAttribute(AttributeEndReference);
             }
 
             CommitChanges();
