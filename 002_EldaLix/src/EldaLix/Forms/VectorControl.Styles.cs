@@ -221,7 +221,7 @@ namespace EldaLix.Forms
 
 		internal bool ApplyElementStyle ( SVGElement element, string tagName, string attributeName, string attributeValue, ArrayList ownerGraphicProperties, Graphics g )
 		{
-			return SVGElement.AThEpAcMyj( element, tagName, attributeName, attributeValue, ownerGraphicProperties, g );
+			return SVGElement.SetStyleAttribute( element, tagName, attributeName, attributeValue, ownerGraphicProperties, g );
 		}
 		
 		internal void ResetDocumentSize ( SVGLength documentWidth, SVGLength documentHeight )
