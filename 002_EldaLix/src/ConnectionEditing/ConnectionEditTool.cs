@@ -647,7 +647,7 @@ using System.Linq;
                                             // connection is removed from its parent, so the
                                             // geometry it carries over still exists while it is
                                             // inserted.
-                                            this.branchForSnap.vCtEoRoYhf(newBranch);
+                                            this.branchForSnap.AppendNode(newBranch);
                                             if (this.activeConnection.ParentElement != null)
                                             {
                                                 this.activeConnection.ParentElement.YcGEi78MEo(this.activeConnection);
@@ -850,7 +850,7 @@ using System.Linq;
                                             document.SetRecording(true);
                                             if (this.branchForSnap != null)
                                             {
-                                                this.branchForSnap.vCtEoRoYhf(me);
+                                                this.branchForSnap.AppendNode(me);
                                             }
                                             else
                                             {
@@ -991,13 +991,13 @@ using System.Linq;
                             {
                                 if (la is EldaLix.SVG.BasicShapes.SVGBranchElement)
                                 {
-                                    sourceElement.vCtEoRoYhf(la);
+                                    sourceElement.AppendNode(la);
                                 }
                             }
 
                             sourceElement.WriteAttribute(Resources2.StringTable.GetLiteral(2912), gPathEndSuffix);
 
-                            branch.vCtEoRoYhf(sourceElement);
+                            branch.AppendNode(sourceElement);
                         }
 
                         // The returned element is the new side branch starting at the projected

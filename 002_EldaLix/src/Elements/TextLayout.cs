@@ -886,7 +886,7 @@ namespace Elements
 					float left = x - width / 2f;
 					textElement.WriteAttribute("x", left.ToString(CultureInfo.InvariantCulture));
 					textElement.WriteAttribute("y", (y + lineHeight / 2f).ToString(CultureInfo.InvariantCulture));
-					textElement.vCtEoRoYhf(OwnerDocument.CreateTextNode(text));
+					textElement.AppendNode(OwnerDocument.CreateTextNode(text));
 					if (rotation != 0f)
 					{
 						textElement.WriteAttribute("transform", "rotate(" + rotation.ToString(CultureInfo.InvariantCulture) + " " + x.ToString(CultureInfo.InvariantCulture) + " " + y.ToString(CultureInfo.InvariantCulture) + ")");
@@ -904,7 +904,7 @@ namespace Elements
 						{
 							span.InnerText = text;
 						}
-						textElement.vCtEoRoYhf(span);
+						textElement.AppendNode(span);
 					}
 				}
 				else
@@ -916,7 +916,7 @@ namespace Elements
 					float top = y - lineHeight / 2f;
 					textElement.WriteAttribute("x", (x + columnWidth / 2f).ToString(CultureInfo.InvariantCulture));
 					textElement.WriteAttribute("y", top.ToString(CultureInfo.InvariantCulture));
-					textElement.vCtEoRoYhf(OwnerDocument.CreateTextNode(columnText));
+					textElement.AppendNode(OwnerDocument.CreateTextNode(columnText));
 					if (rotation != 0f)
 					{
 						textElement.WriteAttribute("transform", "rotate(" + rotation.ToString(CultureInfo.InvariantCulture) + " " + x.ToString(CultureInfo.InvariantCulture) + " " + y.ToString(CultureInfo.InvariantCulture) + ")");
@@ -934,7 +934,7 @@ namespace Elements
 						{
 							span.InnerText = columnText;
 						}
-						textElement.vCtEoRoYhf(span);
+						textElement.AppendNode(span);
 					}
 				}
 				// Keeps the leading, trailing and repeated spaces that the x offsets were measured

@@ -77,7 +77,7 @@ namespace SvgChangeTracking
 							if (isBeforeNextSibling)
 							(newParent as SVGElement).lt8EHOcgZh(node, previousSibling);
 						else
-							(newParent as SVGElement).vCtEoRoYhf(node);
+							(newParent as SVGElement).AppendNode(node);
 					}
 					else
 					{
@@ -194,7 +194,7 @@ namespace SvgChangeTracking
 							if (isBeforeNextSibling)
 							(oldParent as SVGElement).lt8EHOcgZh(node, previousSibling);
 						else
-							(oldParent as SVGElement).vCtEoRoYhf(node);
+							(oldParent as SVGElement).AppendNode(node);
 					}
 					else
 					{

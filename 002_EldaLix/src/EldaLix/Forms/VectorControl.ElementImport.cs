@@ -167,7 +167,7 @@ namespace EldaLix.Forms
 				{
 					if (((ContainerElement)root).ValidChild(imported))
 					{
-						imported = root.vCtEoRoYhf(imported) as SVGElement;
+						imported = root.AppendNode(imported) as SVGElement;
 					}
 					else
 					{

@@ -293,7 +293,7 @@ namespace EldaLix.Forms
 					// removes it as one step; the earlier recording state is restored
 					// afterwards.
 					helperDocument.SetRecording(true);
-					element.vCtEoRoYhf(textBlock);
+					element.AppendTextBlock(textBlock);
 					helperDocument.CommitUndoRecords();
 					helperDocument.SetRecording(lastTracked);
 				}

@@ -443,7 +443,7 @@ namespace EldaLix.SVG
         /// <summary>
         /// Appends a child.
         /// </summary>
-        public SVGElement vCtEoRoYhf(XmlNode node)
+        public SVGElement AppendNode(XmlNode node)
         {
             return AppendChild(node) as SVGElement;
         }

@@ -70,7 +70,7 @@ namespace EldaLix.SVG
         /// <summary>
         /// Appends a text block to the element.
         /// </summary>
-        public void vCtEoRoYhf(SVGTextBlockElement textBlock)
+        public void AppendTextBlock(SVGTextBlockElement textBlock)
         {
             AppendChild(textBlock);
         }
