@@ -72,7 +72,7 @@ namespace SvgChangeTracking
 						if (previousSibling != null)
 							isBeforeNextSibling = isBeforeNextSibling && (previousSibling.ParentNode == newParent);
 						if (isAfterNextSibling)
-							(newParent as SVGElement).Wp4E8p2Zme(node, nextSibling);
+							(newParent as SVGElement).InsertNodeBefore(node, nextSibling);
 						else
 							if (isBeforeNextSibling)
 							(newParent as SVGElement).lt8EHOcgZh(node, previousSibling);
@@ -189,7 +189,7 @@ namespace SvgChangeTracking
 						if (previousSibling != null)
 							isBeforeNextSibling = isBeforeNextSibling && (previousSibling.ParentNode == oldParent);
 						if (isAfterNextSibling)
-							(oldParent as SVGElement).Wp4E8p2Zme(node, nextSibling);
+							(oldParent as SVGElement).InsertNodeBefore(node, nextSibling);
 						else
 							if (isBeforeNextSibling)
 							(oldParent as SVGElement).lt8EHOcgZh(node, previousSibling);

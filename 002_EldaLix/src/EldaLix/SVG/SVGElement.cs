@@ -451,7 +451,7 @@ namespace EldaLix.SVG
         /// <summary>
         /// Inserts a child before <paramref name="next"/>.
         /// </summary>
-        public void Wp4E8p2Zme(XmlNode node, XmlNode next)
+        public void InsertNodeBefore(XmlNode node, XmlNode next)
         {
             InsertBefore(node, next);
         }
