@@ -75,7 +75,7 @@ namespace SvgChangeTracking
 							(newParent as SVGElement).InsertNodeBefore(node, nextSibling);
 						else
 							if (isBeforeNextSibling)
-							(newParent as SVGElement).lt8EHOcgZh(node, previousSibling);
+							(newParent as SVGElement).InsertNodeAfter(node, previousSibling);
 						else
 							(newParent as SVGElement).AppendNode(node);
 					}
@@ -192,7 +192,7 @@ namespace SvgChangeTracking
 							(oldParent as SVGElement).InsertNodeBefore(node, nextSibling);
 						else
 							if (isBeforeNextSibling)
-							(oldParent as SVGElement).lt8EHOcgZh(node, previousSibling);
+							(oldParent as SVGElement).InsertNodeAfter(node, previousSibling);
 						else
 							(oldParent as SVGElement).AppendNode(node);
 					}

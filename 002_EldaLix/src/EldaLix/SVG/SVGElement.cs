@@ -459,7 +459,7 @@ namespace EldaLix.SVG
         /// <summary>
         /// Inserts a child after <paramref name="previous"/>.
         /// </summary>
-        public void lt8EHOcgZh(XmlNode node, XmlNode previous)
+        public void InsertNodeAfter(XmlNode node, XmlNode previous)
         {
             InsertAfter(node, previous);
         }
