@@ -650,7 +650,7 @@ using System.Linq;
                                             this.branchForSnap.AppendNode(newBranch);
                                             if (this.activeConnection.ParentElement != null)
                                             {
-                                                this.activeConnection.ParentElement.YcGEi78MEo(this.activeConnection);
+                                                this.activeConnection.ParentElement.RemoveNode(this.activeConnection);
                                             }
 
                                             this.canvas.GetDocument().SetSelection(this.branchForSnap);

@@ -117,7 +117,7 @@ namespace SvgChangeTracking
 						// The node is removed only when it is still under its recorded old
 						// parent, so a repeat Redo does nothing.
 						if (node.ParentNode == oldParent)
-							(oldParent as SVGElement).YcGEi78MEo(node);
+							(oldParent as SVGElement).RemoveNode(node);
 					}
 					else
 						if (ownerElement != null)
@@ -144,7 +144,7 @@ namespace SvgChangeTracking
 					if (node is SVGElement)
 					{
 						if (node.ParentNode is SVGElement)
-							(node.ParentNode as SVGElement).YcGEi78MEo(node);
+							(node.ParentNode as SVGElement).RemoveNode(node);
 					}
 					else
 						if (ownerElement != null)
@@ -161,7 +161,7 @@ namespace SvgChangeTracking
 					else
 						if (node != null)
 						if (node.ParentNode is SVGElement)
-						(node.ParentNode as SVGElement).YcGEi78MEo(node);
+						(node.ParentNode as SVGElement).RemoveNode(node);
 					break;
 				case XmlNodeChangedAction.Change:
 					if (ownerElement != null)

@@ -672,7 +672,7 @@ namespace EldaLix.Forms
 
                     for (int i = 0; i < children.Count; i++)
                     {
-                        root.YcGEi78MEo(children[i]);
+                        root.RemoveNode(children[i]);
                     }
 
                     doc.CommitUndoRecords();

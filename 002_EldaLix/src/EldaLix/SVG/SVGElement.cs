@@ -467,7 +467,7 @@ namespace EldaLix.SVG
         /// <summary>
         /// Removes a child.
         /// </summary>
-        public void YcGEi78MEo(XmlNode node)
+        public void RemoveNode(XmlNode node)
         {
             RemoveChild(node);
         }
