@@ -284,7 +284,7 @@ namespace EldaLix.Forms
 					bool lastTracked = helperDocument.IsRecording();
 					helperDocument.SetRecording(false);
 
-					textBlock = element.MhrBrbn9vA();
+					textBlock = element.CreateTextBlock();
 					SVGElementCollection elements = new SVGElementCollection( new SVGElement[]{textBlock} );
 					ApplyStyle( elements, false );
 					ApplyTextStyle( elements, false );

@@ -79,7 +79,7 @@ namespace EldaLix.SVG
         /// Creates a text block that covers the element's bounding box, ready to be appended to
         /// the element: its x and y are measured from the element's viewport, the bounding box.
         /// </summary>
-        public SVGTextBlockElement MhrBrbn9vA()
+        public SVGTextBlockElement CreateTextBlock()
         {
             SVGTextBlockElement textBlock = OwnerDocument.CreateElement(Prefix, SVGTextBlockElement.DefaultName, NamespaceURI) as SVGTextBlockElement;
             RectangleF bounds = GetBBox().GDIRect;
