@@ -729,7 +729,7 @@ namespace ConnectionTools
                                     // The element's own transform is applied and then the view
                                     // transform, so these bounds are in the same space as the
                                     // focus path bounds they are compared with.
-                                    gTmp.Transform(element.IbfByAaQrc());
+                                    gTmp.Transform(element.GetMatrixToUserSpace());
                                     gTmp.Transform(viewMatrix);
 
                                     RectangleF dirtyArea0X = gTmp.GetBounds();

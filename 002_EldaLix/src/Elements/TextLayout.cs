@@ -866,7 +866,7 @@ namespace Elements
 				}
 				// Moves the anchor point out of the element's current matrix and into its final
 				// transform space.
-				using (Matrix matrix = element.IbfByAaQrc().Clone())
+				using (Matrix matrix = element.GetMatrixToUserSpace().Clone())
 				{
 					matrix.Invert();
 					matrix.Multiply(element.Transform.FinalMatrix.GetGDIMatrix(), MatrixOrder.Append);

@@ -72,7 +72,7 @@ namespace EldaLix.Forms
 								// The path is cloned before the element's own transform is
 								// applied, so the element's stored path is never changed. Paths
 								// with fewer than two points add no area and are skipped.
-								path.Transform(((SVGTransformableElement)element).IbfByAaQrc());
+								path.Transform(((SVGTransformableElement)element).GetMatrixToUserSpace());
 								region.Union(path);
 							}
 						}
@@ -145,7 +145,7 @@ namespace EldaLix.Forms
 					{
 						if (root is ISVGTransformable)
 						{
-							matrix.Multiply(((SVGTransformableElement)root).IbfByAaQrc());
+							matrix.Multiply(((SVGTransformableElement)root).GetMatrixToUserSpace());
 						}
 
 						// The inverse of the root transform is written onto the imported element.

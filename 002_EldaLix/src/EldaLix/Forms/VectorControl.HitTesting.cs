@@ -294,7 +294,7 @@ namespace EldaLix.Forms
         internal Matrix GetElementMatrix(SVGTransformableElement element)
         {
             Matrix modifiedMatrix = this.GetViewTransform();                  
-            modifiedMatrix.Multiply(element.IbfByAaQrc());
+            modifiedMatrix.Multiply(element.GetMatrixToUserSpace());
 
             return modifiedMatrix;
         }
@@ -538,7 +538,7 @@ namespace EldaLix.Forms
                         }
 
                         mtxPath.FillMode = FillMode.Winding;
-                        mtxPath.Transform(transformalbeElm.IbfByAaQrc());
+                        mtxPath.Transform(transformalbeElm.GetMatrixToUserSpace());
 
                         bool isVisible = false;
 

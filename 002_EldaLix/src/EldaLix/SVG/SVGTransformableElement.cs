@@ -197,7 +197,7 @@ namespace EldaLix.SVG
         /// <summary>
         /// The matrix from the element's coordinates to the document's user space.
         /// </summary>
-        public Matrix IbfByAaQrc()
+        public Matrix GetMatrixToUserSpace()
         {
             return GetTotalMatrix();
         }

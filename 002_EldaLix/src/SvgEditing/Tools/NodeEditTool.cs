@@ -265,7 +265,7 @@ namespace SvgEditing.Tools
 								PointF[] _Point2 = new PointF[] { _Point };
 								// The pending point is stored in the element's transformed space,
 								// while anchors stay in document units.
-								this.selectedElement.IbfByAaQrc().TransformPoints(_Point2);
+								this.selectedElement.GetMatrixToUserSpace().TransformPoints(_Point2);
                                 this.canvas.PendingPoint = _Point2[0];
                                 this.SetState(EditModes.EditMode.RESHAPE);
                                 return;
@@ -1047,7 +1047,7 @@ namespace SvgEditing.Tools
                     {
                         using (GraphicsPath _GPath = (_SVGElement as IPathProvider).GPath.Clone() as GraphicsPath)
                         {
-                            _GPath.Transform((_SVGElement as SVGTransformableElement).IbfByAaQrc());
+                            _GPath.Transform((_SVGElement as SVGTransformableElement).GetMatrixToUserSpace());
                            
                             if (_SVGElement is SVGGElement)
                             {
@@ -1075,7 +1075,7 @@ namespace SvgEditing.Tools
                 {
                     using (GraphicsPath _GPath = (_SVGElement as IPathProvider).GPath.Clone() as GraphicsPath)
                     {
-                        _GPath.Transform((_SVGElement as SVGTransformableElement).IbfByAaQrc());
+                        _GPath.Transform((_SVGElement as SVGTransformableElement).GetMatrixToUserSpace());
 
                         if (_SVGElement is SVGGElement)
                         {
