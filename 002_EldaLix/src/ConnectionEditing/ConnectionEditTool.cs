@@ -96,21 +96,21 @@ using System.Linq;
 
                             if (this.dragMode == DragMode.UpdateConnection && this.activeBranch != null)
                             {
-                                if (this.nodeIndex >= 0 && this.nodeIndex < this.activeBranch.X6H1wM0MmI().PointCount)
+                                if (this.nodeIndex >= 0 && this.nodeIndex < this.activeBranch.GetLinePath().PointCount)
                                 {
                                     this.canvas.Cursor = System.Windows.Forms.Cursors.SizeAll;
                                 }
-                                else if (this.nodeIndex >= this.activeBranch.X6H1wM0MmI().PointCount)
+                                else if (this.nodeIndex >= this.activeBranch.GetLinePath().PointCount)
                                 {
                                     // nodeIndex at or above PointCount denotes a segment rather
                                     // than a node; subtracting PointCount gives the index of the
                                     // segment's start point, so segment k runs from point k to
                                     // point k + 1.
-                                    int segmentIndex = this.nodeIndex - this.activeBranch.X6H1wM0MmI().PointCount;
-                                    if (segmentIndex >= 0 && segmentIndex < this.activeBranch.X6H1wM0MmI().PointCount - 1)
+                                    int segmentIndex = this.nodeIndex - this.activeBranch.GetLinePath().PointCount;
+                                    if (segmentIndex >= 0 && segmentIndex < this.activeBranch.GetLinePath().PointCount - 1)
                                     {
-                                        System.Drawing.PointF start = this.activeBranch.X6H1wM0MmI().PathPoints[segmentIndex];
-                                        System.Drawing.PointF end = this.activeBranch.X6H1wM0MmI().PathPoints[segmentIndex + 1];
+                                        System.Drawing.PointF start = this.activeBranch.GetLinePath().PathPoints[segmentIndex];
+                                        System.Drawing.PointF end = this.activeBranch.GetLinePath().PathPoints[segmentIndex + 1];
                                         // A segment whose ends share X (within 0.01) is vertical
                                         // and can only be dragged sideways, so it gets the
                                         // west-east cursor. A horizontal segment gets the
@@ -277,7 +277,7 @@ using System.Linq;
                                             {
                                                 connectionType = EldaLix.Forms.ConnectionTargetType.StartElement;
                                             }
-                                            else if (this.nodeIndex == this.activeBranch.X6H1wM0MmI().PointCount - 1)
+                                            else if (this.nodeIndex == this.activeBranch.GetLinePath().PointCount - 1)
                                             {
                                                 connectionType = EldaLix.Forms.ConnectionTargetType.EndElement;
                                             }
@@ -286,7 +286,7 @@ using System.Linq;
                                             // own start node, or for the end node of a branch that
                                             // has no children. Interior nodes, and ends that carry
                                             // child branches, cannot attach to shapes.
-                                            if (this.nodeIndex == 0 && this.activeBranch == this.activeConnection || this.nodeIndex == this.activeBranch.X6H1wM0MmI().PointCount - 1 && this.activeBranch.ChildElements.Count == 0)
+                                            if (this.nodeIndex == 0 && this.activeBranch == this.activeConnection || this.nodeIndex == this.activeBranch.GetLinePath().PointCount - 1 && this.activeBranch.ChildElements.Count == 0)
                                             {
                                                 pinnedPar = this.FindConnectionTargetCore(
                                                     mouseClientPos,
@@ -417,11 +417,11 @@ using System.Linq;
                                 for (int branchIndex = this.cacheAllBranches.Count - 1; branchIndex >= 0; branchIndex--)
                                 {
                                     EldaLix.SVG.BasicShapes.SVGBranchElement cachedBranch = this.cacheAllBranches[branchIndex];
-                                    if (cachedBranch != null && cachedBranch.X6H1wM0MmI() != null)
+                                    if (cachedBranch != null && cachedBranch.GetLinePath() != null)
                                     {
-                                        for (int pointIndex = cachedBranch.X6H1wM0MmI().PointCount - 1; pointIndex >= 0; pointIndex--)
+                                        for (int pointIndex = cachedBranch.GetLinePath().PointCount - 1; pointIndex >= 0; pointIndex--)
                                         {
-                                            System.Drawing.PointF point = cachedBranch.X6H1wM0MmI().PathPoints[pointIndex];
+                                            System.Drawing.PointF point = cachedBranch.GetLinePath().PathPoints[pointIndex];
                                             // The hit box is 2 * HandleSize on a side, centred on
                                             // the point; for example, HandleSize 4 gives an 8 by 8
                                             // box.
@@ -436,13 +436,13 @@ using System.Linq;
                                             }
                                         }
 
-                                        for (int pointIndex = cachedBranch.X6H1wM0MmI().PointCount - 1; pointIndex >= 0; pointIndex--)
+                                        for (int pointIndex = cachedBranch.GetLinePath().PointCount - 1; pointIndex >= 0; pointIndex--)
                                         {
-                                            System.Drawing.PointF point = cachedBranch.X6H1wM0MmI().PathPoints[pointIndex];
+                                            System.Drawing.PointF point = cachedBranch.GetLinePath().PathPoints[pointIndex];
                                             if (pointIndex - 1 >= 0)
                                             {
-                                                float middleX = (point.X + cachedBranch.X6H1wM0MmI().PathPoints[pointIndex - 1].X) / 2f;
-                                                float middleY = (point.Y + cachedBranch.X6H1wM0MmI().PathPoints[pointIndex - 1].Y) / 2f;
+                                                float middleX = (point.X + cachedBranch.GetLinePath().PathPoints[pointIndex - 1].X) / 2f;
+                                                float middleY = (point.Y + cachedBranch.GetLinePath().PathPoints[pointIndex - 1].Y) / 2f;
                                                 System.Drawing.RectangleF handle = new System.Drawing.RectangleF(middleX - handleSize, middleY - handleSize, 2 * handleSize, 2 * handleSize);
                                                 if (handle.Contains(viewPreviousMousePoint))
                                                 {
@@ -452,7 +452,7 @@ using System.Linq;
                                                     // the midpoint between points 1 and 2 gives 4 + 2 -
                                                     // 1 = 5, and SetDragMode and SnapNodePosition decode
                                                     // it back as 5 - 4 = 1.
-                                                    this.nodeIndex = cachedBranch.X6H1wM0MmI().PointCount + pointIndex - 1;
+                                                    this.nodeIndex = cachedBranch.GetLinePath().PointCount + pointIndex - 1;
                                                     this.canvas.PendingPoint = new System.Drawing.PointF(middleX, middleY);
                                                     this.activeBranch = cachedBranch;
                                                     this.SetDragMode(DragMode.UpdateConnection);
@@ -496,7 +496,7 @@ using System.Linq;
                                 {
                                     // Interior nodes and segments never show a target highlight.
                                     // The highlight is only for the two end nodes.
-                                    if (this.nodeIndex > 0 && this.nodeIndex < this.activeBranch.X6H1wM0MmI().PointCount - 1 || this.nodeIndex >= this.activeBranch.X6H1wM0MmI().PointCount)
+                                    if (this.nodeIndex > 0 && this.nodeIndex < this.activeBranch.GetLinePath().PointCount - 1 || this.nodeIndex >= this.activeBranch.GetLinePath().PointCount)
                                     {
                                         return;
                                     }
@@ -532,7 +532,7 @@ using System.Linq;
                                     if (this.branchForSnap != null)
                                     {
                                         this.secondaryPath.Reset();
-                                        this.secondaryPath.AddPath(this.branchForSnap.X6H1wM0MmI(), false);
+                                        this.secondaryPath.AddPath(this.branchForSnap.GetLinePath(), false);
                                         this.secondaryPath.Transform(this.canvas.GetViewTransform());
                                     }
                                 }
@@ -666,7 +666,7 @@ using System.Linq;
                                         {
                                             needCheckConnectionTargetType = EldaLix.Forms.ConnectionTargetType.StartElement;
                                         }
-                                        else if (this.nodeIndex == this.activeBranch.X6H1wM0MmI().PointCount - 1)
+                                        else if (this.nodeIndex == this.activeBranch.GetLinePath().PointCount - 1)
                                         {
                                             needCheckConnectionTargetType = EldaLix.Forms.ConnectionTargetType.EndElement;
                                         }
@@ -964,7 +964,7 @@ using System.Linq;
                         // gets points 3 and 4. Point 5 is carried by the copied end attributes.
                         if (index >= 0)
                         {
-                            System.Drawing.Drawing2D.GraphicsPath path = branch.X6H1wM0MmI();
+                            System.Drawing.Drawing2D.GraphicsPath path = branch.GetLinePath();
                             System.Drawing.PointF[] input = path.PathPoints;
                             Func<System.Drawing.PointF, System.Drawing.PointF> selector = l => l;
 
@@ -1075,7 +1075,7 @@ using System.Linq;
                     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
                     private void DrawBranchHandles(System.Drawing.Graphics graphics, EldaLix.SVG.BasicShapes.SVGBranchElement branch)
                     {
-                        if (branch == null || branch.X6H1wM0MmI() == null || branch.X6H1wM0MmI().PointCount < 2)
+                        if (branch == null || branch.GetLinePath() == null || branch.GetLinePath().PointCount < 2)
                         {
                             return;
                         }
@@ -1092,13 +1092,13 @@ using System.Linq;
                             using (System.Drawing.Pen pen = new System.Drawing.Pen(pointColorBrush))
                             {
                                 // Clone one path to calculate the connection points to view
-                                System.Drawing.PointF[] geomPoints = branch.X6H1wM0MmI().PathPoints.Clone() as System.Drawing.PointF[];
+                                System.Drawing.PointF[] geomPoints = branch.GetLinePath().PathPoints.Clone() as System.Drawing.PointF[];
                                 this.canvas.GetViewTransform().TransformPoints(geomPoints);
 
                                 // The loop starts at 1 so that each step also has the previous
                                 // point for the midpoint. Point 0 is drawn separately, and only
                                 // for the connection itself.
-                                for (int i = 1; i < branch.X6H1wM0MmI().PointCount; i++)
+                                for (int i = 1; i < branch.GetLinePath().PointCount; i++)
                                 {
                                     float cpOSizeX = (geomPoints[i].X + geomPoints[i - 1].X) / 2;
                                     float cpOSizeY = (geomPoints[i].Y + geomPoints[i - 1].Y) / 2;
@@ -1243,7 +1243,7 @@ using System.Linq;
                         EldaLix.SVG.BasicShapes.SVGBranchElement result = null;
                         // A parent that is hit wins over its children. Children are searched depth
                         // first only when the parent misses.
-                        if (branch.X6H1wM0MmI().IsOutlineVisible(point, EldaLix.Forms.VectorControl.ConnectorPen))
+                        if (branch.GetLinePath().IsOutlineVisible(point, EldaLix.Forms.VectorControl.ConnectorPen))
                         {
                             result = branch;
                         }
@@ -1383,7 +1383,7 @@ using System.Linq;
                     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
                     private void CollectBranches(EldaLix.SVG.BasicShapes.SVGBranchElement branch)
                     {
-                        if (branch == null || branch.X6H1wM0MmI() == null)
+                        if (branch == null || branch.GetLinePath() == null)
                         {
                             return;
                         }
@@ -1410,7 +1410,7 @@ using System.Linq;
                         // With fewer than two points there are no segments to align with, so the
                         // point is returned unchanged. The guide path is also left untouched in
                         // that case.
-                        if (branch != null && branch.X6H1wM0MmI() != null && branch.X6H1wM0MmI().PointCount > 1)
+                        if (branch != null && branch.GetLinePath() != null && branch.GetLinePath().PointCount > 1)
                         {
                             if (guidePath != null)
                             {
@@ -1424,7 +1424,7 @@ using System.Linq;
                             // Snapping compares against view-space coordinates, because the
                             // pointer is in view space. The branch geometry is cloned so that
                             // transforming it leaves the branch's own path intact.
-                            System.Drawing.Drawing2D.GraphicsPath viewPath = branch.X6H1wM0MmI().Clone() as System.Drawing.Drawing2D.GraphicsPath;
+                            System.Drawing.Drawing2D.GraphicsPath viewPath = branch.GetLinePath().Clone() as System.Drawing.Drawing2D.GraphicsPath;
                             viewPath.Transform(this.canvas.GetViewTransform());
 
                             bool snapX = true;
@@ -1436,10 +1436,10 @@ using System.Linq;
                             if (pointIndex >= viewPath.PointCount)
                             {
                                 pointIndex -= viewPath.PointCount;
-                                if (pointIndex >= 0 && pointIndex < branch.X6H1wM0MmI().PointCount - 1)
+                                if (pointIndex >= 0 && pointIndex < branch.GetLinePath().PointCount - 1)
                                 {
-                                    System.Drawing.PointF segmentStart = branch.X6H1wM0MmI().PathPoints[pointIndex];
-                                    System.Drawing.PointF segmentEnd = branch.X6H1wM0MmI().PathPoints[pointIndex + 1];
+                                    System.Drawing.PointF segmentStart = branch.GetLinePath().PathPoints[pointIndex];
+                                    System.Drawing.PointF segmentEnd = branch.GetLinePath().PathPoints[pointIndex + 1];
                                     if (Math.Abs(segmentStart.X - segmentEnd.X) < 0.01f)
                                     {
                                         snapY = false;

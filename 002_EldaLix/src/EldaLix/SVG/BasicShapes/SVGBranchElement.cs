@@ -453,14 +453,14 @@ namespace EldaLix.SVG.BasicShapes
         /// </summary>
         public GraphicsPath GPath
         {
-            get { return X6H1wM0MmI(); }
+            get { return GetLinePath(); }
         }
 
         /// <summary>
         /// The line in the element's coordinates, as a polyline whose points are the nodes the
         /// connection tool edits.
         /// </summary>
-        public GraphicsPath X6H1wM0MmI()
+        public GraphicsPath GetLinePath()
         {
             PointF[] points = GetRoutePoints();
             if (path == null || pathPoints == null || !SamePoints(pathPoints, points))
