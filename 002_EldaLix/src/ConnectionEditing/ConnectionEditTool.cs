@@ -325,7 +325,7 @@ using System.Linq;
                                         if (this.canvas.CurrentOperator == EldaLix.Forms.Operator.Connection)
                                         {
                                             pinnedPar = this.FindConnectionTarget(mouseClientPos, ref pointOnDrag, ref shapeBound, ref pinIndex, EldaLix.Forms.ConnectionTargetType.EndElement);
-                                            EldaLix.SVG.BasicShapes.SVGBranchElement.F8DqkRW5qb(
+                                            EldaLix.SVG.BasicShapes.SVGBranchElement.BuildRoute(
                                                     this.primaryPath,
                                                     null,
                                                     this.startPoint,

@@ -491,7 +491,7 @@ namespace EldaLix.SVG.BasicShapes
         /// All points are in the coordinates of <paramref name="toPathSpace"/>, the matrix from
         /// the document's user space (null: user space itself), which also places the elements.
         /// </summary>
-        public static void F8DqkRW5qb(GraphicsPath path, PointF[] points, PointF start, PointF end, ConnectionType type, SVGTransformableElement startElement, SVGTransformableElement endElement, int startIndex, int endIndex, Matrix toPathSpace)
+        public static void BuildRoute(GraphicsPath path, PointF[] points, PointF start, PointF end, ConnectionType type, SVGTransformableElement startElement, SVGTransformableElement endElement, int startIndex, int endIndex, Matrix toPathSpace)
         {
             if (path == null)
             {
@@ -504,7 +504,7 @@ namespace EldaLix.SVG.BasicShapes
         }
 
         /// <summary>
-        /// The points of a route (see <see cref="F8DqkRW5qb"/>). With
+        /// The points of a route (see <see cref="BuildRoute"/>). With
         /// <paramref name="resolvePoints"/> an end attached to a connection point takes that
         /// point's position from its element; otherwise the given end point is used as it is.
         /// </summary>
