@@ -1116,7 +1116,7 @@ using System.Linq;
                                         // The last point of a branch that meets the condition is
                                         // drawn as a small 4 by 4 square in the snap colour
                                         // instead of a dot.
-                                        if (i == geomPoints.Length - 1 && branch.VDm1BgoSHM())
+                                        if (i == geomPoints.Length - 1 && branch.HasBranchesAtEnd())
                                         {
                                             pointColorBrush.Color = this.canvas.SnapColor;
                                             graphics.FillRectangle(pointColorBrush, new System.Drawing.RectangleF(ptcur.X - 2, ptcur.Y - 2, 4, 4));

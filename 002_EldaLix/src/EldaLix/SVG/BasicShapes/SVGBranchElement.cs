@@ -186,7 +186,7 @@ namespace EldaLix.SVG.BasicShapes
         /// Whether child branches start at the end of this branch: after a branch is split, its
         /// end is the junction the split-off parts start from.
         /// </summary>
-        public bool VDm1BgoSHM()
+        public bool HasBranchesAtEnd()
         {
             PointF[] points = GetRoutePoints();
             PointF end = points[points.Length - 1];
