@@ -727,7 +727,7 @@ using System.Linq;
                                         // Both ends are passed with the targets found during the
                                         // drag preview, so a moved connection can reattach at its
                                         // new position.
-                                        this.activeConnection.q7d2G5uht7(mousePointView.X - this.startPoint.X, mousePointView.Y - this.startPoint.Y, this.startElement, startIndex, this.endElement, endIndex);
+                                        this.activeConnection.MoveAndReattach(mousePointView.X - this.startPoint.X, mousePointView.Y - this.startPoint.Y, this.startElement, startIndex, this.endElement, endIndex);
                                         this.canvas.InvalidateSelection();
                                         this.canvas.HasHitElement = true;
                                         this.canvas.RefreshOutline();

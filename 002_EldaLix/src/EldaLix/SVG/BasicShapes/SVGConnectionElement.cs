@@ -150,7 +150,7 @@ namespace EldaLix.SVG.BasicShapes
         /// given connection points, -1 for the element as a whole), or leaves an end free when
         /// its target is null. The move is one undo step.
         /// </summary>
-        internal void q7d2G5uht7(float dx, float dy, IPathProvider startTarget, int startIndex, IPathProvider endTarget, int endIndex)
+        internal void MoveAndReattach(float dx, float dy, IPathProvider startTarget, int startIndex, IPathProvider endTarget, int endIndex)
         {
             PointF[] delta = new PointF[] { new PointF(dx, dy) };
             using (Matrix toLocal = GetUserToLocal())
