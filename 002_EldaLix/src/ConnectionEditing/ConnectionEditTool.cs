@@ -713,7 +713,7 @@ using System.Linq;
                                 case DragMode.MoveConnection:
                                     {
                                         System.Drawing.PointF startClientPoint = this.canvas.PointViewToClient(this.startPoint);
-                                        if (this.activeConnection == null || EldaLix.Forms.Geometry.GeometryUtil.TL8SFxS8mr(startClientPoint.X, mousePointView.X) && EldaLix.Forms.Geometry.GeometryUtil.TL8SFxS8mr(startClientPoint.Y, mousePointView.Y))
+                                        if (this.activeConnection == null || EldaLix.Forms.Geometry.GeometryUtil.NearlyEqual(startClientPoint.X, mousePointView.X) && EldaLix.Forms.Geometry.GeometryUtil.NearlyEqual(startClientPoint.Y, mousePointView.Y))
                                         {
                                             break;
                                         }

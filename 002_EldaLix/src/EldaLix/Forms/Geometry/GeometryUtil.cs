@@ -54,7 +54,7 @@ namespace EldaLix.Forms.Geometry
         /// <summary>
         /// Whether two coordinates are equal within a small tolerance.
         /// </summary>
-        public static bool TL8SFxS8mr(float first, float second)
+        public static bool NearlyEqual(float first, float second)
         {
             return Math.Abs(first - second) < 0.0001f;
         }
