@@ -409,7 +409,7 @@ namespace ConnectionTools
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected float DistanceBetween(PointF first, PointF second)
         {
-            return (EldaLix.Forms.Geometry.GeometryUtil.YylS0v84F3(first, second));
+            return (EldaLix.Forms.Geometry.GeometryUtil.GetDirection(first, second));
         }
 
         #endregion

@@ -38,7 +38,7 @@ namespace EldaLix.Forms.Geometry
         /// <summary>
         /// The direction from <paramref name="first"/> to <paramref name="second"/> in degrees.
         /// </summary>
-        public static float YylS0v84F3(PointF first, PointF second)
+        public static float GetDirection(PointF first, PointF second)
         {
             return GetAngle(first, second);
         }
