@@ -46,7 +46,7 @@ namespace EldaLix.Forms.Geometry
         /// <summary>
         /// The distance between two points.
         /// </summary>
-        public static float TJVS3Z5gvr(PointF first, PointF second)
+        public static float GetPointDistance(PointF first, PointF second)
         {
             return GetDistance(first, second);
         }
