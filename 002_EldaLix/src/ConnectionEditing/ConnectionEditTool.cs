@@ -229,7 +229,7 @@ using System.Linq;
                             System.Drawing.Point mouseClientPos = e.Location;
                             if (e is InputEvents.ScaledMouseEventArgs)
                             {
-                                mouseClientPos = (e as InputEvents.ScaledMouseEventArgs).J7dErufUO0();
+                                mouseClientPos = (e as InputEvents.ScaledMouseEventArgs).GetClientLocation();
                             }
 
                             this.lastMousePoint = new System.Drawing.PointF(e.X, e.Y);
@@ -584,7 +584,7 @@ using System.Linq;
                             System.Drawing.Point mouseClientPos = e.Location;
                             if (e is InputEvents.ScaledMouseEventArgs)
                             {
-                                mouseClientPos = (e as InputEvents.ScaledMouseEventArgs).J7dErufUO0();
+                                mouseClientPos = (e as InputEvents.ScaledMouseEventArgs).GetClientLocation();
                             }
 
                             this.canvas.SetContentVisible(true);

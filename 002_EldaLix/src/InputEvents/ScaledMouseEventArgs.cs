@@ -30,7 +30,7 @@ namespace InputEvents
         /// <summary>
         /// The raw client position of the mouse.
         /// </summary>
-        public Point J7dErufUO0()
+        public Point GetClientLocation()
         {
             return clientLocation;
         }

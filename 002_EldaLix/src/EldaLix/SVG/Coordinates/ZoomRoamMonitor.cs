@@ -53,7 +53,7 @@ namespace EldaLix.SVG.Coordinates
         private static Point GetClientPoint(MouseEventArgs e)
         {
             ScaledMouseEventArgs scaled = e as ScaledMouseEventArgs;
-            return scaled != null ? scaled.J7dErufUO0() : e.Location;
+            return scaled != null ? scaled.GetClientLocation() : e.Location;
         }
 
         /// <summary>
