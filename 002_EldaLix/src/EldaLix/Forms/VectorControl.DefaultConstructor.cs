@@ -13,7 +13,7 @@ namespace EldaLix.Forms
         /// Whether the rotation centre of the selection is shown and can be dragged; the store
         /// behind <see cref="ShowCenterPointGrap"/>.
         /// </summary>
-        private bool CJU9ntteJV;
+        private bool showCenterPointGrap;
 
         /// <summary>
         /// Creates a control holding a new, empty document; load content into

@@ -677,13 +677,13 @@ namespace EldaLix.Forms
         {
             get
             {
-                return this.CJU9ntteJV;
+                return this.showCenterPointGrap;
             }
             set
             {
-                if (this.CJU9ntteJV != value)
+                if (this.showCenterPointGrap != value)
                 {
-                    this.CJU9ntteJV = value;
+                    this.showCenterPointGrap = value;
                     this.InvalidateSelection();
                 }
             }

@@ -198,7 +198,7 @@ namespace EldaLix.Forms
 													// any handle that overlaps it.
 													if (curPath6.IsVisible(realPoint) || curPath6.IsOutlineVisible(realPoint, colPen))
 													{
-														if (!(isConnection) && CJU9ntteJV)
+														if (!(isConnection) && showCenterPointGrap)
 														{
 															cornerPoint = HitArea.CenterPoint;
 														}
