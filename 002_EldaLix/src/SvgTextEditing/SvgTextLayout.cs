@@ -549,7 +549,7 @@ namespace SvgTextEditing
             Editing.Undo.PendingEdit edit;
             if (index >= 0 && index < text.Length)
             {
-                previousFlag = contentElement.KVe0101iml;
+                previousFlag = contentElement.LayoutFollowsText;
                 try
                 {
                     // The undo record is made before the text changes. PendingEdit receives the
@@ -560,7 +560,7 @@ namespace SvgTextEditing
 
                     // The flag is cleared only around writing the XML text node. The finally block
                     // restores its previous value even if the write or the undo push throws.
-                    contentElement.KVe0101iml = false;
+                    contentElement.LayoutFollowsText = false;
 
                     // The node is written only when the element's value differs from the new text.
                     if (contentElement.Value != text)
@@ -571,7 +571,7 @@ namespace SvgTextEditing
                 }
                 finally
                 {
-                    contentElement.KVe0101iml = previousFlag;
+                    contentElement.LayoutFollowsText = previousFlag;
                 }
             }
             else
@@ -587,14 +587,14 @@ namespace SvgTextEditing
         {
             bool previousFlag;
             Editing.Undo.PendingEdit edit;
-            previousFlag = contentElement.KVe0101iml;
+            previousFlag = contentElement.LayoutFollowsText;
             try
             {
                 edit = new Editing.Undo.PendingEdit(this, Text.Length, 0, string.Empty, value);
 
                 text += value;
 
-                contentElement.KVe0101iml = false;
+                contentElement.LayoutFollowsText = false;
 
                 if (contentElement.Value != text)
                 {
@@ -604,7 +604,7 @@ namespace SvgTextEditing
             }
             finally
             {
-                contentElement.KVe0101iml = previousFlag;
+                contentElement.LayoutFollowsText = previousFlag;
             }
             value = null;
             return text;
@@ -618,7 +618,7 @@ namespace SvgTextEditing
         {
             bool previousFlag;
             Editing.Undo.PendingEdit edit;
-            previousFlag = contentElement.KVe0101iml;
+            previousFlag = contentElement.LayoutFollowsText;
            
             try
             {
@@ -631,12 +631,12 @@ namespace SvgTextEditing
                     contentElement.OwnerDocument.PushUndoRecord(edit);
                 }
 
-                contentElement.KVe0101iml = false;
+                contentElement.LayoutFollowsText = false;
                 textNode.Value = text;
             }
             finally
             {
-                contentElement.KVe0101iml = previousFlag;
+                contentElement.LayoutFollowsText = previousFlag;
             }
 
             return text;
@@ -651,7 +651,7 @@ namespace SvgTextEditing
         {
             bool previousFlag;
 
-            previousFlag = contentElement.KVe0101iml;
+            previousFlag = contentElement.LayoutFollowsText;
             try
             {
                 if (contentElement != null)
@@ -676,7 +676,7 @@ namespace SvgTextEditing
                     text = text + value;
                 }
 
-                contentElement.KVe0101iml = false;
+                contentElement.LayoutFollowsText = false;
 
                 if (textNode != null)
                 {
@@ -685,7 +685,7 @@ namespace SvgTextEditing
             }
             finally
             {
-                contentElement.KVe0101iml = previousFlag;
+                contentElement.LayoutFollowsText = previousFlag;
             }
 
             if (contentElement != null)

@@ -110,7 +110,7 @@ namespace EldaLix.SVG.Text
         /// layouts (true unless changed). A layout clears it while it writes its own text into
         /// the node, since it holds that text already.
         /// </summary>
-        public bool KVe0101iml
+        public bool LayoutFollowsText
         {
             get { return layoutFollowsText; }
             set { layoutFollowsText = value; }
@@ -184,7 +184,7 @@ namespace EldaLix.SVG.Text
         /// </summary>
         public override void UpdateText()
         {
-            OnContentChanged(KVe0101iml);
+            OnContentChanged(LayoutFollowsText);
         }
 
         /// <summary>
