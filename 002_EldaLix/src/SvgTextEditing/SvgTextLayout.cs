@@ -656,7 +656,7 @@ namespace SvgTextEditing
             {
                 if (contentElement != null)
                 {
-                    contentElement.L070ENyOfx();
+                    contentElement.InvalidateTextLayout();
                     contentElement.UpdatePath();
                     contentElement.UpdateElement();
                 }
@@ -690,7 +690,7 @@ namespace SvgTextEditing
 
             if (contentElement != null)
             {
-                contentElement.L070ENyOfx();
+                contentElement.InvalidateTextLayout();
             }
         }
 

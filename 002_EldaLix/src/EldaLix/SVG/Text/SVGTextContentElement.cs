@@ -168,7 +168,7 @@ namespace EldaLix.SVG.Text
         /// are measured again, and has the text drawn again where it was and where it is now:
         /// called before and after the text of a run is replaced.
         /// </summary>
-        public void L070ENyOfx()
+        public void InvalidateTextLayout()
         {
             OnContentChanged(false);
             SVGElement root = GetTextRoot();
