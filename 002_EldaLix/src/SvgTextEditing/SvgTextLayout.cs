@@ -800,7 +800,7 @@ namespace SvgTextEditing
                                 // an ancestor.
                                 if (!element.HasAttribute(attribute.LocalName, attribute.NamespaceURI))
                                 {
-                                    element.eaV3UqKwIU(attribute.LocalName, attribute.NamespaceURI, attribute.Value);
+                                    element.SetNamespacedAttribute(attribute.LocalName, attribute.NamespaceURI, attribute.Value);
                                 }
                             }
                         }

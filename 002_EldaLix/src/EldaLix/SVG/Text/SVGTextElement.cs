@@ -430,7 +430,7 @@ namespace EldaLix.SVG.Text
         /// Sets an attribute in a namespace; used to copy the attributes of a text onto a new
         /// one.
         /// </summary>
-        public void eaV3UqKwIU(string localName, string namespaceURI, string value)
+        public void SetNamespacedAttribute(string localName, string namespaceURI, string value)
         {
             SetAttribute(localName, namespaceURI, value);
         }
