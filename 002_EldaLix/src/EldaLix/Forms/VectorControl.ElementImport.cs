@@ -129,7 +129,7 @@ namespace EldaLix.Forms
 
 				if (element is SVGTextElement)
 				{
-					(imported as SVGTextElement).L6j0qdwblH = (element as SVGTextElement).L6j0qdwblH;
+					(imported as SVGTextElement).SelectionShown = (element as SVGTextElement).SelectionShown;
 				}
 
 				if (applyStyle)

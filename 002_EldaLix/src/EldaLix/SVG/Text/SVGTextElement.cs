@@ -111,7 +111,7 @@ namespace EldaLix.SVG.Text
         /// The selection display state of <see cref="ShowSelection"/>; an import of the element
         /// carries it over to the imported copy.
         /// </summary>
-        public bool L6j0qdwblH
+        public bool SelectionShown
         {
             get { return showSelection; }
             set { showSelection = value; }
