@@ -290,7 +290,7 @@ namespace Elements
 				format.LineAlignment = StringAlignment.Center;
 				verticalAlignment = EldaLix.SVG.VerticalAlignment.Middle;
 			}
-			if (context.GetGroupProperties().dYZSpAV9jg.Value != "hidden")
+			if (context.GetGroupProperties().Overflow.Value != "hidden")
 			{
 				format.FormatFlags = StringFormatFlags.NoClip;
 			}

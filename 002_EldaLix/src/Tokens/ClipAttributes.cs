@@ -20,7 +20,7 @@ namespace Tokens
         /// <summary>
         /// The overflow keyword.
         /// </summary>
-        internal SVGString dYZSpAV9jg;
+        internal SVGString Overflow;
 
         /// <summary>
         /// The white-space keyword.
@@ -43,7 +43,7 @@ namespace Tokens
             if (source != null)
             {
                 Opacity = source.Opacity;
-                dYZSpAV9jg = source.dYZSpAV9jg;
+                Overflow = source.Overflow;
                 SgmSixNR2J = source.SgmSixNR2J;
             }
         }
@@ -56,7 +56,7 @@ namespace Tokens
         {
             ClipAttributes attributes = new ClipAttributes();
             attributes.Opacity = new SVGNumber(1f);
-            attributes.dYZSpAV9jg = new SVGString("visible");
+            attributes.Overflow = new SVGString("visible");
             attributes.SgmSixNR2J = new SVGString("normal");
             return attributes;
         }
@@ -68,7 +68,7 @@ namespace Tokens
         internal ClipAttributes Merge(ClipAttributes own)
         {
             Opacity = SvgValueMerger.MergeNumber(Opacity, own.Opacity);
-            dYZSpAV9jg = SvgValueMerger.MergeString(dYZSpAV9jg, own.dYZSpAV9jg);
+            Overflow = SvgValueMerger.MergeString(Overflow, own.Overflow);
             SgmSixNR2J = SvgValueMerger.MergeString(SgmSixNR2J, own.SgmSixNR2J);
             return this;
         }

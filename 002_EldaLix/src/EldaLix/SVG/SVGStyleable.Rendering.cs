@@ -293,7 +293,7 @@ namespace EldaLix.SVG
             }
             if (TryGetValue(values, "overflow", out value))
             {
-                clip.dYZSpAV9jg = new SVGString(value);
+                clip.Overflow = new SVGString(value);
             }
             if (TryGetValue(values, "white-space", out value))
             {
