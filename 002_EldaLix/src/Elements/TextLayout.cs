@@ -307,7 +307,7 @@ namespace Elements
 			{
 				format.FormatFlags |= StringFormatFlags.DirectionVertical;
 			}
-			if (context.GetGroupProperties().SgmSixNR2J.Value == "nowrap")
+			if (context.GetGroupProperties().WhiteSpace.Value == "nowrap")
 			{
 				format.FormatFlags |= StringFormatFlags.NoWrap;
 			}

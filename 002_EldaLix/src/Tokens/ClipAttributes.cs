@@ -25,7 +25,7 @@ namespace Tokens
         /// <summary>
         /// The white-space keyword.
         /// </summary>
-        internal SVGString SgmSixNR2J;
+        internal SVGString WhiteSpace;
 
         /// <summary>
         /// Creates attributes in which every field is Empty.
@@ -44,7 +44,7 @@ namespace Tokens
             {
                 Opacity = source.Opacity;
                 Overflow = source.Overflow;
-                SgmSixNR2J = source.SgmSixNR2J;
+                WhiteSpace = source.WhiteSpace;
             }
         }
 
@@ -57,7 +57,7 @@ namespace Tokens
             ClipAttributes attributes = new ClipAttributes();
             attributes.Opacity = new SVGNumber(1f);
             attributes.Overflow = new SVGString("visible");
-            attributes.SgmSixNR2J = new SVGString("normal");
+            attributes.WhiteSpace = new SVGString("normal");
             return attributes;
         }
 
@@ -69,7 +69,7 @@ namespace Tokens
         {
             Opacity = SvgValueMerger.MergeNumber(Opacity, own.Opacity);
             Overflow = SvgValueMerger.MergeString(Overflow, own.Overflow);
-            SgmSixNR2J = SvgValueMerger.MergeString(SgmSixNR2J, own.SgmSixNR2J);
+            WhiteSpace = SvgValueMerger.MergeString(WhiteSpace, own.WhiteSpace);
             return this;
         }
     }

@@ -297,7 +297,7 @@ namespace EldaLix.SVG
             }
             if (TryGetValue(values, "white-space", out value))
             {
-                clip.SgmSixNR2J = new SVGString(value);
+                clip.WhiteSpace = new SVGString(value);
             }
             if (HasAttribute("id"))
             {
