@@ -274,7 +274,7 @@ namespace Elements
 			}
 			verticalAlignment = EldaLix.SVG.VerticalAlignment.Middle;
 			format.LineAlignment = StringAlignment.Center;
-			string baseline = context.TextProperties().yvnOaMh3eB.Value;
+			string baseline = context.TextProperties().DominantBaseline.Value;
 			if (baseline == "text-before-edge")
 			{
 				verticalAlignment = EldaLix.SVG.VerticalAlignment.Top;

@@ -19,7 +19,7 @@ namespace Labels
         /// <summary>
         /// The dominant-baseline keyword.
         /// </summary>
-        internal SVGString yvnOaMh3eB;
+        internal SVGString DominantBaseline;
 
         /// <summary>
         /// The writing-mode keyword.
@@ -62,7 +62,7 @@ namespace Labels
             if (source != null)
             {
                 TextAnchor = source.TextAnchor;
-                yvnOaMh3eB = source.yvnOaMh3eB;
+                DominantBaseline = source.DominantBaseline;
                 WritingMode = source.WritingMode;
                 TextDecoration = source.TextDecoration;
                 BaselineShift = source.BaselineShift;
@@ -87,7 +87,7 @@ namespace Labels
         internal LabelInfo Merge(LabelInfo own)
         {
             TextAnchor = SvgValueMerger.MergeString(TextAnchor, own.TextAnchor);
-            yvnOaMh3eB = SvgValueMerger.MergeString(yvnOaMh3eB, own.yvnOaMh3eB);
+            DominantBaseline = SvgValueMerger.MergeString(DominantBaseline, own.DominantBaseline);
             WritingMode = SvgValueMerger.MergeString(WritingMode, own.WritingMode);
             TextDecoration = SvgValueMerger.MergeString(TextDecoration, own.TextDecoration);
             BaselineShift = SvgValueMerger.MergeString(BaselineShift, own.BaselineShift);

@@ -269,7 +269,7 @@ namespace EldaLix.SVG
             }
             if (TryGetValue(values, "dominant-baseline", out value))
             {
-                label.yvnOaMh3eB = new SVGString(value);
+                label.DominantBaseline = new SVGString(value);
             }
             if (TryGetValue(values, "writing-mode", out value))
             {
