@@ -39,7 +39,7 @@ namespace Labels
         /// <summary>
         /// The letter-spacing length or keyword, as written.
         /// </summary>
-        internal SVGString VUBOX7b5gK;
+        internal SVGString LetterSpacing;
 
         /// <summary>
         /// The word-spacing length or keyword, as written.
@@ -66,7 +66,7 @@ namespace Labels
                 WritingMode = source.WritingMode;
                 TextDecoration = source.TextDecoration;
                 BaselineShift = source.BaselineShift;
-                VUBOX7b5gK = source.VUBOX7b5gK;
+                LetterSpacing = source.LetterSpacing;
                 X4mOKr2qhG = source.X4mOKr2qhG;
             }
         }
@@ -91,7 +91,7 @@ namespace Labels
             WritingMode = SvgValueMerger.MergeString(WritingMode, own.WritingMode);
             TextDecoration = SvgValueMerger.MergeString(TextDecoration, own.TextDecoration);
             BaselineShift = SvgValueMerger.MergeString(BaselineShift, own.BaselineShift);
-            VUBOX7b5gK = SvgValueMerger.MergeString(VUBOX7b5gK, own.VUBOX7b5gK);
+            LetterSpacing = SvgValueMerger.MergeString(LetterSpacing, own.LetterSpacing);
             X4mOKr2qhG = SvgValueMerger.MergeString(X4mOKr2qhG, own.X4mOKr2qhG);
             return this;
         }

@@ -182,7 +182,7 @@ namespace SvgTextEditing
             // or zero.
             try
             {
-                SVGString firstString = context.TextProperties().VUBOX7b5gK;
+                SVGString firstString = context.TextProperties().LetterSpacing;
                 firstValue = firstString.Value.Trim();
 
                 if (firstValue.Length > 0 && firstValue != Resources2.StringTable.GetLiteral(5372) && firstValue != Resources2.StringTable.GetLiteral(3988))

@@ -285,7 +285,7 @@ namespace EldaLix.SVG
             }
             if (TryGetValue(values, "letter-spacing", out value))
             {
-                label.VUBOX7b5gK = new SVGString(value);
+                label.LetterSpacing = new SVGString(value);
             }
             if (TryGetValue(values, "word-spacing", out value))
             {
