@@ -44,7 +44,7 @@ namespace Labels
         /// <summary>
         /// The word-spacing length or keyword, as written.
         /// </summary>
-        internal SVGString X4mOKr2qhG;
+        internal SVGString WordSpacing;
 
         /// <summary>
         /// Creates a label style in which every field is Empty.
@@ -67,7 +67,7 @@ namespace Labels
                 TextDecoration = source.TextDecoration;
                 BaselineShift = source.BaselineShift;
                 LetterSpacing = source.LetterSpacing;
-                X4mOKr2qhG = source.X4mOKr2qhG;
+                WordSpacing = source.WordSpacing;
             }
         }
 
@@ -92,7 +92,7 @@ namespace Labels
             TextDecoration = SvgValueMerger.MergeString(TextDecoration, own.TextDecoration);
             BaselineShift = SvgValueMerger.MergeString(BaselineShift, own.BaselineShift);
             LetterSpacing = SvgValueMerger.MergeString(LetterSpacing, own.LetterSpacing);
-            X4mOKr2qhG = SvgValueMerger.MergeString(X4mOKr2qhG, own.X4mOKr2qhG);
+            WordSpacing = SvgValueMerger.MergeString(WordSpacing, own.WordSpacing);
             return this;
         }
     }

@@ -192,7 +192,7 @@ namespace SvgTextEditing
                     spacing = firstSpacing;
                 }
 
-                SVGString secondString = context.TextProperties().X4mOKr2qhG;
+                SVGString secondString = context.TextProperties().WordSpacing;
 
                 secondValue = secondString.Value.Trim();
                 if (secondValue.Length > 0 && secondValue != Resources2.StringTable.GetLiteral(5372) && secondValue != Resources2.StringTable.GetLiteral(3988))

@@ -289,7 +289,7 @@ namespace EldaLix.SVG
             }
             if (TryGetValue(values, "word-spacing", out value))
             {
-                label.X4mOKr2qhG = new SVGString(value);
+                label.WordSpacing = new SVGString(value);
             }
             if (TryGetValue(values, "overflow", out value))
             {
