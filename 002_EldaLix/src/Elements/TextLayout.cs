@@ -1093,7 +1093,7 @@ namespace Elements
 
 		internal virtual bool TryRenderElement(Graphics graphics, Rendering.RenderContext context)
 		{
-			return element.RjvQ804OfG(graphics, context);
+			return element.PrepareToRender(graphics, context);
 		}
 
 		/// <summary>

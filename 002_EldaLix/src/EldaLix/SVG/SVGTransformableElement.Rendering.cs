@@ -68,7 +68,7 @@ namespace EldaLix.SVG
         /// hands its bitmap to its renderer. Any other element is drawn when it meets the area
         /// the pass draws.
         /// </summary>
-        internal bool RjvQ804OfG(Graphics graphics, RenderContext context)
+        internal bool PrepareToRender(Graphics graphics, RenderContext context)
         {
             SVGTextElement text = this as SVGTextElement;
             if (text != null && !text.RenderEnabled)
