@@ -320,7 +320,7 @@ namespace EldaLix.SVG
         /// The colour and opacity the element's label text is drawn in: the text colour of its
         /// style, or its fill colour when the style sets no text colour, with its fill opacity.
         /// </summary>
-        public Fill HGsBO4OuBm()
+        public Fill GetLabelFill()
         {
             App.Session.SessionState state = StyleContainer;
             StyleModel.StyleProperties fill = state.GetStyle();
