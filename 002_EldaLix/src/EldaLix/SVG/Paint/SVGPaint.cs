@@ -180,7 +180,7 @@ namespace EldaLix.SVG.Paint
         /// <summary>
         /// The element the paint belongs to, or null.
         /// </summary>
-        internal ISVGElement Ny1ehrPpx2
+        internal ISVGElement OwnerElement
         {
             get
             {
