@@ -225,7 +225,7 @@ namespace EldaLix.SVG.DataType
         /// <summary>
         /// The element the length belongs to, or null.
         /// </summary>
-        internal ISVGElement IkaCwVRDb7
+        internal ISVGElement OwnerElement
         {
             get
             {
