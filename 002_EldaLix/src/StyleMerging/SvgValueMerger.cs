@@ -41,24 +41,24 @@ namespace StyleMerging {
                 }
                 // Copies the value together with its two additional length fields so the unit
                 // information is kept.
-                return new SVGLength(inherited.Value, inherited.OwnerElement, inherited.ImWCmbIelW);
+                return new SVGLength(inherited.Value, inherited.OwnerElement, inherited.Direction);
             }
             else {
             	ISVGLength length;
                 if ((own.IsEmpty == false)) {
                     length = own;
-                    return new SVGLength(length.Value, ((SVGLength)(length)).OwnerElement, ((SVGLength)(length)).ImWCmbIelW);
+                    return new SVGLength(length.Value, ((SVGLength)(length)).OwnerElement, ((SVGLength)(length)).Direction);
                 }
                 else {
                     if (own.IsEmpty) {
                         if ((inherited.IsEmpty)) {
                             return inherited;
                         }
-                        return new SVGLength(inherited.Value, inherited.OwnerElement, inherited.ImWCmbIelW);
+                        return new SVGLength(inherited.Value, inherited.OwnerElement, inherited.Direction);
                     }
                     ISVGLength ownLength;
                     ownLength = own;
-                    return new SVGLength(ownLength.Value, ((SVGLength)(ownLength)).OwnerElement, ((SVGLength)(ownLength)).ImWCmbIelW);
+                    return new SVGLength(ownLength.Value, ((SVGLength)(ownLength)).OwnerElement, ((SVGLength)(ownLength)).Direction);
                 }
             }
         }

@@ -236,7 +236,7 @@ namespace EldaLix.SVG.DataType
         /// <summary>
         /// The direction the length is measured in.
         /// </summary>
-        internal LengthDirection ImWCmbIelW
+        internal LengthDirection Direction
         {
             get
             {
