@@ -69,22 +69,22 @@ namespace StyleMerging {
                     return inherited;
                 }
                 // A fresh paint is built from the three parts read from the inherited value.
-                return new SVGPaint(inherited.cdcSlupuLQ(), inherited.OwnerElement, inherited.DefaultValue);
+                return new SVGPaint(inherited.GetPaintText(), inherited.OwnerElement, inherited.DefaultValue);
             }
             else {
                 if ((own.IsEmpty == false)) {
                     SVGPaint paint;
                     paint = own;
-                    return new SVGPaint(paint.cdcSlupuLQ(), paint.OwnerElement, paint.DefaultValue);
+                    return new SVGPaint(paint.GetPaintText(), paint.OwnerElement, paint.DefaultValue);
                 }
                 else {
                     if (own.IsEmpty) {
                         if ((inherited.IsEmpty)) {
                             return inherited;
                         }
-                        return new SVGPaint(inherited.cdcSlupuLQ(), inherited.OwnerElement, inherited.DefaultValue);
+                        return new SVGPaint(inherited.GetPaintText(), inherited.OwnerElement, inherited.DefaultValue);
                     }
-                    return new SVGPaint(own.cdcSlupuLQ(), own.OwnerElement, own.DefaultValue);
+                    return new SVGPaint(own.GetPaintText(), own.OwnerElement, own.DefaultValue);
                 }
             }
         }

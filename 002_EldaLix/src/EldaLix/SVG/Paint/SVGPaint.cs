@@ -191,7 +191,7 @@ namespace EldaLix.SVG.Paint
         /// <summary>
         /// The paint text as given to the constructor.
         /// </summary>
-        internal string cdcSlupuLQ()
+        internal string GetPaintText()
         {
             return paintText ?? string.Empty;
         }
