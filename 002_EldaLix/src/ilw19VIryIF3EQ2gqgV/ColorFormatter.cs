@@ -42,7 +42,7 @@ namespace ilw19VIryIF3EQ2gqgV
         /// The colour as the value of a fill or stroke attribute: "#RRGGBB", or "none" when the
         /// colour is empty or fully transparent, so that the element is not painted.
         /// </summary>
-        internal static string B54ygAhKB6(Color color)
+        internal static string ToPaintString(Color color)
         {
             if (color.IsEmpty || color.A == 0)
             {

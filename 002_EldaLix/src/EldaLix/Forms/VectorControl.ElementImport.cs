@@ -200,7 +200,7 @@ namespace EldaLix.Forms
 		/// </summary>
 		private void ApplyStyleAttributes(SVGElement element)
 		{
-			string color = ColorFormatter.B54ygAhKB6(strokeStyle.Color);
+			string color = ColorFormatter.ToPaintString(strokeStyle.Color);
 			if (!element.HasAttribute(StringTable.GetLiteral(1544)))
 			{
 				element.WriteAttribute(StringTable.GetLiteral(1544), color);
@@ -240,7 +240,7 @@ namespace EldaLix.Forms
 				}
 			}
 
-			color = ColorFormatter.B54ygAhKB6(fillStyle.Color);
+			color = ColorFormatter.ToPaintString(fillStyle.Color);
 
 			// Elements with these two local names get no fill color or fill opacity.
 			if (element.LocalName != StringTable.GetLiteral(1656) && element.LocalName != StringTable.GetLiteral(1670))
@@ -344,7 +344,7 @@ namespace EldaLix.Forms
 			{
 				if (!element.HasAttribute(StringTable.GetLiteral(2072)))
 				{
-					element.WriteAttribute(StringTable.GetLiteral(2072), ColorFormatter.B54ygAhKB6(TextStyle2.TextColor));
+					element.WriteAttribute(StringTable.GetLiteral(2072), ColorFormatter.ToPaintString(TextStyle2.TextColor));
 				}
 
 				if (!element.HasAttribute(StringTable.GetLiteral(2096)))

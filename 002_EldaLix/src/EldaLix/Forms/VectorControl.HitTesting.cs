@@ -394,7 +394,7 @@ namespace EldaLix.Forms
             bool isImportFlag = this.svgDocument.IsRecording();
             this.svgDocument.SetRecording(post);
 
-            string textColor = ColorFormatter.B54ygAhKB6(this.TextStyle2.TextColor).ToLower();
+            string textColor = ColorFormatter.ToPaintString(this.TextStyle2.TextColor).ToLower();
             string align = EnumHelper.AlignmentText(TextStyle2.Alignment);
             string verticalAlign = EnumHelper.VerticalAlignmentText(this.TextStyle2.VerticalAlignment);
 
