@@ -160,7 +160,7 @@ namespace ConnectionTools
                 return (false);
             }
 
-            bool canProceed = (canvas.GetDocument() != null && canvas.GetDocument().ou5XR6DW8f());
+            bool canProceed = (canvas.GetDocument() != null && canvas.GetDocument().CanToolsEdit());
 
             // The shape operator also needs an active path element to work on.
             if (this.canvas.CurrentOperator == Operator.Shape)

@@ -173,7 +173,7 @@ namespace EldaLix.SVG.Document
         /// the document's editing permission, <see cref="AllowsEditing"/>.
         /// </summary>
         /// <returns>True when the document may be edited.</returns>
-        internal bool ou5XR6DW8f()
+        internal bool CanToolsEdit()
         {
             return AllowsEditing();
         }
