@@ -60,7 +60,7 @@ namespace I7htSEnOl4Ti7Mkgo8
             if (this.mProperty is CustomPropertyDescriptor)
             {
 
-                return ((CustomPropertyDescriptor)this.mProperty).EpxSbsLGNl();
+                return ((CustomPropertyDescriptor)this.mProperty).ReadValue();
             }
             return null;
         }

@@ -34,7 +34,7 @@ namespace EldaLix.Forms.Property
         /// Reads the value: the default when the element has no such attribute or its text does
         /// not convert to the property type.
         /// </summary>
-        internal object EpxSbsLGNl()
+        internal object ReadValue()
         {
             if (this.element == null || !this.element.HasAttribute(this.Name))
             {
