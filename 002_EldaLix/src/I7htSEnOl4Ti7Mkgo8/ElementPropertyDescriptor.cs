@@ -74,7 +74,7 @@ namespace I7htSEnOl4Ti7Mkgo8
         {
             if (this.mProperty is CustomPropertyDescriptor)
             {
-                ((CustomPropertyDescriptor)this.mProperty).T8BSHCGTHI(value);
+                ((CustomPropertyDescriptor)this.mProperty).WriteValue(value);
             }
         }
 

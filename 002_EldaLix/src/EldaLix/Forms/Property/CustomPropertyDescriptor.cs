@@ -66,7 +66,7 @@ namespace EldaLix.Forms.Property
         /// Writes the value into the element's attribute; null removes the attribute, so the
         /// property reads as its default again.
         /// </summary>
-        internal void T8BSHCGTHI(object value)
+        internal void WriteValue(object value)
         {
             if (this.element == null)
             {
