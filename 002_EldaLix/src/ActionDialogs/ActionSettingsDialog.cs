@@ -51,7 +51,7 @@ namespace ActionDialogs {
             groupEvent.SuspendLayout();
             SuspendLayout();
             // groupBox1
-            uCQ1l1hQyHAnchorPlaceholder();
+            SetGroupAnchor();
             groupEvent.Controls.Add(textMessage);
             groupEvent.Controls.Add(radioMessage);
             groupEvent.Controls.Add(buttonOpenFile);
@@ -198,7 +198,7 @@ namespace ActionDialogs {
         /// <summary>
         /// The group box stretches with all four edges of the form.
         /// </summary>
-        private void uCQ1l1hQyHAnchorPlaceholder() {
+        private void SetGroupAnchor() {
             groupEvent.Anchor = (AnchorStyles)(((AnchorStyles.Top | AnchorStyles.Bottom)
                         | AnchorStyles.Left)
                         | AnchorStyles.Right);
