@@ -732,13 +732,13 @@ namespace ConnectionTools
                                     gTmp.Transform(element.GetMatrixToUserSpace());
                                     gTmp.Transform(viewMatrix);
 
-                                    RectangleF dirtyArea0X = gTmp.GetBounds();
+                                    RectangleF targetBounds = gTmp.GetBounds();
 
                                     if ((sides & SnapSides.VisualCenterXWithAnchorTarget) == SnapSides.VisualCenterXWithAnchorTarget)
                                     {
                                         // The target's vertical centre is compared with the focus
                                         // vertical centre, even though the flag name mentions X.
-                                        float[] yValues = new float[] { dirtyArea0X.Top + dirtyArea0X.Height / 2.0f };
+                                        float[] yValues = new float[] { targetBounds.Top + targetBounds.Height / 2.0f };
 
                                         SnapSides[] types = new SnapSides[] { SnapSides.VisualCenterXWithAnchorTarget };
 
@@ -757,8 +757,8 @@ namespace ConnectionTools
 
                                             float distanceDiff = y - (dirtyArea0.Bottom + dirtyArea0.Top) / 2.0f;
 
-                                            float newX = (dirtyArea0X.Left < dirtyArea0.Left) ? dirtyArea0X.Left : dirtyArea0.Left;
-                                            float newX2 = (dirtyArea0X.Right < dirtyArea0.Right) ? dirtyArea0.Right : dirtyArea0X.Right;
+                                            float newX = (targetBounds.Left < dirtyArea0.Left) ? targetBounds.Left : dirtyArea0.Left;
+                                            float newX2 = (targetBounds.Right < dirtyArea0.Right) ? dirtyArea0.Right : targetBounds.Right;
 
 
                                             // GUIDE : Horizontal line
@@ -808,16 +808,16 @@ namespace ConnectionTools
                                             // lands exactly on the target top, an exact float
                                             // match. That means both boxes have the same height,
                                             // so the lines show full overlap.
-                                            if (dirtyArea0.Top + distanceDiff != dirtyArea0X.Top)
+                                            if (dirtyArea0.Top + distanceDiff != targetBounds.Top)
                                             {
                                                 break;
                                             }
 
                                             gItemTmpGuides2.StartFigure();
-                                            gItemTmpGuides2.AddLine(newX - 20.0f, dirtyArea0X.Top, newX2 + 20.0f, dirtyArea0X.Top);
+                                            gItemTmpGuides2.AddLine(newX - 20.0f, targetBounds.Top, newX2 + 20.0f, targetBounds.Top);
 
                                             gItemTmpGuides2.StartFigure();
-                                            gItemTmpGuides2.AddLine(newX - 20.0f, dirtyArea0X.Bottom, newX2 + 20.0f, dirtyArea0X.Bottom);
+                                            gItemTmpGuides2.AddLine(newX - 20.0f, targetBounds.Bottom, newX2 + 20.0f, targetBounds.Bottom);
 
                                             break;
                                         }
@@ -829,7 +829,7 @@ namespace ConnectionTools
 
                                         // The target's horizontal centre is compared with the
                                         // focus horizontal centre.
-                                        float[] xValues = new float[] { dirtyArea0X.Left + dirtyArea0X.Width / 2.0f };
+                                        float[] xValues = new float[] { targetBounds.Left + targetBounds.Width / 2.0f };
 
                                         for (int n = 0; n < xValues.Length; n++)
                                         {
@@ -844,8 +844,8 @@ namespace ConnectionTools
 
                                             float distanceDiff = x - (dirtyArea0.Left + dirtyArea0.Right) / 2.0f;
 
-                                            float newY = (dirtyArea0X.Top < dirtyArea0.Top) ? dirtyArea0X.Top : dirtyArea0.Top;
-                                            float newY2 = (dirtyArea0X.Bottom < dirtyArea0.Bottom) ? dirtyArea0.Bottom : dirtyArea0X.Bottom;
+                                            float newY = (targetBounds.Top < dirtyArea0.Top) ? targetBounds.Top : dirtyArea0.Top;
+                                            float newY2 = (targetBounds.Bottom < dirtyArea0.Bottom) ? dirtyArea0.Bottom : targetBounds.Bottom;
 
 
                                             // GUIDE : Vertical line
@@ -881,16 +881,16 @@ namespace ConnectionTools
 
                                             // Extra left and right lines appear only when the
                                             // widths match exactly.
-                                            if (dirtyArea0.Left + distanceDiff != dirtyArea0X.Left)
+                                            if (dirtyArea0.Left + distanceDiff != targetBounds.Left)
                                             {
                                                 break;
                                             }
 
                                             gItemTmpGuides.StartFigure();
-                                            gItemTmpGuides.AddLine(dirtyArea0X.Left, newY - 20.0f, dirtyArea0X.Left, newY2 + 20.0f);
+                                            gItemTmpGuides.AddLine(targetBounds.Left, newY - 20.0f, targetBounds.Left, newY2 + 20.0f);
 
                                             gItemTmpGuides.StartFigure();
-                                            gItemTmpGuides.AddLine(dirtyArea0X.Right, newY - 20.0f, dirtyArea0X.Right, newY2 + 20.0f);
+                                            gItemTmpGuides.AddLine(targetBounds.Right, newY - 20.0f, targetBounds.Right, newY2 + 20.0f);
 
                                             break;
                                         }
@@ -904,7 +904,7 @@ namespace ConnectionTools
                                     {
                                         if ((sides & SnapSides.LeftAlignment) == SnapSides.LeftAlignment)
                                         {
-                                            float[] xValues = new float[] { dirtyArea0X.Left };
+                                            float[] xValues = new float[] { targetBounds.Left };
 
                                             SnapSides[] types = new SnapSides[] { SnapSides.LeftAlignment };
 
@@ -923,8 +923,8 @@ namespace ConnectionTools
                                                 // onto the target's left edge.
                                                 float distanceDiff = x - dirtyArea0.Left;
 
-                                                float newY = (dirtyArea0X.Top < dirtyArea0.Top) ? dirtyArea0X.Top : dirtyArea0.Top;
-                                                float newY2 = (dirtyArea0X.Bottom < dirtyArea0.Bottom) ? dirtyArea0.Bottom : dirtyArea0X.Bottom;
+                                                float newY = (targetBounds.Top < dirtyArea0.Top) ? targetBounds.Top : dirtyArea0.Top;
+                                                float newY2 = (targetBounds.Bottom < dirtyArea0.Bottom) ? dirtyArea0.Bottom : targetBounds.Bottom;
 
 
                                                 // GUIDE : Vertical line
@@ -957,7 +957,7 @@ namespace ConnectionTools
 
                                         if ((sides & SnapSides.RightAlignment) == SnapSides.RightAlignment)
                                         {
-                                            float[] xValues = new float[] { dirtyArea0X.Right };
+                                            float[] xValues = new float[] { targetBounds.Right };
 
                                             SnapSides[] types = new SnapSides[] { SnapSides.RightAlignment };
 
@@ -974,8 +974,8 @@ namespace ConnectionTools
 
                                                 float distanceDiff = x - dirtyArea0.Right;
 
-                                                float newY = (dirtyArea0X.Top < dirtyArea0.Top) ? dirtyArea0X.Top : dirtyArea0.Top;
-                                                float newY2 = (dirtyArea0X.Bottom < dirtyArea0.Bottom) ? dirtyArea0.Bottom : dirtyArea0X.Bottom;
+                                                float newY = (targetBounds.Top < dirtyArea0.Top) ? targetBounds.Top : dirtyArea0.Top;
+                                                float newY2 = (targetBounds.Bottom < dirtyArea0.Bottom) ? dirtyArea0.Bottom : targetBounds.Bottom;
 
 
                                                 // GUIDE : Vertical line
@@ -1011,7 +1011,7 @@ namespace ConnectionTools
                                     {
                                         if ((sides & SnapSides.TopAlignment) == SnapSides.TopAlignment)
                                         {
-                                            float[] yValues = new float[] { dirtyArea0X.Top };
+                                            float[] yValues = new float[] { targetBounds.Top };
 
                                             SnapSides[] types = new SnapSides[] { SnapSides.TopAlignment };
 
@@ -1028,8 +1028,8 @@ namespace ConnectionTools
 
                                                 float distanceDiff = y - dirtyArea0.Top;
 
-                                                float newX = (dirtyArea0X.Left < dirtyArea0.Left) ? dirtyArea0X.Left : dirtyArea0.Left;
-                                                float newX2 = (dirtyArea0X.Right < dirtyArea0.Right) ? dirtyArea0.Right : dirtyArea0X.Right;
+                                                float newX = (targetBounds.Left < dirtyArea0.Left) ? targetBounds.Left : dirtyArea0.Left;
+                                                float newX2 = (targetBounds.Right < dirtyArea0.Right) ? dirtyArea0.Right : targetBounds.Right;
 
 
                                                 // GUIDE : Horizontal line
@@ -1062,7 +1062,7 @@ namespace ConnectionTools
 
                                         if ((sides & SnapSides.BottomAlignment) == SnapSides.BottomAlignment)
                                         {
-                                            float[] yValues = new float[] { dirtyArea0X.Bottom };
+                                            float[] yValues = new float[] { targetBounds.Bottom };
 
                                             SnapSides[] types = new SnapSides[] { SnapSides.BottomAlignment };
 
@@ -1079,8 +1079,8 @@ namespace ConnectionTools
 
                                                 float distanceDiff = y - dirtyArea0.Bottom;
 
-                                                float newX = (dirtyArea0X.Left < dirtyArea0.Left) ? dirtyArea0X.Left : dirtyArea0.Left;
-                                                float newX2 = (dirtyArea0X.Right < dirtyArea0.Right) ? dirtyArea0.Right : dirtyArea0X.Right;
+                                                float newX = (targetBounds.Left < dirtyArea0.Left) ? targetBounds.Left : dirtyArea0.Left;
+                                                float newX2 = (targetBounds.Right < dirtyArea0.Right) ? dirtyArea0.Right : targetBounds.Right;
 
 
                                                 // GUIDE : Horizontal line
