@@ -1,4 +1,4 @@
-using gZe6TH147RT0buK1N08 = ActionModel;
+using ActionTypes = ActionModel;
 
 namespace SvgParsing
 {
@@ -13,11 +13,11 @@ namespace SvgParsing
     /// </summary>
     internal struct TypedValue
     {
-        private gZe6TH147RT0buK1N08.ActionKind kind;
+        private ActionTypes.ActionKind kind;
         private string value;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public TypedValue(gZe6TH147RT0buK1N08.ActionKind kind, string value)
+        public TypedValue(ActionTypes.ActionKind kind, string value)
         {
             Diagnostics2.Bootstrap.EnsureLoaded();
             this.kind = kind;
@@ -26,14 +26,14 @@ namespace SvgParsing
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         [SpecialName]
-        public void SetKind(gZe6TH147RT0buK1N08.ActionKind newKind)
+        public void SetKind(ActionTypes.ActionKind newKind)
         {
             kind = newKind;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         [SpecialName]
-        public gZe6TH147RT0buK1N08.ActionKind GetKind()
+        public ActionTypes.ActionKind GetKind()
         {
             return kind;
         }
@@ -81,7 +81,7 @@ namespace SvgParsing
         public override string ToString()
         {
             // A None kind always prints the same fixed text and ignores the stored value.
-            if (kind == gZe6TH147RT0buK1N08.ActionKind.None)
+            if (kind == ActionTypes.ActionKind.None)
             {
                 return Resources2.StringTable.GetLiteral(2788);
             }
@@ -95,7 +95,7 @@ namespace SvgParsing
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static TypedValue Parse(string text)
         {
-            gZe6TH147RT0buK1N08.ActionKind parsedKind = gZe6TH147RT0buK1N08.ActionKind.None;
+            ActionTypes.ActionKind parsedKind = ActionTypes.ActionKind.None;
             string parsedValue = string.Empty;
             int openIndex = text.IndexOf(Resources2.StringTable.GetLiteral(30));
             if (openIndex >= 0)
@@ -105,9 +105,9 @@ namespace SvgParsing
                 {
                     // A name that is not defined leaves the kind as None, but the value is still
                     // extracted.
-                    if (System.Enum.IsDefined(typeof(gZe6TH147RT0buK1N08.ActionKind), part))
+                    if (System.Enum.IsDefined(typeof(ActionTypes.ActionKind), part))
                     {
-                        parsedKind = (gZe6TH147RT0buK1N08.ActionKind)System.Enum.Parse(typeof(gZe6TH147RT0buK1N08.ActionKind), part, true);
+                        parsedKind = (ActionTypes.ActionKind)System.Enum.Parse(typeof(ActionTypes.ActionKind), part, true);
                     }
                     int closeIndex = text.LastIndexOf(Resources2.StringTable.GetLiteral(762));
                     // With no closing delimiter the end is taken as the last character, which is
