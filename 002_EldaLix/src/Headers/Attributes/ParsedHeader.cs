@@ -1,5 +1,5 @@
 using System.Text.RegularExpressions;
-using QnwGbYyPZ4FdgVs7HgS = Collections;
+using CollectionTypes = Collections;
 using fOlaYXIN115JKhbaVGA = Templating;
 
 namespace Headers.Attributes {
@@ -7,7 +7,7 @@ namespace Headers.Attributes {
     /// Holds the attribute list that follows a matched header prefix; it contributes no text of its
     /// own.
     /// </summary>
-    class ParsedHeader : Templating.TemplateBase, CgnBFIyYVnWwXXODP9R.IHeaderToken, QnwGbYyPZ4FdgVs7HgS.CollectionItem {
+    class ParsedHeader : Templating.TemplateBase, CgnBFIyYVnWwXXODP9R.IHeaderToken, CollectionTypes.CollectionItem {
         static Regex headerPattern;
         Headers.Parsing.ValueCollection values;
 

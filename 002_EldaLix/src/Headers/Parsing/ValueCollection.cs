@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Text.RegularExpressions;
-using QnwGbYyPZ4FdgVs7HgS = Collections;
+using CollectionTypes = Collections;
 
 namespace Headers.Parsing {
     /// <summary>
@@ -11,7 +11,7 @@ namespace Headers.Parsing {
     class ValueCollection : pFY5npd1yaXynkFrPeV.IValueCollection {
         static Regex attributePattern;
         Hashtable items;
-        QnwGbYyPZ4FdgVs7HgS.CollectionItem source;
+        CollectionTypes.CollectionItem source;
 
         public ValueCollection() {
             this.items = new Hashtable();
@@ -26,7 +26,7 @@ namespace Headers.Parsing {
             }
         }
 
-        public QnwGbYyPZ4FdgVs7HgS.CollectionItem Source() {
+        public CollectionTypes.CollectionItem Source() {
             return this.source;
         }
 
