@@ -1,6 +1,6 @@
 using System.Text.RegularExpressions;
 using CollectionTypes = Collections;
-using fOlaYXIN115JKhbaVGA = Templating;
+using TemplateTypes = Templating;
 
 namespace Headers.Attributes {
     /// <summary>
@@ -11,7 +11,7 @@ namespace Headers.Attributes {
         static Regex headerPattern;
         Headers.Parsing.ValueCollection values;
 
-        internal ParsedHeader(fOlaYXIN115JKhbaVGA.ParseContext context) : base(context) 
+        internal ParsedHeader(TemplateTypes.ParseContext context) : base(context) 
         {
         }
 
@@ -29,7 +29,7 @@ namespace Headers.Attributes {
         /// Returns null and leaves text unchanged when the prefix does not match or matches empty;
         /// otherwise text is advanced past both the prefix and the attribute list.
         /// </summary>
-        internal static ParsedHeader Parse(ref string text, fOlaYXIN115JKhbaVGA.ParseContext context) {
+        internal static ParsedHeader Parse(ref string text, TemplateTypes.ParseContext context) {
             ParsedHeader header;
             header = null;
             Match match;
