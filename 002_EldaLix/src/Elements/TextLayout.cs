@@ -877,7 +877,7 @@ namespace Elements
 				// Lines share the bounds height equally. For 3 lines in 60 units each dy is 20,
 				// and the first baseline sits at y+10.
 				float lineHeight = bounds.Height / (float)lines.Count;
-				textElement.WriteAttribute("fill", ilw19VIryIF3EQ2gqgV.ColorFormatter.ToPaintString(element.GetLabelFill().Color));
+				textElement.WriteAttribute("fill", ColorFormatting.ColorFormatter.ToPaintString(element.GetLabelFill().Color));
 				if (!isVertical)
 				{
 					LineSegment line = lines[0];

@@ -13,7 +13,7 @@ using EldaLix.SVG.Text;
 using EldaLix.SVG.Interface;
 using Drawing;
 using EldaLix.SVG.ClipAndMask;
-using ilw19VIryIF3EQ2gqgV;
+using ColorFormatting;
 using EnumNames;
 using Resources2;
 

@@ -22,7 +22,7 @@ using PathEditing;
 using Events;
 using EnumNames;
 using Resources2;
-using ilw19VIryIF3EQ2gqgV;
+using ColorFormatting;
 
 namespace EldaLix.Forms
 {

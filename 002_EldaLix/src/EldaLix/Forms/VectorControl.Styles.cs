@@ -73,7 +73,7 @@ namespace EldaLix.Forms
 			bool lastTracked = svgDocument.IsRecording();
 			svgDocument.SetRecording(true);
 			
-			string colorString = ilw19VIryIF3EQ2gqgV.ColorFormatter.ToPaintString(strokeStyle.Color).ToLower();
+			string colorString = ColorFormatting.ColorFormatter.ToPaintString(strokeStyle.Color).ToLower();
 			string opacityString = strokeStyle.Opacity.ToString(CultureInfo.InvariantCulture);
 			string widthString = strokeStyle.Width.ToString(CultureInfo.InvariantCulture);
 

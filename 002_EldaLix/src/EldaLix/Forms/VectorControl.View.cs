@@ -12,7 +12,7 @@ using PrintLayout;
 using SvgExport;
 using Rendering;
 using Resources2;
-using ilw19VIryIF3EQ2gqgV;
+using ColorFormatting;
 
 namespace EldaLix.Forms
 {

@@ -1,7 +1,7 @@
 using System;
 using EldaLix.SVG.Interface.DataType;
 using System.Drawing;
-using ilw19VIryIF3EQ2gqgV;
+using ColorFormatting;
 
 namespace EldaLix.SVG.DataType
 {

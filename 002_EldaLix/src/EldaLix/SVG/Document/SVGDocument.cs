@@ -31,7 +31,7 @@ using SvgChangeTracking;
 using StylesheetParsing;
 using StyleSheetLists;
 using Messages;
-using ilw19VIryIF3EQ2gqgV;
+using ColorFormatting;
 using Resources2;
 using SvgText;
 using ReferenceCollections;

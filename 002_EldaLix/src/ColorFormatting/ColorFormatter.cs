@@ -1,7 +1,7 @@
 using System.Drawing;
 using System.Globalization;
 
-namespace ilw19VIryIF3EQ2gqgV
+namespace ColorFormatting
 {
     /// <summary>
     /// Writes GDI+ colours as SVG colour text. The alpha part is not written: opacity goes into
