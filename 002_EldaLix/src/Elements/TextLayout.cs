@@ -100,7 +100,7 @@ namespace Elements
 
 		private List<LineSegment> lines;
 
-		private d2J8AXg7MVHyDeYCCV.ElementStyle style;
+		private RenderCaching.ElementStyle style;
 
 		private Bitmap clipImage;
 
@@ -121,7 +121,7 @@ namespace Elements
 			alignment = EldaLix.SVG.Alignment.Center;
 			verticalAlignment = EldaLix.SVG.VerticalAlignment.Middle;
 			lines = new List<LineSegment>();
-			style = new d2J8AXg7MVHyDeYCCV.ElementStyle();
+			style = new RenderCaching.ElementStyle();
 			strokePaint = default(EldaLix.SVG.Paint.SVGPaint?);
 			outlinePoints = new PointF[0];
 			element = owner;
@@ -138,7 +138,7 @@ namespace Elements
 			}
 		}
 
-		internal d2J8AXg7MVHyDeYCCV.ElementStyle Style
+		internal RenderCaching.ElementStyle Style
 		{
 			get
 			{

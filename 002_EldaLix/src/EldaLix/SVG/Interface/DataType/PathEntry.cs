@@ -6,7 +6,7 @@ namespace EldaLix.SVG.Interface.DataType
     /// One drawn piece of a text element: the glyph path of a text chunk, in the element's own
     /// coordinates, with the pens and brushes it was drawn with.
     /// </summary>
-    internal class PathEntry : global::d2J8AXg7MVHyDeYCCV.ElementStyle
+    internal class PathEntry : global::RenderCaching.ElementStyle
     {
         /// <summary>
         /// The untransformed glyph path of the chunk.

@@ -8,20 +8,20 @@ namespace EldaLix.SVG.Interface.DataType
     /// </summary>
     internal class PathStore
     {
-        private List<global::d2J8AXg7MVHyDeYCCV.ElementStyle> entries;
+        private List<global::RenderCaching.ElementStyle> entries;
 
         /// <summary>
         /// Creates an empty store.
         /// </summary>
         internal PathStore()
         {
-            entries = new List<global::d2J8AXg7MVHyDeYCCV.ElementStyle>();
+            entries = new List<global::RenderCaching.ElementStyle>();
         }
 
         /// <summary>
         /// The stored pieces in drawing order; each is a <see cref="PathEntry"/>.
         /// </summary>
-        internal List<global::d2J8AXg7MVHyDeYCCV.ElementStyle> Entries
+        internal List<global::RenderCaching.ElementStyle> Entries
         {
             get { return entries; }
         }

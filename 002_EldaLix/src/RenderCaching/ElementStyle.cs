@@ -1,6 +1,6 @@
 using System.Drawing;
 
-namespace d2J8AXg7MVHyDeYCCV
+namespace RenderCaching
 {
     /// <summary>
     /// The pens, brushes and font a renderer built the last time it drew its element in full.
