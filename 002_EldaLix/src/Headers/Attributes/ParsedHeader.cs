@@ -7,7 +7,7 @@ namespace Headers.Attributes {
     /// Holds the attribute list that follows a matched header prefix; it contributes no text of its
     /// own.
     /// </summary>
-    class ParsedHeader : Templating.TemplateBase, CgnBFIyYVnWwXXODP9R.IHeaderToken, CollectionTypes.CollectionItem {
+    class ParsedHeader : Templating.TemplateBase, HeaderTokens.IHeaderToken, CollectionTypes.CollectionItem {
         static Regex headerPattern;
         Headers.Parsing.ValueCollection values;
 

@@ -1,4 +1,4 @@
-namespace CgnBFIyYVnWwXXODP9R
+namespace HeaderTokens
 {
     /// <summary>
     /// An at-rule header that carries an attribute list after its prefix.
