@@ -4,7 +4,7 @@ using Headers.Parsing;
 using Resources2;
 using Templating;
 using Tokens;
-using pFY5npd1yaXynkFrPeV;
+using StyleValues;
 
 namespace TokenParsing
 {

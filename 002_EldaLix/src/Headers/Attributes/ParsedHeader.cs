@@ -15,7 +15,7 @@ namespace Headers.Attributes {
         {
         }
 
-        public pFY5npd1yaXynkFrPeV.IValueCollection Values() {
+        public StyleValues.IValueCollection Values() {
             return this.values;
         }
 

@@ -8,7 +8,7 @@ namespace Headers.Parsing {
     /// Keys map to FontDescriptor entries; each key holds one entry, and merging decides whether a
     /// new entry replaces it.
     /// </summary>
-    class ValueCollection : pFY5npd1yaXynkFrPeV.IValueCollection {
+    class ValueCollection : StyleValues.IValueCollection {
         static Regex attributePattern;
         Hashtable items;
         CollectionTypes.CollectionItem source;

@@ -1,4 +1,4 @@
-namespace pFY5npd1yaXynkFrPeV
+namespace StyleValues
 {
     /// <summary>
     /// A set of named style values, such as the declarations of a rule or the values collected
