@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using EldaLix.Forms.Property;
 using EldaLix.SVG.Document;
-using I7htSEnOl4Ti7Mkgo8;
+using PropertyDescriptors;
 
 namespace EldaLix.SVG
 {

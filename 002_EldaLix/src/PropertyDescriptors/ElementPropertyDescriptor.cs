@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 
-namespace I7htSEnOl4Ti7Mkgo8
+namespace PropertyDescriptors
 {
     using EldaLix.SVG;
     using EldaLix.Forms.Property;
