@@ -9,7 +9,7 @@ using System.Xml;
 using CollapseCommands;
 using ConnectionTools;
 using Drawing;
-using OGenD8IAkijnQFalODr;
+using TextEditCommands;
 using Editor.Commands.CaretUndo;
 using EventArguments;
 using ExpandCommands;

@@ -1,4 +1,4 @@
-namespace OGenD8IAkijnQFalODr
+namespace TextEditCommands
 {
 	using SvgChangeTracking;
 	using StylesheetParsing;
