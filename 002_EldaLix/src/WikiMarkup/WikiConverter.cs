@@ -3,7 +3,7 @@ using System.Collections;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
-using pEN7ntdsl9YUe2TV4FX;
+using MarkupConversion;
 using Resources2;
 using XPathRules;
 

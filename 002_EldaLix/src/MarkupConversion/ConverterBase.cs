@@ -1,4 +1,4 @@
-namespace pEN7ntdsl9YUe2TV4FX
+namespace MarkupConversion
 {
     /// <summary>
     /// Base of the markup converters that turn source text into HTML.
