@@ -12,7 +12,7 @@ using EldaLix.SVG.Text;
 using EldaLix.SVG;
 using Options;
 using System.Drawing;
-using d4XwJqy9CnIC1fGd4Nj;
+using ViewportElements;
 using System.Drawing.Drawing2D;
 using System.Collections;
 using Messages;

@@ -246,7 +246,7 @@ namespace EldaLix.Forms
 		internal ConnectionTools.ShapeToolBase CreateOperatorForElement ( SVGTransformableElement element, PointF? viewPoint )
 		{
 			// dispose any outstanding editing involved
-			if ( ActiveTool != null && ( element is SVGTextElement || element is d4XwJqy9CnIC1fGd4Nj.IViewportElement || element is SVGTextBlockElement ) )
+			if ( ActiveTool != null && ( element is SVGTextElement || element is ViewportElements.IViewportElement || element is SVGTextBlockElement ) )
 			{
 				ActiveTool.Dispose();
 			}
@@ -260,7 +260,7 @@ namespace EldaLix.Forms
 			}
 
 			// now if this is a container, look for a text block child
-			if ( ( element is d4XwJqy9CnIC1fGd4Nj.IViewportElement || element is SVGTextBlockElement ) )
+			if ( ( element is ViewportElements.IViewportElement || element is SVGTextBlockElement ) )
 			{
 				SVGTextBlockElement textBlock = ( element as SVGTextBlockElement );
 				if ( textBlock == null )

@@ -8,7 +8,7 @@ namespace EldaLix.SVG.BasicShapes
     /// <summary>
     /// The ellipse element.
     /// </summary>
-    public class SVGEllipseElement : SVGTransformableElement, IPathProvider, d4XwJqy9CnIC1fGd4Nj.IViewportElement
+    public class SVGEllipseElement : SVGTransformableElement, IPathProvider, ViewportElements.IViewportElement
     {
         /// <summary>
         /// The tag of the element.
@@ -73,7 +73,7 @@ namespace EldaLix.SVG.BasicShapes
         /// <summary>
         /// The viewport of a text block the shape holds: the shape's bounding box.
         /// </summary>
-        EldaLix.SVG.Interface.DataType.ScaledViewport d4XwJqy9CnIC1fGd4Nj.IViewportElement.Viewport
+        EldaLix.SVG.Interface.DataType.ScaledViewport ViewportElements.IViewportElement.Viewport
         {
             get { return new EldaLix.SVG.Interface.DataType.ScaledViewport(GetBBox(), 0f); }
         }

@@ -10,7 +10,7 @@ namespace EldaLix.SVG.BasicShapes
     /// An element drawn through the list of points in its points attribute: the base of the
     /// polyline and polygon elements.
     /// </summary>
-    public abstract class SVGPointsElement : SVGTransformableElement, IPathProvider, d4XwJqy9CnIC1fGd4Nj.IViewportElement
+    public abstract class SVGPointsElement : SVGTransformableElement, IPathProvider, ViewportElements.IViewportElement
     {
         private SVGPointList points;
         private GraphicsPath path;
@@ -88,7 +88,7 @@ namespace EldaLix.SVG.BasicShapes
         /// <summary>
         /// The viewport of a text block the shape holds: the shape's bounding box.
         /// </summary>
-        EldaLix.SVG.Interface.DataType.ScaledViewport d4XwJqy9CnIC1fGd4Nj.IViewportElement.Viewport
+        EldaLix.SVG.Interface.DataType.ScaledViewport ViewportElements.IViewportElement.Viewport
         {
             get { return new EldaLix.SVG.Interface.DataType.ScaledViewport(GetBBox(), 0f); }
         }

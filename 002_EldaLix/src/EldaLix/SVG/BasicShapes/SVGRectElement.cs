@@ -11,7 +11,7 @@ namespace EldaLix.SVG.BasicShapes
     /// <summary>
     /// The rect element: a rectangle, with corners rounded by rx and ry.
     /// </summary>
-    public class SVGRectElement : SVGTransformableElement, IPathProvider, RoundedRectEditor, d4XwJqy9CnIC1fGd4Nj.IViewportElement
+    public class SVGRectElement : SVGTransformableElement, IPathProvider, RoundedRectEditor, ViewportElements.IViewportElement
     {
         /// <summary>
         /// The tag of the element.
@@ -139,7 +139,7 @@ namespace EldaLix.SVG.BasicShapes
         /// <summary>
         /// The viewport of a text block the shape holds: the shape's bounding box.
         /// </summary>
-        EldaLix.SVG.Interface.DataType.ScaledViewport d4XwJqy9CnIC1fGd4Nj.IViewportElement.Viewport
+        EldaLix.SVG.Interface.DataType.ScaledViewport ViewportElements.IViewportElement.Viewport
         {
             get { return new EldaLix.SVG.Interface.DataType.ScaledViewport(GetBBox(), 0f); }
         }

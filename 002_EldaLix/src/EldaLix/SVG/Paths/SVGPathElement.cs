@@ -13,7 +13,7 @@ namespace EldaLix.SVG.Paths
     /// <summary>
     /// The path element: its geometry is the segment list of its d attribute.
     /// </summary>
-    public class SVGPathElement : SVGTransformableElement, ISVGPathSegListElement, IPathProvider, IPathElement, d4XwJqy9CnIC1fGd4Nj.IViewportElement
+    public class SVGPathElement : SVGTransformableElement, ISVGPathSegListElement, IPathProvider, IPathElement, ViewportElements.IViewportElement
     {
         /// <summary>
         /// The tag of the element.
@@ -166,7 +166,7 @@ namespace EldaLix.SVG.Paths
         /// <summary>
         /// The viewport of a text block the shape holds: the shape's bounding box.
         /// </summary>
-        EldaLix.SVG.Interface.DataType.ScaledViewport d4XwJqy9CnIC1fGd4Nj.IViewportElement.Viewport
+        EldaLix.SVG.Interface.DataType.ScaledViewport ViewportElements.IViewportElement.Viewport
         {
             get { return new EldaLix.SVG.Interface.DataType.ScaledViewport(GetBBox(), 0f); }
         }

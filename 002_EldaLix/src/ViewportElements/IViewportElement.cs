@@ -1,6 +1,6 @@
 using EldaLix.SVG.Interface.DataType;
 
-namespace d4XwJqy9CnIC1fGd4Nj
+namespace ViewportElements
 {
     /// <summary>
     /// A shape that holds a text block: the text block's box is placed in the shape's viewport.
