@@ -12,7 +12,7 @@ namespace Editor.Commands.NextCharacter
 {
 }
 
-namespace iLpQwIqAnq0aLiajOmv
+namespace Editor.Commands.PreviousCharacter
 {
 }
 
