@@ -96,36 +96,36 @@ namespace MarginTypeConverters
             }
             // Only the first character of the culture's list separator is used, so "1, 2, 3, 4" in
             // en-US splits on ',' and int.Parse accepts the surrounding spaces.
-            string[] strArray = text.Split(new char[] { culture.TextInfo.ListSeparator[0] });
+            string[] parts = text.Split(new char[] { culture.TextInfo.ListSeparator[0] });
             // Split always returns at least one element, so this branch cannot fire for non-empty
             // text.
-            if (strArray.Length < 1)
+            if (parts.Length < 1)
             {
                 throw new ArgumentException("Invalid Margins format");
             }
-            int num = 0;
-            int num2 = 0;
-            int num3 = 0;
-            int num4 = 0;
+            int left = 0;
+            int top = 0;
+            int right = 0;
+            int bottom = 0;
             // Missing trailing values stay 0: "5" gives Left 5 and the rest 0; entries past the
             // fourth are ignored, and a non-numeric entry throws FormatException.
-            if (strArray.Length > 0)
+            if (parts.Length > 0)
             {
-                num = int.Parse(strArray[0]);
+                left = int.Parse(parts[0]);
             }
-            if (strArray.Length > 1)
+            if (parts.Length > 1)
             {
-                num2 = int.Parse(strArray[1]);
+                top = int.Parse(parts[1]);
             }
-            if (strArray.Length > 2)
+            if (parts.Length > 2)
             {
-                num3 = int.Parse(strArray[2]);
+                right = int.Parse(parts[2]);
             }
-            if (strArray.Length > 3)
+            if (parts.Length > 3)
             {
-                num4 = int.Parse(strArray[3]);
+                bottom = int.Parse(parts[3]);
             }
-            return new Margin(num, num2, num3, num4);
+            return new Margin(left, top, right, bottom);
         }
 
         public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
@@ -150,20 +150,20 @@ namespace MarginTypeConverters
                 // The separator gets a trailing space, e.g. "1, 2, 3, 4"; ConvertFrom trims each
                 // part through int.Parse, so the round trip holds.
                 string separator = culture.TextInfo.ListSeparator + " ";
-                string[] strArray = new string[4];
+                string[] parts = new string[4];
                 int index = 0;
-                strArray[index++] = margins.Left.ToString();
-                strArray[index++] = margins.Top.ToString();
-                strArray[index++] = margins.Right.ToString();
-                strArray[index++] = margins.Bottom.ToString();
-                return string.Join(separator, strArray);
+                parts[index++] = margins.Left.ToString();
+                parts[index++] = margins.Top.ToString();
+                parts[index++] = margins.Right.ToString();
+                parts[index++] = margins.Bottom.ToString();
+                return string.Join(separator, parts);
             }
             if ((destinationType == typeof(InstanceDescriptor)) && (value is Margin))
             {
                 Margin margins2 = (Margin) value;
-                int num2 = 4;
-                object[] arguments = new object[num2];
-                Type[] types = new Type[num2];
+                int argumentCount = 4;
+                object[] arguments = new object[argumentCount];
+                Type[] types = new Type[argumentCount];
                 arguments[0] = margins2.Left;
                 types[0] = typeof(int);
                 arguments[1] = margins2.Top;
