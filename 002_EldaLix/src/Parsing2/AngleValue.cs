@@ -9,33 +9,33 @@ internal class AngleValue : Styles.ValueBase
     private Stubs.Placeholder.AngleUnit unit;
     private float number;
 
-    public AngleValue(string d)
+    public AngleValue(string text)
     {
-        Parse(d);
+        Parse(text);
     }
 
     public float Value
     {
         get
         {
-            var t = 0f;
+            var degrees = 0f;
             switch (unit)
             {
                 case Stubs.Placeholder.AngleUnit.Deg:
                 // A number with no unit is treated as degrees.
                 case Stubs.Placeholder.AngleUnit.Unspecified:
-                    t = number;
+                    degrees = number;
                     break;
                 case Stubs.Placeholder.AngleUnit.Grad:
                     // Grads to degrees: 100 grad becomes 90.
-                    t = number * 180f / 200f;
+                    degrees = number * 180f / 200f;
                     break;
                 case Stubs.Placeholder.AngleUnit.Rad:
                     // Radians to degrees: about 3.1416 rad becomes 180.
-                    t = number * 180f / (float)Math.PI;
+                    degrees = number * 180f / (float)Math.PI;
                     break;
             }
-            return t;
+            return degrees;
         }
     }
 
@@ -45,22 +45,22 @@ internal class AngleValue : Styles.ValueBase
         return (Byte)(Int32)unit;
     }
 
-    private void Parse(string d)
+    private void Parse(string text)
     {
         // Text that fails to match leaves number at 0, so Value returns 0.
-        var t1 = pattern.Match(d.Trim());
-        if (t1.Success)
+        var match = pattern.Match(text.Trim());
+        if (match.Success)
         {
-            var t2 = t1.Groups[Resources2.StringTable.GetLiteral(22882)].Value;
-            if (t2 == Resources2.StringTable.GetLiteral(22860))
+            var unitText = match.Groups[Resources2.StringTable.GetLiteral(22882)].Value;
+            if (unitText == Resources2.StringTable.GetLiteral(22860))
             {
                 unit = Stubs.Placeholder.AngleUnit.Grad;
             }
-            else if (t2 == Resources2.StringTable.GetLiteral(22872))
+            else if (unitText == Resources2.StringTable.GetLiteral(22872))
             {
                 unit = Stubs.Placeholder.AngleUnit.Rad;
             }
-            else if (t2 == Resources2.StringTable.GetLiteral(22850))
+            else if (unitText == Resources2.StringTable.GetLiteral(22850))
             {
                 unit = Stubs.Placeholder.AngleUnit.Deg;
             }
@@ -68,7 +68,7 @@ internal class AngleValue : Styles.ValueBase
             {
                 unit = Stubs.Placeholder.AngleUnit.Unspecified;
             }
-            number = Conversion.ScientificNumber.ParseFloat(t1.Groups[Resources2.StringTable.GetLiteral(12016)].Value);
+            number = Conversion.ScientificNumber.ParseFloat(match.Groups[Resources2.StringTable.GetLiteral(12016)].Value);
         }
     }
 }
