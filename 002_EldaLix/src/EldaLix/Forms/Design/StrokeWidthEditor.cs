@@ -44,9 +44,9 @@ namespace EldaLix.Forms.Design {
 					listBox.Height = 150;
 					// FindString returns -1 when no item matches, and index -1 leaves the list
 					// with no selection.
-					int i = listBox.FindString(
+					int matchIndex = listBox.FindString(
 							value.ToString());
-					listBox.SelectedIndex = i;
+					listBox.SelectedIndex = matchIndex;
 					// The handler is attached after the first selection, so setting the starting
 					// index does not count as a user choice.
 					listBox.SelectedIndexChanged +=
@@ -63,9 +63,9 @@ namespace EldaLix.Forms.Design {
 					{
 						// If the item does not parse as a float, the old value is kept.
 						try {
-						string str = listBox.SelectedItem.ToString();
-						value = float.Parse(str);
-						str = null;}
+						string itemText = listBox.SelectedItem.ToString();
+						value = float.Parse(itemText);
+						itemText = null;}
 						catch {}
 					}
 					// Reset so the next edit starts unselected.
@@ -98,20 +98,20 @@ namespace EldaLix.Forms.Design {
 			PaintValueEventArgs e)
 		{
 			// Falls back to a 1-pixel pen when the value is missing or not a number.
-			float w = 1.0f;
+			float penWidth = 1.0f;
 			try {
-			w = float.Parse(e.Value.ToString());
+			penWidth = float.Parse(e.Value.ToString());
 			} catch { } //not important, just give it a default
 
-			using (SD.Pen p = new SD.Pen(SD.Color.Black,w))
+			using (SD.Pen pen = new SD.Pen(SD.Color.Black,penWidth))
 			{
-				p.Alignment = PenAlignment.Center;
+				pen.Alignment = PenAlignment.Center;
 				// The line is drawn across the middle of the preview box. For bounds Y=2 and
 				// Height=16, halfY is 10.
 				float halfY = e.Bounds.Y  +
 					(e.Bounds.Height) / 2.0f;
 				
-				e.Graphics.DrawLine(p,
+				e.Graphics.DrawLine(pen,
 					e.Bounds.X + 1, halfY,
 					e.Bounds.Right - 1, halfY);
 			}
