@@ -19,13 +19,13 @@ namespace NumericEditors
         #endregion
         #region <methods>
 
-        public override object EditValue(ITypeDescriptorContext d, IServiceProvider e, object o)
+        public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
         {
             // Without a context, an instance or a service provider, the value is returned
             // unchanged.
-            if (d != null && d.Instance != null && e != null)
+            if (context != null && context.Instance != null && provider != null)
             {
-                this.edSvc = (IWindowsFormsEditorService)e.GetService(typeof(IWindowsFormsEditorService));
+                this.edSvc = (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));
                 if (this.edSvc != null)
                 {
                     NumericUpDown nud = new NumericUpDown();
@@ -36,7 +36,7 @@ namespace NumericEditors
                         // A value that fails to parse, or a null value, is caught and leaves the
                         // box at 0. The default range is 0 to 100, so setting Maximum below clamps
                         // anything above 1 down to 1.
-                        nud.Value = decimal.Parse(o.ToString());
+                        nud.Value = decimal.Parse(value.ToString());
                     }
                     catch { }
                         
@@ -46,10 +46,10 @@ namespace NumericEditors
                     nud.Increment = 0.1M;
                     edSvc.DropDownControl(nud);
                     // The result is always a float, whatever type came in; 0.30M becomes 0.3f.
-                    o = (float)nud.Value;
+                    value = (float)nud.Value;
                 }
             }
-            return o;
+            return value;
         }
         #endregion
     }
