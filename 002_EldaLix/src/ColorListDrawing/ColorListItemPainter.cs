@@ -33,11 +33,11 @@ namespace ColorListDrawing
 
         private OwnerDrawComboBox cbox = null;
 
-        /// <param name="d"></param>
+        /// <param name="sender"></param>
         /// <param name="e"></param>
-        internal void DrawItem(object d, System.Windows.Forms.DrawItemEventArgs e)
+        internal void DrawItem(object sender, System.Windows.Forms.DrawItemEventArgs e)
         {
-            System.Drawing.Graphics g = e.Graphics;
+            System.Drawing.Graphics graphics = e.Graphics;
             System.Drawing.Color color = Color.Empty;
             int cX = 4;
 
@@ -58,13 +58,13 @@ namespace ColorListDrawing
 
             // The swatch is 30 pixels wide, starts 4 pixels from the left edge, and is inset 2
             // pixels top and bottom.
-            g.FillRectangle(new SolidBrush(color), cX, e.Bounds.Top + 2, 30, e.Bounds.Height - 4); 
+            graphics.FillRectangle(new SolidBrush(color), cX, e.Bounds.Top + 2, 30, e.Bounds.Height - 4); 
 
-            System.Drawing.StringFormat s = new System.Drawing.StringFormat(System.Drawing.StringFormat.GenericTypographic);
+            System.Drawing.StringFormat format = new System.Drawing.StringFormat(System.Drawing.StringFormat.GenericTypographic);
 
-            using (s)
+            using (format)
             {
-                s.LineAlignment = System.Drawing.StringAlignment.Far;
+                format.LineAlignment = System.Drawing.StringAlignment.Far;
 
                 using (Brush brush = new SolidBrush(e.ForeColor))
                 {
@@ -72,18 +72,18 @@ namespace ColorListDrawing
                     // spanning the whole item.
                     if (color.IsEmpty == true)
                     {
-                        s.Alignment = System.Drawing.StringAlignment.Center;
+                        format.Alignment = System.Drawing.StringAlignment.Center;
 
                         System.Drawing.Rectangle noFillRect = new Rectangle(cX, e.Bounds.Top + 1, e.Bounds.Width - (2 * cX), e.Bounds.Height - 2);
-                        g.DrawRectangle(System.Drawing.Pens.Black, noFillRect);
-                        g.DrawString(AutomaticText, e.Font, brush, noFillRect, s);
+                        graphics.DrawRectangle(System.Drawing.Pens.Black, noFillRect);
+                        graphics.DrawString(AutomaticText, e.Font, brush, noFillRect, format);
                     }
                     else
                     {
-                        g.DrawRectangle(System.Drawing.Pens.Black, cX, e.Bounds.Top + 2, 30, e.Bounds.Height - 4);
+                        graphics.DrawRectangle(System.Drawing.Pens.Black, cX, e.Bounds.Top + 2, 30, e.Bounds.Height - 4);
                         // The last item is always labelled as the custom entry. Other items show
                         // Color.Name, and the text starts at x=44, just right of the swatch.
-                        g.DrawString(e.Index == cbox.Items.Count - 1 ? LastItemText : color.Name, e.Font, brush, new System.Drawing.Rectangle(44, e.Bounds.Top, e.Bounds.Width - 44, e.Bounds.Height), s);
+                        graphics.DrawString(e.Index == cbox.Items.Count - 1 ? LastItemText : color.Name, e.Font, brush, new System.Drawing.Rectangle(44, e.Bounds.Top, e.Bounds.Width - 44, e.Bounds.Height), format);
                     }
                 }
             }
