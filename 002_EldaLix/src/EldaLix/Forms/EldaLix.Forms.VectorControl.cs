@@ -158,7 +158,7 @@ namespace EldaLix.Forms
             
         }
 
-        private void ApplyElementLayer(ElementLayer d)
+        private void ApplyElementLayer(ElementLayer layer)
         {
             if (this.ExecuteBehaviorPresent(Behavior.AdjustLayer))
             {
@@ -172,7 +172,7 @@ namespace EldaLix.Forms
                 var doc = this.svgDocument;
                 bool oldCacheUpdate = doc.IsRecording();
                 doc.SetRecording(true);
-                switch (d)
+                switch (layer)
                 {
                     case ElementLayer.Top:
                         // For Top, the selection is walked forward and each element is appended to
@@ -358,8 +358,8 @@ namespace EldaLix.Forms
                         copy.PrependChild(defs);
                     }
                     doc2.SetRecording(oldUpdateCache);
-                    DataObject obj = new DataObject(StringTable.GetLiteral(2428), copy.OuterXml);
-                    Clipboard.SetDataObject(obj);
+                    DataObject dataObject = new DataObject(StringTable.GetLiteral(2428), copy.OuterXml);
+                    Clipboard.SetDataObject(dataObject);
                     copy = null;
                 }
                 doc.isRendering = oldCacheUpdate;
@@ -545,7 +545,7 @@ namespace EldaLix.Forms
                                 }
                             }
                             List<SVGElement> newelems = new List<SVGElement>();
-                            using (var g = CreateGraphics())
+                            using (var graphics = CreateGraphics())
                             {
                                 var children = (svg as ContainerElement).ChildElements;
                                 for (int i = 0; i < children.Count; i++)
