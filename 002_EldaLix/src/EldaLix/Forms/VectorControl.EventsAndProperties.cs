@@ -15,25 +15,25 @@ namespace EldaLix.Forms
     public partial class VectorControl : ScrollableControl
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private TextureBrush CreateHorizontalRuler(float d)
+        private TextureBrush CreateHorizontalRuler(float tickSpacing)
         {
-            // The tile covers ten minor ticks. For example, d = 3.7 gives a 37-pixel tile. If d
+            // The tile covers ten minor ticks. For example, tickSpacing = 3.7 gives a 37-pixel tile. If tickSpacing
             // rounds to zero or below, no bitmap is made and null is returned, so callers must
             // handle a null brush.
-            int num = (int)Math.Round((double)(10f * d), 0);
+            int tileLength = (int)Math.Round((double)(10f * tickSpacing), 0);
             TextureBrush brush = null;
-            if (num > 0)
+            if (tileLength > 0)
             {
                 // The bitmap is disposed when this block ends. TextureBrush copies the image it is
                 // given, so the brush stays usable after the bitmap is gone.
-                using (Bitmap image = new Bitmap(this.RulerSize, num))
+                using (Bitmap image = new Bitmap(this.RulerSize, tileLength))
                 {
                     using (Pen pen = new Pen(Color.Black))
                     {
                         using (Graphics graphics = Graphics.FromImage(image))
                         {
                             graphics.Clear(Color.White);
-                            // Runs from 0 to 10 inclusive. The last line falls at 10 * d, which is
+                            // Runs from 0 to 10 inclusive. The last line falls at 10 * tickSpacing, which is
                             // at or just beyond the tile edge, so the next tile's major line at 0
                             // gives the visible repeat.
                             for (int i = 0; i <= 10; i++)
@@ -42,7 +42,7 @@ namespace EldaLix.Forms
                                 // line.
                                 if ((i % 10) == 0)
                                 {
-                                    graphics.DrawLine(pen, (float)0f, (float)(i * d), (float)this.RulerSize, (float)(i * d));
+                                    graphics.DrawLine(pen, (float)0f, (float)(i * tickSpacing), (float)this.RulerSize, (float)(i * tickSpacing));
                                     continue;
                                 }
                                 // Even positions get a 6-pixel tick and odd positions a 4-pixel
@@ -50,10 +50,10 @@ namespace EldaLix.Forms
                                 // RulerSize.
                                 if ((i % 2) == 0)
                                 {
-                                    graphics.DrawLine(pen, (float)(this.RulerSize - 6), (float)(i * d), (float)this.RulerSize, (float)(i * d));
+                                    graphics.DrawLine(pen, (float)(this.RulerSize - 6), (float)(i * tickSpacing), (float)this.RulerSize, (float)(i * tickSpacing));
                                     continue;
                                 }
-                                graphics.DrawLine(pen, (float)(this.RulerSize - 4), (float)(i * d), (float)this.RulerSize, (float)(i * d));
+                                graphics.DrawLine(pen, (float)(this.RulerSize - 4), (float)(i * tickSpacing), (float)this.RulerSize, (float)(i * tickSpacing));
                             }
                             brush = new TextureBrush(image);
                         }
@@ -64,16 +64,16 @@ namespace EldaLix.Forms
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private TextureBrush CreateVerticalRuler(float d)
+        private TextureBrush CreateVerticalRuler(float tickSpacing)
         {
             TextureBrush brush = null;
             // Same tile rule as the horizontal ruler, with the axes swapped. The tile is ten steps
             // wide and RulerSize tall, and null is returned when the rounded width is not
             // positive.
-            int num = (int)Math.Round((double)(10f * d), 0);
-            if (num > 0)
+            int tileLength = (int)Math.Round((double)(10f * tickSpacing), 0);
+            if (tileLength > 0)
             {
-                using (Bitmap image = new Bitmap(num, this.RulerSize))
+                using (Bitmap image = new Bitmap(tileLength, this.RulerSize))
                 {
                     using (Pen pen = new Pen(Color.Black))
                     {
@@ -87,15 +87,15 @@ namespace EldaLix.Forms
                                 // positions get 4-pixel ticks.
                                 if ((i % 10) == 0)
                                 {
-                                    graphics.DrawLine(pen, (float)(i * d), (float)0f, (float)(i * d), (float)this.RulerSize);
+                                    graphics.DrawLine(pen, (float)(i * tickSpacing), (float)0f, (float)(i * tickSpacing), (float)this.RulerSize);
                                     continue;
                                 }
                                 if ((i % 2) == 0)
                                 {
-                                    graphics.DrawLine(pen, (float)(i * d), (float)(this.RulerSize - 6), (float)(i * d), (float)this.RulerSize);
+                                    graphics.DrawLine(pen, (float)(i * tickSpacing), (float)(this.RulerSize - 6), (float)(i * tickSpacing), (float)this.RulerSize);
                                     continue;
                                 }
-                                graphics.DrawLine(pen, (float)(i * d), (float)(this.RulerSize - 4), (float)(i * d), (float)this.RulerSize);
+                                graphics.DrawLine(pen, (float)(i * tickSpacing), (float)(this.RulerSize - 4), (float)(i * tickSpacing), (float)this.RulerSize);
                             }
                             brush = new TextureBrush(image);
                         }
@@ -106,17 +106,17 @@ namespace EldaLix.Forms
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private float CalculateRulerStep(float d)
+        private float CalculateRulerStep(float scale)
         {
             // Dividing the zoom ceiling by the current zoom gives the raw ruler spacing; zooming
             // in shrinks it. For example, 1000 / 4 = 250.
-            float num = this.maxZoomPercent / d;
+            float rawStep = this.maxZoomPercent / scale;
             // Casting to int truncates toward zero, so a raw value of 250 gives exponent 2, while
             // a value below 1 gives a zero or negative exponent.
-            float exponent = (int)Math.Log10((double)num);
+            float exponent = (int)Math.Log10((double)rawStep);
             // Scales the raw value into a mantissa. For 250 with exponent 2 this is 2.5, which
             // selects the step of 2 below.
-            float mantissa = (float)(num / Math.Pow(10d, (double)exponent));
+            float mantissa = (float)(rawStep / Math.Pow(10d, (double)exponent));
             float step = 1f;
             // Snaps the mantissa to a 1-2-5 series. Any mantissa below 2 keeps the step of 1. That
             // includes values below 1, which can appear when the raw value is under 1 and
