@@ -466,8 +466,8 @@ namespace EldaLix.Forms
             // Invalidate runs only when the value actually changes.
             if (AutoScrollPosition.X != -value)
             {
-                Point p = AutoScrollPosition;	//AutoScrollPosition永远是负值
-                AutoScrollPosition = new Point(-value, p.Y);
+                Point scrollPosition = AutoScrollPosition;	//AutoScrollPosition永远是负值
+                AutoScrollPosition = new Point(-value, scrollPosition.Y);
                 
                 Invalidate();
             }
@@ -598,8 +598,8 @@ namespace EldaLix.Forms
             // Same sign rule as SetScrollX, for the vertical axis.
             if (AutoScrollPosition.Y != -value)
             {
-                Point p = AutoScrollPosition;	//AutoScrollPosition永远是负值
-                AutoScrollPosition = new Point(p.X, -value);
+                Point scrollPosition = AutoScrollPosition;	//AutoScrollPosition永远是负值
+                AutoScrollPosition = new Point(scrollPosition.X, -value);
                 
                 Invalidate();
             }
@@ -683,7 +683,7 @@ namespace EldaLix.Forms
             // Rendering always uses index 0.
             svgDocument.SetActiveIndex(0);
             
-            bool flag = HasHitElement;
+            bool hitElementBeforeRender = HasHitElement;
             lock (this)
             {
                 try
@@ -694,9 +694,9 @@ namespace EldaLix.Forms
                     RenderBackBuffer(true, e.ClipRectangle);//let the paint method draw the content
 
 
-                    Graphics g = e.Graphics;
+                    Graphics graphics = e.Graphics;
                     Rectangle rectangle = e.ClipRectangle;
-                    IntPtr hdc = g.GetHdc();
+                    IntPtr hdc = graphics.GetHdc();
 
                     IntPtr handle = CreateCompatibleDC(hdc);
                     // GetHbitmap makes a new GDI bitmap on every paint. It must be selected out
@@ -713,15 +713,15 @@ namespace EldaLix.Forms
                     DeleteObject(hbitmap);
                     DeleteDC(handle);
 
-                    // The HDC must be released before any more GDI+ drawing on g. The overlays
+                    // The HDC must be released before any more GDI+ drawing on graphics. The overlays
                     // below depend on this order.
-                    g.ReleaseHdc(hdc);
+                    graphics.ReleaseHdc(hdc);
 
-                    DrawSelectionOverlay(g);
+                    DrawSelectionOverlay(graphics);
 
-                    DrawCenterPoint(g);
+                    DrawCenterPoint(graphics);
 
-                    DrawCenterMarker(g);
+                    DrawCenterMarker(graphics);
 
                     base.OnPaint(e);
                     PaintGuides(e);
@@ -758,7 +758,7 @@ namespace EldaLix.Forms
             if (ScrollChanged && hasLoadedFile)
             {
                 ScrollChanged = false;
-                HasHitElement = flag;
+                HasHitElement = hitElementBeforeRender;
                 Invalidate();
             }
             else if (HasPercentageSize())
