@@ -185,7 +185,7 @@ namespace EldaLix.Forms
         /// selection clears them.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void DrawSelectionOverlay(Graphics g)
+        private void DrawSelectionOverlay(Graphics graphics)
         {
             SVGElementCollection selection = svgDocument != null ? svgDocument.GetSelection() : null;
             if (selection == null || selection.Count == 0)
@@ -214,17 +214,17 @@ namespace EldaLix.Forms
                 new PointF(bounds.Left, middleY)
             };
 
-            GraphicsContainer state = g.BeginContainer();
+            GraphicsContainer state = graphics.BeginContainer();
             try
             {
-                g.SmoothingMode = SmoothingMode.AntiAlias;
+                graphics.SmoothingMode = SmoothingMode.AntiAlias;
                 using (Pen pen = new Pen(SelectionColor, 1f))
                 {
                     pen.DashStyle = DashStyle.Dash;
                     using (GraphicsPath outline = (GraphicsPath)outlinePath.Clone())
                     {
                         outline.Transform(ViewMatrix);
-                        g.DrawPath(pen, outline);
+                        graphics.DrawPath(pen, outline);
                     }
 
                     PointF[] handles = (PointF[])HandlePoints.Clone();
@@ -232,7 +232,7 @@ namespace EldaLix.Forms
                     if (ExpandThinShapes)
                     {
                         pen.DashStyle = DashStyle.Dot;
-                        g.DrawPolygon(pen, new PointF[] { handles[0], handles[2], handles[4], handles[6] });
+                        graphics.DrawPolygon(pen, new PointF[] { handles[0], handles[2], handles[4], handles[6] });
                     }
 
                     bool singleConnection = selection.Count == 1 && selection[0] is SVGConnectionElement;
@@ -243,15 +243,15 @@ namespace EldaLix.Forms
                         foreach (PointF handle in handles)
                         {
                             RectangleF box = new RectangleF(handle.X - half, handle.Y - half, HandleSize, HandleSize);
-                            g.FillRectangle(Brushes.White, box);
-                            g.DrawRectangle(pen, box.X, box.Y, box.Width, box.Height);
+                            graphics.FillRectangle(Brushes.White, box);
+                            graphics.DrawRectangle(pen, box.X, box.Y, box.Width, box.Height);
                         }
                     }
                 }
             }
             finally
             {
-                g.EndContainer(state);
+                graphics.EndContainer(state);
             }
         }
 
@@ -261,7 +261,7 @@ namespace EldaLix.Forms
         /// user sees where a click will land. Nothing is drawn while no point is caught.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void DrawCenterMarker(Graphics g)
+        private void DrawCenterMarker(Graphics graphics)
         {
             if (!PendingPoint.HasValue)
             {
@@ -269,17 +269,17 @@ namespace EldaLix.Forms
             }
             PointF point = PointViewToClient(PendingPoint.Value);
             float size = HandleSize * 2f;
-            GraphicsContainer state = g.BeginContainer();
+            GraphicsContainer state = graphics.BeginContainer();
             try
             {
-                g.SmoothingMode = SmoothingMode.AntiAlias;
+                graphics.SmoothingMode = SmoothingMode.AntiAlias;
                 RectangleF box = new RectangleF(point.X - size / 2f, point.Y - size / 2f, size, size);
-                g.FillEllipse(CenterBrush, box);
-                g.DrawEllipse(CenterPen, box);
+                graphics.FillEllipse(CenterBrush, box);
+                graphics.DrawEllipse(CenterPen, box);
             }
             finally
             {
-                g.EndContainer(state);
+                graphics.EndContainer(state);
             }
         }
         #endregion
