@@ -299,7 +299,7 @@ namespace EldaLix.SVG
         /// <paramref name="defaultValue"/> removes the attribute, so the default applies again.
         /// Returns whether any element changed.
         /// </summary>
-        public static bool SetStyleAttribute(SVGElement element, string defaultValue, string attributeName, string attributeValue, ArrayList elementNames, Graphics g)
+        public static bool SetStyleAttribute(SVGElement element, string defaultValue, string attributeName, string attributeValue, ArrayList elementNames, Graphics graphics)
         {
             if (element == null)
             {
@@ -310,7 +310,7 @@ namespace EldaLix.SVG
             {
                 foreach (SVGElement child in ((ContainerElement)element).ChildElements.ToArray())
                 {
-                    changed = SetStyleAttribute(child, defaultValue, attributeName, attributeValue, elementNames, g) || changed;
+                    changed = SetStyleAttribute(child, defaultValue, attributeName, attributeValue, elementNames, graphics) || changed;
                 }
             }
             if (elementNames != null && !elementNames.Contains(element.LocalName))
