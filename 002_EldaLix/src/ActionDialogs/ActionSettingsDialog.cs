@@ -24,11 +24,11 @@ namespace ActionDialogs {
         public ActionSettingsDialog() {
             InitializeComponent();
         }
-        protected override void Dispose(bool d) {
-            if (d && components != null) {
+        protected override void Dispose(bool disposing) {
+            if (disposing && components != null) {
                 components.Dispose();
             }
-            base.Dispose(d);
+            base.Dispose(disposing);
         }
         private void InitializeComponent() {
             groupEvent = new GroupBox();
@@ -209,30 +209,30 @@ namespace ActionDialogs {
         /// </summary>
         public SvgParsing.TypedValue Setting {
             get {
-                var d = ActionModel.ActionKind.None;
-                var e = (string)null;
+                var kind = ActionModel.ActionKind.None;
+                var text = (string)null;
                 if (radioMessage.Checked) {
-                    d = ActionModel.ActionKind.Message;
-                    e = textMessage.Text;
+                    kind = ActionModel.ActionKind.Message;
+                    text = textMessage.Text;
                 } else if (radioMail.Checked) {
-                    d = ActionModel.ActionKind.Mail;
-                    e = textMail.Text;
+                    kind = ActionModel.ActionKind.Mail;
+                    text = textMail.Text;
                 } else if (radioExecute.Checked) {
-                    d = ActionModel.ActionKind.ExecuteProgram;
-                    e = textExecuteFile.Text;
+                    kind = ActionModel.ActionKind.ExecuteProgram;
+                    text = textExecuteFile.Text;
                 } else if (radioOpenFile.Checked) {
-                    d = ActionModel.ActionKind.OpenFile;
-                    e = textOpenFile.Text;
+                    kind = ActionModel.ActionKind.OpenFile;
+                    text = textOpenFile.Text;
                 } else if (radioOpenHref.Checked) {
-                    d = ActionModel.ActionKind.OpenHref;
-                    e = textOpenHref.Text;
+                    kind = ActionModel.ActionKind.OpenHref;
+                    text = textOpenHref.Text;
                 }
-                return new SvgParsing.TypedValue(d, e);
+                return new SvgParsing.TypedValue(kind, text);
             }
             // Checks the radio button for the given kind and copies the text into that kind's box.
             // None, or any kind not listed, leaves every text box unchanged.
             set {
-                TextBox d = null;
+                TextBox textBox = null;
                 switch (value.GetKind()) {
                     case ActionModel.ActionKind.None:
                         radioNone.Checked = true;
@@ -240,31 +240,31 @@ namespace ActionDialogs {
                     
                     case ActionModel.ActionKind.Mail:
                         radioMail.Checked = true;
-                        d = textMail;
+                        textBox = textMail;
                         break;
                     
                     case ActionModel.ActionKind.OpenFile:
                         radioOpenFile.Checked = true;
-                        d = textOpenFile;
+                        textBox = textOpenFile;
                         break;
                     
                     case ActionModel.ActionKind.Message:
                         radioMessage.Checked = true;
-                        d = textMessage;
+                        textBox = textMessage;
                         break;
                     
                     case ActionModel.ActionKind.ExecuteProgram:
                         radioExecute.Checked = true;
-                        d = textExecuteFile;
+                        textBox = textExecuteFile;
                         break;
                     
                     case ActionModel.ActionKind.OpenHref:
                         radioOpenHref.Checked = true;
-                        d = textOpenHref;
+                        textBox = textOpenHref;
                         break;
                 }
-                if (d != null) {
-                    d.Text = value.GetValue();
+                if (textBox != null) {
+                    textBox.Text = value.GetValue();
                 }
             }
         }
@@ -272,7 +272,7 @@ namespace ActionDialogs {
         /// Each text box and browse button is enabled only while its own radio button is checked.
         /// This runs on every change, so the last one fired leaves the state right.
         /// </summary>
-        private void onRadioChecked(object d, EventArgs e) {
+        private void onRadioChecked(object sender, EventArgs e) {
             textMessage.Enabled = radioMessage.Checked;
             buttonSelectFile.Enabled = textOpenFile.Enabled = radioOpenFile.Checked;
             buttonOpenFile.Enabled = textExecuteFile.Enabled = radioExecute.Checked;
@@ -283,18 +283,18 @@ namespace ActionDialogs {
         /// One handler serves both browse buttons. The filter is cleared first so an executable
         /// filter from an earlier click never carries over to the open-file picker.
         /// </summary>
-        private void onClickButton(object d, EventArgs e) {
+        private void onClickButton(object sender, EventArgs e) {
             openFileDialog.Filter = string.Empty;
-            var f = textOpenFile;
-            if (d as Button == buttonOpenFile) {
+            var textBox = textOpenFile;
+            if (sender as Button == buttonOpenFile) {
                 openFileDialog.Filter = "Executable Files(*.exe)|*.exe|All Files(*.*)|*.*";
-                f = textExecuteFile;
+                textBox = textExecuteFile;
             }
             // Starting from the current text lets the picker open at the path already entered.
             // Cancel keeps the text as it was.
-            openFileDialog.FileName = f.Text;
+            openFileDialog.FileName = textBox.Text;
             if (openFileDialog.ShowDialog(this) == DialogResult.OK) {
-                f.Text = openFileDialog.FileName;
+                textBox.Text = openFileDialog.FileName;
             }
         }
     }
