@@ -22,10 +22,10 @@ namespace WikiMarkup
 		private int headingNumber;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal WikiConverter(string d, Hashtable e)
+		internal WikiConverter(string source, Hashtable prefixTable)
 		{
-			this.prefixTable = e;
-			this.source = d;
+			this.prefixTable = prefixTable;
+			this.source = source;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -60,10 +60,10 @@ namespace WikiMarkup
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private string RenderPrefix(Match d)
+		private string RenderPrefix(Match match)
 		{
 			string result = string.Empty;
-			Group group = d.Groups[StringTable.GetLiteral(9758)];
+			Group group = match.Groups[StringTable.GetLiteral(9758)];
 			if (group != null && group.Success)
 			{
 				// Trailing '|' characters are stripped before lookup, so "x|" and "x||" resolve to
@@ -102,10 +102,10 @@ namespace WikiMarkup
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private string RenderHeading(Match d)
+		private string RenderHeading(Match match)
 		{
 			string result = string.Empty;
-			Group group = d.Groups[StringTable.GetLiteral(9150)];
+			Group group = match.Groups[StringTable.GetLiteral(9150)];
 			string value = group.Value;
 			// An unmatched group and one special heading value both render nothing and are not
 			// counted.
@@ -122,10 +122,10 @@ namespace WikiMarkup
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private string RenderSections(Match d)
+		private string RenderSections(Match match)
 		{
 			string result = string.Empty;
-			Group group = d.Groups[StringTable.GetLiteral(5208)];
+			Group group = match.Groups[StringTable.GetLiteral(5208)];
 			foreach (Capture capture in group.Captures)
 			{
 				result = string.Concat(new object[]
@@ -141,10 +141,10 @@ namespace WikiMarkup
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private string RenderAnchor(Match d)
+		private string RenderAnchor(Match match)
 		{
 			string result = string.Empty;
-			Group group = d.Groups[StringTable.GetLiteral(898)];
+			Group group = match.Groups[StringTable.GetLiteral(898)];
 			if (group.Success)
 			{
 				// Drops the leading marker character, so an empty group value here would throw.
@@ -155,9 +155,9 @@ namespace WikiMarkup
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private string ResolveLink(string d)
+		private string ResolveLink(string link)
 		{
-			string trimmed = d.Trim();
+			string trimmed = link.Trim();
 			int separator = trimmed.IndexOf(StringTable.GetLiteral(10010));
 			string result = string.Empty;
 			// With no separator, IndexOf gives -1 and Substring(0) keeps the whole text. With a
@@ -190,16 +190,16 @@ namespace WikiMarkup
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private string RenderLinks(Match d)
+		private string RenderLinks(Match tokenMatch)
 		{
 			string result = string.Empty;
-			Group group = d.Groups[StringTable.GetLiteral(10074)];
+			Group group = tokenMatch.Groups[StringTable.GetLiteral(10074)];
 			foreach (Capture capture in group.Captures)
 			{
 				result = result + StringTable.GetLiteral(10106) + this.ResolveLink(capture.Value) + StringTable.GetLiteral(7200);
 				this.AddCount(0, 1, 0);
 			}
-			group = d.Groups[StringTable.GetLiteral(10112)];
+			group = tokenMatch.Groups[StringTable.GetLiteral(10112)];
 			// This is built once per match rather than once per capture, but it is still rebuilt
 			// for every token match.
 			Regex regex = new Regex(StringTable.GetLiteral(10154) + XPathRule.QualifiedPrefix + StringTable.GetLiteral(10160));
@@ -275,7 +275,7 @@ namespace WikiMarkup
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private string RenderMacros(Match d)
+		private string RenderMacros(Match tokenMatch)
 		{
 			// Defaults for every macro capture: each adds 10 to headingNumber unless a nested
 			// conversion succeeds. Once a nested conversion sets these values, they stay in force
@@ -284,7 +284,7 @@ namespace WikiMarkup
 			int tens = 1;
 			int units = 0;
 			string result = string.Empty;
-			Group group = d.Groups[StringTable.GetLiteral(10508)];
+			Group group = tokenMatch.Groups[StringTable.GetLiteral(10508)];
 			foreach (Capture capture in group.Captures)
 			{
 				Regex firstPattern = new Regex(StringTable.GetLiteral(10534));
@@ -456,36 +456,36 @@ namespace WikiMarkup
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void AppendBlock(Match d, StringBuilder e, string g)
+		private void AppendBlock(Match match, StringBuilder output, string html)
 		{
-			Group group = d.Groups[StringTable.GetLiteral(11862)];
+			Group group = match.Groups[StringTable.GetLiteral(11862)];
 			if (group.Success)
 			{
 				string terminator = group.Value.Trim();
 				if (terminator.Length == 0)
 				{
 					// The terminator decides how the block ends. For the two closing terminators,
-					// the pending HTML is wrapped in a block element, and g is cleared so it is
+					// the pending HTML is wrapped in a block element, and html is cleared so it is
 					// not appended a second time below.
-					g += StringTable.GetLiteral(11884);
+					html += StringTable.GetLiteral(11884);
 				}
 				else if (terminator == StringTable.GetLiteral(11894))
 				{
-					g += StringTable.GetLiteral(11900);
+					html += StringTable.GetLiteral(11900);
 				}
 				else if (terminator == StringTable.GetLiteral(11908) || terminator == StringTable.GetLiteral(10222))
 				{
-					e.Append(StringTable.GetLiteral(11914));
+					output.Append(StringTable.GetLiteral(11914));
 					if (terminator == StringTable.GetLiteral(11908))
 					{
-						e.Append(StringTable.GetLiteral(11960));
+						output.Append(StringTable.GetLiteral(11960));
 					}
-					e.Append(g);
-					e.Append(StringTable.GetLiteral(7200));
-					g = string.Empty;
+					output.Append(html);
+					output.Append(StringTable.GetLiteral(7200));
+					html = string.Empty;
 				}
 			}
-			e.Append(g);
+			output.Append(html);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
