@@ -364,14 +364,14 @@ namespace SvgTextEditing2
         /// <summary>
         /// テキストブロックのアウトラインを表示しているメソッド
         /// </summary>
-        private void DrawTextBlockOutline(Graphics g)
+        private void DrawTextBlockOutline(Graphics graphics)
         {
 
             if (IsSelectionOnly() && textBlock != null && textBlock.ParentNode != null)
             {
                 using (Matrix matrix = canvas.GetViewTransform())
                 {
-                    g.SmoothingMode = SmoothingMode.HighQuality;
+                    graphics.SmoothingMode = SmoothingMode.HighQuality;
                     SVGTextBlockElement element = textBlock;
 
                     // The outline and viewport frame are drawn only while the renderer's dirty
@@ -386,24 +386,24 @@ namespace SvgTextEditing2
                             // paths are skipped.
                             if (element.GPath != null && element.GPath.PointCount > 1)
                             {
-                                using (GraphicsPath graphicsPath2 = element.GPath.Clone() as GraphicsPath)
+                                using (GraphicsPath outlinePath = element.GPath.Clone() as GraphicsPath)
                                 {
                                     // The model transform is applied before the view transform, so
                                     // the path goes from element space to document space and then
                                     // to control pixels.
-                                    graphicsPath2.Transform(element.GetTransformIncludingViewbox());
-                                    graphicsPath2.Transform(matrix);
-                                    g.FillPath(Brushes.White, graphicsPath2);
+                                    outlinePath.Transform(element.GetTransformIncludingViewbox());
+                                    outlinePath.Transform(matrix);
+                                    graphics.FillPath(Brushes.White, outlinePath);
                                     outlinePen.DashStyle = DashStyle.Dash;
                                     outlinePen.Color = Color.Gray;
-                                    g.DrawPath(outlinePen, graphicsPath2);
+                                    graphics.DrawPath(outlinePen, outlinePath);
                                 }
                             }
 
                         }
 
                         //ビューポートのアウトラインを表面に出す
-                        (element.SVGRenderer as TextBlockView).DrawWithTransform(g, canvas.GetViewTransform(), true);
+                        (element.SVGRenderer as TextBlockView).DrawWithTransform(graphics, canvas.GetViewTransform(), true);
 
                     }
                 }
@@ -762,10 +762,10 @@ namespace SvgTextEditing2
             // over any connection target that overlaps it.
             if (textBlock != null)
             {
-                using (GraphicsPath g = textBlock.GPath.Clone() as GraphicsPath)
+                using (GraphicsPath textPath = textBlock.GPath.Clone() as GraphicsPath)
                 {
-                    g.Transform(textBlock.GetTransformIncludingViewbox());
-                    if (g.IsVisible(point))
+                    textPath.Transform(textBlock.GetTransformIncludingViewbox());
+                    if (textPath.IsVisible(point))
                         return textBlock;
                 }
             }
@@ -840,7 +840,7 @@ namespace SvgTextEditing2
         /// <summary>
         /// カーソルを描画するメソッド
         /// </summary>
-        private void DrawCaret(Graphics g)
+        private void DrawCaret(Graphics graphics)
         {
             // The caret is drawn only when no range is selected and the blink phase is visible.
             // HideCaret suppresses it during an edit.
@@ -849,31 +849,31 @@ namespace SvgTextEditing2
                 int index = cursor.GetCurrentValue();
                 // The transformed endpoints are kept in fields because the blink thread uses them
                 // to invalidate the area where the caret was last drawn.
-                cursorBasePointInControl = textBlock.SVGRenderer.GetRotatedAnchor(index, g, ref cursorBasePointInControlTail);
+                cursorBasePointInControl = textBlock.SVGRenderer.GetRotatedAnchor(index, graphics, ref cursorBasePointInControlTail);
                 PointF[] points = new PointF[] { cursorBasePointInControl, cursorBasePointInControlTail };
                 canvas.GetViewTransform().TransformPoints(points);
                 cursorBasePointInControl = points[0];
                 cursorBasePointInControlTail = points[1];
-                g.DrawLine(Pens.Black, points[0], cursorBasePointInControlTail);
+                graphics.DrawLine(Pens.Black, points[0], cursorBasePointInControlTail);
             }
         }
 
         /// <summary>
         /// 選択範囲を描画するメソッド
         /// </summary>
-        private void DrawSelection(Graphics g)
+        private void DrawSelection(Graphics graphics)
         {
             if (IsSelectionOnly() && !rangeMan.IsEmpty())
             {
-                RectangleF[] rects = textBlock.SVGRenderer.GetRangeBounds(rangeMan.GetStart(), rangeMan.GetLength(), g);
+                RectangleF[] rects = textBlock.SVGRenderer.GetRangeBounds(rangeMan.GetStart(), rangeMan.GetLength(), graphics);
                 if (rects == null || rects.Length == 0)
                     return;
 
                 // The container restores the smoothing mode afterwards. The Graphics object must
                 // not be drawn on between GetHdc and ReleaseHdc; the rectangles are filled through
                 // the raw device context instead.
-                GraphicsContainer container = g.BeginContainer();
-                g.SmoothingMode = SmoothingMode.HighSpeed;
+                GraphicsContainer container = graphics.BeginContainer();
+                graphics.SmoothingMode = SmoothingMode.HighSpeed;
                 using (Matrix matrix = new Matrix())
                 {
                     // The rotation of the text comes first, then the view transform, matching the
@@ -882,7 +882,7 @@ namespace SvgTextEditing2
                     matrix.Multiply(canvas.GetViewTransform(), MatrixOrder.Append);
                     using (GraphicsPath gp = new GraphicsPath())
                     {
-                        IntPtr hdc = g.GetHdc();
+                        IntPtr hdc = graphics.GetHdc();
                         GdiNative.SetRop2(hdc, 6);
                         for (int i = 0; i < rects.Length; i++)
                         {
@@ -891,10 +891,10 @@ namespace SvgTextEditing2
                             gp.Transform(matrix);
                             GdiNative.FillPath(hdc, gp);
                         }
-                        g.ReleaseHdc(hdc);
+                        graphics.ReleaseHdc(hdc);
                     }
                 }
-                g.EndContainer(container);
+                graphics.EndContainer(container);
             }
         }
 
