@@ -55,9 +55,9 @@ namespace PrintLayout
 		private Point dragStart = Point.Empty;
 		private Point dragStartOffset = Point.Empty;
 		
-		public PrintLayoutForm(VectorControl d)		{
+		public PrintLayoutForm(VectorControl control)		{
 			InitializeComponent();
-			vectorControl = d;
+			vectorControl = control;
 			previewLabel.Cursor = UICursors.CursorCatalog.CustomCursor10;
 			pageSettings = new PageSettings();
 			printDocument = new PrintDocument();
@@ -68,11 +68,11 @@ namespace PrintLayout
 		/// <summary>
 		/// Clean up any resources being used.
 		/// </summary>
-		protected override void Dispose( bool d ) {
-			if( d && components != null ) {
+		protected override void Dispose( bool disposing ) {
+			if( disposing && components != null ) {
 				components.Dispose();
 			}
-			base.Dispose( d );
+			base.Dispose( disposing );
 		}
 
 		#region Windows Form Designer generated code
@@ -325,7 +325,7 @@ namespace PrintLayout
 		#endregion
 
 
-		private void ScalingMode_CheckedChanged(object d, EventArgs e) {
+		private void ScalingMode_CheckedChanged(object sender, EventArgs e) {
 			// The ratio boxes and the lock are usable only in ratio mode.
 			xRatioUpDown.Enabled = yRatioUpDown.Enabled = lockCheckBox.Enabled =
 				ratioRadio.Checked;
@@ -333,23 +333,23 @@ namespace PrintLayout
 			previewLabel.Invalidate();
 		}
 		
-		private void Ratio_ValueChanged(object d, EventArgs e) {
+		private void Ratio_ValueChanged(object sender, EventArgs e) {
 			// With the lock on, both boxes take the changed value. Setting a box to the value it
 			// already has raises no further ValueChanged, so this does not recurse.
 			if(lockCheckBox.Checked)
-				yRatioUpDown.Value = xRatioUpDown.Value = (d as NumericUpDown).Value;
+				yRatioUpDown.Value = xRatioUpDown.Value = (sender as NumericUpDown).Value;
 			UpdateScale();
 			previewLabel.Invalidate();
 		    
 		}
 		
-		private void LockCheckBox_CheckedChanged(object d, EventArgs e) {
+		private void LockCheckBox_CheckedChanged(object sender, EventArgs e) {
 			// Turning the lock on or off copies X into Y, which raises Ratio_ValueChanged whenever
 			// Y changes.
 			yRatioUpDown.Value = xRatioUpDown.Value;
 		}
 
-		private void PageSetupButton_Click(object d, EventArgs e) {
+		private void PageSetupButton_Click(object sender, EventArgs e) {
 			PageSetupDialog dlg = new PageSetupDialog();
 			dlg.PageSettings = pageSettings;
 			if(dlg.ShowDialog(this) == DialogResult.OK) {
@@ -363,30 +363,30 @@ namespace PrintLayout
 		/// Draws the page scaled into the label less previewMargin on each side, the drawing offset
 		/// by panOffset, a dashed frame round the drawing and a blue rectangle for the margins.
 		/// </summary>
-		private void PreviewLabel_Paint(object d, PaintEventArgs e) {
-			Label c = d as Label;
+		private void PreviewLabel_Paint(object sender, PaintEventArgs e) {
+			Label label = sender as Label;
 			{
-				Rectangle y = pageSettings.Bounds;
-				int wd = c.Width; int hd = c.Height;
+				Rectangle pageBounds = pageSettings.Bounds;
+				int wd = label.Width; int hd = label.Height;
 				// Label pixels per page unit. For a 240x320 label and an 850-wide page, ws = (240
 				// - 20) / 850, about 0.259.
-				float hs = (float)(hd - 2 * previewMargin) / (float)y.Height;
-				float ws = (float)(wd - 2 * previewMargin) / (float)y.Width;
-				Rectangle ds = new Rectangle(previewMargin, previewMargin, (int)(ws * y.Width), (int)(hs * y.Height));
+				float hs = (float)(hd - 2 * previewMargin) / (float)pageBounds.Height;
+				float ws = (float)(wd - 2 * previewMargin) / (float)pageBounds.Width;
+				Rectangle ds = new Rectangle(previewMargin, previewMargin, (int)(ws * pageBounds.Width), (int)(hs * pageBounds.Height));
 				e.Graphics.FillRectangle(Brushes.White, ds);
 				e.Graphics.DrawRectangle(Pens.Black, ds);
 				
-				Margins z = pageSettings.Margins;
-				int x1 = (int)(previewMargin + ws * z.Left);
-				int y1 = (int)(previewMargin + hs * z.Top);
-				wd = (int)(ws * y.Width - ws * z.Left - ws * z.Right);
-				hd = (int)(hs * y.Height - hs * z.Top - hs * z.Bottom);
+				Margins margins = pageSettings.Margins;
+				int x1 = (int)(previewMargin + ws * margins.Left);
+				int y1 = (int)(previewMargin + hs * margins.Top);
+				wd = (int)(ws * pageBounds.Width - ws * margins.Left - ws * margins.Right);
+				hd = (int)(hs * pageBounds.Height - hs * margins.Top - hs * margins.Bottom);
 				ds = new Rectangle(x1, y1, wd, hd);
-				using(Pen p = new Pen(Color.Blue, 1)){
+				using(Pen pen = new Pen(Color.Blue, 1)){
 					e.Graphics.SmoothingMode = SmoothingMode.HighQuality;
 					if(fastQualityRadio.Checked) e.Graphics.SmoothingMode = SmoothingMode.HighSpeed;
 				
-					Size a = vectorControl.DocumentSize;
+					Size documentSize = vectorControl.DocumentSize;
 					// The pan is in label pixels, so it is applied before the scale and is not
 					// scaled with the drawing.
 					e.Graphics.TranslateTransform(-panOffset.X, -panOffset.Y);
@@ -398,25 +398,25 @@ namespace PrintLayout
 					e.Graphics.ResetTransform();
 					e.Graphics.ResetClip();
 
-					p.DashPattern = new float[]{2, 2};
-					p.Color = Color.Black;
-					e.Graphics.DrawRectangle(p, 
+					pen.DashPattern = new float[]{2, 2};
+					pen.Color = Color.Black;
+					e.Graphics.DrawRectangle(pen, 
 						-panOffset.X + ds.X, -panOffset.Y + ds.Y,
-						a.Width * scaleX, a.Height * scaleY);
+						documentSize.Width * scaleX, documentSize.Height * scaleY);
 					
-					p.DashStyle = DashStyle.Solid;
-					p.Color = Color.Blue;
-					e.Graphics.DrawRectangle(p, ds);					
+					pen.DashStyle = DashStyle.Solid;
+					pen.Color = Color.Blue;
+					e.Graphics.DrawRectangle(pen, ds);					
 					
 				}
 			}
 		}
 		
-		private void Quality_CheckedChanged(object d, EventArgs e) {
+		private void Quality_CheckedChanged(object sender, EventArgs e) {
 			previewLabel.Invalidate();
 		}
 		
-		private void PrintButton_Click(object d, EventArgs e) {
+		private void PrintButton_Click(object sender, EventArgs e) {
 			PrintDialog dlg = new PrintDialog();
 			printDocument.DefaultPageSettings = pageSettings;
 			dlg.Document = printDocument;
@@ -430,19 +430,19 @@ namespace PrintLayout
 		/// Rebuilds the preview placement on the printer page, so the printout matches what the
 		/// user positioned.
 		/// </summary>
-		private void PrintDocument_PrintPage(object d, PrintPageEventArgs e) {
+		private void PrintDocument_PrintPage(object sender, PrintPageEventArgs e) {
 				Rectangle pbounds = pageSettings.Bounds;
 				// Margins are used as they are, with no conversion to the page's graphics units.
 				float dpi = 1;
-				Margins z = pageSettings.Margins;
+				Margins margins = pageSettings.Margins;
 
 				// Same per-axis factors as the preview, so that dividing by them turns preview
 				// pixels back into page units.
 				float hs = (float)(previewLabel.Height - 2.0f * previewMargin) / (float)pbounds.Height;
 				float ws = (float)(previewLabel.Width - 2.0f * previewMargin) / (float)pbounds.Width;
 
-				int x1 = (int)(dpi * z.Left);
-				int y1 = (int)(dpi * z.Top);
+				int x1 = (int)(dpi * margins.Left);
+				int y1 = (int)(dpi * margins.Top);
 
 
 				e.Graphics.SmoothingMode = SmoothingMode.HighQuality;
@@ -457,14 +457,14 @@ namespace PrintLayout
 				vectorControl.DrawScene(e.Graphics);
 		}
 		
-		private void PrintPreviewButton_Click(object d, EventArgs e) {
+		private void PrintPreviewButton_Click(object sender, EventArgs e) {
 			PrintPreviewDialog dlg = new PrintPreviewDialog();
 			printDocument.DefaultPageSettings = pageSettings;
 			dlg.Document = printDocument;
 			dlg.ShowDialog(this);
 		}
 
-		private void PreviewLabel_MouseMove(object d, MouseEventArgs e) {
+		private void PreviewLabel_MouseMove(object sender, MouseEventArgs e) {
 			if(e.Button == MouseButtons.Left) {
 				// Pan is measured from the offset at mouse-down, so dragging right lowers
 				// panOffset and moves the drawing right.
@@ -482,7 +482,7 @@ namespace PrintLayout
 			}
 		}
 		
-		private void PreviewLabel_MouseDown(object d, MouseEventArgs e) {
+		private void PreviewLabel_MouseDown(object sender, MouseEventArgs e) {
 			dragStart = Point.Empty;
 			// Only a left press sets the drag origin; other buttons leave it at zero.
 			if(e.Button == MouseButtons.Left) dragStart = new Point(e.X, e.Y);
@@ -504,21 +504,21 @@ namespace PrintLayout
 
 			// Needs pageSettings to be set, which is why the constructor creates it before calling
 			// this method.
-			Margins z = pageSettings.Margins;
-			int x1 = (int)(previewMargin + scaleX * z.Left);
-			int y1 = (int)(previewMargin + scaleY * z.Top);
-			wc = (int)(scaleX * pbounds.Width - scaleX * z.Left
-				- scaleX * z.Right);
-			hc = (int)(scaleY * pbounds.Height - scaleY * z.Top
-				- scaleY * z.Bottom);
+			Margins margins = pageSettings.Margins;
+			int x1 = (int)(previewMargin + scaleX * margins.Left);
+			int y1 = (int)(previewMargin + scaleY * margins.Top);
+			wc = (int)(scaleX * pbounds.Width - scaleX * margins.Left
+				- scaleX * margins.Right);
+			hc = (int)(scaleY * pbounds.Height - scaleY * margins.Top
+				- scaleY * margins.Bottom);
 			Rectangle ds = new Rectangle(x1, y1, wc, hc);
 
-			Size a = vectorControl.DocumentSize;
+			Size documentSize = vectorControl.DocumentSize;
 			if(fitMarginsRadio.Checked) {
 				// Stretches each axis on its own to fill the margins, so the aspect ratio can
 				// change.
-				scaleX = (float)ds.Width/(float)a.Width;
-				scaleY = (float)ds.Height/(float)a.Height;
+				scaleX = (float)ds.Width/(float)documentSize.Width;
+				scaleY = (float)ds.Height/(float)documentSize.Height;
 			}
 			else if(ratioRadio.Checked) {
 				// The ratio is a percentage on the base factor: 150 gives 1.5 times the no-scaling
