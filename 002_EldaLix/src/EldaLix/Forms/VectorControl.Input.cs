@@ -15,7 +15,7 @@ namespace EldaLix.Forms
 {
     public partial class VectorControl : ScrollableControl
     {
-        private void DrawCenterPoint(Graphics g)
+        private void DrawCenterPoint(Graphics graphics)
         {                
             // The marker is skipped when the only selected element is a connection.
             if ((this.svgDocument.GetSelection().Count == 1 && (this.svgDocument.GetSelection()[0] is SVGConnectionElement)) == false)
@@ -52,25 +52,25 @@ namespace EldaLix.Forms
 
                     int elementSizeHalf = 6;
 
-                    var state = g.BeginContainer();
-                    g.SmoothingMode = SmoothingMode.HighQuality;
+                    var state = graphics.BeginContainer();
+                    graphics.SmoothingMode = SmoothingMode.HighQuality;
                     if (ActiveTool is Tools.VectorTransformTool && this.ShowCenterPointGrap)
                     {
-                        g.FillEllipse(this.BackgroundBrush,
+                        graphics.FillEllipse(this.BackgroundBrush,
                             (float)(pointCenter.X - elementSizeHalf / 2),
                             (float)(pointCenter.Y - elementSizeHalf / 2),
                             (float)elementSizeHalf,
                             (float)elementSizeHalf
                         );
-                        g.DrawEllipse(this.CenterPen,
+                        graphics.DrawEllipse(this.CenterPen,
                             (float)(pointCenter.X - elementSizeHalf / 2),
                             (float)(pointCenter.Y - elementSizeHalf / 2),
                             (float)elementSizeHalf,
                             (float)elementSizeHalf
                         );
-                        g.DrawEllipse(this.CenterPen, pointCenter.X - 0.5f, pointCenter.Y - 0.5f, 1, 1);
+                        graphics.DrawEllipse(this.CenterPen, pointCenter.X - 0.5f, pointCenter.Y - 0.5f, 1, 1);
                     }
-                    g.EndContainer(state);
+                    graphics.EndContainer(state);
                 }
             }
         }
@@ -197,19 +197,19 @@ namespace EldaLix.Forms
             {
                 return point;
             }
-            var n = this.PointClientToView(point);
-            var s = this.gridSettings.Size;
-            float height = s;
-            float width = s;
+            var viewPoint = this.PointClientToView(point);
+            var gridSize = this.gridSettings.Size;
+            float height = gridSize;
+            float width = gridSize;
 
             // Adding half a cell before flooring rounds to the nearest grid line on both sides of
             // zero; e.g. size 10, view x 14 gives 1, x 16 gives 2 and x -7 gives -1.
-            var rx = (int)Math.Floor((n.X + width / 2) / width);
-            var ry = (int)Math.Floor((n.Y + height / 2) / height);
+            var rx = (int)Math.Floor((viewPoint.X + width / 2) / width);
+            var ry = (int)Math.Floor((viewPoint.Y + height / 2) / height);
             // Only the requested axes are replaced, so a caller can snap one axis and keep the
             // other free.
-            n = new PointF(xAlign ? (int)(rx * width) : n.X, yAlign ? (int)(ry * height) : n.Y);
-            return this.PointViewToClient(n);
+            viewPoint = new PointF(xAlign ? (int)(rx * width) : viewPoint.X, yAlign ? (int)(ry * height) : viewPoint.Y);
+            return this.PointViewToClient(viewPoint);
         }
 
         internal HitFlags SnapToGuides(ref PointF pointClient)
@@ -264,14 +264,14 @@ namespace EldaLix.Forms
             return result;
         }
 
-        private PointF ApplySnapping(PointF d, MouseButtons e)
+        private PointF ApplySnapping(PointF point, MouseButtons button)
         {
             if (this.ActiveTool is Modes.TextEditTool)
             {
-                return d;
+                return point;
             }
 
-            if (e == MouseButtons.Left &&
+            if (button == MouseButtons.Left &&
                 (ModifierKeys & Keys.Shift) == Keys.Shift &&
                 this.ActiveTool != null&&
                 this.ActiveTool.CanConnect() &&
@@ -286,7 +286,7 @@ namespace EldaLix.Forms
                 }
                 
                 PointF PointF起点 = (PointF)DragOrigin;
-                PointF PointFクリック = d;
+                PointF PointFクリック = point;
                 
                 // Shift-drag constrains the point to the nearest 45-degree direction from the drag
                 // origin while keeping the original distance; e.g. origin (0,0), cursor (10,9)
@@ -321,35 +321,35 @@ namespace EldaLix.Forms
                 }
             }
             // With neither grid nor guides enabled, a left-button point is returned unchanged.
-            if (e == MouseButtons.Left &&
+            if (button == MouseButtons.Left &&
                 (this.VisualAlignment & VisualAlignment.Grid) != VisualAlignment.Grid &&
                 (this.VisualAlignment & VisualAlignment.Guide) != VisualAlignment.Guide)
             {
-                return d;
+                return point;
             }
 
-            if (e == MouseButtons.Left && this.ActiveTool != null && this.ActiveTool.IsSnapEnabled())
+            if (button == MouseButtons.Left && this.ActiveTool != null && this.ActiveTool.IsSnapEnabled())
             {
                 // The grid snaps each axis that no guide matched.
-                HitFlags eFlag = this.SnapToGuides(ref d);
-                d = this.SnapToGrid(d, (eFlag & HitFlags.X) != HitFlags.X, (eFlag & HitFlags.Y) != HitFlags.Y);
+                HitFlags eFlag = this.SnapToGuides(ref point);
+                point = this.SnapToGrid(point, (eFlag & HitFlags.X) != HitFlags.X, (eFlag & HitFlags.Y) != HitFlags.Y);
             }
 
-            return d;
+            return point;
         }
 
-        private bool SnapToNearestValue(ref float px, int[] p)
+        private bool SnapToNearestValue(ref float px, int[] values)
         {
-            if (p == null || p.Length == 0)
+            if (values == null || values.Length == 0)
             {
                 return false;
             }
 
             // The guide copy is sorted in place before the search, since the halving loop needs
             // ascending values.
-            Array.Sort(p);
+            Array.Sort(values);
             int j = 0;
-            int i = p.Length - 1;
+            int i = values.Length - 1;
             int index = (j + i) / 2;
             int targetX;
             // The halving loop narrows j and i around px; if no midpoint was within
@@ -357,7 +357,7 @@ namespace EldaLix.Forms
             // skips the loop and is tested directly.
             while (j < i)
             {
-                targetX = p[index];
+                targetX = values[index];
                 if (Math.Abs(targetX - px) < ConnectablePointSize)
                 {
                     px = targetX;
@@ -380,17 +380,17 @@ namespace EldaLix.Forms
                 }
             }
             {
-                float dX = p[j];
+                float dX = values[j];
                 if (Math.Abs(px - dX) < ConnectablePointSize)
                 {
-                    px = p[j];
+                    px = values[j];
                     return true;
                 }
             }
             {
-                if (Math.Abs(px - p[i]) < ConnectablePointSize)
+                if (Math.Abs(px - values[i]) < ConnectablePointSize)
                 {
-                    px = p[i];
+                    px = values[i];
                     return true;
                 }
             }
