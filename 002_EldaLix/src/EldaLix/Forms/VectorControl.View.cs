@@ -253,9 +253,9 @@ namespace EldaLix.Forms
                 if (CurrentScene is ContainerElement)
                     collection = (CurrentScene as ContainerElement).ChildElements;
             }
-            SVGTransformableElement e = HitTestElement(PointClientToView(clientPoint), collection);
-            if (e != null)
-                return e;
+            SVGTransformableElement hitElement = HitTestElement(PointClientToView(clientPoint), collection);
+            if (hitElement != null)
+                return hitElement;
             return null;
         }
 
@@ -285,14 +285,14 @@ namespace EldaLix.Forms
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Point PointClientToView(Point clientPoint)
         {
-            PointF[] p = { clientPoint };
-            ConvertClientToView(p);
+            PointF[] points = { clientPoint };
+            ConvertClientToView(points);
 
             // Rounding to whole pixels can move the result by up to half a view unit; use the
             // PointF overload where precision matters.
-            Point r = Point.Round(p[0]);
-            p = null;
-            return r;
+            Point viewPoint = Point.Round(points[0]);
+            points = null;
+            return viewPoint;
         }
 
         /// <summary>
@@ -301,10 +301,10 @@ namespace EldaLix.Forms
         [MethodImpl(MethodImplOptions.NoInlining)]
         public PointF PointClientToView(PointF clientPoint)
         {
-            PointF[] p = { clientPoint };
-            ConvertClientToView(p);
+            PointF[] points = { clientPoint };
+            ConvertClientToView(points);
 
-            return p[0];
+            return points[0];
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -740,7 +740,7 @@ namespace EldaLix.Forms
         private void ContextMenu_Click(object sender, EventArgs e)
         {
             MenuItem mnu = sender as MenuItem;
-            string str = mnu.Text;
+            string menuText = mnu.Text;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
