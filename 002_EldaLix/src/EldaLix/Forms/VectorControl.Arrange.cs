@@ -21,7 +21,7 @@ namespace EldaLix.Forms
         /// two points.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void AlignElements(AlignElementsType d)
+        private void AlignElements(AlignElementsType alignType)
         {
             if (this.svgDocument.GetSelection().Count <= 1 || this.outlinePath == null || this.outlinePath.PointCount < 2)
             {
@@ -74,7 +74,7 @@ namespace EldaLix.Forms
                         RectangleF elementBounds = elementPath.GetBounds();
                         float offsetX = 0f;
                         float offsetY = 0f;
-                        switch (d)
+                        switch (alignType)
                         {
                             case AlignElementsType.Top:
                                 offsetY = bounds.Top - elementBounds.Top;
@@ -128,7 +128,7 @@ namespace EldaLix.Forms
         /// moved.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void DistributeElements(DistributeType d)
+        private void DistributeElements(DistributeType distributeType)
         {
             // With fewer than three selected items there is nothing between the two ends, so the
             // method returns early.
@@ -149,14 +149,14 @@ namespace EldaLix.Forms
             ArrayList arrayList = new ArrayList();
             ArrayList arrayList2 = new ArrayList();
             SVGElement[] values = null;
-            float[] array = null;
+            float[] positions = null;
             float[] keys = null;
-            float[] array2 = null;
-            float num = 0f;
-            float num2 = 0f;
+            float[] sizes = null;
+            float firstPosition = 0f;
+            float step = 0f;
             this.InvalidateSelection();
             ArrayList arrayList3 = new ArrayList();
-            switch (d)
+            switch (distributeType)
             {
                 case DistributeType.Top:
                     {
@@ -183,37 +183,37 @@ namespace EldaLix.Forms
                         {
                             values = new SVGElement[arrayList.Count];
                             arrayList.CopyTo(values, 0);
-                            array = new float[arrayList2.Count];
-                            arrayList2.CopyTo(array, 0);
-                            keys = (float[])array.Clone();
-                            array2 = new float[arrayList3.Count];
-                            arrayList3.CopyTo(array2);
-                            // Sorts the elements by position, with array as the keys. After this,
-                            // array[i] is the position of values[i].
-                            Array.Sort<float, SVGElement>(array, values);
+                            positions = new float[arrayList2.Count];
+                            arrayList2.CopyTo(positions, 0);
+                            keys = (float[])positions.Clone();
+                            sizes = new float[arrayList3.Count];
+                            arrayList3.CopyTo(sizes);
+                            // Sorts the elements by position, with positions as the keys. After this,
+                            // positions[i] is the position of values[i].
+                            Array.Sort<float, SVGElement>(positions, values);
                             // keys is a copy of the unsorted positions. Sorting it together with
-                            // array2 puts the sizes into the same position order as array.
-                            Array.Sort<float, float>(keys, array2);
-                            num = array[0];
+                            // sizes puts the sizes into the same position order as positions.
+                            Array.Sort<float, float>(keys, sizes);
+                            firstPosition = positions[0];
                             // Step between neighbours = (last - first) / (count - 1). Example:
                             // positions 10, 40 and 100 give (100 - 10) / 2 = 45, so the targets
                             // are 10, 55 and 100.
-                            num2 = (array[array.Length - 1] - array[0]) / (float)(array.Length - 1);
+                            step = (positions[positions.Length - 1] - positions[0]) / (float)(positions.Length - 1);
                             // Finds runs of elements that share exactly the same position. Within
-                            // each run, the elements are ordered by their sizes from array2. At
+                            // each run, the elements are ordered by their sizes in sizes. At
                             // the start of the list the order is then reversed.
                             for (int j = 0; j < values.Length; j++)
                             {
-                                float num3 = array[j];
+                                float runPosition = positions[j];
                                 int k = j + 1;
                                 while (k < values.Length)
                                 {
-                                    float num4 = array[k];
-                                    if (num4 != num3)
+                                    float nextPosition = positions[k];
+                                    if (nextPosition != runPosition)
                                     {
                                         if (k - 1 > j)
                                         {
-                                            Array.Sort<float, SVGElement>(array2, values, j, k - j);
+                                            Array.Sort<float, SVGElement>(sizes, values, j, k - j);
                                             if (j == 0)
                                             {
                                                 Array.Reverse(values, j, k - j);
@@ -237,7 +237,7 @@ namespace EldaLix.Forms
                                 SVGTransformableElement sVGTransformableElement = (SVGTransformableElement)values[l];
                                 // Moves only along Y, by target minus current. In the example
                                 // above, the middle element at 40 moves by 10 + 45 * 1 - 40 = 15.
-                                this.TransformElement(sVGTransformableElement, new Matrix(1f, 0f, 0f, 1f, 0f, num + num2 * (float)l - array[l]));
+                                this.TransformElement(sVGTransformableElement, new Matrix(1f, 0f, 0f, 1f, 0f, firstPosition + step * (float)l - positions[l]));
                             }
                         }
                         break;
@@ -264,27 +264,27 @@ namespace EldaLix.Forms
                         {
                             values = new SVGElement[arrayList.Count];
                             arrayList.CopyTo(values, 0);
-                            array = new float[arrayList2.Count];
-                            arrayList2.CopyTo(array, 0);
-                            keys = (float[])array.Clone();
-                            array2 = new float[arrayList3.Count];
-                            arrayList3.CopyTo(array2);
-                            Array.Sort<float, SVGElement>(array, values);
-                            Array.Sort<float, float>(keys, array2);
-                            num = array[0];
-                            num2 = (array[array.Length - 1] - array[0]) / (float)(array.Length - 1);
+                            positions = new float[arrayList2.Count];
+                            arrayList2.CopyTo(positions, 0);
+                            keys = (float[])positions.Clone();
+                            sizes = new float[arrayList3.Count];
+                            arrayList3.CopyTo(sizes);
+                            Array.Sort<float, SVGElement>(positions, values);
+                            Array.Sort<float, float>(keys, sizes);
+                            firstPosition = positions[0];
+                            step = (positions[positions.Length - 1] - positions[0]) / (float)(positions.Length - 1);
                             for (int j = 0; j < values.Length; j++)
                             {
-                                float num5 = array[j];
+                                float runPosition = positions[j];
                                 int k = j + 1;
                                 while (k < values.Length)
                                 {
-                                    float num6 = array[k];
-                                    if (num6 != num5)
+                                    float nextPosition = positions[k];
+                                    if (nextPosition != runPosition)
                                     {
                                         if (k - 1 > j)
                                         {
-                                            Array.Sort<float, SVGElement>(array2, values, j, k - j);
+                                            Array.Sort<float, SVGElement>(sizes, values, j, k - j);
                                             if (j == 0)
                                             {
                                                 Array.Reverse(values, j, k - j);
@@ -299,14 +299,14 @@ namespace EldaLix.Forms
                                     }
                                 }
                             }
-                            // These lines recompute num and num2 from the same array, which was
+                            // These lines recompute firstPosition and step from the same positions array, which was
                             // not changed, so they give the same values as before.
-                            num = array[0];
-                            num2 = (array[array.Length - 1] - array[0]) / (float)(array.Length - 1);
+                            firstPosition = positions[0];
+                            step = (positions[positions.Length - 1] - positions[0]) / (float)(positions.Length - 1);
                             for (int l = 1; l < values.Length - 1; l++)
                             {
                                 SVGTransformableElement sVGTransformableElement2 = (SVGTransformableElement)values[l];
-                                this.TransformElement(sVGTransformableElement2, new Matrix(1f, 0f, 0f, 1f, 0f, num + num2 * (float)l - array[l]));
+                                this.TransformElement(sVGTransformableElement2, new Matrix(1f, 0f, 0f, 1f, 0f, firstPosition + step * (float)l - positions[l]));
                             }
                         }
                         break;
@@ -333,27 +333,27 @@ namespace EldaLix.Forms
                         {
                             values = new SVGElement[arrayList.Count];
                             arrayList.CopyTo(values, 0);
-                            array = new float[arrayList2.Count];
-                            arrayList2.CopyTo(array, 0);
-                            keys = (float[])array.Clone();
-                            array2 = new float[arrayList3.Count];
-                            arrayList3.CopyTo(array2);
-                            Array.Sort<float, SVGElement>(array, values);
-                            Array.Sort<float, float>(keys, array2);
-                            num = array[0];
-                            num2 = (array[array.Length - 1] - array[0]) / (float)(array.Length - 1);
+                            positions = new float[arrayList2.Count];
+                            arrayList2.CopyTo(positions, 0);
+                            keys = (float[])positions.Clone();
+                            sizes = new float[arrayList3.Count];
+                            arrayList3.CopyTo(sizes);
+                            Array.Sort<float, SVGElement>(positions, values);
+                            Array.Sort<float, float>(keys, sizes);
+                            firstPosition = positions[0];
+                            step = (positions[positions.Length - 1] - positions[0]) / (float)(positions.Length - 1);
                             for (int j = 0; j < values.Length; j++)
                             {
-                                float num7 = array[j];
+                                float runPosition = positions[j];
                                 int k = j + 1;
                                 while (k < values.Length)
                                 {
-                                    float num8 = array[k];
-                                    if (num8 != num7)
+                                    float nextPosition = positions[k];
+                                    if (nextPosition != runPosition)
                                     {
                                         if (k - 1 > j)
                                         {
-                                            Array.Sort<float, SVGElement>(array2, values, j, k - j);
+                                            Array.Sort<float, SVGElement>(sizes, values, j, k - j);
                                             if (j == 0)
                                             {
                                                 Array.Reverse(values, j, k - j);
@@ -373,7 +373,7 @@ namespace EldaLix.Forms
                                 SVGTransformableElement sVGTransformableElement3 = (SVGTransformableElement)values[l];
                                 // For Left and Right the move is along X only, using the same
                                 // spacing formula.
-                                this.TransformElement(sVGTransformableElement3, new Matrix(1f, 0f, 0f, 1f, num + num2 * (float)l - array[l], 0f));
+                                this.TransformElement(sVGTransformableElement3, new Matrix(1f, 0f, 0f, 1f, firstPosition + step * (float)l - positions[l], 0f));
                             }
                         }
                         break;
@@ -400,27 +400,27 @@ namespace EldaLix.Forms
                         {
                             values = new SVGElement[arrayList.Count];
                             arrayList.CopyTo(values, 0);
-                            array = new float[arrayList2.Count];
-                            arrayList2.CopyTo(array, 0);
-                            keys = (float[])array.Clone();
-                            array2 = new float[arrayList3.Count];
-                            arrayList3.CopyTo(array2);
-                            Array.Sort<float, SVGElement>(array, values);
-                            Array.Sort<float, float>(keys, array2);
-                            num = array[0];
-                            num2 = (array[array.Length - 1] - array[0]) / (float)(array.Length - 1);
+                            positions = new float[arrayList2.Count];
+                            arrayList2.CopyTo(positions, 0);
+                            keys = (float[])positions.Clone();
+                            sizes = new float[arrayList3.Count];
+                            arrayList3.CopyTo(sizes);
+                            Array.Sort<float, SVGElement>(positions, values);
+                            Array.Sort<float, float>(keys, sizes);
+                            firstPosition = positions[0];
+                            step = (positions[positions.Length - 1] - positions[0]) / (float)(positions.Length - 1);
                             for (int j = 0; j < values.Length; j++)
                             {
-                                float num9 = array[j];
+                                float runPosition = positions[j];
                                 int k = j + 1;
                                 while (k < values.Length)
                                 {
-                                    float num10 = array[k];
-                                    if (num10 != num9)
+                                    float nextPosition = positions[k];
+                                    if (nextPosition != runPosition)
                                     {
                                         if (k - 1 > j)
                                         {
-                                            Array.Sort<float, SVGElement>(array2, values, j, k - j);
+                                            Array.Sort<float, SVGElement>(sizes, values, j, k - j);
                                             if (j == 0)
                                             {
                                                 Array.Reverse(values, j, k - j);
@@ -438,7 +438,7 @@ namespace EldaLix.Forms
                             for (int l = 1; l < values.Length - 1; l++)
                             {
                                 SVGTransformableElement sVGTransformableElement4 = (SVGTransformableElement)values[l];
-                                this.TransformElement(sVGTransformableElement4, new Matrix(1f, 0f, 0f, 1f, num + num2 * (float)l - array[l], 0f));
+                                this.TransformElement(sVGTransformableElement4, new Matrix(1f, 0f, 0f, 1f, firstPosition + step * (float)l - positions[l], 0f));
                             }
                         }
                         break;
@@ -467,27 +467,27 @@ namespace EldaLix.Forms
                         {
                             values = new SVGElement[arrayList.Count];
                             arrayList.CopyTo(values, 0);
-                            array = new float[arrayList2.Count];
-                            arrayList2.CopyTo(array, 0);
-                            keys = (float[])array.Clone();
-                            array2 = new float[arrayList3.Count];
-                            arrayList3.CopyTo(array2);
-                            Array.Sort<float, SVGElement>(array, values);
-                            Array.Sort<float, float>(keys, array2);
-                            num = array[0];
-                            num2 = (array[array.Length - 1] - array[0]) / (float)(array.Length - 1);
+                            positions = new float[arrayList2.Count];
+                            arrayList2.CopyTo(positions, 0);
+                            keys = (float[])positions.Clone();
+                            sizes = new float[arrayList3.Count];
+                            arrayList3.CopyTo(sizes);
+                            Array.Sort<float, SVGElement>(positions, values);
+                            Array.Sort<float, float>(keys, sizes);
+                            firstPosition = positions[0];
+                            step = (positions[positions.Length - 1] - positions[0]) / (float)(positions.Length - 1);
                             for (int j = 0; j < values.Length; j++)
                             {
-                                float num11 = array[j];
+                                float runPosition = positions[j];
                                 int k = j + 1;
                                 while (k < values.Length)
                                 {
-                                    float num12 = array[k];
-                                    if (num12 != num11)
+                                    float nextPosition = positions[k];
+                                    if (nextPosition != runPosition)
                                     {
                                         if (k - 1 > j)
                                         {
-                                            Array.Sort<float, SVGElement>(array2, values, j, k - j);
+                                            Array.Sort<float, SVGElement>(sizes, values, j, k - j);
                                             if (j == 0)
                                             {
                                                 Array.Reverse(values, j, k - j);
@@ -502,12 +502,12 @@ namespace EldaLix.Forms
                                     }
                                 }
                             }
-                            num = array[0];
-                            num2 = (array[array.Length - 1] - array[0]) / (float)(array.Length - 1);
+                            firstPosition = positions[0];
+                            step = (positions[positions.Length - 1] - positions[0]) / (float)(positions.Length - 1);
                             for (int l = 1; l < values.Length - 1; l++)
                             {
                                 SVGTransformableElement sVGTransformableElement5 = (SVGTransformableElement)values[l];
-                                this.TransformElement(sVGTransformableElement5, new Matrix(1f, 0f, 0f, 1f, 0f, num + num2 * (float)l - array[l]));
+                                this.TransformElement(sVGTransformableElement5, new Matrix(1f, 0f, 0f, 1f, 0f, firstPosition + step * (float)l - positions[l]));
                             }
                         }
                         break;
@@ -536,27 +536,27 @@ namespace EldaLix.Forms
                         {
                             values = new SVGElement[arrayList.Count];
                             arrayList.CopyTo(values, 0);
-                            array = new float[arrayList2.Count];
-                            arrayList2.CopyTo(array, 0);
-                            keys = (float[])array.Clone();
-                            array2 = new float[arrayList3.Count];
-                            arrayList3.CopyTo(array2);
-                            Array.Sort<float, SVGElement>(array, values);
-                            Array.Sort<float, float>(keys, array2);
-                            num = array[0];
-                            num2 = (array[array.Length - 1] - array[0]) / (float)(array.Length - 1);
+                            positions = new float[arrayList2.Count];
+                            arrayList2.CopyTo(positions, 0);
+                            keys = (float[])positions.Clone();
+                            sizes = new float[arrayList3.Count];
+                            arrayList3.CopyTo(sizes);
+                            Array.Sort<float, SVGElement>(positions, values);
+                            Array.Sort<float, float>(keys, sizes);
+                            firstPosition = positions[0];
+                            step = (positions[positions.Length - 1] - positions[0]) / (float)(positions.Length - 1);
                             for (int j = 0; j < values.Length; j++)
                             {
-                                float num13 = array[j];
+                                float runPosition = positions[j];
                                 int k = j + 1;
                                 while (k < values.Length)
                                 {
-                                    float num14 = array[k];
-                                    if (num14 != num13)
+                                    float nextPosition = positions[k];
+                                    if (nextPosition != runPosition)
                                     {
                                         if (k - 1 > j)
                                         {
-                                            Array.Sort<float, SVGElement>(array2, values, j, k - j);
+                                            Array.Sort<float, SVGElement>(sizes, values, j, k - j);
                                             if (j == 0)
                                             {
                                                 Array.Reverse(values, j, k - j);
@@ -574,7 +574,7 @@ namespace EldaLix.Forms
                             for (int l = 1; l < values.Length - 1; l++)
                             {
                                 SVGTransformableElement sVGTransformableElement6 = (SVGTransformableElement)values[l];
-                                this.TransformElement(sVGTransformableElement6, new Matrix(1f, 0f, 0f, 1f, num + num2 * (float)l - array[l], 0f));
+                                this.TransformElement(sVGTransformableElement6, new Matrix(1f, 0f, 0f, 1f, firstPosition + step * (float)l - positions[l], 0f));
                             }
                         }
                         break;
@@ -610,7 +610,7 @@ namespace EldaLix.Forms
         /// height or both. The first element is never changed.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ResizeElements(ElementSizeAdjustment d)
+        private void ResizeElements(ElementSizeAdjustment adjustment)
         {
             // With fewer than two selected items there is nothing to match against.
             if (this.svgDocument.GetSelection().Count < 2)
@@ -628,7 +628,7 @@ namespace EldaLix.Forms
             bool autoUpdate = this.svgDocument.IsRecording();
             this.svgDocument.SetRecording(true);
             this.InvalidateSelection();
-            bool flag = false;
+            bool anyResized = false;
             using (GraphicsPath graphicsPath = sVGPath.GPath.Clone() as GraphicsPath)
             {
                 // Unlike the align and distribute code, this path is not flattened. GetBounds is
@@ -650,31 +650,31 @@ namespace EldaLix.Forms
                         // they add no undo record.
                         if (bounds.Width != empty.Width || bounds.Height != empty.Height)
                         {
-                            float num = 1f;
-                            float num2 = 1f;
+                            float scaleX = 1f;
+                            float scaleY = 1f;
                             // A scale factor is only worked out when both widths are positive. A
                             // zero width on either side leaves the factor at 1, which avoids
                             // dividing by zero. Example: reference width 100 and element width 50
                             // give a factor of 2.
                             if (bounds.Width > 0f && empty.Width > 0f)
                             {
-                                num = empty.Width / bounds.Width;
+                                scaleX = empty.Width / bounds.Width;
                             }
                             if (bounds.Height > 0f && empty.Height > 0f)
                             {
-                                num2 = empty.Height / bounds.Height;
+                                scaleY = empty.Height / bounds.Height;
                             }
                             // For Height only the X factor is forced back to 1, and for Width only
                             // the Y factor. Any other value scales both axes.
-                            if (d == ElementSizeAdjustment.Height)
+                            if (adjustment == ElementSizeAdjustment.Height)
                             {
-                                num = 1f;
+                                scaleX = 1f;
                             }
-                            else if (d == ElementSizeAdjustment.Width)
+                            else if (adjustment == ElementSizeAdjustment.Width)
                             {
-                                num2 = 1f;
+                                scaleY = 1f;
                             }
-                            if (num != 1f || num2 != 1f)
+                            if (scaleX != 1f || scaleY != 1f)
                             {
                                 // Scales about the element's top-left corner: it moves that corner
                                 // to the origin, scales, then moves it back. Matrix calls prepend
@@ -682,10 +682,10 @@ namespace EldaLix.Forms
                                 // right and down from there.
                                 Matrix matrix = new Matrix();
                                 matrix.Translate(bounds.X, bounds.Y);
-                                matrix.Scale(num, num2);
+                                matrix.Scale(scaleX, scaleY);
                                 matrix.Translate(-bounds.X, -bounds.Y);
                                 this.TransformElement(sVGTransformableElement, matrix);
-                                flag = true;
+                                anyResized = true;
                             }
                         }
                     }
@@ -699,7 +699,7 @@ namespace EldaLix.Forms
             this.ElementsResized = true;
             // The outline is only rebuilt and redrawn when at least one element was actually
             // scaled.
-            if (flag)
+            if (anyResized)
             {
                 this.RefreshOutline();
                 this.InvalidateSelection();
