@@ -47,8 +47,8 @@ namespace SvgEditing.Tools
 		private PointF snapPoint;
 		private PointF snapOrigin;
 
-		public NodeEditTool(VectorControl d)
-			: base(d)
+		public NodeEditTool(VectorControl control)
+			: base(control)
 		{
 			this.HandleSize = 4;
 			this.CurrentState = EditModes.EditMode.SELECT;
@@ -84,9 +84,9 @@ namespace SvgEditing.Tools
 			return this.CurrentState != EditModes.EditMode.COPY && this.CurrentState != EditModes.EditMode.SELECT;
 		}
 
-		protected virtual void SetState(EditModes.EditMode d)
+		protected virtual void SetState(EditModes.EditMode mode)
 		{
-            this.CurrentState = d;
+            this.CurrentState = mode;
 			switch (this.CurrentState)
 			{
 				case EditModes.EditMode.RESHAPE:
@@ -112,13 +112,13 @@ namespace SvgEditing.Tools
 			return false;
 		}
 
-		internal void SetSelectedElement(SVGTransformableElement d)
+		internal void SetSelectedElement(SVGTransformableElement element)
 		{
 			// Selecting the same element again does nothing, so its existing child editor and
 			// state are kept.
-			if (this.selectedElement != d)
+			if (this.selectedElement != element)
 			{
-				this.selectedElement = d;
+				this.selectedElement = element;
                 this.CurrentState = EditModes.EditMode.SELECT;
 
 				if (this.selectedElement != null)
@@ -139,7 +139,7 @@ namespace SvgEditing.Tools
 					{
 						// A child editor already bound to the same path is reused. The early
 						// return also skips the Invalidate call in the last branch.
-						if (this.childTool is PathEditing.PathEditTool && (this.childTool as PathEditing.PathEditTool).EditedElement == d)
+						if (this.childTool is PathEditing.PathEditTool && (this.childTool as PathEditing.PathEditTool).EditedElement == element)
 						{
 							return;
 						}
@@ -153,7 +153,7 @@ namespace SvgEditing.Tools
 				{
 					if (this.childTool != null)
 					{
-						if (this.childTool is PointsEditTool && (this.childTool as PointsEditTool).PointsElement == d)
+						if (this.childTool is PointsEditTool && (this.childTool as PointsEditTool).PointsElement == element)
 						{
 							return;
 						}
@@ -175,7 +175,7 @@ namespace SvgEditing.Tools
 			}
 		}
 
-		protected override void OnMouseDown(object d, MouseEventArgs e)
+		protected override void OnMouseDown(object sender, MouseEventArgs e)
 		{
 			try
 			{
@@ -184,7 +184,7 @@ namespace SvgEditing.Tools
 					return;
 				}
 
-				base.OnMouseDown(d, e);
+				base.OnMouseDown(sender, e);
 
 				if (this.dragMode != DragMode.None)
 				{
@@ -218,7 +218,7 @@ namespace SvgEditing.Tools
 			}
 		}
 
-		protected override void OnMouseMove(object d, MouseEventArgs e)
+		protected override void OnMouseMove(object sender, MouseEventArgs e)
 		{
 			try
 			{
@@ -236,7 +236,7 @@ namespace SvgEditing.Tools
 
 				if (e.Button == MouseButtons.None)
 				{
-					base.OnMouseMove(d, e);
+					base.OnMouseMove(sender, e);
 
                     this.canvas.PendingPoint = null;
 
@@ -309,7 +309,7 @@ namespace SvgEditing.Tools
 
 					if (this.dragMode != DragMode.None)
 					{
-						base.OnMouseMove(d, e);
+						base.OnMouseMove(sender, e);
 					}
 					else if (this.CurrentState == EditModes.EditMode.RESHAPE)
 					{
@@ -867,7 +867,7 @@ namespace SvgEditing.Tools
 			}
 		}
 
-		protected override void OnMouseUp(object d, MouseEventArgs e)
+		protected override void OnMouseUp(object sender, MouseEventArgs e)
 		{
             try
             {
@@ -885,7 +885,7 @@ namespace SvgEditing.Tools
 
                     if (this.dragMode != DragMode.None)
                     {
-                        base.OnMouseMove(d, e);
+                        base.OnMouseMove(sender, e);
                     }
                     else if (this.CurrentState == EditModes.EditMode.SELECT)
                     {
@@ -923,16 +923,16 @@ namespace SvgEditing.Tools
             // These calls sit outside the try block, so the base handler still runs after an
             // exception or an early return inside it.
             this.SyncColors();
-            base.OnMouseUp(d, e);
+            base.OnMouseUp(sender, e);
         }
 
-		protected override void OnPaint(object d, PaintEventArgs e)
+		protected override void OnPaint(object sender, PaintEventArgs e)
 		{
 			try
 			{
 				if (this.IsConnectionSelected())
 				{
-					base.OnPaint(d, e);
+					base.OnPaint(sender, e);
 					return;
 				}
 				// A child editor draws its own handles, so nothing is painted here while one is
@@ -1020,13 +1020,13 @@ namespace SvgEditing.Tools
 			}
 		}
 
-		protected override void OnToolEvent(object d, ElementValueEventArgs e)
+		protected override void OnToolEvent(object sender, ElementValueEventArgs e)
 		{
 		}
 
-		private SVGTransformableElement FindElementAt(PointF d, ContainerElement e)
+		private SVGTransformableElement FindElementAt(PointF clientPoint, ContainerElement container)
 		{
-			return this.FindElement(d, e, null, true);
+			return this.FindElement(clientPoint, container, null, true);
 		}
 
 		/// <summary>
@@ -1034,16 +1034,16 @@ namespace SvgEditing.Tools
 		/// selected element stays the one hit. The search then falls back to the children of the
 		/// container. A group that is hit recurses into its own children with the flag false.
 		/// </summary>
-		private SVGTransformableElement FindElement(PointF d, ContainerElement e, SVGElement g, bool i)
+		private SVGTransformableElement FindElement(PointF clientPoint, ContainerElement container, SVGElement excludedElement, bool selectionFirst)
 		{
             SVGElementCollection _SVGElementCollection = this.canvas.GetDocument().GetSelection();
-            PointF _Point = this.canvas.PointClientToView(d);
-			if (i)
+            PointF _Point = this.canvas.PointClientToView(clientPoint);
+			if (selectionFirst)
 			{
                 for (int j = _SVGElementCollection.Count - 1; j >= 0; j--)
 				{
                     SVGElement _SVGElement = _SVGElementCollection[j];
-                    if (_SVGElement is IPathProvider && _SVGElement != g)
+                    if (_SVGElement is IPathProvider && _SVGElement != excludedElement)
                     {
                         using (GraphicsPath _GPath = (_SVGElement as IPathProvider).GPath.Clone() as GraphicsPath)
                         {
@@ -1051,10 +1051,10 @@ namespace SvgEditing.Tools
                            
                             if (_SVGElement is SVGGElement)
                             {
-                                if (_GPath.IsVisible(d)
-                                    || _GPath.IsOutlineVisible(d, Pens.Black))
+                                if (_GPath.IsVisible(clientPoint)
+                                    || _GPath.IsOutlineVisible(clientPoint, Pens.Black))
                                 {
-                                    return this.FindElement(d, _SVGElement as SVGGElement, null, false);
+                                    return this.FindElement(clientPoint, _SVGElement as SVGGElement, null, false);
                                 }
                             }
 
@@ -1067,11 +1067,11 @@ namespace SvgEditing.Tools
 				}
 			}
 
-            _SVGElementCollection = e.ChildElements;
+            _SVGElementCollection = container.ChildElements;
             for (int j = _SVGElementCollection.Count - 1; j >= 0; j--)
             {
                 SVGElement _SVGElement = _SVGElementCollection[j];
-                if (_SVGElement is IPathProvider && _SVGElement != g)
+                if (_SVGElement is IPathProvider && _SVGElement != excludedElement)
                 {
                     using (GraphicsPath _GPath = (_SVGElement as IPathProvider).GPath.Clone() as GraphicsPath)
                     {
@@ -1079,10 +1079,10 @@ namespace SvgEditing.Tools
 
                         if (_SVGElement is SVGGElement)
                         {
-                            if (_GPath.IsVisible(d)
-                                || _GPath.IsOutlineVisible(d, Pens.Black))
+                            if (_GPath.IsVisible(clientPoint)
+                                || _GPath.IsOutlineVisible(clientPoint, Pens.Black))
                             {
-                                return this.FindElement(d, _SVGElement as SVGGElement, null, false);
+                                return this.FindElement(clientPoint, _SVGElement as SVGGElement, null, false);
                             }
                         }
 
@@ -1100,7 +1100,7 @@ namespace SvgEditing.Tools
 		/// Writes the dragged geometry into the element's attributes. Only RESHAPE and MOVE are
 		/// applied.
 		/// </summary>
-		protected void ApplyHandleDrag(PointF d)
+		protected void ApplyHandleDrag(PointF clientPoint)
 		{
 			if (this.CurrentState != EditModes.EditMode.RESHAPE && this.CurrentState != EditModes.EditMode.MOVE)
 			{
@@ -1120,7 +1120,7 @@ namespace SvgEditing.Tools
 			Hashtable _Parameters = new Hashtable();
 			if (this.selectedElement is SVGCircleElement)
 			{
-				PointF P = this.ToDocumentPoint(d);
+				PointF P = this.ToDocumentPoint(clientPoint);
 				if (this.CurrentState == EditModes.EditMode.MOVE)
 				{
 					_HandleIndex = 0;
@@ -1154,7 +1154,7 @@ namespace SvgEditing.Tools
             else if (this.selectedElement is SVGEllipseElement)
 			{
 				// Преобразуем заданные координаты
-				PointF P = this.ToDocumentPoint(d);
+				PointF P = this.ToDocumentPoint(clientPoint);
 				if (this.CurrentState == EditModes.EditMode.MOVE)
 				{
 					_HandleIndex = 0;
@@ -1226,7 +1226,7 @@ namespace SvgEditing.Tools
 
 				this.canvas.SelectElement(this.selectedElement as SVGLineElement);
 
-				PointF P = this.ToDocumentPoint(d);
+				PointF P = this.ToDocumentPoint(clientPoint);
 				if (_HandleIndex == 0)
 				{
 					_Parameters.Add("x1", P.X.ToString(CultureInfo.InvariantCulture));
@@ -1265,7 +1265,7 @@ namespace SvgEditing.Tools
 				float _StartWidth = _StartX2 - _StartX;
 				float _StartHeight = _StartY2 - _StartY;
 
-				PointF _Location = this.ToDocumentPoint(d);
+				PointF _Location = this.ToDocumentPoint(clientPoint);
 
 				float _X = 0;
 				float _Y = 0;
@@ -1450,17 +1450,17 @@ namespace SvgEditing.Tools
 		/// Maps a client (screen) point into the element's coordinate space by inverting a clone of
 		/// viewMatrix, which leaves viewMatrix itself unchanged.
 		/// </summary>
-		private PointF ToDocumentPoint(PointF d)
+		private PointF ToDocumentPoint(PointF clientPoint)
 		{
 			Matrix _MatrixBackTransform = this.viewMatrix.Clone() as Matrix;
 			_MatrixBackTransform.Invert();
-			PointF[] _PointStart = new PointF[] { d };
+			PointF[] _PointStart = new PointF[] { clientPoint };
 			_MatrixBackTransform.TransformPoints(_PointStart);
 			_MatrixBackTransform.Dispose();
 			return _PointStart[0];
 		}
 
-		internal void SelectAt(PointF d)
+		internal void SelectAt(PointF clientPoint)
 		{
 			EditModes.EditMode _Mode = this.CurrentState;
 			switch (_Mode)
@@ -1470,7 +1470,7 @@ namespace SvgEditing.Tools
 				{
 					if (this.canvas.GetDocument().GetRootElement() is ContainerElement)
 					{
-                        SVGTransformableElement _SVGElement = this.FindElement(d, this.canvas.GetDocument().GetRootElement() as ContainerElement, null, true);
+                        SVGTransformableElement _SVGElement = this.FindElement(clientPoint, this.canvas.GetDocument().GetRootElement() as ContainerElement, null, true);
 						if (_SVGElement != null)
 						{
 							this.SetSelectedElement(_SVGElement);
@@ -1509,19 +1509,19 @@ namespace SvgEditing.Tools
 			}
 		}
 
-		public override bool ProcessDialogKey(Keys d)
+		public override bool ProcessDialogKey(Keys keyData)
 		{
 			if (this.childTool != null)
 			{
 				// Keys go to the child editor first. The base tool sees only the keys the child
 				// does not handle.
-				bool _Plugin = this.childTool.ProcessDialogKey(d);
+				bool _Plugin = this.childTool.ProcessDialogKey(keyData);
 				if (_Plugin)
 				{
 					return true;
 				}
 			}
-			return base.ProcessDialogKey(d);
+			return base.ProcessDialogKey(keyData);
 		}
 	}
 }
