@@ -841,17 +841,17 @@ namespace EldaLix.SVG.Document
                 string pattern = @"(?:https?|ftp|file).*?([^/:]+)";
                 // 正则匹配域名
                 Regex tr = new Regex(pattern);
-                string d = string.Empty;
+                string domain = string.Empty;
                 if (tr.IsMatch(Url))
                 {
                     Match mt = tr.Match(Url);
-                    d = mt.Groups[1].Value;
+                    domain = mt.Groups[1].Value;
                 }
                 else
                 {
-                    d = string.Empty;
+                    domain = string.Empty;
                 }
-                return d;
+                return domain;
             }
         }
 
@@ -921,7 +921,7 @@ namespace EldaLix.SVG.Document
 
             // The recording flag is saved and restored around the XPath search so the lookup
             // itself leaves recording unchanged.
-            bool flag = _IsLoaded;
+            bool wasLoaded = _IsLoaded;
             // 临时停用实时计算，降低性能消耗
             SuspendNotifications();
             XmlElement element = null;
@@ -962,7 +962,7 @@ namespace EldaLix.SVG.Document
                 element = SelectSingleNode(s0) as XmlElement;
             }
             ResumeNotifications();
-            _IsLoaded = flag;
+            _IsLoaded = wasLoaded;
             // A miss is cached as null. The next lookup then sees a null entry, removes it and
             // searches again.
             _MonitorIdChange[s] = element;
@@ -1014,13 +1014,13 @@ namespace EldaLix.SVG.Document
 
             // Recording is switched off on the owning document, which may differ from this one,
             // and the previous value is restored afterwards.
-            bool flag = group.OwnerDocument._IsLoaded;
+            bool wasLoaded = group.OwnerDocument._IsLoaded;
             group.OwnerDocument._IsLoaded = false;
             SuspendNotifications();
 
             XmlNode node = group.SelectSingleNode(txt_path);
             ResumeNotifications();
-            group.OwnerDocument._IsLoaded = flag;
+            group.OwnerDocument._IsLoaded = wasLoaded;
             return node;
         }
         #endregion
@@ -1088,7 +1088,7 @@ namespace EldaLix.SVG.Document
                 Match mt = Re.Match(instruction.Data);
                 Uri uri = null;
                 string txt = string.Empty;
-                string str = string.Empty;
+                string media = string.Empty;
                 while (mt.Success)
                 {
                     string attrName = mt.Groups["attrname"].Value;
@@ -1112,7 +1112,7 @@ namespace EldaLix.SVG.Document
 
                             case "media":
                                 {
-                                    str = attrValue;
+                                    media = attrValue;
                                     break;
                                 }
                         }
@@ -1127,7 +1127,7 @@ namespace EldaLix.SVG.Document
 
                 if (uri != null)
                 {
-                    stylesheetReferences.AddReference(uri, txt, str);
+                    stylesheetReferences.AddReference(uri, txt, media);
                 }
             }
             return instruction;
@@ -1870,12 +1870,12 @@ namespace EldaLix.SVG.Document
         /// 绘制到指定画布
         /// </summary>
         /// <param name="g">画布</param>
-        public void RenderToGraphics(Graphics g)
+        public void RenderToGraphics(Graphics graphics)
         {
             SVGTransformableElement root = GetRootElement() as SVGTransformableElement;
             if (root != null && root.SVGRenderer != null)
             {
-                root.SVGRenderer.Render(g, CreateRenderContext());
+                root.SVGRenderer.Render(graphics, CreateRenderContext());
             }
         }
         #endregion
@@ -3041,7 +3041,7 @@ namespace EldaLix.SVG.Document
         /// <summary>
         /// 在随机位置绘制水印
         /// </summary>
-        internal void DrawWatermarkAtRandom(Graphics g)
+        internal void DrawWatermarkAtRandom(Graphics graphics)
         {
             // The seed comes from the clock. Max keeps each range at 400, so x and y fall in 0 to
             // 399.
@@ -3051,20 +3051,20 @@ namespace EldaLix.SVG.Document
             int y = Math.Max(size.Height, 400);
             x = random.Next(0, x);
             y = random.Next(0, y);
-            DrawWatermark(g, new Point(x, y));
+            DrawWatermark(graphics, new Point(x, y));
         }
 
         /// <summary>
         /// 在指定位置绘制水印
         /// </summary>
-        internal void DrawWatermark(Graphics g, PointF location)
+        internal void DrawWatermark(Graphics graphics, PointF location)
         {
             // When showWatermark is false, nothing is drawn.
             if (!showWatermark)
             {
                 return;
             }
-            g.DrawString(GetWatermarkText(), new Font(StringTable.GetLiteral(7354), 12f), Brushes.Black, location, StringFormat.GenericTypographic);
+            graphics.DrawString(GetWatermarkText(), new Font(StringTable.GetLiteral(7354), 12f), Brushes.Black, location, StringFormat.GenericTypographic);
         }
         #endregion
 
