@@ -383,7 +383,7 @@ namespace EldaLix.Demo.Dashboard
                     SVGElement element = g.OwnerDocument.GetElementById("id" + (rows * j + i + 1));
                     if (element != null)
                     {
-                        if (((XmlElement)element).GetAttribute("type") == "loudou")
+                        if (element.GetAttribute("type") == "loudou")
                         {
                             XmlElement gradient = element.SelectSingleNode("*[@class='top']") as XmlElement;
                             if (gradient != null)
@@ -395,7 +395,7 @@ namespace EldaLix.Demo.Dashboard
                         {
                             // The first child is taken to be the outer circle created first in
                             // CreateDashboardNode.
-                            XmlElement gradient = element.FirstChildElement as XmlElement;
+                            XmlElement gradient = element.FirstChildElement;
                             gradient.SetAttribute("class", "outsidegradient");
 
                             // Scale lines and the needle swap to highlight styles to show which
@@ -468,7 +468,7 @@ namespace EldaLix.Demo.Dashboard
                 }
 
                 int startAngle = 0;
-                int.TryParse(((XmlElement)element).GetAttribute("start"), out startAngle);
+                int.TryParse(element.GetAttribute("start"), out startAngle);
                 int start = 0;
                 int end = 360 - 2 * this.angle + 1;
                 // The end value 321 is exclusive, so targets fall in 0..320, the dial's 360 - 2 *
@@ -484,7 +484,7 @@ namespace EldaLix.Demo.Dashboard
                     start = startAngle;
                 }
                 int endAngle = ran.Next(start, end);
-                ((XmlElement)element).SetAttribute("end", endAngle.ToString());
+                element.SetAttribute("end", endAngle.ToString());
                 // An idle block element with animation on only records its target and waits for
                 // Animation to step toward it. Elements outside the block, or any element with
                 // animation off, jump straight to the target below.
@@ -511,7 +511,7 @@ namespace EldaLix.Demo.Dashboard
                         continue;
                     }
                     int startAngle = 0;
-                    int.TryParse(((XmlElement)element).GetAttribute("start"), out startAngle);
+                    int.TryParse(element.GetAttribute("start"), out startAngle);
                     int start = 0;
                     int end = 360 - 2 * this.angle + 1;
                     if (startAngle > end - startAngle)
@@ -524,7 +524,7 @@ namespace EldaLix.Demo.Dashboard
                     }
 
                     int endAngle = ran.Next(start, end);
-                    ((XmlElement)element).SetAttribute("end", endAngle.ToString());
+                    element.SetAttribute("end", endAngle.ToString());
                     if (element.Tag != null && this.btnAnimation.Checked)
                     {
                         element.Tag = true;
@@ -557,7 +557,7 @@ namespace EldaLix.Demo.Dashboard
                     {
                         continue;
                     }
-                    if (((XmlElement)element).GetAttribute("type") == "loudou")
+                    if (element.GetAttribute("type") == "loudou")
                     {
                         SVGRectElement rect = element.FirstChildElement as SVGRectElement;
                         if (rect != null && this.btnAnimation.Checked)
@@ -587,9 +587,9 @@ namespace EldaLix.Demo.Dashboard
                         return;
                     }
                     int start = 0;
-                    int.TryParse(((XmlElement)element).GetAttribute("start"), out start);
+                    int.TryParse(element.GetAttribute("start"), out start);
                     int end = 0;
-                    int.TryParse(((XmlElement)element).GetAttribute("end"), out end);
+                    int.TryParse(element.GetAttribute("end"), out end);
 
                     if (end == start)
                     {
@@ -610,12 +610,12 @@ namespace EldaLix.Demo.Dashboard
                     // The finished element returns to idle so timer_Tick can give it a new target.
                     if (start == end)
                     {
-                        ((XmlElement)element).SetAttribute("start", end.ToString());
+                        element.SetAttribute("start", end.ToString());
                         element.Tag = false;
                     }
                     else
                     {
-                        ((XmlElement)element).SetAttribute("start", start.ToString());
+                        element.SetAttribute("start", start.ToString());
                     }
                     dir.SetAttribute("transform", "translate(" + this.r + "," + this.r + ")" + " rotate(" + start + ") translate(" + (-this.r) + "," + (-this.r) + ")");
                 }
