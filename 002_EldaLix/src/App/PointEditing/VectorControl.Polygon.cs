@@ -58,7 +58,7 @@ namespace App.PointEditing
 		internal PointsEditTool(VectorControl control, SVGPointsElement polygon) : this(control)
 		{
 			this.PointsElement = polygon;
-			this.polyPoints = (SVGPointList)polygon.Points;
+			this.polyPoints = polygon.Points;
 			this.CurrentState = EditMode.PointCreation;
 		}
 
@@ -467,7 +467,7 @@ namespace App.PointEditing
 					{
 						if (ctm != null)
 						{
-							((IDisposable)ctm).Dispose();
+							ctm.Dispose();
 						}
 					}
 				}
@@ -848,7 +848,7 @@ namespace App.PointEditing
 						{
 							// Takes a fresh copy of the element's points, so in-progress edits
 							// stay local until UpdatePolygonPoints writes them back.
-							this.polyPoints = new SVGPointList(((SVGPointList)(this.PointsElement.Points)).GetPoints());
+							this.polyPoints = new SVGPointList(this.PointsElement.Points.GetPoints());
 						}
 						else
 						{
@@ -921,7 +921,7 @@ namespace App.PointEditing
 				return;
 			}
 
-			this.canvas.SelectElement(this.PointsElement as IPathProvider);
+			this.canvas.SelectElement(this.PointsElement);
 
 			String newPointList = this.polyPoints.ToString();
 			// The recording flag is read before the update and restored after the commit, so this
@@ -941,7 +941,6 @@ namespace App.PointEditing
 			this.doc.SetRecording(canUndo);
 
 			this.oldPointList = newPointList;
-			newPointList = null;
 		}
 
 		internal override void Reset()
