@@ -459,9 +459,9 @@ namespace DragDropBehaviors
 									if ((element.FirstChildElement is SVGTransformableElement) && (element.FirstChildElement as SVGTransformableElement).Connectable)
 									{
 										if (symbol.HasAttribute(EldaLixAttributes.SymbolConnectionYAttribute))
-											(element.FirstChildElement as SVGElement).SetAttribute(EldaLixAttributes.SymbolConnectionYAttribute, symbol.GetAttribute(EldaLixAttributes.SymbolConnectionYAttribute));
+											element.FirstChildElement.SetAttribute(EldaLixAttributes.SymbolConnectionYAttribute, symbol.GetAttribute(EldaLixAttributes.SymbolConnectionYAttribute));
 										if (symbol.HasAttribute(EldaLixAttributes.SymbolConnectionXAttribute))
-											(element.FirstChildElement as SVGElement).SetAttribute(EldaLixAttributes.SymbolConnectionXAttribute, symbol.GetAttribute(EldaLixAttributes.SymbolConnectionXAttribute));
+											element.FirstChildElement.SetAttribute(EldaLixAttributes.SymbolConnectionXAttribute, symbol.GetAttribute(EldaLixAttributes.SymbolConnectionXAttribute));
 									}
 
 									var gpPath = (dragData as IPathElement).GPath;
@@ -573,7 +573,7 @@ namespace DragDropBehaviors
 								finally
 								{
 									if (mx != null)
-										((IDisposable)mx).Dispose();
+										mx.Dispose();
 								}
 
 								connection.SetAttribute(EldaLixAttributes.SourceObjectIDAttribute, startConnectorId);
@@ -603,7 +603,7 @@ namespace DragDropBehaviors
 								finally
 								{
 									if (mx != null)
-										((IDisposable)mx).Dispose();
+										mx.Dispose();
 								}
 
 								connection.SetAttribute(EldaLixAttributes.TargetObjectIDAttribute, endConnectorId);
