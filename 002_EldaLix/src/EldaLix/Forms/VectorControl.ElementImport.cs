@@ -167,7 +167,7 @@ namespace EldaLix.Forms
 				{
 					if (((ContainerElement)root).ValidChild(imported))
 					{
-						imported = root.AppendNode(imported) as SVGElement;
+						imported = root.AppendNode(imported);
 					}
 					else
 					{
@@ -219,7 +219,6 @@ namespace EldaLix.Forms
 					element.WriteAttribute(StringTable.GetLiteral(1560), stringBuilder.ToString());
 				}
 
-				stringBuilder = null;
 			}
 
 			// A width attribute is written only when the width differs from 1.
@@ -250,7 +249,6 @@ namespace EldaLix.Forms
 					element.WriteAttribute(StringTable.GetLiteral(1682), color);
 				}
 
-				color = null;
 
 				if (!element.HasAttribute(StringTable.GetLiteral(1694)))
 				{
@@ -303,7 +301,6 @@ namespace EldaLix.Forms
 								string transform = child.GetAttribute(StringTable.GetLiteral(1522));
 								transform += StringTable.GetLiteral(1804);
 								child.WriteAttribute(StringTable.GetLiteral(1522), transform);
-								transform = null;
 							}
 						}
 						endMarker.WriteAttribute(StringTable.GetLiteral(898), endMarkerId);
