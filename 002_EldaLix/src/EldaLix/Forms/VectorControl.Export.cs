@@ -48,7 +48,6 @@ namespace EldaLix.Forms
                             Resources2.StringTable.GetLiteral(24) + groupTransform;
 
                         children[index].SetSvgAttribute(Resources2.StringTable.GetLiteral(1522), childTransform);
-                        childTransform = null;
                     }
 
                     TransformElementTree(target, children[index], references);
@@ -56,7 +55,6 @@ namespace EldaLix.Forms
 
                 element.RemoveSvgAttribute(Resources2.StringTable.GetLiteral(1522));
 
-                groupTransform = null;
             }
             else if (element is EldaLix.SVG.BasicShapes.SVGPointsElement)
             {
@@ -77,7 +75,7 @@ namespace EldaLix.Forms
                             if (matrix.Elements[0] > 1 || matrix.Elements[3] > 1)
                             {
                                 System.Drawing.PointF[] points =
-                                    ((element as EldaLix.SVG.BasicShapes.SVGPointsElement).Points as EldaLix.SVG.DataType.SVGPointList).GetGDIPoints();
+                                    (element as EldaLix.SVG.BasicShapes.SVGPointsElement).Points.GetGDIPoints();
 
                                 // An empty or missing point list is left as it is, and the
                                 // transform is then kept.
@@ -139,7 +137,6 @@ namespace EldaLix.Forms
                     }
                 }
 
-                lineTransform = null;
 
                 if (lineTransformed)
                 {
@@ -153,7 +150,7 @@ namespace EldaLix.Forms
                 // when it has a parent, before the attribute below is set on the new path. The
                 // recursion's tail then checks the new path, not this original connection, when it
                 // appends to target.
-                EldaLix.SVG.SVGElement path = ((EldaLix.SVG.Interface.IPathConvertible)connection).ConvertToPath() as EldaLix.SVG.SVGElement;
+                EldaLix.SVG.SVGElement path = ((EldaLix.SVG.Interface.IPathConvertible)connection).ConvertToPath();
 
                 if (connection.ParentElement != null)
                 {
@@ -187,7 +184,7 @@ namespace EldaLix.Forms
                     }
                     finally
                     {
-                        if (pathMatrix != null) ((System.IDisposable)pathMatrix).Dispose();
+                        if (pathMatrix != null) pathMatrix.Dispose();
                     }
 
                     if (pathTransformed)
@@ -297,7 +294,6 @@ namespace EldaLix.Forms
                 }
 
                 result.SetSvgAttribute(Resources2.StringTable.GetLiteral(2912), pathData.ToString());
-                pathData = null;
             }
             else
             {
@@ -395,13 +391,11 @@ namespace EldaLix.Forms
                             Resources2.StringTable.GetLiteral(24) + groupTransform;
 
                         children[index].SetSvgAttribute(Resources2.StringTable.GetLiteral(1522), childTransform);
-                        childTransform = null;
                     }
 
                     AppendPathData(children[index], builder);
                 }
 
-                groupTransform = null;
             }
             else if (element is EldaLix.SVG.Paths.SVGPathElement)
             {
@@ -419,7 +413,7 @@ namespace EldaLix.Forms
             }
             else if (element is EldaLix.SVG.BasicShapes.SVGPointsElement)
             {
-                System.Drawing.PointF[] points = ((element as EldaLix.SVG.BasicShapes.SVGPointsElement).Points as EldaLix.SVG.DataType.SVGPointList).GetGDIPoints();
+                System.Drawing.PointF[] points = (element as EldaLix.SVG.BasicShapes.SVGPointsElement).Points.GetGDIPoints();
 
                 using (System.Drawing.Drawing2D.Matrix matrix = (element as EldaLix.SVG.SVGTransformableElement).Transform.FinalMatrix.GetGDIMatrix())
                 {
@@ -468,14 +462,14 @@ namespace EldaLix.Forms
                     }
                     finally
                     {
-                        if (matrix != null) ((System.IDisposable)matrix).Dispose();
+                        if (matrix != null) matrix.Dispose();
                     }
 
                     builder.Append(EldaLix.SVG.Paths.SVGPathElement.GetPathString(graphicsPath));
                 }
                 finally
                 {
-                    if (graphicsPath != null) ((System.IDisposable)graphicsPath).Dispose();
+                    if (graphicsPath != null) graphicsPath.Dispose();
                 }
             }
         }
