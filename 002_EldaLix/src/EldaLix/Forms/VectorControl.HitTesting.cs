@@ -430,7 +430,6 @@ namespace EldaLix.Forms
             }
 
             notifyValueNameList.Clear();
-            notifyValueNameList = null;
 
             this.svgDocument.SetRecording(isImportFlag);
 
