@@ -361,7 +361,6 @@ namespace EldaLix.Forms
 				}
 			}
 
-			points = null;
 			return cornerPoint;
 		}
 
