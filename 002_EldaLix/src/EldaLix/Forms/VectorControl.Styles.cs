@@ -116,10 +116,6 @@ namespace EldaLix.Forms
 			svgDocument.CommitUndoRecords();
 			InvalidateSelection();
 			
-			colorString = null;
-			opacityString = null;
-			sb = null;
-			widthString = null;
 		}
 
 		/// <summary>
@@ -212,11 +208,6 @@ namespace EldaLix.Forms
 				svgDocument.CommitUndoRecords();
 			}
 
-			fontFamilyName = null;
-			fontWeightValue = null;
-			fontFontStyleValue = null;
-			fontTextDecorationValue = null;
-			ownerGraphicProperties = null;
 		}
 
 		internal bool ApplyElementStyle ( SVGElement element, string tagName, string attributeName, string attributeValue, ArrayList ownerGraphicProperties, Graphics g )
@@ -377,14 +368,12 @@ namespace EldaLix.Forms
 				
 				versionsChanged = ApplyElementStyle( element, String.Empty, StringTable.GetLiteral(1752), strokeValue, ownerGraphicProperties, null ) ? true : versionsChanged;
 			}
-			markerId = null;
 			// Commit happens before recording is restored here, the reverse of the stroke path.
 			svgDocument.CommitUndoRecords();
 			svgDocument.SetRecording(lastTracked);
 			InvalidateSelection();
 
 			ownerGraphicProperties.Clear();
-			ownerGraphicProperties = null;
 		}
 		
 		/// <summary>
@@ -436,7 +425,6 @@ namespace EldaLix.Forms
 							string correctedMarkerId = child.GetAttribute(StringTable.GetLiteral(1522));
 							correctedMarkerId = StringTable.GetLiteral(2850) + correctedMarkerId;
 							child.WriteAttribute( StringTable.GetLiteral(1522), correctedMarkerId );
-							correctedMarkerId = null;
 						}
 					}
 					svgMarker.WriteAttribute( StringTable.GetLiteral(898), markerId );
@@ -450,7 +438,6 @@ namespace EldaLix.Forms
 				
 				versionsChanged = ApplyElementStyle( element, String.Empty, StringTable.GetLiteral(1850), strokeValue, ownerGraphicProperties, null ) ? true : versionsChanged;
 			}
-			markerId = null;
 			svgDocument.CommitUndoRecords();
 			svgDocument.SetRecording(lastTracked);
 			InvalidateSelection();
@@ -479,13 +466,12 @@ namespace EldaLix.Forms
 				line.WriteAttribute( StringTable.GetLiteral(2314), ps[1].X.ToString(CultureInfo.InvariantCulture) );
 				line.WriteAttribute( StringTable.GetLiteral(2322), ps[1].Y.ToString(CultureInfo.InvariantCulture) );
 				line.WriteAttribute( StringTable.GetLiteral(1522), String.Empty );
-				ps = null;
 				return false;
 			}
 			else if ( styleable is SVGPolylineElement )
 			{
 				SVGPolylineElement polyline = ( styleable as SVGPolylineElement );
-				PointF[] ps = ((SVGPointList)polyline.Points).GetGDIPoints();
+				PointF[] ps = polyline.Points.GetGDIPoints();
 				// An empty point list is left untouched, including its transform attribute.
 				if ( ps.Length > 0 )
 				{
@@ -501,9 +487,7 @@ namespace EldaLix.Forms
 					styleable.WriteAttribute( StringTable.GetLiteral(1522), String.Empty );
 					
 					sb.Remove(0, sb.Length);
-					sb = null;
 				}
-				ps = null;
 				return false;
 			}
 			else
@@ -522,7 +506,6 @@ namespace EldaLix.Forms
 
 				styleable.WriteAttribute( StringTable.GetLiteral(1522), sb.ToString() );	
 				sb.Remove(0, sb.Length);
-				sb = null;
 				return true;
 			} 
 		}
