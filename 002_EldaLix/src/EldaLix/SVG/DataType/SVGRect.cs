@@ -35,8 +35,6 @@ namespace EldaLix.SVG.DataType
 				float height = SVGNumber.ParseNumberStr(fields[3]);
 				rect = new RectangleF(x, y, width, height);
 			}
-			fields = null;
-			trimstr = null;
 		}
 
 		public SVGRect(RectangleF oriRect)
