@@ -41,7 +41,7 @@ namespace EldaLix.SVG.DocumentStructure
         {
             if (this.rulelist == null)
             {
-                this.rulelist = new ParsedStylesheetReference((LinkElement)this);
+                this.rulelist = new ParsedStylesheetReference(this);
             }
             return this.rulelist;
         }
