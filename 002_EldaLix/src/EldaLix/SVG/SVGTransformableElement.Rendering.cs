@@ -159,7 +159,7 @@ namespace EldaLix.SVG
         private static void RenderInstance(SVGUseElement use, Graphics graphics, RenderContext context)
         {
             EldaLix.SVG.Interface.DataType.SVGElementInstance instance = use.InstanceRoot;
-            SVGElement target = instance != null ? instance.CorrespondingElement as SVGElement : null;
+            SVGElement target = instance != null ? instance.CorrespondingElement : null;
             SVGTransformableElement referenced = target as SVGTransformableElement;
             SVGSymbolElement symbol = target as SVGSymbolElement;
             if (symbol == null && (referenced == null || referenced.SVGRenderer == null))
