@@ -1049,7 +1049,7 @@ namespace Elements
 				{
 					if (graphicsPath != null)
 					{
-						((IDisposable)graphicsPath).Dispose();
+						graphicsPath.Dispose();
 					}
 				}
 			}
@@ -1057,7 +1057,7 @@ namespace Elements
 			{
 				if (pen != null)
 				{
-					((IDisposable)pen).Dispose();
+					pen.Dispose();
 				}
 			}
 		}
