@@ -83,7 +83,6 @@ namespace Headers.Parsing {
                 bracketed = true;
             }
             ValueCollection result;
-            result = null;
             result = new ValueCollection();
             Match match;
             match = attributePattern.Match(text);
