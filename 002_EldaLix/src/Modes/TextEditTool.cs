@@ -254,7 +254,6 @@ namespace Modes {
 					if(canvas.TextStyle.Underline) {
 						textElement.SetAttributeValue(Resources2.StringTable.GetLiteral(2016), Resources2.StringTable.GetLiteral(2050));
 					}
-					value = null;
 				}
 			}
 		}
