@@ -511,7 +511,7 @@ namespace PathEditing
                             for (int i = ctrlAnchors.Length - 1; i >= 0; i--)
                             {
                                 PointF anchor = ctrlAnchors[i];
-                                SVGPathSeg xPathSeg = (SVGPathSeg)(PathSegList.GetItem(i));
+                                SVGPathSeg xPathSeg = PathSegList.GetItem(i);
                                 bool isMovePathSeg = xPathSeg is SVGPathSegMove;
 
                                 if (IsNear(anchor, p))
@@ -581,7 +581,7 @@ namespace PathEditing
                                     if (gp.IsOutlineVisible(p, canvas.CenterPen) && !Array.Exists(ctrlAnchors, a => IsNear(a, p)))
                                     {
                                         if (i < PathSegList.NumberOfItems)
-                                            CurrentPathSeg = (SVGPathSeg)(PathSegList.GetItem(i));
+                                            CurrentPathSeg = PathSegList.GetItem(i);
                                         if ((Control.ModifierKeys & Keys.Control) == Keys.Control || canvas.CurrentOperator == Operator.NodeEdit)
                                         {
                                             setState(EditMode.BendSegment);
@@ -669,7 +669,7 @@ namespace PathEditing
                                         moveTo = true;
                                     if (!moveTo)
                                     {
-                                        SVGPathSeg pathSeg = (SVGPathSeg)(PathSegList.GetItem(PathSegList.NumberOfItems - 1));
+                                        SVGPathSeg pathSeg = PathSegList.GetItem(PathSegList.NumberOfItems - 1);
                                         PointF point = MouseDownPoint;
                                         PointF startPoint = pathSeg.GetLastPoint(PathSegList);
                                         PointF preControlPoint = pathSeg.GetRelativeNextControl(PathSegList);
@@ -1258,7 +1258,7 @@ namespace PathEditing
                                     PointF point = GetMouseStandardPoint(MouseDownPoint);
                                     PointF relativeControlPoint = new PointF(
                                         2 * point.X - cp.X, 2 * point.Y - cp.Y);
-                                    SVGPathSeg pathSeg = (SVGPathSeg)(PathSegList.GetItem(PathSegList.NumberOfItems - 1));
+                                    SVGPathSeg pathSeg = PathSegList.GetItem(PathSegList.NumberOfItems - 1);
                                     PointF startPoint = pathSeg.GetLastPoint(PathSegList);
                                     PointF preControlPoint = pathSeg.GetRelativeNextControl(PathSegList);
                                     if (preControlPoint.IsEmpty)
@@ -1303,7 +1303,7 @@ namespace PathEditing
                                         {
                                             // Indexes of GetAnchors match the segment indexes, as
                                             // the hover loop also assumes.
-                                            SelectedItems.Add((SVGPathSeg)PathSegList.GetItem(i));
+                                            SelectedItems.Add(PathSegList.GetItem(i));
                                         }
                                     }
                                     canvas.Invalidate();
@@ -2225,8 +2225,6 @@ namespace PathEditing
                                 }
                             }
                         }
-                        allSeg = null;
-                        anchors = null;
                     }
                     return;
                 case EditMode.MoveEndNode:
@@ -2568,10 +2566,7 @@ namespace PathEditing
                                     movedSegs.Add(seg);
                                 }
                             }
-                            movedSegs = null;
                         }
-                        allSeg = null;
-                        anchors = null;
                     }
                     return;
                 case EditMode.MoveEndNode:
@@ -2874,7 +2869,6 @@ namespace PathEditing
                             primaryPath.AddLine(points[2], points[3]);
                             disps.Add(points[1]); disps.Add(points[2]); disps.Add(points[3]);
                             hasNextControl = true;
-                            points = null;
                         }
                     }
                     break;
@@ -3125,7 +3119,6 @@ namespace PathEditing
                             primaryPath.StartFigure();
                             primaryPath.AddLine(points[0], points[1]);
                             disps.Add(points[0]); disps.Add(points[1]);
-                            points = null;
                         }
                     }
                     break;
@@ -3170,7 +3163,6 @@ namespace PathEditing
                     primaryPath.StartFigure();
                     primaryPath.AddLine(output[0], output[1]);
                     disps.Add(output[1]);
-                    output = null;
                 }
             }
         }
@@ -3248,7 +3240,6 @@ namespace PathEditing
                         primaryPath.StartFigure();
                         primaryPath.AddLine(pnts[0], pnts[1]);
                         disps.Add(pnts[1]);
-                        pnts = null;
                     }
                     break;
                 case (short)PathSegType.PATHSEG_ARC_ABS:
@@ -3355,7 +3346,6 @@ namespace PathEditing
                             xCurve.X = pnts[1].X;
                             xCurve.Y = pnts[1].Y;
 
-                            pnts = null;
 
                             // A curve that ends on the start of a closed subpath shares that node,
                             // so the move also stores the incoming control.
@@ -3394,7 +3384,6 @@ namespace PathEditing
                         = new PointF[] { prePoint, endPoint };
                     localOffset.TransformPoints(output);
                     seg.SetRelativeNextControl(output[1]);
-                    output = null;
                 }
             }
         }
@@ -3433,7 +3422,6 @@ namespace PathEditing
                             localOffset.TransformPoints(points);
                             segCurve.X1 = points[1].X;
                             segCurve.Y1 = points[1].Y;
-                            points = null;
                         }
                     }
                     break;
