@@ -110,7 +110,7 @@ namespace StyleModel
 
         public ISVGNumber GetOpacity()
         {
-            return (ISVGNumber)opacity;
+            return opacity;
         }
 
         public void SetFamily(ISVGString text)
@@ -120,7 +120,7 @@ namespace StyleModel
 
         public ISVGString GetFamily()
         {
-            return (ISVGString)family;
+            return family;
         }
 
         public void SetColor(RGBColor rgbColor)
