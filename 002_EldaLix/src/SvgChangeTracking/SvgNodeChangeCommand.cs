@@ -38,7 +38,7 @@ namespace SvgChangeTracking
 			// For elements, siblings are taken as neighbouring elements, so non-element nodes such
 			// as whitespace are skipped; the neighbours recorded here set the reinsert position.
 			if (node is SVGElement)
-				nextSibling = (node as SVGElement).NextElement as SVGElement; 
+				nextSibling = (node as SVGElement).NextElement; 
 			else
 				nextSibling = node.NextSibling;
 			if (node is SVGElement)
