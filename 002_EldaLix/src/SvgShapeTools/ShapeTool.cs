@@ -957,7 +957,7 @@ namespace SvgShapeTools
 				case Operator.Image:
 				{
 					retVal = null;
-					Form frm = ( Form )canvas.FindForm();
+					Form frm = canvas.FindForm();
 					_dlg.Filter		= StringTable.GetLiteral(13800);
 					_dlg.Title		= StringTable.GetLiteral(13918);
 					if(_dlg.ShowDialog( frm )==DialogResult.OK)
@@ -1014,11 +1014,9 @@ namespace SvgShapeTools
 								  {
 									string mSVG = new SVGMatrix(MatrixRect).ToString();
 									retVal.SetAttribute("transform", mSVG);
-									mSVG = null;
 								  }
 							}
 							Test.Dispose();
-							Test = null;
 						}
 					}
 					break;					
