@@ -225,19 +225,19 @@ namespace SvgTextEditing
                         // pen simply continues from its advanced position.
                         if (xIndex < XPositions.NumberOfItems)
                         {
-                            position.X = ((SVGLength)XPositions.GetItem(xIndex)).Value;
+                            position.X = XPositions.GetItem(xIndex).Value;
                         }
                         if (yIndex < YPositions.NumberOfItems)
                         {
-                            position.Y = ((SVGLength)YPositions.GetItem(yIndex)).Value;
+                            position.Y = YPositions.GetItem(yIndex).Value;
                         }
                         if (dxIndex < XShifts.NumberOfItems)
                         {
-                            position.X = position.X + ((SVGLength)XShifts.GetItem(dxIndex)).Value;
+                            position.X = position.X + XShifts.GetItem(dxIndex).Value;
                         }
                         if (dyIndex < YShifts.NumberOfItems)
                         {
-                            position.Y = position.Y + ((SVGLength)YShifts.GetItem(dyIndex)).Value;
+                            position.Y = position.Y + YShifts.GetItem(dyIndex).Value;
                         }
 
                         PointF location;
@@ -279,7 +279,6 @@ namespace SvgTextEditing
                         // point stored for the same character.
                         charEndLocations.Add(index, new PointF(position.X, location.Y));
                         charDescents.Add(index, ascent + baselineOffset);
-                        curChar = null;
                     }
                 }
                 else
@@ -295,19 +294,19 @@ namespace SvgTextEditing
                     {
                         if (xIndex < XPositions.NumberOfItems)
                         {
-                            position.X = ((SVGLength)XPositions.GetItem(xIndex)).Value;
+                            position.X = XPositions.GetItem(xIndex).Value;
                         }
                         if (yIndex < YPositions.NumberOfItems)
                         {
-                            position.Y = ((SVGLength)YPositions.GetItem(yIndex)).Value;
+                            position.Y = YPositions.GetItem(yIndex).Value;
                         }
                         if (dxIndex < XShifts.NumberOfItems)
                         {
-                            position.X = position.X + ((SVGLength)XShifts.GetItem(dxIndex)).Value;
+                            position.X = position.X + XShifts.GetItem(dxIndex).Value;
                         }
                         if (dyIndex < YShifts.NumberOfItems)
                         {
-                            position.Y = position.Y + ((SVGLength)YShifts.GetItem(dyIndex)).Value;
+                            position.Y = position.Y + YShifts.GetItem(dyIndex).Value;
                         }
 
                         PointF location;
@@ -357,7 +356,6 @@ namespace SvgTextEditing
                             charDescents.Add(j, ascent + baselineOffset);
                         }
 
-                        curChar = null;
 
                         charEndLocations.Add(j, location);
                     }
@@ -369,19 +367,19 @@ namespace SvgTextEditing
                 // its given position.
                 if (xIndex < XPositions.NumberOfItems)
                 {
-                    position.X = ((SVGLength)XPositions.GetItem(xIndex)).Value;
+                    position.X = XPositions.GetItem(xIndex).Value;
                 }
                 if (yIndex < YPositions.NumberOfItems)
                 {
-                    position.Y = ((SVGLength)YPositions.GetItem(yIndex)).Value;
+                    position.Y = YPositions.GetItem(yIndex).Value;
                 }
                 if (dxIndex < XShifts.NumberOfItems)
                 {
-                    position.X = position.X + ((SVGLength)XShifts.GetItem(dxIndex)).Value;
+                    position.X = position.X + XShifts.GetItem(dxIndex).Value;
                 }
                 if (dyIndex < YShifts.NumberOfItems)
                 {
-                    position.Y = position.Y + ((SVGLength)YShifts.GetItem(dyIndex)).Value;
+                    position.Y = position.Y + YShifts.GetItem(dyIndex).Value;
                 }
             }
 
@@ -579,7 +577,6 @@ namespace SvgTextEditing
                 AppendText(value);
             }
 
-            value = null;
             return text;
         }
 
@@ -606,7 +603,6 @@ namespace SvgTextEditing
             {
                 contentElement.LayoutFollowsText = previousFlag;
             }
-            value = null;
             return text;
         }
 
