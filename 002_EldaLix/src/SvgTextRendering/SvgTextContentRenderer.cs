@@ -183,10 +183,10 @@ namespace SvgTextRendering
                     int yIndex = 0;
                     int dxIndex = 0;
                     int dyIndex = 0;
-                    workingXData = (SVGLengthList)textElement.X;
-                    workingYData = (SVGLengthList)textElement.Y;
-                    workingDxData = (SVGLengthList)textElement.Dx;
-                    workingDyData = (SVGLengthList)textElement.Dy;
+                    workingXData = textElement.X;
+                    workingYData = textElement.Y;
+                    workingDxData = textElement.Dx;
+                    workingDyData = textElement.Dy;
                     Element.TransformPath(graphics, null, context);
                     // Chunks are in document order. Styles are switched only when the owning
                     // content element changes from one chunk to the next.
@@ -244,7 +244,7 @@ namespace SvgTextRendering
                         // start again at 0.
                         if (!visitedElements.Contains(contentElement))
                         {
-                            SVGTextContentElement positionElement = contentElement as SVGTextContentElement;
+                            SVGTextContentElement positionElement = contentElement;
                             if (positionElement != null)
                             {
                                 // Each list is replaced and its index set to 0 only when the
@@ -253,25 +253,25 @@ namespace SvgTextRendering
                                 if (positionElement.X.NumberOfItems > 0)
                                 {
                                     xIndex = 0;
-                                    workingXData = (SVGLengthList)positionElement.X;
+                                    workingXData = positionElement.X;
                                 }
 
                                 if (positionElement.Y.NumberOfItems > 0)
                                 {
                                     yIndex = 0;
-                                    workingYData = (SVGLengthList)positionElement.Y;
+                                    workingYData = positionElement.Y;
                                 }
 
                                 if (positionElement.Dx.NumberOfItems > 0)
                                 {
                                     dxIndex = 0;
-                                    workingDxData = (SVGLengthList)positionElement.Dx;
+                                    workingDxData = positionElement.Dx;
                                 }
 
                                 if (positionElement.Dy.NumberOfItems > 0)
                                 {
                                     dyIndex = 0;
-                                    workingDyData = (SVGLengthList)positionElement.Dy;
+                                    workingDyData = positionElement.Dy;
                                 }
                             }
 
@@ -331,13 +331,13 @@ namespace SvgTextRendering
                                 SVGPaint fillPaint = context.GetStyleProperties().GetFill();
                                 if (!fillPaint.IsEmpty)
                                 {
-                                    FillWithPaint(graphics, (ISVGColor)fillPaint, graphicsPath, textElement, context);
+                                    FillWithPaint(graphics, fillPaint, graphicsPath, textElement, context);
                                 }
 
                                 SVGPaint strokePaint = context.GetStrokeProperties().Paint;
                                 if (!strokePaint.IsEmpty)
                                 {
-                                    StrokeWithPaint(graphics, (ISVGColor)strokePaint, graphicsPath, textElement, context);
+                                    StrokeWithPaint(graphics, strokePaint, graphicsPath, textElement, context);
                                 }
                             }
                             else
@@ -767,10 +767,10 @@ namespace SvgTextRendering
             int yIndex = 0;
             int dxIndex = 0;
             int dyIndex = 0;
-            xList = (SVGLengthList)textElement.X;
-            yList = (SVGLengthList)textElement.Y;
-            dxList = (SVGLengthList)textElement.Dx;
-            dyList = (SVGLengthList)textElement.Dy;
+            xList = textElement.X;
+            yList = textElement.Y;
+            dxList = textElement.Dx;
+            dyList = textElement.Dy;
             foreach (SvgTextLayout layout in textElement
                          .TextChunks())
             {
@@ -817,25 +817,25 @@ namespace SvgTextRendering
                         if (positionElement.X.NumberOfItems > 0)
                         {
                             xIndex = 0;
-                            xList = (SVGLengthList)positionElement.X;
+                            xList = positionElement.X;
                         }
 
                         if (positionElement.Y.NumberOfItems > 0)
                         {
                             yIndex = 0;
-                            yList = (SVGLengthList)positionElement.Y;
+                            yList = positionElement.Y;
                         }
 
                         if (positionElement.Dx.NumberOfItems > 0)
                         {
                             dxIndex = 0;
-                            dxList = (SVGLengthList)positionElement.Dx;
+                            dxList = positionElement.Dx;
                         }
 
                         if (positionElement.Dy.NumberOfItems > 0)
                         {
                             dyIndex = 0;
-                            dyList = (SVGLengthList)positionElement.Dy;
+                            dyList = positionElement.Dy;
                         }
                     }
 
