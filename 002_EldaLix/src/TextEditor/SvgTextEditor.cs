@@ -344,7 +344,7 @@ namespace TextEditor
 					this.textElement.RenderEnabled = true;
 					if (this.GetPaintTransform() != null)
 					{
-						graphics.Transform = (System.Drawing.Drawing2D.Matrix)this.GetPaintTransform().Clone();
+						graphics.Transform = this.GetPaintTransform().Clone();
 					}
 					using (Rendering.RenderContext context = new Rendering.RenderContext(this.textElement.StyleContainer))
 					{
@@ -411,7 +411,6 @@ namespace TextEditor
 					this.control.GetElementMatrix(this.textElement).TransformPoints(line);
 				}
 				graphics.DrawLine(System.Drawing.Pens.Black, line[0], line[1]);
-				line = null;
 			}
 		}
 
@@ -429,7 +428,7 @@ namespace TextEditor
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private System.Drawing.Point GetCharPoint(int charIndex, Boolean transform)
 		{
-			EldaLix.SVG.DataType.SVGRect extent = (EldaLix.SVG.DataType.SVGRect)this.textElement.GetExtentOfChar(charIndex);
+			EldaLix.SVG.DataType.SVGRect extent = this.textElement.GetExtentOfChar(charIndex);
 			float x = extent.X;
 			float y = extent.Y;
 			float height = extent.Height;
@@ -439,21 +438,21 @@ namespace TextEditor
 				EldaLix.SVG.Text.SVGTextElement element = this.textElement;
 				if (element.X.NumberOfItems > 0)
 				{
-					EldaLix.SVG.DataType.SVGLength xLength = (EldaLix.SVG.DataType.SVGLength)element.X.GetItem(0);
+					EldaLix.SVG.DataType.SVGLength xLength = element.X.GetItem(0);
 					x = xLength.Value;
 				}
 				if (element.Dx.NumberOfItems > 0)
 				{
-					x = x + ((EldaLix.SVG.DataType.SVGLength)element.Dx.GetItem(0)).Value;
+					x = x + element.Dx.GetItem(0).Value;
 				}
 				if (element.Y.NumberOfItems > 0)
 				{
-					EldaLix.SVG.DataType.SVGLength yLength = (EldaLix.SVG.DataType.SVGLength)element.Y.GetItem(0);
+					EldaLix.SVG.DataType.SVGLength yLength = element.Y.GetItem(0);
 					y = yLength.Value;
 				}
 				if (element.Dy.NumberOfItems > 0)
 				{
-					y = y + ((EldaLix.SVG.DataType.SVGLength)element.Dy.GetItem(0)).Value;
+					y = y + element.Dy.GetItem(0).Value;
 				}
 				height = this.defaultFont.FontFamily.GetLineSpacing(System.Drawing.FontStyle.Regular) / this.defaultFont.FontFamily.GetEmHeight(System.Drawing.FontStyle.Regular) * this.defaultFont.Size;
 			}
@@ -472,7 +471,6 @@ namespace TextEditor
 				this.control.GetElementMatrix(this.textElement).TransformPoints(points);
 			}
 			System.Drawing.PointF result = points[0];
-			points = null;
 			return System.Drawing.Point.Round(result);
 		}
 
@@ -1078,7 +1076,6 @@ namespace TextEditor
 				System.Windows.Forms.DataObject data = new System.Windows.Forms.DataObject(System.Windows.Forms.DataFormats.Text, builder.ToString());
 				System.Windows.Forms.Clipboard.SetDataObject(data);
 			}
-			builder = null;
 		}
 
 		/// <summary>
@@ -1187,11 +1184,11 @@ namespace TextEditor
 					int layoutIndex = this.textElement.GetLayouts().IndexOf(layout);
 					if (nextSibling != null)
 					{
-						headSpan = (EldaLix.SVG.Text.SVGTSpanElement)((EldaLix.SVG.SVGElement)parent).InsertChildBefore(headSpan, nextSibling);
+						headSpan = ((EldaLix.SVG.SVGElement)parent).InsertChildBefore(headSpan, nextSibling);
 					}
 					else
 					{
-						headSpan = (EldaLix.SVG.Text.SVGTSpanElement)((EldaLix.SVG.SVGElement)parent).AppendChildNode(headSpan);
+						headSpan = ((EldaLix.SVG.SVGElement)parent).AppendChildNode(headSpan);
 					}
 					// The inserted node is read back from the tree, since Insert/Append return the
 					// node that is actually attached.
@@ -1200,20 +1197,20 @@ namespace TextEditor
 					// the old layout does not affect them.
 					System.Drawing.Font font = new System.Drawing.Font(layout.DisplayFont.FontFamily.Name, layout.DisplayFont.Size, layout.DisplayFont.Style);
 					System.Drawing.StringFormat format = new System.Drawing.StringFormat(layout.LayoutFormat);
-					SvgTextEditing.SvgTextLayout headLayout = new SvgTextEditing.SvgTextLayout(headNode.Value, font, format, (EldaLix.SVG.Text.SVGTextContentElement)headSpan);
+					SvgTextEditing.SvgTextLayout headLayout = new SvgTextEditing.SvgTextLayout(headNode.Value, font, format, headSpan);
 					headLayout.TextNode = headNode;
 					this.textElement.InsertLayout(layoutIndex, headLayout);
 					layoutIndex = layoutIndex + 1;
 					if (nextSibling != null)
 					{
-						tailSpan = (EldaLix.SVG.Text.SVGTSpanElement)((EldaLix.SVG.SVGElement)parent).InsertChildBefore(tailSpan, nextSibling);
+						tailSpan = ((EldaLix.SVG.SVGElement)parent).InsertChildBefore(tailSpan, nextSibling);
 					}
 					else
 					{
-						tailSpan = (EldaLix.SVG.Text.SVGTSpanElement)((EldaLix.SVG.SVGElement)parent).AppendChildNode(tailSpan);
+						tailSpan = ((EldaLix.SVG.SVGElement)parent).AppendChildNode(tailSpan);
 					}
 					tailNode = (System.Xml.XmlText)tailSpan.FirstChild;
-					SvgTextEditing.SvgTextLayout tailLayout = new SvgTextEditing.SvgTextLayout(tailNode.Value, font, format, (EldaLix.SVG.Text.SVGTextContentElement)tailSpan);
+					SvgTextEditing.SvgTextLayout tailLayout = new SvgTextEditing.SvgTextLayout(tailNode.Value, font, format, tailSpan);
 					tailLayout.TextNode = tailNode;
 					this.textElement.InsertLayout(layoutIndex, tailLayout);
 					if (replaced.ParentNode is EldaLix.SVG.SVGElement)
@@ -1443,7 +1440,7 @@ namespace TextEditor
 								span.AppendChildNode(firstNode);
 								System.Drawing.Font font = new System.Drawing.Font(layout.FontInstance.FontFamily.Name, layout.FontInstance.Size, layout.FontInstance.Style);
 								System.Drawing.StringFormat format = new System.Drawing.StringFormat(layout.LayoutFormat);
-								SvgTextEditing.SvgTextLayout newLayout = new SvgTextEditing.SvgTextLayout(firstNode.Value, font, format, (EldaLix.SVG.Text.SVGTextContentElement)span);
+								SvgTextEditing.SvgTextLayout newLayout = new SvgTextEditing.SvgTextLayout(firstNode.Value, font, format, span);
 								newLayout.TextNode = firstNode;
 								if (nextSibling != null)
 								{
@@ -1467,7 +1464,7 @@ namespace TextEditor
 									span.AppendChildNode(lineNode);
 									font = new System.Drawing.Font(layout.FontInstance.FontFamily.Name, layout.FontInstance.Size, layout.FontInstance.Style);
 									format = new System.Drawing.StringFormat(layout.LayoutFormat);
-									newLayout = new SvgTextEditing.SvgTextLayout(lineNode.Value, font, format, (EldaLix.SVG.Text.SVGTextContentElement)span);
+									newLayout = new SvgTextEditing.SvgTextLayout(lineNode.Value, font, format, span);
 									newLayout.TextNode = lineNode;
 									if (nextSibling != null)
 									{
