@@ -171,12 +171,12 @@ namespace TextRendering
 									// smaller paths are only stroked.
 									if (!fillPaint.IsEmpty && transformedPath.PointCount > 2)
 									{
-										FillWithPaint(graphics, fillPaint as ISVGColor, transformedPath, Element, context);
+										FillWithPaint(graphics, fillPaint, transformedPath, Element, context);
 									}
 									SVGPaint strokePaint = context.GetStrokeProperties().Paint;
 									if (!strokePaint.IsEmpty)
 									{
-										StrokeWithPaint(graphics, strokePaint as ISVGColor, transformedPath, Element, context);
+										StrokeWithPaint(graphics, strokePaint, transformedPath, Element, context);
 									}
 								}
 								else 
@@ -188,7 +188,7 @@ namespace TextRendering
 							{
 								if (transformedPath != null)
 								{
-									((System.IDisposable)(transformedPath)).Dispose();
+									transformedPath.Dispose();
 								}
 							}
 							DrawText(graphics, context.ViewTransform, false, context);
@@ -258,7 +258,7 @@ namespace TextRendering
 						// creates one only when no normal draw has built one yet.
 						if (textBrush == null)
 						{
-							textBrush = CreatePaintBrush(new SVGPaint(StyleSheet.GetFontAttributes().Fill.Value, Element, string.Empty) as ISVGColor, Bounds, context, Element, 1f);
+							textBrush = CreatePaintBrush(new SVGPaint(StyleSheet.GetFontAttributes().Fill.Value, Element, string.Empty), Bounds, context, Element, 1f);
 						}
 						graphics.DrawString(Element.InnerText, font, textBrush, Bounds, stringFormat);
 					}
@@ -267,7 +267,7 @@ namespace TextRendering
 				{
 					// The fill brush is rebuilt on each normal draw from the current fill paint
 					// and bounds.
-					textBrush = CreatePaintBrush(new SVGPaint(StyleSheet.GetFontAttributes().Fill.Value, Element, string.Empty) as ISVGColor, Bounds, context, Element, 1f);
+					textBrush = CreatePaintBrush(new SVGPaint(StyleSheet.GetFontAttributes().Fill.Value, Element, string.Empty), Bounds, context, Element, 1f);
 					if (IsDirty)
 					{
 						graphics.DrawString(Element.InnerText, font, System.Drawing.Brushes.Black, Bounds, stringFormat);
@@ -866,7 +866,7 @@ namespace TextRendering
 
 						if (text != null)
 						{
-							SVGElement viewportElement = textBlock.ViewPortElement as SVGElement;
+							SVGElement viewportElement = textBlock.ViewPortElement;
 
 							IViewportElement viewport = viewportElement as IViewportElement;
 							bounds = new RectangleF(x, y, width, height);
