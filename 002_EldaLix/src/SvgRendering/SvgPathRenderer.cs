@@ -49,15 +49,15 @@ namespace SvgRendering
 		{
 			// Nothing is drawn while the document suspends rendering or when the element supplies
 			// no path.
-			bool flag = this.OwnerDocument.IsMuted() || !(this.Element is IPathProvider);
-			if (flag)
+			bool nothingToDraw = this.OwnerDocument.IsMuted() || !(this.Element is IPathProvider);
+			if (nothingToDraw)
 			{
 				return;
 			}
 			IPathProvider pathProvider = this.Element as IPathProvider;
 			GraphicsPath path = pathProvider.GPath;
-			bool flag2 = !this.TryRenderElement(graphics, context);
-			if (flag2)
+			bool notPrepared = !this.TryRenderElement(graphics, context);
+			if (notPrepared)
 			{
 				this.RenderTextBlocks(graphics, context, this.Element);
 			}
@@ -65,8 +65,8 @@ namespace SvgRendering
 			{
 				// When the document holds a cached style for this element, drawing reuses the pens
 				// and brushes that an earlier full pass stored on Style().
-				bool flag3 = this.OwnerDocument.ShouldApplyStyle(this.Element);
-				if (flag3)
+				bool useCachedStyle = this.OwnerDocument.ShouldApplyStyle(this.Element);
+				if (useCachedStyle)
 				{
 					this.RenderWithoutFill(graphics, context);
 				}
@@ -85,11 +85,11 @@ namespace SvgRendering
 					graphics.InterpolationMode = interpolationMode;
 					try
 					{
-						bool flag4 = context.CanRender();
-						if (flag4)
+						bool canRender = context.CanRender();
+						if (canRender)
 						{
-							bool flag5 = this.StyleSheet.GetFontAttributes().Display.Value != StringTable.GetLiteral(7396) && this.StyleSheet.GetFontAttributes().Visibility.Value != StringTable.GetLiteral(2788);
-							if (flag5)
+							bool isDisplayedAndVisible = this.StyleSheet.GetFontAttributes().Display.Value != StringTable.GetLiteral(7396) && this.StyleSheet.GetFontAttributes().Visibility.Value != StringTable.GetLiteral(2788);
+							if (isDisplayedAndVisible)
 							{
 								// The path is transformed on a copy, so the element's own GPath
 								// keeps its untransformed coordinates. The copy is disposed in the
@@ -98,8 +98,8 @@ namespace SvgRendering
 								try
 								{
 									string fillRule = context.GetStyleProperties().GetFamily().Value;
-									bool flag6 = fillRule == StringTable.GetLiteral(5542);
-									if (flag6)
+									bool useAlternateFill = fillRule == StringTable.GetLiteral(5542);
+									if (useAlternateFill)
 									{
 										transformedPath.FillMode = FillMode.Alternate;
 									}
@@ -109,21 +109,21 @@ namespace SvgRendering
 									}
 									this.Element.ApplyClipPath(graphics, context);
 									this.Element.TransformPath(graphics, transformedPath, context);
-									bool flag7 = !context.IsOutlineMode();
-									if (flag7)
+									bool notOutlineMode = !context.IsOutlineMode();
+									if (notOutlineMode)
 									{
 										this.DrawShadow(context, graphics, transformedPath);
 										SVGPaint fill = context.GetStyleProperties().GetFill();
 										// Only a path with more than two points is filled. A line
 										// or a single point gets a stroke only.
-										bool flag8 = !fill.IsEmpty && transformedPath.PointCount > 2;
-										if (flag8)
+										bool shouldFill = !fill.IsEmpty && transformedPath.PointCount > 2;
+										if (shouldFill)
 										{
 											this.FillWithPaint(graphics, fill, transformedPath, this.Element, context);
 										}
 										SVGPaint stroke = context.GetStrokeProperties().Paint;
-										bool flag9 = !stroke.IsEmpty;
-										if (flag9)
+										bool hasStroke = !stroke.IsEmpty;
+										if (hasStroke)
 										{
 											this.StrokeWithPaint(graphics, stroke, transformedPath, this.Element, context);
 										}
@@ -132,13 +132,13 @@ namespace SvgRendering
 									{
 										graphics.DrawPath(context.OutlinePen, transformedPath);
 									}
-									bool flag10 = this.Element.MarkerStart != null;
-									if (flag10)
+									bool hasMarkerStart = this.Element.MarkerStart != null;
+									if (hasMarkerStart)
 									{
 										this.Element.MarkerStart.DrawStartMarker(graphics, transformedPath, context);
 									}
-									bool flag11 = this.Element.MarkerEnd != null;
-									if (flag11)
+									bool hasMarkerEnd = this.Element.MarkerEnd != null;
+									if (hasMarkerEnd)
 									{
 										this.Element.MarkerEnd.DrawEndMarker(graphics, transformedPath, context);
 									}
@@ -185,8 +185,8 @@ namespace SvgRendering
 		internal virtual void TrackRenderedElement(RenderContext context)
 		{
 			// An element is recorded only once, and only while the context is collecting.
-			bool flag = context.CollectRenderedElements && context.RenderedElements != null && !context.RenderedElements.Contains(this.Element);
-			if (flag)
+			bool shouldRecord = context.CollectRenderedElements && context.RenderedElements != null && !context.RenderedElements.Contains(this.Element);
+			if (shouldRecord)
 			{
 				context.RenderedElements.Add(this.Element);
 			}
@@ -195,8 +195,8 @@ namespace SvgRendering
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal virtual void DrawShadow(RenderContext context, Graphics graphics, GraphicsPath path)
 		{
-			bool flag = context.ShadowsEnabled() && context.GetShadow().Enabled && path != null;
-			if (flag)
+			bool shadowEnabled = context.ShadowsEnabled() && context.GetShadow().Enabled && path != null;
+			if (shadowEnabled)
 			{
 				// Shadow opacity is clamped to 0..1 before it becomes alpha. For example, 0.5
 				// gives 127 and 1.7 gives 255.
@@ -235,36 +235,36 @@ namespace SvgRendering
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void FillWithPaint(Graphics graphics, ISVGColor paint, GraphicsPath path, EldaLix.SVG.SVGStyleable element, RenderContext context)
 		{
-			float num = 1f;
+			float fillOpacity = 1f;
 			StyleProperties styleProperties = context.GetStyleProperties();
-			num = styleProperties.GetOpacity().Value;
+			fillOpacity = styleProperties.GetOpacity().Value;
 			SVGNumber groupOpacity = context.GetGroupProperties().Opacity;
-			float value = groupOpacity.Value;
+			float groupOpacityValue = groupOpacity.Value;
 			// The group opacity multiplies the fill opacity. With fill 0.5 and group 0.8, 0.4 is
 			// used.
-			num *= value;
+			fillOpacity *= groupOpacityValue;
 			IPathProvider pathProvider = element as IPathProvider;
-			bool flag2 = pathProvider == null;
-			if (flag2)
+			bool noPathProvider = pathProvider == null;
+			if (noPathProvider)
 			{
 				return;
 			}
 			// A paint that is not an SVGPaint is treated as type 1, the plain colour path.
 			ulong paintType = 1uL;
-			bool flag3 = paint is SVGPaint;
-			if (flag3)
+			bool isSvgPaint = paint is SVGPaint;
+			if (isSvgPaint)
 			{
 				SVGPaint svgPaint = (SVGPaint)paint;
 				paintType = svgPaint.PaintType;
 			}
-			ulong num3 = paintType;
-			if (num3 != 1UL)
+			ulong selectedPaintType = paintType;
+			if (selectedPaintType != 1UL)
 			{
 				// Type 101 clears the cached fill brush and draws no fill. Any type other than 1,
 				// 101 or 107 returns and leaves the cached brush as it was.
-				if (num3 != 101UL)
+				if (selectedPaintType != 101UL)
 				{
-					if (num3 != 107UL)
+					if (selectedPaintType != 107UL)
 					{
 						return;
 					}
@@ -282,25 +282,25 @@ namespace SvgRendering
 					StringTable.GetLiteral(7506),
 					StringTable.GetLiteral(7538)
 				}) as SVGPaintTransformElement;
-				bool flag4 = svgPaintTransformElement != null;
-				if (flag4)
+				bool foundPaintElement = svgPaintTransformElement != null;
+				if (foundPaintElement)
 				{
-					RectangleF rectangleF = RectangleF.Empty;
+					RectangleF fillBounds = RectangleF.Empty;
 					GraphicsPath boundsPath = path.Clone() as GraphicsPath;
 					try
 					{
-						rectangleF = boundsPath.GetBounds();
+						fillBounds = boundsPath.GetBounds();
 						// The bounds grow by 1 on each side before they are truncated to whole
 						// pixels, so truncation cannot cut off the edge. For example, X 10.6 with
 						// width 5.3 becomes X 9 with width 7.
-						rectangleF.Inflate(1f, 1f);
-						this.Style.FillBrush = svgPaintTransformElement.GetBrush(this.Element, Rectangle.Truncate(rectangleF), value);
-						bool flag5 = this.Style.FillBrush is PathGradientBrush;
-						if (flag5)
+						fillBounds.Inflate(1f, 1f);
+						this.Style.FillBrush = svgPaintTransformElement.GetBrush(this.Element, Rectangle.Truncate(fillBounds), groupOpacityValue);
+						bool isPathGradient = this.Style.FillBrush is PathGradientBrush;
+						if (isPathGradient)
 						{
 							ColorBlend interpolationColors = (this.Style.FillBrush as PathGradientBrush).InterpolationColors;
-							bool flag6 = interpolationColors.Colors.Length > 0;
-							if (flag6)
+							bool hasColors = interpolationColors.Colors.Length > 0;
+							if (hasColors)
 							{
 								// A path gradient paints only inside its own boundary path. The
 								// path is first filled with the gradient's first colour so that no
@@ -336,10 +336,10 @@ namespace SvgRendering
 			}
 			else
 			{
-				num = (float)Math.Max(0.0, Math.Min((double)(num * 255f), 255.0));
-				this.Style.FillBrush = this.CreateHatchBrush(context, pathProvider.GPath.GetBounds(), num);
-				bool flag7 = this.Style.FillBrush != null;
-				if (flag7)
+				fillOpacity = (float)Math.Max(0.0, Math.Min((double)(fillOpacity * 255f), 255.0));
+				this.Style.FillBrush = this.CreateHatchBrush(context, pathProvider.GPath.GetBounds(), fillOpacity);
+				bool hasFillBrush = this.Style.FillBrush != null;
+				if (hasFillBrush)
 				{
 					// Gradient brushes here are built from the untransformed path bounds. For that
 					// reason they fill the untransformed GPath under the element's total matrix,
@@ -347,8 +347,8 @@ namespace SvgRendering
 					Matrix matrix = (pathProvider as EldaLix.SVG.SVGTransformableElement).GetTotalMatrix().Clone();
 					try
 					{
-						bool flag8 = this.Style.FillBrush is LinearGradientBrush;
-						if (flag8)
+						bool isLinearGradient = this.Style.FillBrush is LinearGradientBrush;
+						if (isLinearGradient)
 						{
 							GraphicsContainer container = graphics.BeginContainer();
 							graphics.Transform = matrix;
@@ -357,8 +357,8 @@ namespace SvgRendering
 						}
 						else
 						{
-							bool flag9 = this.Style.FillBrush is PathGradientBrush;
-							if (flag9)
+							bool isPathGradient = this.Style.FillBrush is PathGradientBrush;
+							if (isPathGradient)
 							{
 								GraphicsContainer container2 = graphics.BeginContainer();
 								graphics.Transform = matrix;
@@ -368,8 +368,8 @@ namespace SvgRendering
 							}
 							else
 							{
-								bool flag10 = this.Style.FillBrush is HatchBrush;
-								if (flag10)
+								bool isHatch = this.Style.FillBrush is HatchBrush;
+								if (isHatch)
 								{
 									// The hatch origin is moved to the path's top-left corner so
 									// that the pattern stays fixed to the shape when it moves.
@@ -395,8 +395,8 @@ namespace SvgRendering
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void StrokeWithPaint(Graphics graphics, ISVGColor paint, GraphicsPath path, EldaLix.SVG.SVGStyleable element, RenderContext context)
 		{
-			bool flag = paint == null;
-			if (!flag)
+			bool noPaint = paint == null;
+			if (!noPaint)
 			{
 				SVGNumber groupOpacity = context.GetGroupProperties().Opacity;
 				float opacity = groupOpacity.Value * context.GetStrokeProperties().Opacity.Value;
@@ -410,8 +410,8 @@ namespace SvgRendering
 					this.DrawStroke(graphics, path, width);
 					using (Brush brush = this.CreatePaintBrush(paint, path.GetBounds(), context, element, opacity))
 					{
-						bool flag3 = brush != null;
-						if (flag3)
+						bool hasBrush = brush != null;
+						if (hasBrush)
 						{
 							pen.Brush = brush;
 							// A pen of its own, made like this one, is cached because this pen and
@@ -440,15 +440,15 @@ namespace SvgRendering
 			float width = strokeWidth.Value;
 			SVGString lineCap = context.GetStrokeProperties().LineCap;
 			string capValue = lineCap.Value;
-			bool flag = capValue == StringTable.GetLiteral(7556);
-			if (flag)
+			bool isRoundCap = capValue == StringTable.GetLiteral(7556);
+			if (isRoundCap)
 			{
 				pen.StartCap = (pen.EndCap = LineCap.Round);
 			}
 			else
 			{
-				bool flag2 = capValue == StringTable.GetLiteral(7570);
-				if (flag2)
+				bool isSquareCap = capValue == StringTable.GetLiteral(7570);
+				if (isSquareCap)
 				{
 					pen.StartCap = (pen.EndCap = LineCap.Square);
 				}
@@ -460,15 +460,15 @@ namespace SvgRendering
 			capValue = null;
 			SVGString lineJoin = context.GetStrokeProperties().LineJoin;
 			string joinValue = lineJoin.Value;
-			bool flag3 = joinValue == StringTable.GetLiteral(7556);
-			if (flag3)
+			bool isRoundJoin = joinValue == StringTable.GetLiteral(7556);
+			if (isRoundJoin)
 			{
 				pen.LineJoin = LineJoin.Round;
 			}
 			else
 			{
-				bool flag4 = joinValue == StringTable.GetLiteral(7586);
-				if (flag4)
+				bool isBevelJoin = joinValue == StringTable.GetLiteral(7586);
+				if (isBevelJoin)
 				{
 					pen.LineJoin = LineJoin.Bevel;
 				}
@@ -481,8 +481,8 @@ namespace SvgRendering
 			SVGNumber miterLimit = context.GetStrokeProperties().MiterLimit;
 			float miterValue = miterLimit.Value;
 			// A miter limit below 1 is reported as a warning and replaced by 4.
-			bool flag5 = miterValue < 1f;
-			if (flag5)
+			bool miterTooSmall = miterValue < 1f;
+			if (miterTooSmall)
 			{
 				this.OwnerDocument.OnLoadError(new ObjectsEventArgs(new string[]
 				{
@@ -493,8 +493,8 @@ namespace SvgRendering
 			pen.MiterLimit = miterValue;
 			SVGString dashArray = context.GetStrokeProperties().DashArray;
 			string dashValue = dashArray.Value.Trim();
-			bool flag6 = dashValue != null && dashValue.Length > 0 && dashValue != StringTable.GetLiteral(2788);
-			if (flag6)
+			bool hasDashes = dashValue != null && dashValue.Length > 0 && dashValue != StringTable.GetLiteral(2788);
+			if (hasDashes)
 			{
 				// The list is rewritten so that its separators become commas before the split
 				// below.
@@ -513,8 +513,8 @@ namespace SvgRendering
 					pattern[j] = new SVGLength(parts[j], this.Element, EldaLix.SVG.LengthDirection.Viewport).Value / width;
 					// A zero entry drops the whole pattern and the pen stays solid. GDI+ rejects
 					// zero-length dash entries.
-					bool flag8 = pattern[j] == 0f;
-					if (flag8)
+					bool isZeroDash = pattern[j] == 0f;
+					if (isZeroDash)
 					{
 						valid = false;
 						break;
@@ -525,8 +525,8 @@ namespace SvgRendering
 					// An odd-length list is repeated once so that dashes and gaps keep
 					// alternating. For example, 5,3,2 becomes 5,3,2,5,3,2. Otherwise the second
 					// pass would swap dashes for gaps.
-					bool flag10 = pattern.GetLength(0) % 2 == 1;
-					if (flag10)
+					bool isOddLength = pattern.GetLength(0) % 2 == 1;
+					if (isOddLength)
 					{
 						float[] doubled = new float[pattern.GetLength(0) * 2];
 						pattern.CopyTo(doubled, 0);
@@ -542,8 +542,8 @@ namespace SvgRendering
 			dashValue = null;
 			SVGLength dashOffset = context.GetStrokeProperties().DashOffset;
 			float offsetValue = dashOffset.Value;
-			bool flag11 = offsetValue > 0f;
-			if (flag11)
+			bool hasOffset = offsetValue > 0f;
+			if (hasOffset)
 			{
 				// The offset is also in pen-width units. With offset 4 and width 2 it becomes 2.
 				// Zero and negative offsets are ignored.
@@ -557,16 +557,16 @@ namespace SvgRendering
 		internal Brush CreatePaintBrush(ISVGColor paint, RectangleF bounds, RenderContext context, EldaLix.SVG.SVGStyleable element, float opacity)
 		{
 			ulong paintType = 1uL;
-			bool flag = paint is SVGPaint;
-			if (flag)
+			bool isSvgPaint = paint is SVGPaint;
+			if (isSvgPaint)
 			{
 				SVGPaint svgPaint = (SVGPaint)paint;
 				paintType = svgPaint.PaintType;
 			}
-			ulong num2 = paintType;
-			if (num2 != 1UL)
+			ulong selectedPaintType = paintType;
+			if (selectedPaintType != 1UL)
 			{
-				if (num2 != 107UL)
+				if (selectedPaintType != 107UL)
 				{
 					return null;
 				}
@@ -578,8 +578,8 @@ namespace SvgRendering
 					StringTable.GetLiteral(7506),
 					StringTable.GetLiteral(7538)
 				}) as SVGPaintTransformElement;
-				bool flag2 = svgPaintTransformElement != null;
-				if (flag2)
+				bool foundPaintElement = svgPaintTransformElement != null;
+				if (foundPaintElement)
 				{
 					return svgPaintTransformElement.GetBrush(this.Element, Rectangle.Truncate(bounds), opacity);
 				}
@@ -588,8 +588,8 @@ namespace SvgRendering
 			{
 				// Opacity is mapped to an alpha of 0..255. For example, 0.4 gives 102.
 				float alpha = (float)Math.Max(0.0, Math.Min((double)(opacity * 255f), 255.0));
-				bool flag3 = paint.RgbColor != null;
-				if (flag3)
+				bool hasRgbColor = paint.RgbColor != null;
+				if (hasRgbColor)
 				{
 					Color gdiColor = (paint.RgbColor as RGBColor).GDIColor;
 					return new SolidBrush(Color.FromArgb(Convert.ToInt32(alpha), gdiColor));
@@ -599,72 +599,72 @@ namespace SvgRendering
 		}
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private Brush CreateHatchBrush(RenderContext context, RectangleF bounds, float value2)
+		private Brush CreateHatchBrush(RenderContext context, RectangleF bounds, float alpha)
 		{
 			StyleProperties filterProperties = context.GetStyleProperties();
-			string value = filterProperties.GetFilter().Value;
+			string filterValue = filterProperties.GetFilter().Value;
 			EldaLix.SVG.HatchStyle hatchStyle = EldaLix.SVG.HatchStyle.None;
 			// The filter value is taken as a hatch style name. Only names the enum defines are
 			// accepted; anything else leaves None, which means a solid fill.
-			bool flag = value != null && Enum.IsDefined(typeof(EldaLix.SVG.HatchStyle), value);
-			if (flag)
+			bool isHatchName = filterValue != null && Enum.IsDefined(typeof(EldaLix.SVG.HatchStyle), filterValue);
+			if (isHatchName)
 			{
-				hatchStyle = (EldaLix.SVG.HatchStyle)Enum.Parse(typeof(EldaLix.SVG.HatchStyle), value, true);
+				hatchStyle = (EldaLix.SVG.HatchStyle)Enum.Parse(typeof(EldaLix.SVG.HatchStyle), filterValue, true);
 			}
-			Color white = Color.White;
+			Color fillColor = Color.White;
 			StyleProperties fillProperties = context.GetStyleProperties();
 			SVGPaint svgPaint = fillProperties.GetFill();
 			// The background colour stays white unless the fill is a plain colour (type 1).
-			bool flag2 = svgPaint.PaintType == SVGPaint.PaintTypeRgbColor;
-			if (flag2)
+			bool isPlainColorFill = svgPaint.PaintType == SVGPaint.PaintTypeRgbColor;
+			if (isPlainColorFill)
 			{
 				StyleProperties colorProperties = context.GetStyleProperties();
-				white = (colorProperties.GetFill().RgbColor as RGBColor).GDIColor;
+				fillColor = (colorProperties.GetFill().RgbColor as RGBColor).GDIColor;
 			}
-			white = Color.FromArgb((int)value2, white);
-			bool flag3 = hatchStyle == EldaLix.SVG.HatchStyle.None;
+			fillColor = Color.FromArgb((int)alpha, fillColor);
+			bool isSolid = hatchStyle == EldaLix.SVG.HatchStyle.None;
 			Brush result;
-			if (flag3)
+			if (isSolid)
 			{
-				result = new SolidBrush(white);
+				result = new SolidBrush(fillColor);
 			}
 			else
 			{
 				// Styles ordered before Center are converted by name to GDI+ hatch styles, so both
 				// enums must share those names. Center and the styles after it become gradients.
-				bool flag4 = hatchStyle < EldaLix.SVG.HatchStyle.Center;
-				if (flag4)
+				bool isGdiHatch = hatchStyle < EldaLix.SVG.HatchStyle.Center;
+				if (isGdiHatch)
 				{
 					StyleProperties foreProperties = context.GetStyleProperties();
-					Color green = foreProperties.GetColor().GDIColor;
-					green = Color.FromArgb((int)value2, green);
-					HatchStyle hatchStyle2 = HatchStyle.Cross;
-					hatchStyle2 = (HatchStyle)Enum.Parse(typeof(HatchStyle), hatchStyle.ToString(), false);
-					result = new HatchBrush(hatchStyle2, green, white);
+					Color foreColor = foreProperties.GetColor().GDIColor;
+					foreColor = Color.FromArgb((int)alpha, foreColor);
+					HatchStyle gdiHatchStyle = HatchStyle.Cross;
+					gdiHatchStyle = (HatchStyle)Enum.Parse(typeof(HatchStyle), hatchStyle.ToString(), false);
+					result = new HatchBrush(gdiHatchStyle, foreColor, fillColor);
 				}
 				else
 				{
 					Brush brush = null;
 					ColorBlend colorBlend = new ColorBlend();
 					Color color = context.GetStyleProperties().GetColor().GDIColor;
-					color = Color.FromArgb((int)value2, color);
-					GraphicsPath graphicsPath = new GraphicsPath();
+					color = Color.FromArgb((int)alpha, color);
+					GraphicsPath ellipsePath = new GraphicsPath();
 					try
 					{
 						Matrix matrix = new Matrix();
-						EldaLix.SVG.HatchStyle hatchStyle3 = hatchStyle;
-						switch (hatchStyle3)
+						EldaLix.SVG.HatchStyle gradientStyle = hatchStyle;
+						switch (gradientStyle)
 						{
 						case EldaLix.SVG.HatchStyle.Center:
 						{
-							graphicsPath.AddEllipse(bounds);
-							brush = new PathGradientBrush(graphicsPath);
+							ellipsePath.AddEllipse(bounds);
+							brush = new PathGradientBrush(ellipsePath);
 							// Center gives a radial gradient, from the fill colour at the middle
 							// of the bounds to the current colour at the ellipse edge.
 							colorBlend.Positions = new float[] { 0f, 1f };
 							colorBlend.Colors = new Color[]
 							{
-								white,
+								fillColor,
 								color
 							};
 							(brush as PathGradientBrush).InterpolationColors = colorBlend;
@@ -674,16 +674,16 @@ namespace SvgRendering
 						}
 						case EldaLix.SVG.HatchStyle.VerticalCenter:
 						{
-							brush = new LinearGradientBrush(bounds, white, color, LinearGradientMode.Vertical);
+							brush = new LinearGradientBrush(bounds, fillColor, color, LinearGradientMode.Vertical);
 							matrix.Multiply((brush as LinearGradientBrush).Transform);
 							// These styles run fill, colour, fill, so the colour band falls across
 							// the middle of the bounds.
 							colorBlend.Positions = new float[] { 0f, 0.5f, 1f };
 							colorBlend.Colors = new Color[]
 							{
-								white,
+								fillColor,
 								color,
-								white
+								fillColor
 							};
 							(brush as LinearGradientBrush).InterpolationColors = colorBlend;
 							(brush as LinearGradientBrush).Transform = matrix;
@@ -691,14 +691,14 @@ namespace SvgRendering
 						}
 						case EldaLix.SVG.HatchStyle.HorizontalCenter:
 						{
-							brush = new LinearGradientBrush(bounds, white, color, LinearGradientMode.Horizontal);
+							brush = new LinearGradientBrush(bounds, fillColor, color, LinearGradientMode.Horizontal);
 							matrix.Multiply((brush as LinearGradientBrush).Transform);
 							colorBlend.Positions = new float[] { 0f, 0.5f, 1f };
 							colorBlend.Colors = new Color[]
 							{
-								white,
+								fillColor,
 								color,
-								white
+								fillColor
 							};
 							(brush as LinearGradientBrush).InterpolationColors = colorBlend;
 							(brush as LinearGradientBrush).Transform = matrix;
@@ -706,16 +706,16 @@ namespace SvgRendering
 						}
 						case EldaLix.SVG.HatchStyle.DiagonalLeft:
 						{
-							brush = new LinearGradientBrush(bounds, white, color, LinearGradientMode.ForwardDiagonal);
+							brush = new LinearGradientBrush(bounds, fillColor, color, LinearGradientMode.ForwardDiagonal);
 							// The gradient is turned 45 degrees about the centre of the bounds.
 							// DiagonalRight uses -45.
 							matrix.RotateAt(45f, new PointF(bounds.X + bounds.Width / 2f, bounds.Y + bounds.Height / 2f));
 							colorBlend.Positions = new float[] { 0f, 0.5f, 1f };
 							colorBlend.Colors = new Color[]
 							{
-								white,
+								fillColor,
 								color,
-								white
+								fillColor
 							};
 							(brush as LinearGradientBrush).InterpolationColors = colorBlend;
 							(brush as LinearGradientBrush).Transform = matrix;
@@ -723,14 +723,14 @@ namespace SvgRendering
 						}
 						case EldaLix.SVG.HatchStyle.DiagonalRight:
 						{
-							brush = new LinearGradientBrush(bounds, white, color, LinearGradientMode.BackwardDiagonal);
+							brush = new LinearGradientBrush(bounds, fillColor, color, LinearGradientMode.BackwardDiagonal);
 							matrix.RotateAt(-45f, new PointF(bounds.X + bounds.Width / 2f, bounds.Y + bounds.Height / 2f));
 							colorBlend.Positions = new float[] { 0f, 0.5f, 1f };
 							colorBlend.Colors = new Color[]
 							{
-								white,
+								fillColor,
 								color,
-								white
+								fillColor
 							};
 							(brush as LinearGradientBrush).InterpolationColors = colorBlend;
 							(brush as LinearGradientBrush).Transform = matrix;
@@ -738,14 +738,14 @@ namespace SvgRendering
 						}
 						case EldaLix.SVG.HatchStyle.LeftRight:
 						{
-							brush = new LinearGradientBrush(bounds, white, color, LinearGradientMode.Horizontal);
+							brush = new LinearGradientBrush(bounds, fillColor, color, LinearGradientMode.Horizontal);
 							matrix.Multiply((brush as LinearGradientBrush).Transform);
 							// These styles blend in one step, from the fill colour at one edge to
 							// the current colour at the other.
 							colorBlend.Positions = new float[] { 0f, 1f };
 							colorBlend.Colors = new Color[]
 							{
-								white,
+								fillColor,
 								color
 							};
 							(brush as LinearGradientBrush).InterpolationColors = colorBlend;
@@ -754,12 +754,12 @@ namespace SvgRendering
 						}
 						case EldaLix.SVG.HatchStyle.TopBottom:
 						{
-							brush = new LinearGradientBrush(bounds, white, color, LinearGradientMode.Vertical);
+							brush = new LinearGradientBrush(bounds, fillColor, color, LinearGradientMode.Vertical);
 							matrix.Multiply((brush as LinearGradientBrush).Transform);
 							colorBlend.Positions = new float[] { 0f, 1f };
 							colorBlend.Colors = new Color[]
 							{
-								white,
+								fillColor,
 								color
 							};
 							(brush as LinearGradientBrush).InterpolationColors = colorBlend;
@@ -768,14 +768,14 @@ namespace SvgRendering
 						}
 						}
 						colorBlend = null;
-						Brush brush2 = brush;
+						Brush finishedBrush = brush;
 						brush = null;
-						result = brush2;
+						result = finishedBrush;
 					}
 					finally
 					{
-						IDisposable disposable = graphicsPath;
-						graphicsPath = null;
+						IDisposable disposable = ellipsePath;
+						ellipsePath = null;
 						if (disposable != null)
 						{
 							disposable.Dispose();
@@ -794,8 +794,8 @@ namespace SvgRendering
 		{
 			get
 			{
-				bool flag = this.Element.ConnectionPointsChanged();
-				if (flag)
+				bool pointsChanged = this.Element.ConnectionPointsChanged();
+				if (pointsChanged)
 				{
 					this.UpdateConnectionPoints();
 					this.Element.SetConnectionPointsChanged(false);
@@ -828,24 +828,24 @@ namespace SvgRendering
 			bool connectable = this.Element.Connectable;
 			if (connectable)
 			{
-				bool flag = this.Element.ConnectionPointsChanged();
-				if (flag)
+				bool pointsChanged = this.Element.ConnectionPointsChanged();
+				if (pointsChanged)
 				{
 					this.UpdateConnectionPoints();
 					this.Element.SetConnectionPointsChanged(false);
 				}
-				bool flag2 = context.ConnectableElements != null;
-				if (flag2)
+				bool hasConnectableList = context.ConnectableElements != null;
+				if (hasConnectableList)
 				{
 					PointF[] connectionPoints = this.Element.ConnectionPoints;
-					bool flag3 = connectionPoints != null && context.ShowConnectionPoints;
-					if (flag3)
+					bool showPoints = connectionPoints != null && context.ShowConnectionPoints;
+					if (showPoints)
 					{
 						bool drawConnectionMarks = context.DrawConnectionMarks;
 						if (drawConnectionMarks)
 						{
-							bool flag4 = drawMarks && connectionPoints.Length > 0;
-							if (flag4)
+							bool marksWanted = drawMarks && connectionPoints.Length > 0;
+							if (marksWanted)
 							{
 								// Each mark is an X with arms of half the mark size. A size of 9
 								// gives arms of 4 pixels, because of integer division.
@@ -857,22 +857,22 @@ namespace SvgRendering
 								context.ViewTransform.TransformPoints(connectionPoints);
 								for (int i = 0; i < connectionPoints.Length; i++)
 								{
-									PointF pointF = connectionPoints[i];
+									PointF point = connectionPoints[i];
 									// A custom drawer can replace the default X. The default is
 									// drawn only when it returns false.
-									bool flag5 = !context.DrawCustomConnectionPoint(graphics, this.Element, pointF, i);
-									if (flag5)
+									bool drawDefaultMark = !context.DrawCustomConnectionPoint(graphics, this.Element, point, i);
+									if (drawDefaultMark)
 									{
-										graphics.DrawLine(context.ConnectionMarkPen, pointF.X - (float)halfSize, pointF.Y - (float)halfSize, pointF.X + (float)halfSize, pointF.Y + (float)halfSize);
-										graphics.DrawLine(context.ConnectionMarkPen, pointF.X + (float)halfSize, pointF.Y - (float)halfSize, pointF.X - (float)halfSize, pointF.Y + (float)halfSize);
+										graphics.DrawLine(context.ConnectionMarkPen, point.X - (float)halfSize, point.Y - (float)halfSize, point.X + (float)halfSize, point.Y + (float)halfSize);
+										graphics.DrawLine(context.ConnectionMarkPen, point.X + (float)halfSize, point.Y - (float)halfSize, point.X - (float)halfSize, point.Y + (float)halfSize);
 									}
 								}
 							}
 						}
 						// Each connectable element is listed once per context, even when it draws
 						// more than once.
-						bool flag6 = !context.ConnectableElements.Contains(this.Element);
-						if (flag6)
+						bool notListed = !context.ConnectableElements.Contains(this.Element);
+						if (notListed)
 						{
 							context.ConnectableElements.Add(this.Element);
 						}
@@ -884,33 +884,33 @@ namespace SvgRendering
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal virtual void UpdateConnectionPoints()
 		{
-			bool flag = !this.Element.Connectable;
-			if (flag)
+			bool notConnectable = !this.Element.Connectable;
+			if (notConnectable)
 			{
 				return;
 			}
 			IPathProvider pathProvider = this.Element as IPathProvider;
-			bool flag2 = pathProvider == null;
-			if (flag2)
+			bool noPathProvider = pathProvider == null;
+			if (noPathProvider)
 			{
 				return;
 			}
-			bool flag3 = pathProvider.GPath != null && pathProvider.GPath.PointCount > 1;
-			if (flag3)
+			bool hasEnoughPoints = pathProvider.GPath != null && pathProvider.GPath.PointCount > 1;
+			if (hasEnoughPoints)
 			{
-				using (GraphicsPath graphicsPath = pathProvider.GPath.Clone() as GraphicsPath)
+				using (GraphicsPath flatPath = pathProvider.GPath.Clone() as GraphicsPath)
 				{
 					// Flattening turns curves into line segments before the bounds are taken, so
 					// the points sit on the visible shape.
-					graphicsPath.Flatten();
-					RectangleF bounds = graphicsPath.GetBounds();
-					PointF[] array = null;
+					flatPath.Flatten();
+					RectangleF bounds = flatPath.GetBounds();
+					PointF[] points = null;
 					bool useDefaultConnectedPoint = this.Element.UseDefaultConnectedPoint;
 					if (useDefaultConnectedPoint)
 					{
 						// The default points are the middles of the top, right, bottom and left
 						// edges of the bounds.
-						array = new PointF[]
+						points = new PointF[]
 						{
 							new PointF(bounds.X + bounds.Width / 2f, bounds.Y),
 							new PointF(bounds.Right, bounds.Height / 2f + bounds.Y),
@@ -921,7 +921,7 @@ namespace SvgRendering
 					else
 					{
 						SVGPointList baseConnectionPoints = this.Element.BaseConnectionPoints;
-						array = new PointF[baseConnectionPoints.NumberOfItems];
+						points = new PointF[baseConnectionPoints.NumberOfItems];
 						for (int i = 0; i < baseConnectionPoints.NumberOfItems; i++)
 						{
 							SVGPoint svgPoint = (SVGPoint)baseConnectionPoints.GetItem(i);
@@ -929,10 +929,10 @@ namespace SvgRendering
 							// example, 25 gives a quarter of the width and 150 gives the far edge.
 							float relativeX = (float)Math.Max(0.0, Math.Min((double)(svgPoint.X / 100f), 1.0));
 							float relativeY = (float)Math.Max(0.0, Math.Min((double)(svgPoint.Y / 100f), 1.0));
-							array[i] = new PointF(bounds.X + bounds.Width * relativeX, bounds.Y + bounds.Height * relativeY);
+							points[i] = new PointF(bounds.X + bounds.Width * relativeX, bounds.Y + bounds.Height * relativeY);
 						}
 					}
-					this.outlinePoints = array;
+					this.outlinePoints = points;
 				}
 			}
 			// The changed flag is cleared even when the path has fewer than two points. In that
@@ -954,16 +954,16 @@ namespace SvgRendering
 			{
 				IPathProvider pathProvider = this.Element as IPathProvider;
 				GraphicsPath path = pathProvider.GPath;
-				bool flag = this.StyleSheet.IsSpecified();
-				if (flag)
+				bool styleSpecified = this.StyleSheet.IsSpecified();
+				if (styleSpecified)
 				{
 					SVGString display = this.StyleSheet.GetFontAttributes().Display;
-					bool flag2 = display.Value != StringTable.GetLiteral(7396);
-					if (flag2)
+					bool isDisplayed = display.Value != StringTable.GetLiteral(7396);
+					if (isDisplayed)
 					{
 						SVGString visibility = this.StyleSheet.GetFontAttributes().Visibility;
-						bool flag3 = visibility.Value != StringTable.GetLiteral(2788);
-						if (flag3)
+						bool isVisible = visibility.Value != StringTable.GetLiteral(2788);
+						if (isVisible)
 						{
 							this.Element.ApplyClipPath(graphics, context);
 							GraphicsPath transformedPath = path.Clone() as GraphicsPath;
@@ -972,24 +972,24 @@ namespace SvgRendering
 								this.Element.TransformPath(graphics, transformedPath, context);
 								// Outline mode draws only the outline pen, with no shadow, fill or
 								// stroke.
-								bool flag4 = !context.IsOutlineMode();
-								if (flag4)
+								bool notOutlineMode = !context.IsOutlineMode();
+								if (notOutlineMode)
 								{
 									this.DrawShadowLayer(context, graphics, transformedPath);
-									bool flag5 = this.Style.StrokePen != null;
-									if (flag5)
+									bool hasStrokePen = this.Style.StrokePen != null;
+									if (hasStrokePen)
 									{
 										this.DrawStroke(graphics, transformedPath, this.Style.StrokePen.Width);
 									}
-									bool flag6 = this.Style.FillBrush != null;
-									if (flag6)
+									bool hasFillBrush = this.Style.FillBrush != null;
+									if (hasFillBrush)
 									{
-										bool flag7 = this.Style.FillBrush is PathGradientBrush;
-										if (flag7)
+										bool isPathGradient = this.Style.FillBrush is PathGradientBrush;
+										if (isPathGradient)
 										{
 											ColorBlend interpolationColors = (this.Style.FillBrush as PathGradientBrush).InterpolationColors;
-											bool flag8 = interpolationColors.Colors.Length > 0;
-											if (flag8)
+											bool hasColors = interpolationColors.Colors.Length > 0;
+											if (hasColors)
 											{
 												SolidBrush solidBrush = new SolidBrush(interpolationColors.Colors[0]);
 												try
@@ -1011,8 +1011,8 @@ namespace SvgRendering
 										// solid fill of its first colour.
 										graphics.FillPath(this.Style.FillBrush, transformedPath);
 									}
-									bool flag9 = this.Style.StrokePen != null;
-									if (flag9)
+									bool drawStrokePen = this.Style.StrokePen != null;
+									if (drawStrokePen)
 									{
 										graphics.DrawPath(this.Style.StrokePen, transformedPath);
 									}
@@ -1021,13 +1021,13 @@ namespace SvgRendering
 								{
 									graphics.DrawPath(context.OutlinePen, transformedPath);
 								}
-								bool flag10 = this.Element.MarkerStart != null;
-								if (flag10)
+								bool hasMarkerStart = this.Element.MarkerStart != null;
+								if (hasMarkerStart)
 								{
 									this.Element.MarkerStart.DrawStartMarker(graphics, transformedPath, context);
 								}
-								bool flag11 = this.Element.MarkerEnd != null;
-								if (flag11)
+								bool hasMarkerEnd = this.Element.MarkerEnd != null;
+								if (hasMarkerEnd)
 								{
 									this.Element.MarkerEnd.DrawEndMarker(graphics, transformedPath, context);
 								}
@@ -1063,8 +1063,8 @@ namespace SvgRendering
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal virtual void DrawShadowLayer(RenderContext context, Graphics graphics, GraphicsPath path)
 		{
-			bool flag = context.ShadowsEnabled() && this.StyleSheet.GetCounterInfo().Enabled && path != null;
-			if (flag)
+			bool shadowEnabled = context.ShadowsEnabled() && this.StyleSheet.GetCounterInfo().Enabled && path != null;
+			if (shadowEnabled)
 			{
 				SmoothingMode smoothingMode = graphics.SmoothingMode;
 				GraphicsContainer container = graphics.BeginContainer();
@@ -1073,13 +1073,13 @@ namespace SvgRendering
 				graphics.TranslateTransform((float)this.StyleSheet.GetCounterInfo().OffsetX, (float)this.StyleSheet.GetCounterInfo().OffsetY);
 				// The shadow is filled only when the element asks for it and a brush was cached by
 				// an earlier full render.
-				bool flag3 = this.Element.FillShadow && this.Style.ShadowBrush != null;
-				if (flag3)
+				bool canFillShadow = this.Element.FillShadow && this.Style.ShadowBrush != null;
+				if (canFillShadow)
 				{
 					graphics.FillPath(this.Style.ShadowBrush, path);
 				}
-				bool flag4 = this.Style.ShadowPen != null;
-				if (flag4)
+				bool hasShadowPen = this.Style.ShadowPen != null;
+				if (hasShadowPen)
 				{
 					graphics.DrawPath(this.Style.ShadowPen, path);
 				}
@@ -1090,9 +1090,9 @@ namespace SvgRendering
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal override bool TryRenderElement(Graphics graphics, RenderContext context)
 		{
-			bool flag = base.TryRenderElement(graphics, context);
-			bool flag2 = !flag;
-			if (flag2)
+			bool prepared = base.TryRenderElement(graphics, context);
+			bool notPrepared = !prepared;
+			if (notPrepared)
 			{
 				// If the base renderer does not draw the element, connection points are still
 				// registered, but without marks. The update state is still set.
@@ -1100,7 +1100,7 @@ namespace SvgRendering
 				this.TrackRenderedElement(context);
 				this.Element.SetUpdateState(this.OwnerDocument.GetActiveIndex());
 			}
-			return flag;
+			return prepared;
 		}
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -1111,13 +1111,13 @@ namespace SvgRendering
 			element.ResetTextBlockPath();
 			foreach (EldaLix.SVG.SVGElement childElement in element.ChildElements)
 			{
-				bool flag = childElement is SVGTextBlockElement && (childElement as EldaLix.SVG.SVGTransformableElement).SVGRenderer != null;
-				if (flag)
+				bool isRenderableTextBlock = childElement is SVGTextBlockElement && (childElement as EldaLix.SVG.SVGTransformableElement).SVGRenderer != null;
+				if (isRenderableTextBlock)
 				{
 					SVGTextBlockElement textBlockElement = childElement as SVGTextBlockElement;
 					textBlockElement.SVGRenderer.Render(graphics, context);
-					bool flag2 = textBlockElement.GPath != null && textBlockElement.GPath.PointCount > 1;
-					if (flag2)
+					bool hasTextPath = textBlockElement.GPath != null && textBlockElement.GPath.PointCount > 1;
+					if (hasTextPath)
 					{
 						// A new figure keeps the text outline from being joined to the previous
 						// figure.
