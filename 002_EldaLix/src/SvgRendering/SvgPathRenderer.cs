@@ -150,7 +150,6 @@ namespace SvgRendering
 								finally
 								{
 									IDisposable disposable = transformedPath;
-									transformedPath = null;
 									if (disposable != null)
 									{
 										disposable.Dispose();
@@ -313,7 +312,6 @@ namespace SvgRendering
 								finally
 								{
 									IDisposable disposable = solidBrush;
-									solidBrush = null;
 									if (disposable != null)
 									{
 										disposable.Dispose();
@@ -326,7 +324,6 @@ namespace SvgRendering
 					finally
 					{
 						IDisposable disposable2 = boundsPath;
-						boundsPath = null;
 						if (disposable2 != null)
 						{
 							disposable2.Dispose();
@@ -382,7 +379,6 @@ namespace SvgRendering
 					finally
 					{
 						IDisposable disposable3 = matrix;
-						matrix = null;
 						if (disposable3 != null)
 						{
 							disposable3.Dispose();
@@ -457,7 +453,6 @@ namespace SvgRendering
 					pen.StartCap = (pen.EndCap = LineCap.Flat);
 				}
 			}
-			capValue = null;
 			SVGString lineJoin = context.GetStrokeProperties().LineJoin;
 			string joinValue = lineJoin.Value;
 			bool isRoundJoin = joinValue == StringTable.GetLiteral(7556);
@@ -477,7 +472,6 @@ namespace SvgRendering
 					pen.LineJoin = LineJoin.Miter;
 				}
 			}
-			joinValue = null;
 			SVGNumber miterLimit = context.GetStrokeProperties().MiterLimit;
 			float miterValue = miterLimit.Value;
 			// A miter limit below 1 is reported as a warning and replaced by 4.
@@ -532,14 +526,10 @@ namespace SvgRendering
 						pattern.CopyTo(doubled, 0);
 						pattern.CopyTo(doubled, pattern.GetLength(0));
 						pattern = doubled;
-						doubled = null;
 					}
 					pen.DashPattern = pattern;
 				}
-				parts = null;
-				pattern = null;
 			}
-			dashValue = null;
 			SVGLength dashOffset = context.GetStrokeProperties().DashOffset;
 			float offsetValue = dashOffset.Value;
 			bool hasOffset = offsetValue > 0f;
@@ -591,7 +581,7 @@ namespace SvgRendering
 				bool hasRgbColor = paint.RgbColor != null;
 				if (hasRgbColor)
 				{
-					Color gdiColor = (paint.RgbColor as RGBColor).GDIColor;
+					Color gdiColor = paint.RgbColor.GDIColor;
 					return new SolidBrush(Color.FromArgb(Convert.ToInt32(alpha), gdiColor));
 				}
 			}
@@ -619,7 +609,7 @@ namespace SvgRendering
 			if (isPlainColorFill)
 			{
 				StyleProperties colorProperties = context.GetStyleProperties();
-				fillColor = (colorProperties.GetFill().RgbColor as RGBColor).GDIColor;
+				fillColor = colorProperties.GetFill().RgbColor.GDIColor;
 			}
 			fillColor = Color.FromArgb((int)alpha, fillColor);
 			bool isSolid = hatchStyle == EldaLix.SVG.HatchStyle.None;
@@ -767,15 +757,12 @@ namespace SvgRendering
 							break;
 						}
 						}
-						colorBlend = null;
 						Brush finishedBrush = brush;
-						brush = null;
 						result = finishedBrush;
 					}
 					finally
 					{
 						IDisposable disposable = ellipsePath;
-						ellipsePath = null;
 						if (disposable != null)
 						{
 							disposable.Dispose();
@@ -924,7 +911,7 @@ namespace SvgRendering
 						points = new PointF[baseConnectionPoints.NumberOfItems];
 						for (int i = 0; i < baseConnectionPoints.NumberOfItems; i++)
 						{
-							SVGPoint svgPoint = (SVGPoint)baseConnectionPoints.GetItem(i);
+							SVGPoint svgPoint = baseConnectionPoints.GetItem(i);
 							// Stored points are percentages of the bounds, clamped to 0..100. For
 							// example, 25 gives a quarter of the width and 150 gives the far edge.
 							float relativeX = (float)Math.Max(0.0, Math.Min((double)(svgPoint.X / 100f), 1.0));
@@ -999,7 +986,6 @@ namespace SvgRendering
 												finally
 												{
 													IDisposable disposable = solidBrush;
-													solidBrush = null;
 													if (disposable != null)
 													{
 														disposable.Dispose();
@@ -1039,7 +1025,6 @@ namespace SvgRendering
 							finally
 							{
 								IDisposable disposable2 = transformedPath;
-								transformedPath = null;
 								if (disposable2 != null)
 								{
 									disposable2.Dispose();
@@ -1133,7 +1118,6 @@ namespace SvgRendering
 						finally
 						{
 							IDisposable disposable = textPath;
-							textPath = null;
 							if (disposable != null)
 							{
 								disposable.Dispose();
