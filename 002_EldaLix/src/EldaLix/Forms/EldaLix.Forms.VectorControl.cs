@@ -80,7 +80,7 @@ namespace EldaLix.Forms
                 {
                     // The group's transform is put in front of each child's own transform, so the
                     // children keep their on-screen position once the group is gone.
-                    matrix = ((ISVGType)((ISVGTransformable)groupElement).Transform.FinalMatrix).ToString();
+                    matrix = ((ISVGTransformable)groupElement).Transform.FinalMatrix.ToString();
                 }
                 for (int i = 0; i < children.Count; i++)
                 {
@@ -93,7 +93,7 @@ namespace EldaLix.Forms
                         // Attributes inherited from the group, other than id and transform, are
                         // copied only where the child has none of its own, so the child's explicit
                         // values win.
-                        foreach (XmlAttribute attr in ((XmlElement)groupElement).Attributes)
+                        foreach (XmlAttribute attr in groupElement.Attributes)
                         {
                             if (attr.Name != SVGConstants.AttId && attr.Name != SVGConstants.AttTransform)
                             {
@@ -130,7 +130,6 @@ namespace EldaLix.Forms
                         coll.Add(child);
                     }
                 }
-                matrix = null;
 
                 node = groupElement.PreviousSibling;
                 while (node is XmlText)
@@ -199,7 +198,7 @@ namespace EldaLix.Forms
                             if (parent != null && el.PreviousSibling != null)
                             {
                                 parent.RemoveChild(el);
-                                el = parent.PrependChild(el) as SVGElement;
+                                el = parent.PrependChild(el);
                             }
                         }
                         break;
@@ -211,7 +210,7 @@ namespace EldaLix.Forms
                         {
                             var el = selectedElements[i];
                             var parent = el.ParentElement;
-                            var nextEl = el.NextElement as SVGElement;
+                            var nextEl = el.NextElement;
                             if (parent != null && nextEl != null)
                             {
                                 parent.RemoveChild(el);
@@ -308,7 +307,7 @@ namespace EldaLix.Forms
                         }
                         if (el is SVGUseElement)
                         {
-                            var tempEl = ((el as SVGUseElement).InstanceRoot as SVGElementInstance).CorrespondingElement as SVGElement;
+                            var tempEl = (el as SVGUseElement).InstanceRoot.CorrespondingElement;
                             if (tempEl != null)
                             {
                                 if (defs == null)
@@ -360,7 +359,6 @@ namespace EldaLix.Forms
                     doc2.SetRecording(oldUpdateCache);
                     DataObject dataObject = new DataObject(StringTable.GetLiteral(2428), copy.OuterXml);
                     Clipboard.SetDataObject(dataObject);
-                    copy = null;
                 }
                 doc.isRendering = oldCacheUpdate;
             }
@@ -583,7 +581,6 @@ namespace EldaLix.Forms
                             doc.SetRecording(oldupdate);
                             doc.SetSelectionFromArray(newelems.ToArray());
                         }
-                        clipString = null;
                     }
                     else
                     {
