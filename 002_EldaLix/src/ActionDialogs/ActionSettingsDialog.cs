@@ -199,9 +199,9 @@ namespace ActionDialogs {
         /// The group box stretches with all four edges of the form.
         /// </summary>
         private void SetGroupAnchor() {
-            groupEvent.Anchor = (AnchorStyles)(((AnchorStyles.Top | AnchorStyles.Bottom)
+            groupEvent.Anchor = ((AnchorStyles.Top | AnchorStyles.Bottom)
                         | AnchorStyles.Left)
-                        | AnchorStyles.Right);
+                        | AnchorStyles.Right;
         }
         /// <summary>
         /// Maps the checked radio button to an action kind and its text. With no button checked the
