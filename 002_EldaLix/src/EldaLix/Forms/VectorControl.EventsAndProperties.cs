@@ -42,7 +42,7 @@ namespace EldaLix.Forms
                                 // line.
                                 if ((i % 10) == 0)
                                 {
-                                    graphics.DrawLine(pen, (float)0f, (float)(i * tickSpacing), (float)this.RulerSize, (float)(i * tickSpacing));
+                                    graphics.DrawLine(pen, 0f, (float)(i * tickSpacing), (float)this.RulerSize, (float)(i * tickSpacing));
                                     continue;
                                 }
                                 // Even positions get a 6-pixel tick and odd positions a 4-pixel
@@ -87,7 +87,7 @@ namespace EldaLix.Forms
                                 // positions get 4-pixel ticks.
                                 if ((i % 10) == 0)
                                 {
-                                    graphics.DrawLine(pen, (float)(i * tickSpacing), (float)0f, (float)(i * tickSpacing), (float)this.RulerSize);
+                                    graphics.DrawLine(pen, (float)(i * tickSpacing), 0f, (float)(i * tickSpacing), (float)this.RulerSize);
                                     continue;
                                 }
                                 if ((i % 2) == 0)
