@@ -1345,7 +1345,7 @@ namespace EldaLix.SVG.Document
             // declared prefixes resolve without namespace declarations in the fragment.
             XmlTextReader reader = new XmlTextReader(svgfragment, XmlNodeType.Document, parserContext);
             reader.XmlResolver = null;
-            Load((XmlReader)reader);
+            Load(reader);
             reader.Close();
         }
 
@@ -1371,7 +1371,7 @@ namespace EldaLix.SVG.Document
                 // _TempDir holds the loaded file name from here on, instead of the temporary
                 // directory set in the constructor.
                 _TempDir = filename;
-                Load((XmlReader)reader);
+                Load(reader);
             }
             finally
             {
@@ -1723,7 +1723,7 @@ namespace EldaLix.SVG.Document
                 _IsLoaded = false;
                 defs = CreateElement(Prefix, StringTable.GetLiteral(2384), NamespaceURI) as SVGElement;
                 _IsLoaded = true;
-                defs = RootElement.InternalPrependChild(defs) as SVGElement;
+                defs = RootElement.InternalPrependChild(defs);
                 RootElement.InternalPrependChild(CreateTextNode(StringTable.GetLiteral(998)));
                 RootElement.InternalInsertAfter(CreateTextNode(StringTable.GetLiteral(998)), defs);
                 defs.InternalAppendChild(CreateTextNode(StringTable.GetLiteral(998)));
@@ -1989,7 +1989,7 @@ namespace EldaLix.SVG.Document
                     {
                         while (specificItems.MoveNext())
                         {
-                            CustomPropertyItem item = (CustomPropertyItem)specificItems.CurrentItem();
+                            CustomPropertyItem item = specificItems.CurrentItem();
                             if (item.IsMatch(element))
                             {
                                 result.AddItem(item.CreateFor(element));
@@ -2011,7 +2011,7 @@ namespace EldaLix.SVG.Document
                 {
                     while (globalItems.MoveNext())
                     {
-                        CustomPropertyItem item = (CustomPropertyItem)globalItems.CurrentItem();
+                        CustomPropertyItem item = globalItems.CurrentItem();
                         result.AddItem(item.CreateFor(element));
                     }
                 }
@@ -2406,7 +2406,7 @@ namespace EldaLix.SVG.Document
                             // than 1. Otherwise the transform attribute is kept as it is.
                             if (!matrix.IsIdentity && (matrix.Elements[0] > 1f || matrix.Elements[3] > 1f))
                             {
-                                PointF[] points = ((element as SVGPointsElement).Points as SVGPointList).GetGDIPoints();
+                                PointF[] points = (element as SVGPointsElement).Points.GetGDIPoints();
                                 if (points != null && points.Length > 0)
                                 {
                                     matrix.TransformPoints(points);
@@ -2461,7 +2461,7 @@ namespace EldaLix.SVG.Document
                     // A connector is swapped for its path form. Fill is set and the connector-only
                     // attributes and transform are removed, so the path draws without connector
                     // semantics.
-                    SVGElement path = ((IPathConvertible)connection).ConvertToPath() as SVGElement;
+                    SVGElement path = ((IPathConvertible)connection).ConvertToPath();
                     if (path != null)
                     {
                         connection.ParentNode.ReplaceChild(path, connection);
@@ -2561,7 +2561,7 @@ namespace EldaLix.SVG.Document
                         // equals 1. Otherwise it stays white.
                         if (shape.GetPaintValues().GetFill().PaintType == Paint.SVGPaint.PaintTypeRgbColor)
                         {
-                            backColor = ((RGBColor)shape.StyleContainer.GetStyle().GetFill().RgbColor).GDIColor;
+                            backColor = shape.StyleContainer.GetStyle().GetFill().RgbColor.GDIColor;
                         }
 
                         // Hatch values below 56 become a tiled bitmap pattern. The others become a
@@ -2756,7 +2756,7 @@ namespace EldaLix.SVG.Document
             // Everything else is cloned without some attributes.
             if (shape is IPathConvertible)
             {
-                shadow = (shape as IPathConvertible).ConvertToPath() as SVGElement;
+                shadow = (shape as IPathConvertible).ConvertToPath();
             }
             else if (shape is SVGImageElement || shape is SVGUseElement)
             {
