@@ -547,14 +547,14 @@ namespace EldaLix.SVG.Interface.Paths
                     {
                         return null;
                     }
-                    return command == 'H' ? (SVGPathSeg)new SVGPathSegLinetoHorizontalAbs(x) : new SVGPathSegLinetoHorizontalRel(x);
+                    return command == 'H' ? new SVGPathSegLinetoHorizontalAbs(x) : new SVGPathSegLinetoHorizontalRel(x);
                 case 'V':
                 case 'v':
                     if (!ReadNumber(s, ref pos, out y))
                     {
                         return null;
                     }
-                    return command == 'V' ? (SVGPathSeg)new SVGPathSegLinetoVerticalAbs(y) : new SVGPathSegLinetoVerticalRel(y);
+                    return command == 'V' ? new SVGPathSegLinetoVerticalAbs(y) : new SVGPathSegLinetoVerticalRel(y);
                 case 'C':
                 case 'c':
                     if (!ReadNumber(s, ref pos, out x1) || !ReadNext(s, ref pos, out y1)
@@ -564,7 +564,7 @@ namespace EldaLix.SVG.Interface.Paths
                         return null;
                     }
                     return command == 'C'
-                        ? (SVGPathSeg)new SVGPathSegCurvetoCubicAbs(x, y, x1, y1, x2, y2)
+                        ? new SVGPathSegCurvetoCubicAbs(x, y, x1, y1, x2, y2)
                         : new SVGPathSegCurvetoCubicRel(x, y, x1, y1, x2, y2);
                 case 'S':
                 case 's':
@@ -574,7 +574,7 @@ namespace EldaLix.SVG.Interface.Paths
                         return null;
                     }
                     return command == 'S'
-                        ? (SVGPathSeg)new SVGPathSegCurvetoCubicSmoothAbs(x, y, x2, y2)
+                        ? new SVGPathSegCurvetoCubicSmoothAbs(x, y, x2, y2)
                         : new SVGPathSegCurvetoCubicSmoothRel(x, y, x2, y2);
                 case 'Q':
                 case 'q':
@@ -584,7 +584,7 @@ namespace EldaLix.SVG.Interface.Paths
                         return null;
                     }
                     return command == 'Q'
-                        ? (SVGPathSeg)new SVGPathSegCurvetoQuadraticAbs(x, y, x1, y1)
+                        ? new SVGPathSegCurvetoQuadraticAbs(x, y, x1, y1)
                         : new SVGPathSegCurvetoQuadraticRel(x, y, x1, y1);
                 case 'A':
                 case 'a':
@@ -596,7 +596,7 @@ namespace EldaLix.SVG.Interface.Paths
                         return null;
                     }
                     return command == 'A'
-                        ? (SVGPathSeg)new SVGPathSegArcAbs(x, y, r1, r2, angle, largeArc, sweep)
+                        ? new SVGPathSegArcAbs(x, y, r1, r2, angle, largeArc, sweep)
                         : new SVGPathSegArcRel(x, y, r1, r2, angle, largeArc, sweep);
             }
             return null;
