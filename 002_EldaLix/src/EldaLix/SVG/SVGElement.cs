@@ -413,7 +413,7 @@ namespace EldaLix.SVG
         /// </summary>
         public XmlNode InternalAppendChild(XmlLinkedNode node)
         {
-            return AppendChild((XmlNode)node);
+            return AppendChild(node);
         }
 
         /// <summary>
@@ -421,7 +421,7 @@ namespace EldaLix.SVG
         /// </summary>
         public SVGElement InternalPrependChild(XmlLinkedNode node)
         {
-            return PrependChild((XmlNode)node) as SVGElement;
+            return PrependChild(node) as SVGElement;
         }
 
         /// <summary>
