@@ -523,8 +523,8 @@ namespace PrintLayout
 			else if(ratioRadio.Checked) {
 				// The ratio is a percentage on the base factor: 150 gives 1.5 times the no-scaling
 				// size.
-				scaleX *= (float)((float)xRatioUpDown.Value/100.0f);
-				scaleY *= (float)((float)yRatioUpDown.Value/100.0f);
+				scaleX *= (float)xRatioUpDown.Value/100.0f;
+				scaleY *= (float)yRatioUpDown.Value/100.0f;
 			}
 		}
 	}
