@@ -724,7 +724,7 @@ namespace SvgTextEditing2
                     finally
                     {
                         if (graphics != null)
-                            ((IDisposable)graphics).Dispose();
+                            graphics.Dispose();
                     }
                 }
             }
