@@ -58,7 +58,7 @@ namespace SvgEditing.Tools
 			this.activeHandle = -1;
 			this.snapPoint = PointF.Empty;
 			this.snapOrigin = PointF.Empty;
-			this.viewMatrix = canvas.GetViewTransform().Clone() as Matrix;
+			this.viewMatrix = canvas.GetViewTransform().Clone();
 			this.HandleSize = canvas.HandleSize;
 		}
 
@@ -370,7 +370,6 @@ namespace SvgEditing.Tools
 
                             this.InvalidatePath(this.primaryPath);
                             this.InvalidatePath(this.fillPath);
-							_Anchors = null;
 						}
 
 						else if (this.selectedElement is SVGEllipseElement)
@@ -389,8 +388,8 @@ namespace SvgEditing.Tools
 							{
                                 case 0:
 								{
-									this.radiusX = (float)Math.Abs(this.anchors[2].X - this.anchors[0].X);
-									this.radiusY = (float)Math.Abs(this.anchors[1].Y - this.anchors[0].Y);
+									this.radiusX = Math.Abs(this.anchors[2].X - this.anchors[0].X);
+									this.radiusY = Math.Abs(this.anchors[1].Y - this.anchors[0].Y);
 
 									this.primaryPath.AddEllipse(_LocationMove.X - radiusX, _LocationMove.Y - radiusY, radiusX * 2, radiusY * 2);
 									this.primaryPath.AddLine(_LocationMove, new PointF(_LocationMove.X + radiusX, _LocationMove.Y));
@@ -407,7 +406,7 @@ namespace SvgEditing.Tools
 								}
                                 case 1:
 								{
-									this.radiusX = (float)Math.Abs(this.anchors[2].X - this.anchors[0].X);
+									this.radiusX = Math.Abs(this.anchors[2].X - this.anchors[0].X);
 
 									// Solves the ellipse equation for ry with rx held fixed: k = 1
 									// - dx²/rx², ry = sqrt(dy²/k). Example: rx = 10, pointer at dx
@@ -437,7 +436,7 @@ namespace SvgEditing.Tools
 								}
                                 case 2:
 								{
-									this.radiusY = (float)Math.Abs(this.anchors[1].Y - this.anchors[0].Y);
+									this.radiusY = Math.Abs(this.anchors[1].Y - this.anchors[0].Y);
 
 									// Mirror of the handle 1 case: rx is solved with ry held
 									// fixed. Example: ry = 10, dy = 6, dx = 4 gives k = 0.64 and
@@ -476,7 +475,6 @@ namespace SvgEditing.Tools
 
 							this.InvalidatePath(this.primaryPath);
 							this.InvalidatePath(this.fillPath);
-							_Anchors = null;
 						}
 						else if (this.selectedElement is SVGLineElement)
 						{
@@ -797,7 +795,6 @@ namespace SvgEditing.Tools
 								{
                                     this.fillPath.AddRectangle(new RectangleF(_Anchors[i].X - _PointSize, _Anchors[i].Y - _PointSize, 2 * _PointSize, 2 * _PointSize));
                                 }
-								_Anchors = null;
 							}
 
 							this.InvalidatePath(this.fillPath);
@@ -841,7 +838,6 @@ namespace SvgEditing.Tools
 							{
 								this.fillPath.AddRectangle(new RectangleF(_Anchors[i].X - _PointSize, _Anchors[i].Y - _PointSize, 2 * _PointSize, 2 * _PointSize));
 							}
-							_Anchors = null;
 							
 							this.InvalidatePath(this.primaryPath);
 							this.InvalidatePath(this.fillPath);
@@ -1012,7 +1008,6 @@ namespace SvgEditing.Tools
 							}
 						}
 					}
-					_Anchors = null;
 				}
 			}
 			catch
@@ -1177,7 +1172,7 @@ namespace SvgEditing.Tools
 					}
 					case 1:
 					{
-						this.radiusX = (float)Math.Abs(this.anchors[2].X - this.anchors[0].X);
+						this.radiusX = Math.Abs(this.anchors[2].X - this.anchors[0].X);
 
 						// Solves x²/rx² + y²/ry² = 1 for ry with rx fixed, the same way as the
 						// drag preview. Rounding k to two decimals makes points close to the ry
@@ -1198,7 +1193,7 @@ namespace SvgEditing.Tools
 					}
 					case 2:
 					{
-						this.radiusY = (float)Math.Abs(this.anchors[1].Y - this.anchors[0].Y);
+						this.radiusY = Math.Abs(this.anchors[1].Y - this.anchors[0].Y);
 
 						// Mirror of handle 1: rx is solved with ry fixed. When k == 0 no "rx" is
 						// written, so the release leaves the ellipse unchanged.
@@ -1452,7 +1447,7 @@ namespace SvgEditing.Tools
 		/// </summary>
 		private PointF ToDocumentPoint(PointF clientPoint)
 		{
-			Matrix _MatrixBackTransform = this.viewMatrix.Clone() as Matrix;
+			Matrix _MatrixBackTransform = this.viewMatrix.Clone();
 			_MatrixBackTransform.Invert();
 			PointF[] _PointStart = new PointF[] { clientPoint };
 			_MatrixBackTransform.TransformPoints(_PointStart);
