@@ -291,7 +291,6 @@ namespace EldaLix.Forms
             // Rounding to whole pixels can move the result by up to half a view unit; use the
             // PointF overload where precision matters.
             Point viewPoint = Point.Round(points[0]);
-            points = null;
             return viewPoint;
         }
 
@@ -429,7 +428,6 @@ namespace EldaLix.Forms
                 m.TransformPoints(p);
                 f = p[0];
 
-                p = null;
             }
 
             Point origin = this.AutoScrollPosition;
@@ -757,7 +755,6 @@ namespace EldaLix.Forms
                 // the item captions exactly.
                 menu.MenuItems[i].Checked = menu.MenuItems[i].Text == name;
             }
-            name = null;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -842,13 +839,10 @@ namespace EldaLix.Forms
             }
 
             list.Clear();
-            list = null;
 
             svgDocument.SetRecording(oldStatus);
 
             svgDocument.CommitUndoRecords();
-            color = null;
-            opacity = null;
         }
         #endregion       
     }
