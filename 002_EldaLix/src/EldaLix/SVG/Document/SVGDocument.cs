@@ -1869,7 +1869,7 @@ namespace EldaLix.SVG.Document
         /// <summary>
         /// 绘制到指定画布
         /// </summary>
-        /// <param name="g">画布</param>
+        /// <param name="graphics">画布</param>
         public void RenderToGraphics(Graphics graphics)
         {
             SVGTransformableElement root = GetRootElement() as SVGTransformableElement;
