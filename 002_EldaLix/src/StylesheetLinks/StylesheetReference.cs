@@ -43,10 +43,8 @@ namespace StylesheetLinks
 				}
 				title = linkElement.GetAttribute(Resources2.StringTable.GetLiteral(3082)).Trim();
 				mediaType = linkElement.GetAttribute(Resources2.StringTable.GetLiteral(9150)).Trim();
+				content = linkElement.InnerText;
 			}
-			// A null element leaves content empty.
-			if (element != null)
-				content = element.InnerText;
 		}
 
 
