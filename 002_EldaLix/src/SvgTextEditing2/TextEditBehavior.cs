@@ -275,7 +275,10 @@ namespace SvgTextEditing2
         /// <returns></returns>
         internal override bool IsSelectionOnly()
         {
-            return (textBlock != null && textBlock.ParentNode != null);
+            // The field is read once: the caret thread calls this while a click on the UI thread
+            // can set the text block to null.
+            SVGTextBlockElement block = textBlock;
+            return (block != null && block.ParentNode != null);
         }
 
 
@@ -908,8 +911,7 @@ namespace SvgTextEditing2
             // effect.
             while (true)
             {
-                SVGTextBlockElement block = textBlock;
-                if (block != null && block.ParentNode != null)
+                if (IsSelectionOnly())
                 {
                     if (!hideCursor)
                     {
