@@ -258,7 +258,7 @@ namespace TextRendering
 						// creates one only when no normal draw has built one yet.
 						if (textBrush == null)
 						{
-							textBrush = CreatePaintBrush(new SVGPaint(StyleSheet.GetFontAttributes().Fill.Value, Element, string.Empty), Bounds, context, Element, 1f);
+							textBrush = CreateTextBrush(context);
 						}
 						graphics.DrawString(Element.InnerText, font, textBrush, Bounds, stringFormat);
 					}
@@ -267,7 +267,7 @@ namespace TextRendering
 				{
 					// The fill brush is rebuilt on each normal draw from the current fill paint
 					// and bounds.
-					textBrush = CreatePaintBrush(new SVGPaint(StyleSheet.GetFontAttributes().Fill.Value, Element, string.Empty), Bounds, context, Element, 1f);
+					textBrush = CreateTextBrush(context);
 					if (IsDirty)
 					{
 						graphics.DrawString(Element.InnerText, font, System.Drawing.Brushes.Black, Bounds, stringFormat);
@@ -279,6 +279,14 @@ namespace TextRendering
 				}
 			}
 			graphics.EndContainer(container);
+		}
+
+		/// <summary>
+		/// The fill brush of the text, from the current fill paint and bounds.
+		/// </summary>
+		private Brush CreateTextBrush(RenderContext context)
+		{
+			return CreatePaintBrush(new SVGPaint(StyleSheet.GetFontAttributes().Fill.Value, Element, string.Empty), Bounds, context, Element, 1f);
 		}
 
 		internal void AddTextToPath(SVGTextBlockElement textBlock, System.Drawing.Drawing2D.GraphicsPath path)
