@@ -130,5 +130,18 @@ namespace EldaLix.Tests
             Assert.True(BBox(document, "r").IsEmpty);
             Assert.True(BBox(document, "p").IsEmpty);
         }
+
+        [Fact]
+        public void EachNewTextOfALayoutIsSplitIntoItsLines()
+        {
+            SVGDocument document = Load("<rect id='r' width='10' height='10'/>");
+            Elements.TextLayout layout = new Elements.TextLayout((SVGTransformableElement)document.GetElementById("r"));
+
+            layout.Text = "ab\ncd";
+            layout.Text = "x\ny\nz";
+
+            Assert.Equal(2, layout.GetLineIndex(4));
+            Assert.Equal(4, layout.GetLine(4).Start);
+        }
     }
 }

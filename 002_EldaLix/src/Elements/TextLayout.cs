@@ -343,8 +343,8 @@ namespace Elements
 		}
 
 		/// <summary>
-		/// Lines are rebuilt only while splitOnChange is true, and the flag is cleared here, so
-		/// later Text assignments keep the existing segments unless something sets it back.
+		/// Lines are rebuilt while splitOnChange is true, which it is except while InsertText or
+		/// RemoveText update the segments themselves.
 		/// </summary>
 		private void RebuildLines()
 		{
@@ -352,7 +352,6 @@ namespace Elements
 			{
 				return;
 			}
-			splitOnChange = false;
 			lines.Clear();
 			SplitLines(currentText, lines);
 		}
