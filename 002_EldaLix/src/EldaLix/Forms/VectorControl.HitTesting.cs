@@ -510,8 +510,8 @@ namespace EldaLix.Forms
                         return false;
                     }
 
-                    int pointCount = drawComponent.GPath.PointCount;
                     GraphicsPath gp = drawComponent.GPath;
+                    int pointCount = gp == null ? 0 : gp.PointCount;
 
                     if (gp == null || pointCount <= 1)
                     {
