@@ -38,10 +38,10 @@ namespace EldaLix.Tests
         /// control gets its window first, on this thread, as a control on a form has: the caret's
         /// blink thread repaints through it.
         /// </summary>
-        private static SvgTextEditor OpenEditor(VectorControl control, out SVGTextElement text)
+        private static SvgTextEditor OpenEditor(VectorControl control, out SVGTextElement text, string content = OneText)
         {
             control.CreateControl();
-            control.Document.LoadXml(OneText);
+            control.Document.LoadXml(content);
             text = (SVGTextElement)control.Document.GetElementById("t");
             return new SvgTextEditor(text, control, new Modes.TextEditTool(control));
         }
@@ -139,6 +139,39 @@ namespace EldaLix.Tests
                         Assert.Equal("Hello", text.InnerText);
                         control.Document.Redo();
                         Assert.Equal("Jllo", text.InnerText);
+                    }
+                    finally
+                    {
+                        editor.Dispose();
+                    }
+                }
+            });
+        }
+
+        [Fact]
+        public void EnterSplitsTheLineAndUndoJoinsItEvenWhenRecordingWasOff()
+        {
+            BehindLicence(() =>
+            {
+                using (VectorControl control = new VectorControl())
+                {
+                    SVGTextElement text;
+                    // The run is a tspan: a bare text node is wrapped in tspans made under a hidden name.
+                    SvgTextEditor editor = OpenEditor(control, out text, OneText.Replace(">Hello<", "><tspan>Hello</tspan><"));
+                    try
+                    {
+                        string before = text.InnerXml;
+                        Assert.True(editor.TryExecuteKeyCommand(Keys.Right));
+                        Assert.True(editor.TryExecuteKeyCommand(Keys.Right));
+                        control.Document.SetRecording(false);
+
+                        Assert.True(editor.TryExecuteKeyCommand(Keys.Return));
+                        Assert.Equal(2, text.ChildNodes.Count);
+                        Assert.Equal("Hello", text.InnerText);
+                        Assert.False(control.Document.IsRecording());
+
+                        control.Document.Undo();
+                        Assert.Equal(before, text.InnerXml);
                     }
                     finally
                     {

@@ -1177,7 +1177,7 @@ namespace TextEditor
 						tailSpan.SetAttributeValue(Resources2.StringTable.GetLiteral(1044), (-lineHeight).ToString(System.Globalization.CultureInfo.InvariantCulture));
 					}
 					tailSpan.AppendChildNode(tailNode);
-					document.SetRecording(wasRecording);
+					document.SetRecording(true);
 					// The index is read before any insertion. The head goes in at the old run's
 					// index and the tail right after it, and the old layout, now one slot further
 					// on, is removed last.
