@@ -197,7 +197,7 @@ namespace SvgShapeTools
 											// of 30 scales by 2.
 											scaleX = scaleX / rectF.Width;
 											matrix.Scale(scaleX, 1, MatrixOrder.Append);
-										} else if (rectF.Height > 0) {
+										} else if (!curve.IsHorizontal && rectF.Height > 0) {
 											float y = curve.Position;
 											scaleY = y - rectF.Top;
 											if(curve.Side == SnapSides.Top) {
