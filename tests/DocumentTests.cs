@@ -125,6 +125,41 @@ namespace EldaLix.Tests
         }
 
         [Fact]
+        public void NestedDoActionStaysInsideTheOuterStep()
+        {
+            SVGDocument document = DocumentFactory.CreateFromString(Drawing);
+            SVGElement rect = document.GetElementById("r");
+
+            document.DoAction(() =>
+            {
+                document.DoAction(() => rect.SetAttribute("width", "50"));
+                rect.SetAttribute("height", "60");
+            });
+
+            document.Undo();
+            Assert.Equal("30", rect.GetAttribute("width"));
+            Assert.Equal("40", rect.GetAttribute("height"));
+            Assert.False(document.HasUndo());
+        }
+
+        [Fact]
+        public void DoActionThatThrowsLeavesTheDocumentUnmutedAndRecordingAsBefore()
+        {
+            SVGDocument document = DocumentFactory.CreateFromString(Drawing);
+            SVGElement rect = document.GetElementById("r");
+            Assert.True(document.IsRecording());
+
+            Assert.Throws<InvalidOperationException>(() => document.DoAction(() => throw new InvalidOperationException(), false));
+
+            Assert.False(document.IsMuted());
+            Assert.True(document.IsRecording());
+            // A later edit is recorded and committed as a step again.
+            rect.SetAttribute("width", "55");
+            document.CommitUndoRecords();
+            Assert.True(document.HasUndo());
+        }
+
+        [Fact]
         public void ClearingRemovesDrawnElementsAndUnusedDefinitionsAsOneStep()
         {
             SVGDocument document = DocumentFactory.CreateFromString(Drawing);

@@ -2244,16 +2244,27 @@ namespace EldaLix.SVG.Document
             {
                 return;
             }
-            // The previous recording state is saved and then restored after EndAction. Nested
-            // DoAction calls therefore give the outer recording state back.
+            // The previous recording state is saved and restored afterwards, also when the action
+            // throws. A nested DoAction leaves the mute flag and the commit to the outer call, so
+            // the outer call stays one undo step.
             bool recording = IsRecording();
+            bool muted = IsMuted();
             // With record false, the action's edits are neither recorded nor grouped into an undo
             // step.
             SetRecording(record);
             BeginAction();
-            action();
-            EndAction();
-            SetRecording(recording);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                if (!muted)
+                {
+                    EndAction();
+                }
+                SetRecording(recording);
+            }
         }
         #endregion
 
