@@ -65,6 +65,11 @@ namespace EldaLix.SVG.Document
         /// processing-instruction data.
         /// </summary>
         private static Regex _AttributeReg = new Regex(@"(\S+)=[""']?((?:.(?![""']?\s+(?:\S+)=|[>""']))+.)[""']?");
+        /// <summary>
+        /// One generator for the pattern and gradient ids of every export, so that ids made within
+        /// the same clock tick still differ.
+        /// </summary>
+        private static readonly Random _ExportIdRandom = new Random();
         private string _Url;
         private Hashtable _InputInnerSVGFiles;
         /// <summary>
@@ -2327,8 +2332,9 @@ namespace EldaLix.SVG.Document
         /// </summary>
         private void PrepareForExport(SVGElement element, bool embedImages, ArrayList defs, Graphics graphics, Matrix rootMatrix)
         {
-            // One generator serves every pattern and gradient id created for this element.
-            Random random = new Random();
+            // The one shared generator serves every pattern and gradient id, also across the
+            // recursive calls, so calls made within one clock tick do not draw the same numbers.
+            Random random = _ExportIdRandom;
             using (Matrix accumulated = new Matrix())
             {
                 // 阴影
