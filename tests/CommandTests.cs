@@ -383,6 +383,30 @@ namespace EldaLix.Tests
             });
         }
 
+        [Fact]
+        public void PasteOfMalformedClipboardTextReportsTheErrorAndChangesNothing()
+        {
+            BehindLicence(() =>
+            {
+                VectorControl canvas;
+                using (Form form = Show(ThreeRects, out canvas))
+                {
+                    string before = canvas.Document.DocumentElement.OuterXml;
+                    int raised = 0;
+                    canvas.Document.LoadError += (sender, e) => raised++;
+                    Clipboard.SetData(GetLiteral(2428), "<rect");
+
+                    canvas.Paste();
+
+                    Assert.Equal(1, raised);
+                    Assert.Equal(before, canvas.Document.DocumentElement.OuterXml);
+                    // A later edit is still recorded, as the only undo step.
+                    canvas.Document.DoAction(() => ById(canvas, "a").SetAttribute("x", "30"));
+                    AssertOneUndoStep(canvas, before);
+                }
+            });
+        }
+
         #endregion
 
         #region Undo and redo

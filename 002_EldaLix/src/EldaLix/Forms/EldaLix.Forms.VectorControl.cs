@@ -587,9 +587,9 @@ namespace EldaLix.Forms
                         iData.GetDataPresent(DataFormats.Text);
                     }
                 }
-                catch (Exception)
+                catch (Exception err)
                 {
-
+                    this.svgDocument.OnLoadError(new Messages.ObjectsEventArgs(new object[] { err.Message, err.StackTrace }, Messages.ErrorSeverity.Error));
                 }
             }
         }
