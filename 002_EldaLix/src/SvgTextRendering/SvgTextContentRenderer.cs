@@ -96,7 +96,7 @@ namespace SvgTextRendering
             // gPath collects every chunk's path, so it is reset below before being refilled.
             // Render goes on only when the element has a path and TryRenderElement accepts it.
             GraphicsPath gPath = ((IPathProvider)textElement).GPath;
-            if (gPath != null && !TryRenderElement(graphics, context))
+            if (gPath == null || !TryRenderElement(graphics, context))
             {
                 return;
             }
