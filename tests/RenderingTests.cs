@@ -6,7 +6,10 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using EldaLix.Forms;
+using EldaLix.SVG;
 using EldaLix.SVG.Document;
+using EldaLix.SVG.Text;
+using Rendering;
 using Xunit;
 
 using static EldaLix.Tests.Licence;
@@ -249,6 +252,38 @@ namespace EldaLix.Tests
                     document.RenderToGraphics(graphics);
                 }
                 Assert.Equal(Green, At(third, 25, 25));
+            }
+        }
+
+        [Fact]
+        public void TextLeftOutOfAPassByTheStyleInForceIsDrawnOnTheNextPass()
+        {
+            // The text takes its whole style from its group, so the load marks nothing of it as
+            // changed.
+            SVGDocument document = new SVGDocument();
+            document.LoadXml("<svg xmlns='http://www.w3.org/2000/svg' width='200' height='100'>"
+                + "<g fill='#0000ff' stroke='none' font-size='30' transform='translate(10,40)'><text>HHH</text></g>"
+                + "<rect id='r' x='150' y='60' width='20' height='20' fill='#00ff00' stroke='none'/></svg>");
+            SVGTextElement text = (SVGTextElement)document.GetElementsByTagName("text")[0];
+            // A pass over the text's corner with the style of the rectangle, which lies outside
+            // that corner, in force draws nothing of the text.
+            using (Bitmap bitmap = new Bitmap(200, 100))
+            using (Graphics graphics = Graphics.FromImage(bitmap))
+            using (RenderContext context = document.CreateRenderContext())
+            {
+                context.RenderingArea.MakeInfinite();
+                context.RenderingArea.Intersect(new Rectangle(0, 0, 100, 50));
+                context.PushStyle((SVGStyleable)document.GetElementById("r"));
+                text.SVGRenderer.Render(graphics, context);
+            }
+            using (Bitmap bitmap = new Bitmap(200, 100))
+            {
+                using (Graphics graphics = Graphics.FromImage(bitmap))
+                {
+                    graphics.Clear(Color.White);
+                    document.RenderToGraphics(graphics);
+                }
+                Assert.True(CountPixels(bitmap, new Rectangle(0, 0, 200, 100), Blue) > 10);
             }
         }
 

@@ -369,6 +369,10 @@ namespace SvgTextRendering
                 {
                     context.PopStyle(styleable);
                 }
+
+                // Only a pass that got this far marks the element as up to date, so the next pass
+                // takes the fast path. An early return or an error leaves the state as it was.
+                Element.SetUpdateState(OwnerDocument.GetActiveIndex());
             }
             catch (Exception ex)
             {
@@ -385,10 +389,6 @@ namespace SvgTextRendering
                 {
                     ResetClip(context);
                 }
-
-                // This always runs, even after an error, so the next pass sees the element as up
-                // to date and takes the fast path.
-                Element.SetUpdateState(OwnerDocument.GetActiveIndex());
             }
         }
 
