@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Reflection;
@@ -10,6 +11,7 @@ using EldaLix.SVG;
 using EldaLix.SVG.Document;
 using EldaLix.SVG.Text;
 using Rendering;
+using SvgTextRendering;
 using Xunit;
 
 using static EldaLix.Tests.Licence;
@@ -284,6 +286,22 @@ namespace EldaLix.Tests
                     document.RenderToGraphics(graphics);
                 }
                 Assert.True(CountPixels(bitmap, new Rectangle(0, 0, 200, 100), Blue) > 10);
+            }
+        }
+
+        [Fact]
+        public void TextPathTakesTheFontSizeOfEachSpan()
+        {
+            SVGDocument document = new SVGDocument();
+            document.LoadXml("<svg xmlns='http://www.w3.org/2000/svg' width='200' height='100'>"
+                + "<text x='10' y='60' font-size='10' fill='#0000ff' stroke='none'>a<tspan font-size='40'>B</tspan></text></svg>");
+            SVGTextElement text = (SVGTextElement)document.GetElementsByTagName("text")[0];
+            using (Bitmap bitmap = new Bitmap(1, 1))
+            using (Graphics graphics = Graphics.FromImage(bitmap))
+            using (GraphicsPath path = new GraphicsPath())
+            {
+                ((SvgTextContentRenderer)text.SVGRenderer).BuildTextPath(graphics, path);
+                Assert.True(path.GetBounds().Height > 20);
             }
         }
 

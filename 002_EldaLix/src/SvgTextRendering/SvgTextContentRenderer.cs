@@ -779,11 +779,13 @@ namespace SvgTextRendering
                 {
                     if (svgtextContentElement.ParentNode != currentElement && pushedElements.Contains(currentElement))
                     {
+                        context.PopStyle(currentElement as SVGStyleable);
                         pushedElements.Remove(currentElement);
                     }
 
                     if (!pushedElements.Contains(svgtextContentElement))
                     {
+                        context.PushStyle(svgtextContentElement);
                         pushedElements.Add(svgtextContentElement);
                     }
 
