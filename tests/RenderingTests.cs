@@ -11,6 +11,7 @@ using EldaLix.SVG;
 using EldaLix.SVG.Document;
 using EldaLix.SVG.Text;
 using Rendering;
+using SvgTextEditing;
 using SvgTextRendering;
 using Xunit;
 
@@ -303,6 +304,19 @@ namespace EldaLix.Tests
                 ((SvgTextContentRenderer)text.SVGRenderer).BuildTextPath(graphics, path);
                 Assert.True(path.GetBounds().Height > 20);
             }
+        }
+
+        [Fact]
+        public void ChunkAtAPositionIsTheRunHoldingItWithThePositionInsideIt()
+        {
+            SVGDocument document = new SVGDocument();
+            document.LoadXml("<svg xmlns='http://www.w3.org/2000/svg' width='200' height='100'>"
+                + "<text x='10' y='60' font-size='20' fill='#0000ff' stroke='none'>ab<tspan>cd</tspan></text></svg>");
+            SVGTextElement text = (SVGTextElement)document.GetElementsByTagName("text")[0];
+            int position = 3;
+            SvgTextLayout chunk = ((SvgTextContentRenderer)text.SVGRenderer).FindChunkAt(ref position);
+            Assert.Same(text.TextChunks()[1], chunk);
+            Assert.Equal(1, position);
         }
 
         [Fact]

@@ -707,6 +707,7 @@ namespace SvgTextRendering
         [MethodImpl(MethodImplOptions.NoInlining)]
         public SvgTextLayout FindChunkAt(ref int position)
         {
+            textChunks = ((SVGTextContentElement)Element).TextChunks();
             SvgTextLayout result = null;
             int offset = 0;
             int index = 0;
