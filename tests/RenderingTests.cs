@@ -320,6 +320,24 @@ namespace EldaLix.Tests
         }
 
         [Fact]
+        public void HiddenTextTakesItsStyleOffTheContextAgain()
+        {
+            // The value that hides an element is the one the hidden string table names.
+            SVGDocument document = new SVGDocument();
+            document.LoadXml("<svg xmlns='http://www.w3.org/2000/svg' width='200' height='100'>"
+                + "<text x='10' y='60' font-size='20' fill='#0000ff' stroke='none' display='" + Resources2.StringTable.GetLiteral(7396) + "'>ab</text></svg>");
+            SVGTextElement text = (SVGTextElement)document.GetElementsByTagName("text")[0];
+            using (Bitmap bitmap = new Bitmap(200, 100))
+            using (Graphics graphics = Graphics.FromImage(bitmap))
+            using (RenderContext context = document.CreateRenderContext())
+            {
+                string display = context.FontProperties().Display.Value;
+                text.SVGRenderer.Render(graphics, context);
+                Assert.Equal(display, context.FontProperties().Display.Value);
+            }
+        }
+
+        [Fact]
         public void CanvasShowsTheDocument()
         {
             BehindLicence(() =>

@@ -136,6 +136,7 @@ namespace SvgTextRendering
                 ArrayList pushedElements = new();
                 ISVGElement currentElement = null;
                 context.PushStyle(Element);
+                pushedElements.Add(textElement);
                 graphics.SmoothingMode = smoothingMode;
                 SVGElementCollection visitedElements = new();
                 string display = context.FontProperties().Display.Value;
@@ -143,7 +144,6 @@ namespace SvgTextRendering
                 if (display != StringTable.GetLiteral(7396) &&
                     visibility != StringTable.GetLiteral(2788))
                 {
-                    pushedElements.Add(textElement);
                     currentElement = textElement;
                     PointF pathStartPoint = PointF.Empty;
                     string baselineShift = string.Empty;
